@@ -1,0 +1,11 @@
+namespace GameDll
+{
+	public enum ECameraBoxUI
+	{
+		/// <summary>
+		/// None is 0 and Home is 1.
+		/// </summary>
+		None,
+		Home
+	}
+}

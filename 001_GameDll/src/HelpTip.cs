@@ -1,0 +1,878 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GameDll
+{
+	/// <summary>
+	/// Singleton that, during guided matches, decides which single hint to push as a BeginGuide
+	/// behaviour. Each Try* method pushes at most one hint and returns true only when it pushed
+	/// one.
+	/// </summary>
+	public class HelpTip
+	{
+		private static HelpTip s_instance;
+
+		/// <summary>
+		/// Accumulates frame time after Reset. Mana and play hints in Update wait until it reaches
+		/// 3 seconds, so the player gets time to act alone first.
+		/// </summary>
+		private float m_DelayTime;
+
+		/// <summary>
+		/// Static, so the 0.1 s throttle is shared by every caller of Update.
+		/// </summary>
+		private static float m_markTime;
+
+		/// <summary>
+		/// Lazily created and never cleared, so m_DelayTime survives between matches unless Reset
+		/// is called.
+		/// </summary>
+		public static HelpTip GetInstance()
+		{
+			if (s_instance == null)
+			{
+				s_instance = new HelpTip();
+			}
+			return s_instance;
+		}
+
+		public void Reset()
+		{
+			m_DelayTime = 0f;
+		}
+
+		/// <summary>
+		/// Per-frame entry. Cheap exits come first: the guide manager must exist, the scene must
+		/// not be in watch mode, and the choose table must not be open.
+		/// </summary>
+		public void Update()
+		{
+			if (GuideMgr.GetInstance() == null)
+			{
+				return;
+			}
+			if (Scene.Get().m_IsWatchMode)
+			{
+				return;
+			}
+			if (SceneMgr.GetInstance().m_GameScene != null && SceneMgr.GetInstance().m_GameScene.m_ChooseTable != null && SceneMgr.GetInstance().m_GameScene.m_ChooseTable.IsActived())
+			{
+				return;
+			}
+			// Runs the rest at most once every 0.1 s of real time, which is unaffected by
+			// timeScale.
+			if (Time.realtimeSinceStartup - m_markTime < 0.1f)
+			{
+				return;
+			}
+			m_markTime = Time.realtimeSinceStartup;
+			// Only in the Action state, from turn 1 on, with no guide already running and no mana
+			// or skill click yet counted. Otherwise the hint would compete with the player's own
+			// input.
+			if (Scene.Get() == null || Scene.Get().m_SceneState != ESceneState.Action || GuideMgr.GetInstance() == null || GuideMgr.GetInstance().m_CurGuide != null || Scene.Get().m_TurnCount < 1 || GuideMgr.m_HasClickManaCount > 0 || GuideMgr.m_HasClickSkillCount > 0)
+			{
+				return;
+			}
+			// Hints appear only in these two scene types.
+			if (Scene.Get().m_SceneType != ESceneType.PenglaiScene && Scene.Get().m_SceneType != ESceneType.WuXingScene)
+			{
+				return;
+			}
+			// Counts only after all the gates above pass, so time spent blocked does not shorten
+			// the 3 s wait.
+			m_DelayTime += Time.deltaTime;
+			// On the opponent's turn the only possible hint is the counter spell.
+			if (Scene.Get().m_LocalFighterIndex != Scene.Get().m_ActiveFighterIndex)
+			{
+				TryUseStackMagicCard();
+				return;
+			}
+			// Own-turn hints only run while the stack zone holds at least one card.
+			if (Scene.Get().m_StackZone.GetCardCount() > 0)
+			{
+				// The weapon hint goes before the 3 s delay check, so it is not held back by it.
+				if (TryUseCreatureWeapon())
+				{
+					return;
+				}
+				if (m_DelayTime < 3f)
+				{
+					return;
+				}
+				if (TryMana())
+				{
+					return;
+				}
+				if (TryUse())
+				{
+					return;
+				}
+				// When nothing else applies, the fallback hint is pushed only if the turn button
+				// shows and no BeginGuide is already queued.
+				if (Scene.ShowTurnBtn() && Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) == null)
+				{
+					GuideBoundleData boundle = new GuideBoundleData();
+					BeginGuideBhvArg arg = new BeginGuideBhvArg(7, boundle);
+					Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same order as Update without the throttle, the scene gates or the 3 s delay, so a caller
+		/// can force a hint immediately.
+		/// </summary>
+		public void DoSomething()
+		{
+			if (Scene.Get().m_IsWatchMode)
+			{
+				return;
+			}
+			if (Scene.Get().m_LocalFighterIndex != Scene.Get().m_ActiveFighterIndex)
+			{
+				TryUseStackMagicCard();
+				return;
+			}
+			if (Scene.Get().m_StackZone.GetCardCount() > 0)
+			{
+				if (TryUseCreatureWeapon())
+				{
+					return;
+				}
+				if (TryMana())
+				{
+					return;
+				}
+				if (TryUse())
+				{
+					return;
+				}
+				if (Scene.ShowTurnBtn() && Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) == null)
+				{
+					GuideBoundleData boundle = new GuideBoundleData();
+					BeginGuideBhvArg arg = new BeginGuideBhvArg(7, boundle);
+					Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Picks the card to suggest for mana while m_Xiuwei is 1 or less. Tiers are tried in order
+		/// and the first that yields a card wins: duplicate-level creatures, then spells, then
+		/// cards of level 5 or more, then the highest-level creature. Returns null if the hand fits
+		/// no tier.
+		/// </summary>
+		public Card SmallMana()
+		{
+			Card card = null;
+			List<Card> list = new List<Card>();
+			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+			{
+				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				// Keeps a creature only if another hand card shares its level. For example, levels
+				// {2,2,4} keep both level-2 cards.
+				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_HandZone.GetCardCountByLvl(cardByIndex.GetCardData().GetLevel().m_Value) > 1)
+				{
+					list.Add(cardByIndex);
+				}
+			}
+			// Needs at least two such creatures, then takes the lowest level. On equal
+			// m_XiulianLvl the later card wins because the check is >=.
+			if (list.Count > 1)
+			{
+				int num = 99;
+				for (int j = 0; j < list.Count; j++)
+				{
+					if (list[j].GetCardData().GetLevel().m_Value < num)
+					{
+						num = list[j].GetCardData().GetLevel().m_Value;
+						card = list[j];
+					}
+					else if (list[j].GetCardData().GetLevel().m_Value == num)
+					{
+						if (card.GetCardData().IsMagic())
+						{
+							if (list[j].GetCardData().IsMagic() && list[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+							{
+								card = list[j];
+							}
+						}
+						else if (card.GetCardData().m_Type == ECardType.Creature)
+						{
+							if (list[j].GetCardData().IsMagic())
+							{
+								card = list[j];
+							}
+							else if (list[j].GetCardData().m_Type == ECardType.Creature && list[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+							{
+								card = list[j];
+							}
+						}
+					}
+				}
+			}
+			if (card == null)
+			{
+				List<Card> list2 = new List<Card>();
+				for (int k = 0; k < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); k++)
+				{
+					Card cardByIndex2 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(k);
+					if (cardByIndex2 != null && (cardByIndex2.GetCardData().GetType() == ECardType.Magic || cardByIndex2.GetCardData().GetType() == ECardType.InstantMagic))
+					{
+						list2.Add(cardByIndex2);
+					}
+				}
+				// Spells are suggested only when there are two or more, so the player keeps at
+				// least one. The highest m_XiulianLvl wins.
+				if (list2.Count >= 2)
+				{
+					int num2 = 0;
+					for (int l = 0; l < list2.Count; l++)
+					{
+						if (list2[l].GetCardData().m_XiulianLvl > num2)
+						{
+							num2 = list2[l].GetCardData().m_XiulianLvl;
+							card = list2[l];
+						}
+						else if (list2[l].GetCardData().m_XiulianLvl == num2)
+						{
+							if (list2[l].GetCardData().m_XiulianLvl > card.GetCardData().m_XiulianLvl)
+							{
+								card = list2[l];
+								num2 = list2[l].GetCardData().m_XiulianLvl;
+							}
+							else if (list2[l].GetCardData().m_XiulianLvl == card.GetCardData().m_XiulianLvl)
+							{
+								if (list2[l].GetCardData().m_LadderDeckWeight < card.GetCardData().m_LadderDeckWeight)
+								{
+									card = list2[l];
+									num2 = list2[l].GetCardData().m_XiulianLvl;
+								}
+								else if (list2[l].GetCardData().m_LadderDeckWeight == card.GetCardData().m_LadderDeckWeight)
+								{
+									// On a full tie in m_XiulianLvl and m_LadderDeckWeight, a coin
+									// flip decides, so the result can differ between calls.
+									card = ((UnityEngine.Random.Range(0, 2) != 0) ? card : list2[l]);
+									num2 = card.GetCardData().m_XiulianLvl;
+								}
+							}
+						}
+					}
+				}
+				if (card == null)
+				{
+					List<Card> list3 = new List<Card>();
+					for (int m = 0; m < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); m++)
+					{
+						Card cardByIndex3 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(m);
+						// Level 5 and above counts as expensive, worth giving up early.
+						if (cardByIndex3 != null && cardByIndex3.GetCardData().GetLevel().m_Value >= 5)
+						{
+							list3.Add(cardByIndex3);
+						}
+					}
+					if (list3.Count > 0)
+					{
+						int num3 = 0;
+						for (int n = 0; n < list3.Count; n++)
+						{
+							if (list3[n].GetCardData().m_XiulianLvl > num3)
+							{
+								num3 = list3[n].GetCardData().m_XiulianLvl;
+								card = list3[n];
+							}
+							else if (list3[n].GetCardData().m_XiulianLvl == num3)
+							{
+								if (card.GetCardData().IsMagic())
+								{
+									if (list3[n].GetCardData().IsMagic() && list3[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = list3[n];
+									}
+								}
+								else if (card.GetCardData().m_Type == ECardType.Creature)
+								{
+									if (list3[n].GetCardData().IsMagic())
+									{
+										card = list3[n];
+									}
+									else if (list3[n].GetCardData().m_Type == ECardType.Creature && list3[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = list3[n];
+									}
+								}
+							}
+						}
+					}
+					// Last resort: the highest-level creature. Starting at -1 means any creature
+					// qualifies.
+					if (card == null)
+					{
+						int num4 = -1;
+						for (int num5 = 0; num5 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num5++)
+						{
+							Card cardByIndex4 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num5);
+							if (cardByIndex4 != null && cardByIndex4.GetCardData().GetType() == ECardType.Creature)
+							{
+								if (cardByIndex4.GetCardData().GetLevel().m_Value > num4)
+								{
+									num4 = cardByIndex4.GetCardData().GetLevel().m_Value;
+									card = cardByIndex4;
+								}
+								else if (cardByIndex4.GetCardData().GetLevel().m_Value == num4)
+								{
+									if (card.GetCardData().IsMagic())
+									{
+										if (cardByIndex4.GetCardData().IsMagic() && cardByIndex4.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+										{
+											card = cardByIndex4;
+										}
+									}
+									else if (card.GetCardData().m_Type == ECardType.Creature)
+									{
+										if (cardByIndex4.GetCardData().IsMagic())
+										{
+											card = cardByIndex4;
+										}
+										else if (cardByIndex4.GetCardData().m_Type == ECardType.Creature && cardByIndex4.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+										{
+											card = cardByIndex4;
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return card;
+		}
+
+		/// <summary>
+		/// Mana choice once m_Xiuwei is above 1. Later tiers overwrite earlier ones: a cheap
+		/// affordable creature, then a spell pick when there are two or more spells. If nothing is
+		/// chosen, it falls back to a creature far from next turn's cost.
+		/// </summary>
+		public Card MoreMana()
+		{
+			Card card = null;
+			// A creature is offered only when our board is at least as large as the opponent's.
+			if (Scene.Get().GetLocalFighter().m_BattleZone.GetCreatureCount() >= Scene.Get().GetOpponentFighter().m_BattleZone.GetCreatureCount())
+			{
+				int num = 99;
+				for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+				{
+					Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+					// Only creatures costing at most m_Xiuwei - 1. For example, with m_Xiuwei 4
+					// the cost is at most 3.
+					if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_Xiuwei - cardByIndex.GetCardData().GetLevel().m_Value >= 1)
+					{
+						if (cardByIndex.GetCardData().GetLevel().m_Value < num)
+						{
+							num = cardByIndex.GetCardData().GetLevel().m_Value;
+							card = cardByIndex;
+						}
+						else if (cardByIndex.GetCardData().GetLevel().m_Value == num)
+						{
+							if (card.GetCardData().IsMagic())
+							{
+								if (cardByIndex.GetCardData().IsMagic() && cardByIndex.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+								{
+									card = cardByIndex;
+								}
+							}
+							else if (card.GetCardData().m_Type == ECardType.Creature)
+							{
+								if (cardByIndex.GetCardData().IsMagic())
+								{
+									card = cardByIndex;
+								}
+								else if (cardByIndex.GetCardData().m_Type == ECardType.Creature && cardByIndex.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+								{
+									card = cardByIndex;
+								}
+							}
+						}
+					}
+				}
+			}
+			List<Card> list = new List<Card>();
+			for (int j = 0; j < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); j++)
+			{
+				Card cardByIndex2 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(j);
+				if (cardByIndex2 != null && (cardByIndex2.GetCardData().GetType() == ECardType.Magic || cardByIndex2.GetCardData().GetType() == ECardType.InstantMagic))
+				{
+					list.Add(cardByIndex2);
+				}
+			}
+			if (list.Count >= 2)
+			{
+				// Under 6 creatures on board, a spell is given up (card 1306 is never chosen). At
+				// 6, the cheapest creature is given up instead.
+				if (Scene.Get().GetLocalFighter().m_BattleZone.GetCreatureCount() < 6)
+				{
+					int num2 = 99;
+					for (int k = 0; k < list.Count; k++)
+					{
+						if (1306 != list[k].GetCardData().GetId())
+						{
+							if (list[k].GetCardData().GetLevel().m_Value < num2)
+							{
+								num2 = list[k].GetCardData().GetLevel().m_Value;
+								card = list[k];
+							}
+							else if (list[k].GetCardData().GetLevel().m_Value == num2)
+							{
+								if (card.GetCardData().IsMagic())
+								{
+									if (list[k].GetCardData().IsMagic() && list[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = list[k];
+									}
+								}
+								else if (card.GetCardData().m_Type == ECardType.Creature)
+								{
+									if (list[k].GetCardData().IsMagic())
+									{
+										card = list[k];
+									}
+									else if (list[k].GetCardData().m_Type == ECardType.Creature && list[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = list[k];
+									}
+								}
+							}
+						}
+					}
+				}
+				else
+				{
+					int num3 = 99;
+					for (int l = 0; l < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); l++)
+					{
+						Card cardByIndex3 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(l);
+						if (cardByIndex3 != null && cardByIndex3.GetCardData().GetType() == ECardType.Creature)
+						{
+							if (cardByIndex3.GetCardData().GetLevel().m_Value < num3)
+							{
+								num3 = cardByIndex3.GetCardData().GetLevel().m_Value;
+								card = cardByIndex3;
+							}
+							else if (cardByIndex3.GetCardData().GetLevel().m_Value == num3)
+							{
+								if (card.GetCardData().IsMagic())
+								{
+									if (cardByIndex3.GetCardData().IsMagic() && cardByIndex3.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = cardByIndex3;
+									}
+								}
+								else if (card.GetCardData().m_Type == ECardType.Creature)
+								{
+									if (cardByIndex3.GetCardData().IsMagic())
+									{
+										card = cardByIndex3;
+									}
+									else if (cardByIndex3.GetCardData().m_Type == ECardType.Creature && cardByIndex3.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = cardByIndex3;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			if (card == null)
+			{
+				int num4 = 0;
+				for (int num5 = 0; num5 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num5++)
+				{
+					Card cardByIndex4 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num5);
+					if (cardByIndex4 != null && cardByIndex4.GetCardData().GetType() == ECardType.Creature)
+					{
+						num4++;
+					}
+				}
+				// Needs two or more creatures so one stays playable.
+				if (num4 >= 2)
+				{
+					int num6 = -1;
+					Card card2 = null;
+					for (int num7 = 0; num7 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num7++)
+					{
+						Card cardByIndex5 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num7);
+						if (cardByIndex5 != null && cardByIndex5.GetCardData().GetType() == ECardType.Creature)
+						{
+							// A level-1 creature ends the scan and always wins. Otherwise the last
+							// level-2 creature seen wins if one exists.
+							if (cardByIndex5.GetCardData().GetLevel().m_Value == 1)
+							{
+								card2 = cardByIndex5;
+								break;
+							}
+							if (cardByIndex5.GetCardData().GetLevel().m_Value == 2)
+							{
+								card2 = cardByIndex5;
+							}
+							// The distance from next turn's m_Xiuwei decides. For example, with
+							// m_Xiuwei 3, level 6 gives |6-4| = 2 and level 1 gives 3. The larger
+							// distance is chosen.
+							int num8 = Math.Abs(cardByIndex5.GetCardData().GetLevel().m_Value - (Scene.Get().GetLocalFighter().m_Xiuwei + 1));
+							if (num8 > num6)
+							{
+								num6 = num8;
+								card = cardByIndex5;
+							}
+							else if (num8 == num6)
+							{
+								if (card.GetCardData().IsMagic())
+								{
+									if (cardByIndex5.GetCardData().IsMagic() && cardByIndex5.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = cardByIndex5;
+									}
+								}
+								else if (card.GetCardData().m_Type == ECardType.Creature)
+								{
+									if (cardByIndex5.GetCardData().IsMagic())
+									{
+										card = cardByIndex5;
+									}
+									else if (cardByIndex5.GetCardData().m_Type == ECardType.Creature && cardByIndex5.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									{
+										card = cardByIndex5;
+									}
+								}
+							}
+						}
+					}
+					if (card2 != null)
+					{
+						card = card2;
+					}
+				}
+			}
+			return card;
+		}
+
+		/// <summary>
+		/// Suggests putting a card to mana once per turn (guarded by m_HasPutToMana). checkFlag
+		/// false lets a hint be pushed even while a BeginGuide is queued.
+		/// </summary>
+		public bool TryMana(bool checkFlag = true)
+		{
+			if (Scene.Get().GetLocalFighter().m_HasPutToMana)
+			{
+				return false;
+			}
+			bool flag = false;
+			// Below 4 any card qualifies. From 4 to 5 the hand must be large relative to the cards
+			// above m_Xiuwei. At 6 or more no mana hint is given.
+			if (Scene.Get().GetLocalFighter().m_Xiuwei < 4)
+			{
+				if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 1)
+				{
+					flag = true;
+				}
+			}
+			else if (Scene.Get().GetLocalFighter().m_Xiuwei >= 4 && Scene.Get().GetLocalFighter().m_Xiuwei < 6)
+			{
+				int num = 0;
+				for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+				{
+					Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+					if (cardByIndex != null && cardByIndex.GetCardData().GetLevel().m_Value > Scene.Get().GetLocalFighter().m_Xiuwei)
+					{
+						num++;
+					}
+				}
+				// Two or more cards above m_Xiuwei are enough, one needs a hand of 3 or more, and
+				// none needs 4 or more.
+				if (num >= 2)
+				{
+					flag = true;
+				}
+				else if (num == 1)
+				{
+					if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 3)
+					{
+						flag = true;
+					}
+				}
+				else if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 4)
+				{
+					flag = true;
+				}
+			}
+			if (flag)
+			{
+				Card card = null;
+				// The MoreMana/SmallMana split is at m_Xiuwei 1: 1 and below use SmallMana.
+				card = ((Scene.Get().GetLocalFighter().m_Xiuwei > 1) ? MoreMana() : SmallMana());
+				if (card != null)
+				{
+					if (checkFlag && Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) != null)
+					{
+						return false;
+					}
+					GuideBoundleData boundle = new GuideBoundleData();
+					boundle.m_CardSid = (int)card.m_SerialId;
+					BeginGuideBhvArg arg = new BeginGuideBhvArg(200, boundle);
+					Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Suggests the affordable creature with the highest level, then m_UseLvl, then m_Rarity.
+		/// Later cards win full ties.
+		/// </summary>
+		public bool TryUse()
+		{
+			// No play hint when our board already holds 6 creatures.
+			if (Scene.Get().GetLocalFighter().m_BattleZone.GetCreatureCount() >= 6)
+			{
+				return false;
+			}
+			Card card = null;
+			int num = -1;
+			int num2 = -1;
+			int num3 = -1;
+			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+			{
+				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature)
+				{
+					bool flag = false;
+					int value = cardByIndex.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					{
+						if (value > num)
+						{
+							flag = true;
+						}
+						else if (value == num)
+						{
+							if (cardByIndex.GetCardData().m_UseLvl > num2)
+							{
+								flag = true;
+							}
+							else if (cardByIndex.GetCardData().m_UseLvl == num2 && cardByIndex.GetCardData().m_Rarity >= num3)
+							{
+								flag = true;
+							}
+						}
+					}
+					if (flag)
+					{
+						card = cardByIndex;
+						num = value;
+						num2 = cardByIndex.GetCardData().m_UseLvl;
+						num3 = cardByIndex.GetCardData().m_Rarity;
+					}
+				}
+			}
+			if (card != null && Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) == null)
+			{
+				GuideBoundleData boundle = new GuideBoundleData();
+				boundle.m_CardSid = (int)card.m_SerialId;
+				BeginGuideBhvArg arg = new BeginGuideBhvArg(201, boundle);
+				Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Hint for level 1011 only, shown on the opponent's turn while we hold priority and the
+		/// level has no star yet. It fires at most once, guarded by m_TrigerUseStackMagicCard.
+		/// </summary>
+		public bool TryUseStackMagicCard(bool checkFlag = true)
+		{
+			ushort m_LevelID = 1011;
+			if (Player.GetLocalPlayer().m_DupScene.m_CurLevelId != m_LevelID)
+			{
+				return false;
+			}
+			if (Scene.Get().m_ActiveFighterIndex == Scene.Get().m_LocalFighterIndex || Scene.Get().m_PriorityFighterIndex != Scene.Get().m_LocalFighterIndex || Scene.Get().m_SceneState != ESceneState.Action)
+			{
+				return false;
+			}
+			if (Player.GetLocalPlayer().m_DupScene.GetRecordStar(m_LevelID) > 0)
+			{
+				return false;
+			}
+			if (Scene.Get().m_TrigerUseStackMagicCard != 0)
+			{
+				return false;
+			}
+			Card card = null;
+			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+			{
+				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				// Needs an affordable instant card whose base id is 1707. The first match in hand
+				// order is used.
+				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.InstantMagic && CardData.GetBaseCardId(cardByIndex.m_CardId) == 1707)
+				{
+					int value = cardByIndex.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					{
+						card = cardByIndex;
+						break;
+					}
+				}
+			}
+			if (card == null)
+			{
+				return false;
+			}
+			Card card2 = null;
+			int num = -1;
+			int num2 = -1;
+			int num3 = -1;
+			CardZone opponentBattleZone = Scene.Get().GetOpponentFighter().m_BattleZone;
+			for (int j = 0; j <= CardZone.MAX_SLOT_COUNT; j++)
+			{
+				Card card3 = opponentBattleZone.m_CardModels[j];
+				if (card3 != null && opponentBattleZone.IsInEnteredCardModel(card3))
+				{
+					bool flag = false;
+					int value2 = card3.GetCardData().GetLevel().m_Value;
+					if (value2 > num)
+					{
+						flag = true;
+					}
+					else if (value2 == num)
+					{
+						if (card3.GetCardData().m_UseLvl > num2)
+						{
+							flag = true;
+						}
+						else if (card3.GetCardData().m_UseLvl == num2 && card3.GetCardData().m_Rarity >= num3)
+						{
+							flag = true;
+						}
+					}
+					if (flag)
+					{
+						card2 = card3;
+						num = value2;
+						num2 = card3.GetCardData().m_UseLvl;
+						num3 = card3.GetCardData().m_Rarity;
+					}
+				}
+			}
+			if (card2 == null)
+			{
+				return false;
+			}
+			if (Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) == null)
+			{
+				// Set before pushing so the counter hint is not repeated in the same scene.
+				Scene.Get().m_TrigerUseStackMagicCard = 1u;
+				GuideBoundleData boundle = new GuideBoundleData();
+				boundle.m_CardSid = (int)card.m_SerialId;
+				boundle.m_OppCardSid = (int)card2.m_SerialId;
+				BeginGuideBhvArg arg = new BeginGuideBhvArg(205, boundle);
+				Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Like the counter hint, limited to level 1011 with no star, once per scene. It targets
+		/// our strongest entered creature, ranked by level, then m_UseLvl, then m_Rarity.
+		/// </summary>
+		public bool TryUseCreatureWeapon(bool checkFlag = true)
+		{
+			ushort m_LevelID = 1011;
+			if (Player.GetLocalPlayer().m_DupScene.m_CurLevelId != m_LevelID)
+			{
+				return false;
+			}
+			if (Player.GetLocalPlayer().m_DupScene.GetRecordStar(m_LevelID) > 0)
+			{
+				return false;
+			}
+			if (Scene.Get().m_TrigerUseCreatureEquipFlag != 0)
+			{
+				return false;
+			}
+			Card card = null;
+			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
+			{
+				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.CreatureWeapon)
+				{
+					int value = cardByIndex.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					{
+						card = cardByIndex;
+						break;
+					}
+				}
+			}
+			if (card == null)
+			{
+				return false;
+			}
+			Card card2 = null;
+			int num = -1;
+			int num2 = -1;
+			int num3 = -1;
+			CardZone battleZone = Scene.Get().GetLocalFighter().m_BattleZone;
+			for (int j = 0; j <= CardZone.MAX_SLOT_COUNT; j++)
+			{
+				Card card3 = battleZone.m_CardModels[j];
+				if (card3 != null && battleZone.IsInEnteredCardModel(card3))
+				{
+					bool flag = false;
+					int value2 = card3.GetCardData().GetLevel().m_Value;
+					if (value2 > num)
+					{
+						flag = true;
+					}
+					else if (value2 == num)
+					{
+						if (card3.GetCardData().m_UseLvl > num2)
+						{
+							flag = true;
+						}
+						else if (card3.GetCardData().m_UseLvl == num2 && card3.GetCardData().m_Rarity >= num3)
+						{
+							flag = true;
+						}
+					}
+					if (flag)
+					{
+						card2 = card3;
+						num = value2;
+						num2 = card3.GetCardData().m_UseLvl;
+						num3 = card3.GetCardData().m_Rarity;
+					}
+				}
+			}
+			if (card2 == null)
+			{
+				return false;
+			}
+			if (Scene.Get().m_BehaviourHandler.GetBehaviourByType(BhvArgType.BeginGuide) == null)
+			{
+				// Marks the weapon hint as shown so later updates skip it.
+				Scene.Get().m_TrigerUseCreatureEquipFlag = 1u;
+				GuideBoundleData boundle = new GuideBoundleData();
+				boundle.m_CardSid = (int)card.m_SerialId;
+				boundle.m_SelfCardSid = (int)card2.m_SerialId;
+				BeginGuideBhvArg arg = new BeginGuideBhvArg(204, boundle);
+				Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
+				return true;
+			}
+			return false;
+		}
+	}
+}

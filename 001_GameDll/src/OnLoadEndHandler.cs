@@ -1,0 +1,4 @@
+namespace GameDll
+{
+    public delegate void OnLoadEndHandler();
+}

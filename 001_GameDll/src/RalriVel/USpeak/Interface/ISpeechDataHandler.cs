@@ -1,0 +1,8 @@
+namespace RalriVel.USpeak.Interface
+{
+    public interface ISpeechDataHandler
+    {
+        void USpeakInitializeSettings(int data);
+        void USpeakOnSerializeAudio(byte[] data, float time);
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalriVel.USpeak.Interface
+{
+    public interface IUSpeakTalkController
+    {
+        void OnInspectorGUI();
+        bool ShouldSend();
+    }
+}

@@ -1,0 +1,9 @@
+namespace SevenZip
+{
+    using System.IO;
+
+    public interface IWriteCoderProperties
+    {
+        void WriteCoderProperties(Stream outStream);
+    }
+}
