@@ -1,0 +1,63 @@
+// Stand-in for Unity's event system (UnityEngine.EventSystems): the event data, the handler interfaces and
+// EventTrigger. Nothing is drawn, so a raycast hits nothing; the host's hand (HostPointer) sends the pointer events.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public partial class UIBehaviour : MonoBehaviour { }
+
+    public partial class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        void OnEnable() { current = this; }
+        void OnDisable() { if (current == this) current = null; }
+    }
+
+    public partial class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public partial class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject rawPointerPress { get; set; }
+    }
+
+    public partial struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+    }
+
+    public abstract partial class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    /// <summary>Receives every pointer and selection event; subclasses override the ones they want.</summary>
+    public partial class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerClick(PointerEventData eventData) { }
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnUpdateSelected(BaseEventData eventData) { }
+    }
+}
