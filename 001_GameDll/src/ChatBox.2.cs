@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using GamePlugin;
 using LitJson;
 using DG.Tweening;
+using RalriVel.USpeak.Core;
 
 namespace GameDll {
 

@@ -1,0 +1,110 @@
+// Stand-in for Steamworks.NET: the value types, enums and the callback attribute the callers name.
+using System;
+
+namespace Steamworks
+{
+    /// <summary>
+    /// Binds a callback struct to its native callback number.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Struct, AllowMultiple = false)]
+    public partial class CallbackIdentityAttribute : Attribute
+    {
+        public int Identity { get; set; }
+
+        public CallbackIdentityAttribute(int callbackNum)
+        {
+            Identity = callbackNum;
+        }
+    }
+
+    public enum EResult
+    {
+        k_EResultOK = 1,
+        k_EResultInvalidParam = 8,
+    }
+
+    public enum EBroadcastUploadResult
+    {
+        k_EBroadcastUploadResultNone = 0,
+        k_EBroadcastUploadResultOK = 1,
+    }
+
+    public enum ECheckFileSignature
+    {
+        k_ECheckFileSignatureInvalidSignature = 0,
+        k_ECheckFileSignatureValidSignature = 1,
+    }
+
+    public partial struct CSteamID
+    {
+        /// <summary>
+        /// The id 0 is no account: what Steam gives when no user is logged on.
+        /// </summary>
+        public static readonly CSteamID Nil = new CSteamID();
+
+        public ulong m_SteamID;
+
+        public override string ToString()
+        {
+            return m_SteamID.ToString();
+        }
+    }
+
+    public partial struct PublishedFileId_t
+    {
+        public ulong m_PublishedFileId;
+    }
+
+    public partial struct AppId_t
+    {
+        /// <summary>
+        /// The app id 0 is no app: what Steam gives when it is not running.
+        /// </summary>
+        public static readonly AppId_t Invalid = new AppId_t(0);
+
+        public uint m_AppId;
+
+        public AppId_t(uint value)
+        {
+            m_AppId = value;
+        }
+
+        public override string ToString()
+        {
+            return m_AppId.ToString();
+        }
+    }
+
+    /// <summary>
+    /// A game id; for a Steam app it holds the app id in its low 24 bits.
+    /// </summary>
+    public partial struct CGameID
+    {
+        public ulong m_GameID;
+
+        public CGameID(AppId_t nAppID)
+        {
+            m_GameID = (ulong)nAppID.m_AppId & 0xFFFFFFUL;
+        }
+
+        public static explicit operator ulong(CGameID that)
+        {
+            return that.m_GameID;
+        }
+    }
+
+    public partial struct HAuthTicket
+    {
+        /// <summary>
+        /// The handle 0 is no ticket.
+        /// </summary>
+        public static readonly HAuthTicket Invalid = new HAuthTicket(0);
+
+        public uint m_HAuthTicket;
+
+        public HAuthTicket(uint value)
+        {
+            m_HAuthTicket = value;
+        }
+    }
+}
