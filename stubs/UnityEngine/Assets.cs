@@ -9,16 +9,65 @@ namespace UnityEngine
         public virtual int height { get; set; } = 4;
     }
 
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
+
+    /// <summary>No pixels: the texture keeps the image bytes it was given and reads its size from a PNG header.</summary>
     public partial class Texture2D : Texture
     {
+        byte[] m_Image;
+
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
+
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+
+        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            if (data == null || data.Length == 0) return false;
+            m_Image = data;
+            // PNG: an 8-byte signature, then the IHDR chunk with the big-endian width and height.
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
+            {
+                width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+                height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+            }
+            return true;
+        }
+        public byte[] EncodeToJPG() { return m_Image ?? new byte[0]; }
+        public byte[] EncodeToJPG(int quality) { return EncodeToJPG(); }
+        public void LoadRawTextureData(byte[] data) { }
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
     }
 
     public partial class Sprite : Object
     {
         public Texture2D texture { get; set; }
         public Rect rect { get; set; }
+        public Rect textureRect { get { return rect; } }
+        public Vector2 pivot { get; set; }
+        /// <summary>The texture coordinates of the sprite's four corners.</summary>
+        public Vector2[] uv
+        {
+            get
+            {
+                float w = texture == null || texture.width == 0 ? 1f : texture.width, h = texture == null || texture.height == 0 ? 1f : texture.height;
+                return new[]
+                {
+                    new Vector2(rect.xMin / w, rect.yMax / h), new Vector2(rect.xMax / w, rect.yMax / h),
+                    new Vector2(rect.xMin / w, rect.yMin / h), new Vector2(rect.xMax / w, rect.yMin / h)
+                };
+            }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture == null ? string.Empty : texture.name };
+        }
     }
 
     public partial class Shader : Object
@@ -48,6 +97,12 @@ namespace UnityEngine
         public Color GetColor(string name) { return m_Values.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
         public void SetTexture(string name, Texture value) { m_Values[name] = value; }
         public Texture GetTexture(string name) { return m_Values.TryGetValue(name, out object v) ? v as Texture : null; }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+        public void SetTextureOffset(string name, Vector2 value) { m_Values[name + "/offset"] = value; }
+        public Vector2 GetTextureOffset(string name) { return m_Values.TryGetValue(name + "/offset", out object v) && v is Vector2 o ? o : Vector2.zero; }
+        public void SetTextureScale(string name, Vector2 value) { m_Values[name + "/scale"] = value; }
+        public Vector2 GetTextureScale(string name) { return m_Values.TryGetValue(name + "/scale", out object v) && v is Vector2 o ? o : Vector2.one; }
         public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
         public Vector4 GetVector(string name) { return m_Values.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero; }
     }
@@ -59,7 +114,15 @@ namespace UnityEngine
         public TextAsset() { }
         public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty); }
         public byte[] bytes { get; internal set; } = new byte[0];
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        /// <summary>The bytes as UTF-8 (or the encoding a byte-order mark names; the mark is left out), as Unity decodes them.</summary>
+        public string text { get { return Decode(bytes); } }
+        public override string ToString() { return text; }
+
+        internal static string Decode(byte[] data)
+        {
+            using (var reader = new System.IO.StreamReader(new System.IO.MemoryStream(data), System.Text.Encoding.UTF8, true))
+                return reader.ReadToEnd();
+        }
     }
 
     public partial class AudioClip : Object
@@ -67,7 +130,12 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    public partial class Mesh : Object { }
+    public partial class Mesh : Object
+    {
+        Vector2[] m_Uv = new Vector2[0];
+        /// <summary>A copy of the texture coordinates, as in Unity (assign the edited array back).</summary>
+        public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
+    }
 
     public partial class Renderer : Component
     {

@@ -1,0 +1,50 @@
+// Stand-in for the Unity engine's audio (AudioSource, AudioListener): nothing is heard; sources keep their state.
+namespace UnityEngine
+{
+    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+
+    /// <summary>Plays for its clip's length (a blank clip: until the next frame), or until stopped when looping.</summary>
+    public partial class AudioSource : Behaviour
+    {
+        bool m_Playing;
+        int m_PlayFrame;
+        float m_PlayTime;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public AudioRolloffMode rolloffMode { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public float spatialBlend { get; set; }
+        public float time { get { return m_Playing ? Time.time - m_PlayTime : 0f; } set { m_PlayTime = Time.time - value; } }
+        public bool isPlaying
+        {
+            get
+            {
+                if (!m_Playing) return false;
+                if (loop || Time.frameCount <= m_PlayFrame || clip != null && Time.time - m_PlayTime < clip.length) return true;
+                m_Playing = false;
+                return false;
+            }
+        }
+
+        public void Play() { m_Playing = true; m_PlayFrame = Time.frameCount; m_PlayTime = Time.time; }
+        public void Play(ulong delay) { Play(); }
+        public void PlayDelayed(float delay) { Play(); }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Stop() { m_Playing = false; }
+        public void Pause() { m_Playing = false; }
+        public void UnPause() { m_Playing = true; }
+    }
+
+    public partial class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}

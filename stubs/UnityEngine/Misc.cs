@@ -1,0 +1,96 @@
+// Stand-in for the Unity engine's smaller static classes (Random, SystemInfo, QualitySettings, Caching), the Android
+// bridge (no Java here), the inspector attributes and UnityEngine.SceneManagement.
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static partial class Random
+    {
+        static System.Random s_Random = new System.Random();
+        static int s_Seed;
+
+        public static int seed { get { return s_Seed; } set { InitState(value); } }
+        public static void InitState(int seed) { s_Seed = seed; s_Random = new System.Random(seed); }
+
+        /// <summary>A float in [0, 1], both ends included.</summary>
+        public static float value { get { return (float)(s_Random.Next(0, 0x1000001) / (double)0x1000000); } }
+
+        /// <summary>min included, max excluded; min when they are equal; (max, min] when max is below min.</summary>
+        public static int Range(int min, int max)
+        {
+            if (min == max) return min;
+            return min < max ? s_Random.Next(min, max) : max + 1 + s_Random.Next(min - max);
+        }
+        /// <summary>Both ends included.</summary>
+        public static float Range(float min, float max) { return min + (max - min) * value; }
+    }
+
+    public static partial class SystemInfo
+    {
+        static string s_DeviceId;
+
+        /// <summary>Stable for this machine: a hash of its machine id (or its name when it has none).</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (s_DeviceId == null)
+                {
+                    string source = Environment.MachineName;
+                    try { if (System.IO.File.Exists("/etc/machine-id")) source = System.IO.File.ReadAllText("/etc/machine-id").Trim(); }
+                    catch (System.IO.IOException) { }
+                    using (SHA1 sha = SHA1.Create())
+                        s_DeviceId = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(source)).Select(b => b.ToString("x2")));
+                }
+                return s_DeviceId;
+            }
+        }
+        public static string deviceModel { get { return "PC"; } }
+        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        /// <summary>Megabytes of memory the process may use.</summary>
+        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+        /// <summary>No graphics device: Unity's name for a player run without graphics.</summary>
+        public static string graphicsDeviceName { get { return "Null Device"; } }
+    }
+
+    public static partial class QualitySettings
+    {
+        static int s_Level = 5;
+        public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
+        public static int GetQualityLevel() { return s_Level; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
+    }
+
+    /// <summary>No download cache here: cleaning it always succeeds.</summary>
+    public static partial class Caching
+    {
+        public static bool CleanCache() { return true; }
+    }
+
+    /// <summary>No Java virtual machine here: calls do nothing and answer defaults.</summary>
+    public partial class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public void CallStatic(string methodName, params object[] args) { }
+        public void Call(string methodName, params object[] args) { }
+        public void Dispose() { }
+    }
+
+    public partial class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public partial class HideInInspector : Attribute { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    /// <summary>Only its namespace is used (the callers import it); there is one scene, built by the host.</summary>
+    public static partial class SceneManager { }
+}
