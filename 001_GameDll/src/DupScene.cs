@@ -67,17 +67,17 @@ namespace GameDll
         public void Register()
         {
             NetFramework netFramework = NetFramework.GetInstance();
-            netFramework.RegisterPacket((ushort)EPacketType.GC_DUP_RECORD_LIST, this.OnPacket_RecordData);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_DUP_UPDATE, this.OnPacket_UpdateData);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_DUP_BOX_AWARD, this.OnPacket_DupAward);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_UPDATE_BUY_TIPS, this.OnPacket_UpdateBuyTips);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_YU_XU_INFO, this.OnPacket_YuXuInfo);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_YU_XU_COMPLETE, this.OnPacket_YuxuComplete);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.RecordData, this.OnPacket_RecordData);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.UpdateData, this.OnPacket_UpdateData);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.DupAward, this.OnPacket_DupAward);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.UpdateBuyTips, this.OnPacket_UpdateBuyTips);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.S2C_YuXuInfo, this.OnPacket_YuXuInfo);
+            netFramework.RegisterPacket((ushort)EDupScenePacket.W2C_YuxuComplete, this.OnPacket_YuxuComplete);
         }
 
         public void SendBuyUnFinish(EMoneyType moneyType, ushort sceneId)
         {
-            Packet packet = m_WorldConn.BeginWritePacket((ushort)EPacketType.CG_BUY_DUP_UNFINISH);
+            Packet packet = m_WorldConn.BeginWritePacket((ushort)EDupScenePacket.BuyUnFinish);
             packet.Write((uint)moneyType);
             packet.Write(sceneId);
             m_WorldConn.EndPacket();
@@ -86,7 +86,7 @@ namespace GameDll
 
         public bool SendStart(ushort sceneId, ushort deckId = 0)
         {
-            Packet packet = m_WorldConn.BeginWritePacket((ushort)EPacketType.CG_DUP_START);
+            Packet packet = m_WorldConn.BeginWritePacket((ushort)EDupScenePacket.StartDupScene);
             packet.Write(sceneId);
             packet.Write(deckId);
             bool ret = m_WorldConn.EndPacket();
@@ -96,7 +96,7 @@ namespace GameDll
 
         public void BuyTips(ushort levelId)
         {
-            Packet packet = m_WorldConn.BeginWritePacket((ushort)EPacketType.CG_BUY_DUP_TIPS);
+            Packet packet = m_WorldConn.BeginWritePacket((ushort)EDupScenePacket.RequestBuyTips);
             packet.Write(levelId);
             m_WorldConn.EndPacket();
         }

@@ -24,8 +24,8 @@ namespace GameDll
         public void RegisterGame()
         {
             NetFramework netFramework = NetFramework.GetInstance();
-            netFramework.RegisterPacket((ushort)EPacketType.GC_GUIDE_TIP, this.OnPacket_GuideTip);
-            netFramework.RegisterPacket((ushort)EPacketType.GC_GUIDE_STOP_INPUT, this.OnPacket_ClickTip);
+            netFramework.RegisterPacket((ushort)EGuidePacket.GuideTip, this.OnPacket_GuideTip);
+            netFramework.RegisterPacket((ushort)EGuidePacket.GuideClickTip, this.OnPacket_ClickTip);
         }
 
         public void RegisterWord()

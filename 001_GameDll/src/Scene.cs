@@ -132,81 +132,81 @@ public class Scene
     public void Register()
     {
         NetFramework framework = NetFramework.GetInstance( );
-        framework.RegisterPacket( (ushort)EPacketType.MsgS2CInitLibraryAndHero, OnPacket_InitLibraryAndHero);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CInitLibraryAndHeroFinish, OnPacket_InitLibraryAndHeroFinish);
-        framework.RegisterPacket( (ushort)EPacketType.MsgS2CMoveCard, OnPacket_MoveCard);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CDealHandCardFinish, OnPacket_DealHandCardFinish);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CActionStep, OnPacket_ActionStep);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAttackStep, OnPacket_AttackStep);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CPriorityChange, OnPacket_PriorityChange);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CManaAdd, OnPacket_ManaAdd);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CManaUpdate, OnPacket_ManaUpdate);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CManaDec, OnPacket_ManaDec);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CXiuweiAdd, OnPacket_XiuweiAdd);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CXiuweiUpdate, OnPacket_XiuweiUpdate);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CXiuweiDec, OnPacket_XiuweiDec);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureAttackCreature, OnPacket_CreatureAttackCreature);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureAttackHero, OnPacket_CreatureAttackHero);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureAttackEnd, OnPacket_CreatureAttackEnd);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CResult, OnPacket_Result);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CPowerAdd, OnPacket_PowerAdd);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CPowerUpdate, OnPacket_PowerUpdate);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CPowerDec, OnPacket_PowerDec);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSetPendingSkillArgs, OnPacket_SetPendingSkillArgs);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSetPendingSkillArgsOK, OnPacket_SetPendingSkillArgsOK);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CFightTip, OnPacket_FightTip);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAddGetValue, OnPacket_AddGetValue);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateGetValue, OnPacket_UpdateGetValue);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CRemoveGetValue, OnPacket_RemoveGetValue);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAddSpecialAbility, OnPacket_AddSpecialAbility);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateSpecialAbility, OnPacket_UpdateSpecialAbility);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CRemoveSpecialAbility, OnPacket_RemoveSpecialAbility);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAddGetSkill, OnPacket_AddGetSkill);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateGetSkill, OnPacket_UpdateGetSkill);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CRemoveGetSkill, OnPacket_RemoveGetSkill);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CPutHandCardToManaResult, OnPacket_PutHandCardToManaResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CEndActionSelfResult, OnPacket_EndActionSelfResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUseHandCardResult, OnPacket_UseHandCardResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUseActiveSkillResult, OnPacket_UseActiveSkillResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureDecLife, OnPacket_CreatureDecLife);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureAddLife, OnPacket_CreatureAddLife);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCreatureSetLife, OnPacket_CreatureSetLife);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSearchCard, OnPacket_SearchCard);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSearchCardResult, OnPacket_SearchCardResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CBeginResolve, OnPacket_BeginResolve);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CEndResolve, OnPacket_EndResolve);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSortCard, OnPacket_SortCard);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSortCardResult, OnPacket_SortCardResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSeeCard, OnPacket_SeeCard);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSeeCardResult, OnPacket_SeeCardResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSwapSlot, OnPacket_SwapSlot);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAllCreatureMoveRight, OnPacket_AllCreatureMoveRight);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CDiscardMoreHand, OnPacket_DiscardMoreHand);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CConfirmTriggerMagic, OnPacket_ConfirmTriggerMagic);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateSndType, OnPacket_UpdateSndType);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateCardFlag, OnPacket_UpdateCardFlag);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CFighterInfo, OnPacket_FighterInfo);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CHeroEquipData, OnPacket_HeroEquipData);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CReconnectResult, OnPacket_ReconnectResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CDataSyncSceneInitData, OnPacket_DataSyncSceneInitData);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CDataSyncEnd, OnPacket_DataSyncEnd);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CCardZoneInitData, OnPacket_CardZoneInitData);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2COnDataSyncCountingChange, OnPacket_CountingChange);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CRedealResult, OnPacket_RedealResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CDiscardMoreHandResult, OnPacket_DiscardMoreHandResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CConfirmTriggerMagicResult, OnPacket_ConfirmTriggerMagicResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CLibraryDealInfo, OnPacket_LibraryDealInfo);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CLoadStatus, OnPacket_LoadStatus);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CFighterDisconnectInfo, OnPacket_FighterDisconnectInfo);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CWatcherList, OnPacket_WatcherList);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CAddWatcher, OnPacket_AddWatcher);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CRemoveWatcher, OnPacket_RemoveWatcher);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2COpenHandToWatcherResult, OnPacket_OpenHandToWatcherResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CWatcherOpenHandResult, OnPacket_WatcherOpenHandResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CUpdateSetting, OnPacket_UpdateSetting);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2CSelectMode, OnPacket_SelectMode);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2COnTestShowCardResult, OnPacket_OnTestShowCardResult);
-        framework.RegisterPacket((ushort)EPacketType.MsgS2COpenNpcHand, OnPacket_OpenNpcHand);
+        framework.RegisterPacket( (ushort)EScenePacket.InitLibraryAndHero, OnPacket_InitLibraryAndHero);
+        framework.RegisterPacket((ushort)EScenePacket.InitLibraryAndHeroFinish, OnPacket_InitLibraryAndHeroFinish);
+        framework.RegisterPacket( (ushort)EScenePacket.MoveCard, OnPacket_MoveCard);
+        framework.RegisterPacket((ushort)EScenePacket.DealHandCardFinish, OnPacket_DealHandCardFinish);
+        framework.RegisterPacket((ushort)EScenePacket.ActionStep, OnPacket_ActionStep);
+        framework.RegisterPacket((ushort)EScenePacket.AttackStep, OnPacket_AttackStep);
+        framework.RegisterPacket((ushort)EScenePacket.PriorityChange, OnPacket_PriorityChange);
+        framework.RegisterPacket((ushort)EScenePacket.ManaAdd, OnPacket_ManaAdd);
+        framework.RegisterPacket((ushort)EScenePacket.ManaUpdate, OnPacket_ManaUpdate);
+        framework.RegisterPacket((ushort)EScenePacket.ManaDec, OnPacket_ManaDec);
+        framework.RegisterPacket((ushort)EScenePacket.XiuweiAdd, OnPacket_XiuweiAdd);
+        framework.RegisterPacket((ushort)EScenePacket.XiuweiUpdate, OnPacket_XiuweiUpdate);
+        framework.RegisterPacket((ushort)EScenePacket.XiuweiDec, OnPacket_XiuweiDec);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureAttackCreature, OnPacket_CreatureAttackCreature);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureAttackHero, OnPacket_CreatureAttackHero);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureAttackEnd, OnPacket_CreatureAttackEnd);
+        framework.RegisterPacket((ushort)EScenePacket.Result, OnPacket_Result);
+        framework.RegisterPacket((ushort)EScenePacket.PowerAdd, OnPacket_PowerAdd);
+        framework.RegisterPacket((ushort)EScenePacket.PowerUpdate, OnPacket_PowerUpdate);
+        framework.RegisterPacket((ushort)EScenePacket.PowerDec, OnPacket_PowerDec);
+        framework.RegisterPacket((ushort)EScenePacket.SetPendingSkillArgs, OnPacket_SetPendingSkillArgs);
+        framework.RegisterPacket((ushort)EScenePacket.SetPendingSkillArgsOK, OnPacket_SetPendingSkillArgsOK);
+        framework.RegisterPacket((ushort)EScenePacket.FightTip, OnPacket_FightTip);
+        framework.RegisterPacket((ushort)EScenePacket.AddGetValue, OnPacket_AddGetValue);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateGetValue, OnPacket_UpdateGetValue);
+        framework.RegisterPacket((ushort)EScenePacket.RemoveGetValue, OnPacket_RemoveGetValue);
+        framework.RegisterPacket((ushort)EScenePacket.AddSpecialAbility, OnPacket_AddSpecialAbility);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateSpecialAbility, OnPacket_UpdateSpecialAbility);
+        framework.RegisterPacket((ushort)EScenePacket.RemoveSpecialAbility, OnPacket_RemoveSpecialAbility);
+        framework.RegisterPacket((ushort)EScenePacket.AddGetSkill, OnPacket_AddGetSkill);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateGetSkill, OnPacket_UpdateGetSkill);
+        framework.RegisterPacket((ushort)EScenePacket.RemoveGetSkill, OnPacket_RemoveGetSkill);
+        framework.RegisterPacket((ushort)EScenePacket.PutHandCardToManaResult, OnPacket_PutHandCardToManaResult);
+        framework.RegisterPacket((ushort)EScenePacket.EndActionSelfResult, OnPacket_EndActionSelfResult);
+        framework.RegisterPacket((ushort)EScenePacket.UseHandCardResult, OnPacket_UseHandCardResult);
+        framework.RegisterPacket((ushort)EScenePacket.UseActiveSkillResult, OnPacket_UseActiveSkillResult);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureDecLife, OnPacket_CreatureDecLife);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureAddLife, OnPacket_CreatureAddLife);
+        framework.RegisterPacket((ushort)EScenePacket.CreatureSetLife, OnPacket_CreatureSetLife);
+        framework.RegisterPacket((ushort)EScenePacket.SearchCard, OnPacket_SearchCard);
+        framework.RegisterPacket((ushort)EScenePacket.SearchCardResult, OnPacket_SearchCardResult);
+        framework.RegisterPacket((ushort)EScenePacket.BeginResolve, OnPacket_BeginResolve);
+        framework.RegisterPacket((ushort)EScenePacket.EndResolve, OnPacket_EndResolve);
+        framework.RegisterPacket((ushort)EScenePacket.SortCard, OnPacket_SortCard);
+        framework.RegisterPacket((ushort)EScenePacket.SortCardResult, OnPacket_SortCardResult);
+        framework.RegisterPacket((ushort)EScenePacket.SeeCard, OnPacket_SeeCard);
+        framework.RegisterPacket((ushort)EScenePacket.SeeCardResult, OnPacket_SeeCardResult);
+        framework.RegisterPacket((ushort)EScenePacket.SwapSlot, OnPacket_SwapSlot);
+        framework.RegisterPacket((ushort)EScenePacket.AllCreatureMoveRight, OnPacket_AllCreatureMoveRight);
+        framework.RegisterPacket((ushort)EScenePacket.DiscardMoreHand, OnPacket_DiscardMoreHand);
+        framework.RegisterPacket((ushort)EScenePacket.ConfirmTriggerMagic, OnPacket_ConfirmTriggerMagic);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateSndType, OnPacket_UpdateSndType);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateCardFlag, OnPacket_UpdateCardFlag);
+        framework.RegisterPacket((ushort)EScenePacket.FighterInfo, OnPacket_FighterInfo);
+        framework.RegisterPacket((ushort)EScenePacket.HeroEquipData, OnPacket_HeroEquipData);
+        framework.RegisterPacket((ushort)EScenePacket.ReconnectResult, OnPacket_ReconnectResult);
+        framework.RegisterPacket((ushort)EScenePacket.DataSyncSceneInitData, OnPacket_DataSyncSceneInitData);
+        framework.RegisterPacket((ushort)EScenePacket.DataSyncEnd, OnPacket_DataSyncEnd);
+        framework.RegisterPacket((ushort)EScenePacket.CardZoneInitData, OnPacket_CardZoneInitData);
+        framework.RegisterPacket((ushort)EScenePacket.CountingChange, OnPacket_CountingChange);
+        framework.RegisterPacket((ushort)EScenePacket.RedealResult, OnPacket_RedealResult);
+        framework.RegisterPacket((ushort)EScenePacket.DiscardMoreHandResult, OnPacket_DiscardMoreHandResult);
+        framework.RegisterPacket((ushort)EScenePacket.ConfirmTriggerMagicResult, OnPacket_ConfirmTriggerMagicResult);
+        framework.RegisterPacket((ushort)EScenePacket.LibraryDealInfo, OnPacket_LibraryDealInfo);
+        framework.RegisterPacket((ushort)EScenePacket.LoadStatus, OnPacket_LoadStatus);
+        framework.RegisterPacket((ushort)EScenePacket.FighterDisconnectInfo, OnPacket_FighterDisconnectInfo);
+        framework.RegisterPacket((ushort)EScenePacket.WatcherList, OnPacket_WatcherList);
+        framework.RegisterPacket((ushort)EScenePacket.AddWatcher, OnPacket_AddWatcher);
+        framework.RegisterPacket((ushort)EScenePacket.RemoveWatcher, OnPacket_RemoveWatcher);
+        framework.RegisterPacket((ushort)EScenePacket.OpenHandToWatcher, OnPacket_OpenHandToWatcherResult);
+        framework.RegisterPacket((ushort)EScenePacket.WatcherOpenHandResult, OnPacket_WatcherOpenHandResult);
+        framework.RegisterPacket((ushort)EScenePacket.UpdateSetting, OnPacket_UpdateSetting);
+        framework.RegisterPacket((ushort)EScenePacket.SelectMode, OnPacket_SelectMode);
+        framework.RegisterPacket((ushort)EScenePacket.OnTestShowCardResult, OnPacket_OnTestShowCardResult);
+        framework.RegisterPacket((ushort)EScenePacket.OpenNpcHand, OnPacket_OpenNpcHand);
     }
 
     //-----------------------------------------------------------------------------------------
@@ -297,7 +297,7 @@ public class Scene
         LogUtil.Log("场景资源加载完成 m_IsWatchMode=" + m_IsWatchMode);
         if (m_IsWatchMode)
         {
-            m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SOnInitGameScene);
+            m_GameConn.BeginWritePacket((ushort)EScenePacket.LoadSceneOK);
             m_GameConn.EndPacket( );
             GameScene.SetOptionTipString( "等待同步数据" );
         }
@@ -305,13 +305,13 @@ public class Scene
         {
             if ( m_SceneState <= ESceneState.Loading )
             {
-                m_GameConn.BeginWritePacket( (ushort)EPacketType.MsgC2SOnInitGameScene );
+                m_GameConn.BeginWritePacket( (ushort)EScenePacket.LoadSceneOK );
                 m_GameConn.EndPacket( );
                 GameScene.SetOptionTipString( "Loading" );
             }
             else
             {
-                Packet pkt = m_GameConn.BeginWritePacket( (ushort)EPacketType.MsgC2SReconnect );
+                Packet pkt = m_GameConn.BeginWritePacket( (ushort)EScenePacket.ReconnectRequest );
                 pkt.Write( m_EntityId );
                 pkt.Write( m_FighterIds[m_LocalFighterIndex] );
                 pkt.Write( m_LocalFighterIndex );
@@ -812,7 +812,7 @@ public class Scene
 
     public void SendPriorityChangeMsg()
     {
-        m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SPriorityResponse);
+        m_GameConn.BeginWritePacket((ushort)EScenePacket.EndActionOpponent);
         m_GameConn.EndPacket();
         GetLocalFighter().m_IsMultiResponse = false;
     }
@@ -866,7 +866,7 @@ public class Scene
                         SendEndOppent( );
                     else
                     {
-                        Packet pkt1 = m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SEndResponse);
+                        Packet pkt1 = m_GameConn.BeginWritePacket((ushort)EScenePacket.EndResponse);
                         pkt1.Write(topCard.m_SerialId);
                         m_GameConn.EndPacket();
                     }
@@ -995,7 +995,7 @@ public class Scene
                 }
                 if (autoSkip)
                 {
-                    m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SPriorityResponse);
+                    m_GameConn.BeginWritePacket((ushort)EScenePacket.EndActionOpponent);
                     m_GameConn.EndPacket();
                     
                     GetLocalFighter().m_IsMultiResponse = false;
@@ -1086,7 +1086,7 @@ public class Scene
 
 					UiUtil.BtnAddOnClickListener(shuxingBtn, delegate () {
 
-						Packet packet = m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SEndResponse);
+						Packet packet = m_GameConn.BeginWritePacket((ushort)EScenePacket.EndResponse);
 						packet.Write(topCard.m_SerialId);
 						m_GameConn.EndPacket();
 						// The popup is destroyed a short delay after sending, so the click handler
@@ -1101,7 +1101,7 @@ public class Scene
             }
             else
 			{
-				Packet packet = m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SEndResponse);
+				Packet packet = m_GameConn.BeginWritePacket((ushort)EScenePacket.EndResponse);
                 packet.Write(topCard.m_SerialId);
                 m_GameConn.EndPacket();
             }
@@ -1157,7 +1157,7 @@ public class Scene
     		Card topCard = scene.m_StackZone.GetTopCard( );
     		if (topCard.m_Controler.m_FighterIndex != scene.m_LocalFighterIndex)
             {
-                Packet pktResposeMsg = scene.m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SEndResponse);
+                Packet pktResposeMsg = scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.EndResponse);
                 pktResposeMsg.Write(topCard.m_SerialId);
                 scene.m_GameConn.EndPacket( );
                 GetLocalFighter().m_IsMultiResponse = false;
@@ -1171,7 +1171,7 @@ public class Scene
             // priority response. The active player ends the turn by another path.
             if (scene.m_ActiveFighterIndex != scene.m_LocalFighterIndex)
             {
-                scene.m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SPriorityResponse);
+                scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.EndActionOpponent);
                 scene.m_GameConn.EndPacket( );
                 GetLocalFighter().m_IsMultiResponse = false;
                 LogUtil.Log( "EndActionOpponent" );
@@ -3066,7 +3066,7 @@ public class Scene
 			MessageBox.ShowUpTipString("战局重连成功");
 			if (m_GameScene != null && m_GameScene.IsInited())
 			{
-				m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SOnInitGameScene);
+				m_GameConn.BeginWritePacket((ushort)EScenePacket.LoadSceneOK);
 				m_GameConn.EndPacket();
 			}
 
@@ -3645,7 +3645,7 @@ public class Scene
 
     public void BeginCounting()
     {
-		m_GameConn.BeginWritePacket((ushort)EPacketType.MsgC2SBeginCountingRequest);
+		m_GameConn.BeginWritePacket((ushort)EScenePacket.StartCounting);
 		m_GameConn.EndPacket();
 		LogUtil.Log("BeginCounting");
     }
