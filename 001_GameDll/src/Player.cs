@@ -382,52 +382,52 @@ namespace GameDll
 		public void Register()
 		{
 			NetFramework framework = NetFramework.GetInstance ();
-			framework.RegisterPacket(EGCP.MatchInfo, OnPacket_MatchInfo);
-			framework.RegisterPacket(EGCP.NowMatchWinLoseCount, OnPacket_NowMatchWinLoseCount);
-            framework.RegisterPacket(EGCP.NewPlayerMatchChampion, OnPacket_NewPlayerMatchChampion);
-			framework.RegisterPacket(EGCP.LadderLvlInfo, OnPacket_LadderLvlInfo);
-			framework.RegisterPacket(EGCP.UpdateMoney, OnPacket_UpdateMoney);
-			framework.RegisterPacket(EGCP.NowMatchCardMap, OnPacket_NowMatchCardMap);
-			framework.RegisterPacket(EGCP.NowMatchDeck, OnPacket_NowMatchDeck);
-			framework.RegisterPacket(EGCP.SaveNowMatchDeck, OnPacket_SaveNowMatchDeck);
-			framework.RegisterPacket(EGCP.ExchangeReserve, OnPacket_ExchangeReserveResult);
-			framework.RegisterPacket(EGCP.ExchangeReserveReset, OnPacket_ExchangeReserveReset);
-			framework.RegisterPacket(EGCP.MatchRoomStart, OnPacket_MatchRoomStart);
-			framework.RegisterPacket(EGCP.UpdateLvl, OnPacket_UpdateLvl);
-			framework.RegisterPacket(EGCP.FightResult, OnPacket_FightResult);
-			framework.RegisterPacket(EGCP.QueuePlayerInfos, OnPacket_QueuePlayerInfos);
-			framework.RegisterPacket(EGCP.MatchDeckReady, OnPacket_MatchDeckReady);
-			framework.RegisterPacket(EGCP.MatchDeckCancelReady, OnPacket_MatchDeckCancelReady);
-			framework.RegisterPacket(EGCP.MatchRoomDeskData, OnPacket_MatchRoomDeskData);
-			framework.RegisterPacket(EGCP.MatchRoomToNextDesk, OnPacket_MatchRoomToNextDesk);
-			framework.RegisterPacket(EGCP.MatchRoomFinish, OnPacket_MatchRoomFinish);
-			framework.RegisterPacket(EGCP.NewPlayerMatchChangeDeck, OnPacket_NewPlayerMatchChangeDeck);
+			framework.RegisterPacket((int)EMatchPacket.W2C_MatchInfo, OnPacket_MatchInfo);
+			framework.RegisterPacket((int)EMatchPacket.W2C_NowMatchWinLoseCount, OnPacket_NowMatchWinLoseCount);
+            framework.RegisterPacket((int)EMatchPacket.NewPlayerMatchChampion, OnPacket_NewPlayerMatchChampion);
+			framework.RegisterPacket((int)EMatchPacket.W2C_LadderLvlInfo, OnPacket_LadderLvlInfo);
+			framework.RegisterPacket((int)EItemPacket.MoneyUpdate, OnPacket_UpdateMoney);
+			framework.RegisterPacket((int)EDeckPacket.NowMatchCardMap, OnPacket_NowMatchCardMap);
+			framework.RegisterPacket((int)EDeckPacket.NowMatchDeck, OnPacket_NowMatchDeck);
+			framework.RegisterPacket((int)EDeckPacket.SaveNowMatchDeck, OnPacket_SaveNowMatchDeck);
+			framework.RegisterPacket((int)EDeckPacket.ExchangeReserve, OnPacket_ExchangeReserveResult);
+			framework.RegisterPacket((int)EDeckPacket.ExchangeReserveReset, OnPacket_ExchangeReserveReset);
+			framework.RegisterPacket((int)EMatchPacket.MatchRoomStart, OnPacket_MatchRoomStart);
+			framework.RegisterPacket((int)EDataSyncPacket.W2C_PlayerLvlUpdate, OnPacket_UpdateLvl);
+			framework.RegisterPacket((int)EMatchPacket.W2C_FightResult, OnPacket_FightResult);
+			framework.RegisterPacket((int)EMatchPacket.QueuePlayerInfos, OnPacket_QueuePlayerInfos);
+			framework.RegisterPacket((int)EMatchPacket.MatchDeckReady, OnPacket_MatchDeckReady);
+			framework.RegisterPacket((int)EMatchPacket.MatchDeckCancelReady, OnPacket_MatchDeckCancelReady);
+			framework.RegisterPacket((int)EMatchPacket.MatchRoomDeskData, OnPacket_MatchRoomDeskData);
+			framework.RegisterPacket((int)EMatchPacket.MatchRoomToNextDesk, OnPacket_MatchRoomToNextDesk);
+			framework.RegisterPacket((int)EMatchPacket.MatchRoomFinish, OnPacket_MatchRoomFinish);
+			framework.RegisterPacket((int)EMatchPacket.NewPlayerMatchChangeDeck, OnPacket_NewPlayerMatchChangeDeck);
 
-			framework.RegisterPacket(EGCP.BuildCard, OnPacket_BuildCard);
-			framework.RegisterPacket(EGCP.BreakCard, OnPacket_BreakCard);
-			framework.RegisterPacket(EGCP.BatchBreakCard, OnPacket_BatchBreakCard);
-			framework.RegisterPacket(EGCP.BatchBuildCard, OnPacket_BatchBuildCard);
+			framework.RegisterPacket((int)EDeckPacket.BuildCard, OnPacket_BuildCard);
+			framework.RegisterPacket((int)EDeckPacket.BreakCard, OnPacket_BreakCard);
+			framework.RegisterPacket((int)EDeckPacket.BatchBreakCard, OnPacket_BatchBreakCard);
+			framework.RegisterPacket((int)EDeckPacket.BatchBuildCard, OnPacket_BatchBuildCard);
 
 
-			framework.RegisterPacket(EGCP.AccountInfo, OnPacket_AccountInfo);
-			framework.RegisterPacket(EGCP.GuestToReg, OnPacket_GuestToReg);
-			framework.RegisterPacket(EGCP.UpdatePlayerFlag, OnPacket_UpdatePlayerFlag);
+			framework.RegisterPacket((int)EDataSyncPacket.AccountInfo, OnPacket_AccountInfo);
+			framework.RegisterPacket((int)EDataSyncPacket.GuestToReg, OnPacket_GuestToReg);
+			framework.RegisterPacket((int)EDataSyncPacket.UpdatePlayerFlag, OnPacket_UpdatePlayerFlag);
 
-			framework.RegisterPacket (EGCP.BindMobile, OnPacket_BindMobile);
-			framework.RegisterPacket (EGCP.UnbindMobile, OnPacket_UnbindMobile);
-			framework.RegisterPacket(EGCP.AddCardPieces, OnPacket_AddCardPieces);
-			framework.RegisterPacket(EGCP.DelCardPieces, OnPacket_DelCardPieces);
-			framework.RegisterPacket(EGCP.AddCardBack, OnPacket_AddCardBack);
-			framework.RegisterPacket(EGCP.ChangeCardBack, OnPacket_ChangeCardBack);
-			framework.RegisterPacket(EGCP.OnceBuyItem, OnPacket_OnceBuyItem);
-			framework.RegisterPacket(EGCP.AchievementInfo ,OnPacket_AchievementInfo);
-			framework.RegisterPacket(EGCP.AchievementComplete ,OnPacket_AchievementComplete);
-			framework.RegisterPacket(EGCP.AchGetPointReward ,OnPacket_AchGetPointReward);
+			framework.RegisterPacket ((int)EDataSyncPacket.BindMobile, OnPacket_BindMobile);
+			framework.RegisterPacket ((int)EDataSyncPacket.UnbindMobile, OnPacket_UnbindMobile);
+			framework.RegisterPacket((int)EDeckPacket.W2C_AddCardPieces, OnPacket_AddCardPieces);
+			framework.RegisterPacket((int)EDeckPacket.W2C_DelCardPieces, OnPacket_DelCardPieces);
+			framework.RegisterPacket((int)EDeckPacket.W2C_AddCardBack, OnPacket_AddCardBack);
+			framework.RegisterPacket((int)EDeckPacket.W2C_ChangeCardBack, OnPacket_ChangeCardBack);
+			framework.RegisterPacket((int)EDataSyncPacket.W2C_OnceBuyItem, OnPacket_OnceBuyItem);
+			framework.RegisterPacket((int)EAchievementPacket.S2C_EAchievement_Info ,OnPacket_AchievementInfo);
+			framework.RegisterPacket((int)EAchievementPacket.S2C_EAchievementComplete ,OnPacket_AchievementComplete);
+			framework.RegisterPacket((int)EAchievementPacket.S2C_EAchGetPointReward ,OnPacket_AchGetPointReward);
 			
-			framework.RegisterPacket(EGCP.BuyCompleteDeck, OnPacket_BuyCompleteDeck);
-			framework.RegisterPacket(EGCP.BuyNewPlayerBag, OnPacket_BuyNewPlayerBag);
-			framework.RegisterPacket(EGCP.Award_GetFlag, OnPacket_Award_GetFlag);
-			framework.RegisterPacket(EGCP.LongzhuShopIndex, OnPacket_LongzhuShopIndex);
+			framework.RegisterPacket((int)EDataSyncPacket.W2C_BuyCompleteDeck, OnPacket_BuyCompleteDeck);
+			framework.RegisterPacket((int)EDataSyncPacket.W2C_BuyNewPlayerBag, OnPacket_BuyNewPlayerBag);
+			framework.RegisterPacket((int)ELvAwardPacket.ELvAward_GetFlag, OnPacket_Award_GetFlag);
+			framework.RegisterPacket((int)EItemPacket.W2C_LongzhuShopIndex, OnPacket_LongzhuShopIndex);
 			
 
 			m_Friends.RegisterSocial ();
@@ -478,7 +478,7 @@ namespace GameDll
 				ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
 				// The whole setting word is sent, not just the changed bit, so the server is left
 				// with the client's full current value.
-				connection.BeginWritePacket(EGCP.SetPlayerSetting).Write(setting);
+				connection.BeginWritePacket((int)EDataSyncPacket.C2W_Setting).Write(setting);
 				connection.EndPacket();
 			}
 		}
@@ -773,7 +773,7 @@ namespace GameDll
 		public void OnTestAddMoney(EMoneyType type, uint value)
 		{
 			ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-			Packet packet = connection.BeginWritePacket(EGCP.TestAddMoney);
+			Packet packet = connection.BeginWritePacket((int)EItemPacket.TestAddMoney);
 			packet.Write((ushort)type);
 			packet.Write(value);
 
@@ -783,7 +783,7 @@ namespace GameDll
 		public void OnTestAddExp(uint value)
 		{
 			ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-			connection.BeginWritePacket(EGCP.TestAddExp).Write(value);
+			connection.BeginWritePacket((int)EItemPacket.TestAddExp).Write(value);
 			connection.EndPacket();
 		}
 
@@ -1191,7 +1191,7 @@ namespace GameDll
 							if(!deck.IsValid())
 							{
 								ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-								Packet packet2 = connection.BeginWritePacket(EGCP.SaveNowMatchDeck);
+								Packet packet2 = connection.BeginWritePacket((int)EDeckPacket.SaveNowMatchDeck);
 								packet2.Write(deck.m_DeckIndex);
 								packet2.Write((ushort)EDeckType.NowMatch);
 								connection.EndPacket();
@@ -1241,7 +1241,7 @@ namespace GameDll
 						if(!deck.IsValid())
 						{
 							ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-							Packet packet2 = connection.BeginWritePacket(EGCP.SaveNowMatchDeck);
+							Packet packet2 = connection.BeginWritePacket((int)EDeckPacket.SaveNowMatchDeck);
 							packet2.Write(deck.m_DeckIndex);
 							packet2.Write((ushort)EDeckType.NowMatch);
 							connection.EndPacket();
@@ -1324,7 +1324,7 @@ namespace GameDll
 			}
 
 			ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-			connection.BeginWritePacket(EGCP.SetStoodStatus).Write(isStood);
+			connection.BeginWritePacket((int)ESocialPacket.C2W_PlayerStatusUpdate).Write(isStood);
 			connection.EndPacket();
 		}
 
@@ -1503,7 +1503,7 @@ namespace GameDll
 			if(action > 0)
 			{
 				ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-				Packet packet = connection.BeginWritePacket(EGCP.NewPlayerAction);
+				Packet packet = connection.BeginWritePacket((int)EDataSyncPacket.NewPlayerActionLog);
 				packet.Write(action);
 				packet.Write(arg1);
 				packet.Write(arg2);
@@ -1515,7 +1515,7 @@ namespace GameDll
 		{
 			ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
 			if(connection == null)return;
-			Packet packet = connection.BeginWritePacket(EGCP.NewCardList);
+			Packet packet = connection.BeginWritePacket((int)EItemPacket.C2W_NewCardList);
 			int count = cards.Count;
 			packet.Write(count);
 			foreach(ushort cardId in cards)
