@@ -34,9 +34,9 @@ namespace GameDll
         public void Register()
         {
             NetFramework net = NetFramework.GetInstance();
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_INIT_DATA, new ClientConnection.PacketEventHandler(OnPacket_InitData));
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_UNLOCK_SUCESS, new ClientConnection.PacketEventHandler(OnPacket_UnlockSucess));
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_HEROLOCKING_WINRATE_UPDATE, new ClientConnection.PacketEventHandler(OnPacket_WinRateUpdate));
+            net.RegisterPacket((ushort)EHeroOpenPacket.EHeroOpen_InitData, new ClientConnection.PacketEventHandler(OnPacket_InitData));
+            net.RegisterPacket((ushort)EHeroOpenPacket.EHeroOpen_UnlockSucess, new ClientConnection.PacketEventHandler(OnPacket_UnlockSucess));
+            net.RegisterPacket((ushort)EHeroOpenPacket.WinRateUpdate, new ClientConnection.PacketEventHandler(OnPacket_WinRateUpdate));
         }
         /// <summary>
         /// Replaces the bought list and win rates with the server's full snapshot. Packet order is:
@@ -144,7 +144,7 @@ namespace GameDll
                 return;
             }
             ClientConnection conn = m_WorldConn;
-            Packet packet = conn.BeginWritePacket((ushort)PacketDefine.Code.MSG_ClientToServer_UNLOCK_HERO);
+            Packet packet = conn.BeginWritePacket((ushort)EHeroOpenPacket.EHeroOpen_Unlock);
             packet.Write(heroId);
             if (!conn.EndPacket())
             {

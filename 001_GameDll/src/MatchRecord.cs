@@ -17,9 +17,9 @@ namespace GameDll
         public void Register()
         {
             NetFramework net = NetFramework.GetInstance();
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_MATCH_RECORD_DATA, new ClientConnection.PacketEventHandler(OnPacket_MatchRecordData));
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_ADD_MATCHRECORD, new ClientConnection.PacketEventHandler(OnPacket_AddMatchRecord));
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_MATCHRECORD_RESULT, new ClientConnection.PacketEventHandler(OnPacket_MatchDataResult));
+            net.RegisterPacket((ushort)EMatchPacket.MatchRecordData, new ClientConnection.PacketEventHandler(OnPacket_MatchRecordData));
+            net.RegisterPacket((ushort)EMatchPacket.AddMatchRecord, new ClientConnection.PacketEventHandler(OnPacket_AddMatchRecord));
+            net.RegisterPacket((ushort)EMatchPacket.MatchDataResult, new ClientConnection.PacketEventHandler(OnPacket_MatchDataResult));
         }
 
         public void OnPacket_MatchRecordData(Packet packet)

@@ -41,7 +41,7 @@ namespace GameDll
         public void Register()
         {
             NetFramework net = NetFramework.GetInstance();
-            net.RegisterPacket((ushort)PacketDefine.Code.MSG_ServerToClient_OWN_CARDS, new ClientConnection.PacketEventHandler(OnPacket_OwnCards));
+            net.RegisterPacket((ushort)EDeckPacket.OwnCards, new ClientConnection.PacketEventHandler(OnPacket_OwnCards));
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace GameDll
             }
 
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket((ushort)PacketDefine.Code.MSG_ClientToServer_USE_CARD_BACK);
+            Packet packet = conn.BeginWritePacket((ushort)EDeckPacket.C2W_ChangeCardBack);
             packet.Write(cardBackId);
             if (!conn.EndPacket())
             {

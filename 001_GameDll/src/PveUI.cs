@@ -1796,7 +1796,7 @@ namespace GameDll
                 else
                 {
                     ClientConnection client = NetFramework.GetInstance().GetClientConnection();
-                    client.BeginWritePacket((ushort)PacketDefine.EClientPakcetType.CMD_BUY_YUXU_COUNT_C);
+                    client.BeginWritePacket((ushort)EDupScenePacket.C2W_BuyYuxuCount);
                     if (client.EndPacket())
                     {
                         m_YuXuGongObj.transform.FindChild("buy_count").gameObject.SetActive(false);
@@ -1940,7 +1940,7 @@ namespace GameDll
                     // Training sends its own packet and returns, so none of the level-ID checks
                     // below apply.
                     ClientConnection client = NetFramework.GetInstance().GetClientConnection();
-                    Packet pPacket = client.BeginWritePacket((ushort)PacketDefine.EClientPakcetType.CMD_START_TRAINING_C);
+                    Packet pPacket = client.BeginWritePacket((ushort)EMatchPacket.C2W_NowMatchPlayWithNpc);
                     pPacket.Write((uint)m_sceneType);
                     pPacket.Write((ushort)deckIndex);
                     client.EndPacket();

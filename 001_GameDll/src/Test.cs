@@ -137,7 +137,7 @@ namespace GameDll
             }    
             else if(cmdidx == "fg" && UnityEngine.Application.isEditor == true)
             {
-                Packet refreshpacket = clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_Test_GuideFinish);
+                Packet refreshpacket = clientConnection.BeginWritePacket((ushort)EGuidePacket.OnTestFinishAll);
                 clientConnection.EndPacket();
                 GuideMgr.GetInstance().CloseMaskHighLight();
                 GuideMgr.GetInstance().FinishGuide();
@@ -148,7 +148,7 @@ namespace GameDll
                 // silently do nothing when there is no scene connection.
                 if (SceneMgr.GetConn() != null)
                 {
-                    Packet refreshpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)PacketDefine.CMSG_GM_FighterShowSelf);
+                    Packet refreshpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.OnTestShowCardResult);
                     SceneMgr.GetConn().EndPacket();
                 }
             }
@@ -156,7 +156,7 @@ namespace GameDll
             {
                 if (SceneMgr.GetConn() != null)
                 {
-                    Packet refreshpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)PacketDefine.CMSG_GM_FighterWin);
+                    Packet refreshpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.OnTestWin);
                     SceneMgr.GetConn().EndPacket();
                 }
             }
@@ -176,7 +176,7 @@ namespace GameDll
                     {
                         ms_CardCount = UInt16.Parse(cmdarray[2]);
                     }
-                    Packet cardpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)PacketDefine.CMSG_GM_ForceHandCard);
+                    Packet cardpacket = (Packet)SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.OnGetHandCard);
 	                // Field order (card id, then count) is the packet layout the server reads.
 	                cardpacket.Write(ms_CardId);
                     cardpacket.Write(ms_CardCount);
@@ -197,7 +197,7 @@ namespace GameDll
                 {
                     ms_FighterIndex = UInt16.Parse(cmdarray[2]);
                 }
-                // This request is built from a raw opcode rather than a PacketDefine member.
+                // This request is built from a raw opcode rather than an EMatchPacket member.
                 Packet refreshpacket = (Packet)clientConnection.BeginWritePacket((ushort)2078);
                 refreshpacket.Write(UInt64.Parse(cmdarray[1]));
                 refreshpacket.Write(ms_FighterIndex);
@@ -215,7 +215,7 @@ namespace GameDll
                 {
                     ms_FighterIndex = UInt16.Parse(cmdarray[2]);
                 }
-                Packet refreshpacket = (Packet)clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_GamePlay_WatchReplayRequest);
+                Packet refreshpacket = (Packet)clientConnection.BeginWritePacket((ushort)EMatchPacket.C2W_WatchRequest);
                 // The enter type is written first, ahead of the scene id and fighter index.
                 refreshpacket.Write((uint)EWatchReplayEnterType.EWRET_WatchBattle);
                 refreshpacket.Write(UInt64.Parse(cmdarray[1]));
@@ -294,7 +294,7 @@ namespace GameDll
                     MessageBox.ShowNormalTip(Util.GetString("Prompt"), "接日常任务命令: QuestAccept QuestId");
                     return false;
                 }
-                Packet questpacket = (Packet)clientConnection.BeginWritePacket((UInt16)PacketDefine.CMSG_Quest_DailyOp);
+                Packet questpacket = (Packet)clientConnection.BeginWritePacket((UInt16)EQuestPacket.Test);
                 // The operation name is sent as a string ahead of its arguments.
                 questpacket.Write("Accept");
                 questpacket.Write(UInt16.Parse(cmdarray[1]));
@@ -303,7 +303,7 @@ namespace GameDll
             else if (cmdidx == "questclear" && UnityEngine.Application.isEditor == true)
             {
                 //清空任务
-                Packet questpacket = (Packet)clientConnection.BeginWritePacket((UInt16)PacketDefine.CMSG_Quest_DailyOp);
+                Packet questpacket = (Packet)clientConnection.BeginWritePacket((UInt16)EQuestPacket.Test);
                 questpacket.Write("Clear");
                 clientConnection.EndPacket();
                 //清空已收到的
@@ -331,7 +331,7 @@ namespace GameDll
             else if (cmdidx == "apprenticerequest" && UnityEngine.Application.isEditor == true)
             {
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_EquitRequest_Request);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.ApprenticeRequest);
                 // Index 1 is read without a length check; a missing argument throws here.
                 packet.Write(Convert.ToUInt64(cmdarray[1]));	// 导师ID 
                 connection.EndPacket();
@@ -340,14 +340,14 @@ namespace GameDll
             {
                 // 拉取推荐导师列表  
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_TeacherListRequest);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.RecommendTeacherList);
                 connection.EndPacket();
             }
             // 拜师响应
             else if (cmdidx == "apprenticeresponse" && UnityEngine.Application.isEditor == true)
             {
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_EquitRequest_Resposne);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.ApprenticeResponse);
                 packet.Write(Convert.ToUInt64(cmdarray[1]));	// 导师ID
                 // The second argument is sent as a UInt16 flag.
                 packet.Write(Convert.ToUInt16(cmdarray[2]));	// 是否同意
@@ -357,21 +357,21 @@ namespace GameDll
             else if (cmdidx == "graduaterequest" && UnityEngine.Application.isEditor == true)
             {
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_GraduateRequest);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.GraduateRequest);
                 connection.EndPacket();
             }
             // 离开导师请求 
             else if (cmdidx == "leaveteacherrequest" && UnityEngine.Application.isEditor == true)
             {
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_LeaveTeacherRequest);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.LeaveTeacherRequest);
                 connection.EndPacket();
             }
             // 踢除学生
             else if (cmdidx == "kickstudentrequest" && UnityEngine.Application.isEditor == true)
             {
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = connection.BeginWritePacket((ushort)PacketDefine.CMSG_KickStudentRequest);
+                Packet packet = connection.BeginWritePacket((ushort)ESocialPacket.KickStudentRequest);
                 packet.Write(Convert.ToUInt64(cmdarray[1]));	//  kId
                 connection.EndPacket();
             }
@@ -393,7 +393,7 @@ namespace GameDll
                         return false;
                     }
 
-                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_CustomRoom_Create);
+                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)EMatchPacket.CustomRoomCreate);
                     packet.Write(uint.Parse(cmdarray[2]));	// SceneType
                     packet.Write(uint.Parse(cmdarray[3]));	// BanPickType
                     clientConnection.EndPacket();
@@ -407,7 +407,7 @@ namespace GameDll
                         return false;
                     }
 
-                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_CustomRoom_Join);
+                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)EMatchPacket.CustomRoomJoin);
                     packet.Write(uint.Parse(cmdarray[2]));	// RoomId
                     clientConnection.EndPacket();
                 }
@@ -420,7 +420,7 @@ namespace GameDll
                         return false;
                     }
 
-                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_CustomRoom_Leave);
+                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)EMatchPacket.CustomRoomLeave);
                     packet.Write(uint.Parse(cmdarray[2]));	// RoomId
                     clientConnection.EndPacket();
                 }
@@ -449,7 +449,7 @@ namespace GameDll
                         return false;
                     }
 
-                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)PacketDefine.CMSG_CustomRoom_Start);
+                    Packet packet = (Packet)clientConnection.BeginWritePacket((ushort)EMatchPacket.CustomRoomStart);
                     packet.Write(uint.Parse(cmdarray[2]));	// RoomId
                     clientConnection.EndPacket();
                 }
@@ -556,14 +556,14 @@ namespace GameDll
             else if (cmdidx == "cards" && UnityEngine.Application.isEditor == true)
             {
                 var connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = (Packet)connection.BeginWritePacket((ushort)PacketDefine.CMSG_EditorBuddy);
+                Packet packet = (Packet)connection.BeginWritePacket((ushort)EItemPacket.TestCommand);
                 packet.Write("GetAllCards");
                 connection.EndPacket();
             }
             else if (cmdidx == "code" && UnityEngine.Application.isEditor == true)
             {
                 var connection = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = (Packet)connection.BeginWritePacket((ushort)PacketDefine.CMSG_FundRequest);
+                Packet packet = (Packet)connection.BeginWritePacket((ushort)EItemPacket.C2W_ItemExchangeCode);
                 // Sends fixed arguments; the last is an int written by Packet.Write's int
                 // overload.
                 packet.Write("<REDEEM_CODE>");
@@ -777,7 +777,7 @@ namespace GameDll
             }
 
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = (Packet)connection.BeginWritePacket((ushort)PacketDefine.CMSG_Deck_Update);
+            Packet packet = (Packet)connection.BeginWritePacket((ushort)EDeckPacket.SaveDeck);
             // Layout: deck index, name, hero id, main-card count, a second count always 0, then
             // id/count pairs.
             packet.Write(deck.m_DeckIndex);
