@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameEvent;
 
 namespace GameDll
 {
@@ -83,31 +82,31 @@ namespace GameDll
 		/// </summary>
 		public void RegisterWorld()
 		{
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_TeacherData, new ClientConnection.PacketEventHandler(OnPacket_TeacherData));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_GraduateStatusUpdate, new ClientConnection.PacketEventHandler(OnPacket_GraduateStatusUpdate));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_TeacherInfo, new ClientConnection.PacketEventHandler(OnPacket_TeacherInfo));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_StudentInfo, new ClientConnection.PacketEventHandler(OnPacket_StudentInfo));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_FinishStudentInfo, new ClientConnection.PacketEventHandler(OnPacket_FinishStudentInfo));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_RecommendTeacherList, new ClientConnection.PacketEventHandler(OnPacket_RecommendTeacherList));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_ApprenticeRequest, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeRequest));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_ApprenticeResponse, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeResponse));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_AddStduent, new ClientConnection.PacketEventHandler(OnPacket_AddStudent));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_GraduateResult, new ClientConnection.PacketEventHandler(OnPacket_GraduateResult));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_AddGraduateStudent, new ClientConnection.PacketEventHandler(OnPacket_AddGraduateStudent));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_LeaveTeacherResult, new ClientConnection.PacketEventHandler(OnPacket_LeaveTeacherResult));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_LeaveStudent, new ClientConnection.PacketEventHandler(OnPacket_LeaveStudent));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_KickStudentResult, new ClientConnection.PacketEventHandler(OnPacket_KickStudentResult));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_BeKickedByTeacher, new ClientConnection.PacketEventHandler(OnPacket_BeKickedByTeacher));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_LadderWinCountUpdate, new ClientConnection.PacketEventHandler(OnPacket_LadderWinCountUpdate));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_TeacherDeclareUpdate, new ClientConnection.PacketEventHandler(OnPacket_TeacherDeclareUpdate));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCOde_LeaveTeacherSelect, new ClientConnection.PacketEventHandler(OnPacket_LeaveTeacherSelect));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_ApprenticeStudentRequest, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeStudentRequest));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_ApprenticeStudentResponse, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeStudentResponse));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCOde_AddTeacher, new ClientConnection.PacketEventHandler(OnPacket_AddTeacher));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_KickStudentSelect, new ClientConnection.PacketEventHandler(OnPacket_KickStudentSelect));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_RecommendStudentList, new ClientConnection.PacketEventHandler(OnPacket_RecommendStudentList));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_TeacherInvitePlayCount, new ClientConnection.PacketEventHandler(OnPacket_TeacherInvitePlayCount));
-			GameDll.NetFramework.GetInstance().RegisterPacket((int)GamePlugin.ECorssMsgCode.EMsgCode_TeacherWatchCount, new ClientConnection.PacketEventHandler(OnPacket_TeacherWatchCount));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.TeacherData, new ClientConnection.PacketEventHandler(OnPacket_TeacherData));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.GraduateStatusUpdate, new ClientConnection.PacketEventHandler(OnPacket_GraduateStatusUpdate));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.TeacherInfo, new ClientConnection.PacketEventHandler(OnPacket_TeacherInfo));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.StudentInfo, new ClientConnection.PacketEventHandler(OnPacket_StudentInfo));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.FinishStudentInfo, new ClientConnection.PacketEventHandler(OnPacket_FinishStudentInfo));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.RecommendTeacherList, new ClientConnection.PacketEventHandler(OnPacket_RecommendTeacherList));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.ApprenticeRequest, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeRequest));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.ApprenticeResponse, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeResponse));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.AddStudent, new ClientConnection.PacketEventHandler(OnPacket_AddStudent));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.GraduateResult, new ClientConnection.PacketEventHandler(OnPacket_GraduateResult));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.AddGraduateStudent, new ClientConnection.PacketEventHandler(OnPacket_AddGraduateStudent));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.LeaveTeacherResult, new ClientConnection.PacketEventHandler(OnPacket_LeaveTeacherResult));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.LeaveStudent, new ClientConnection.PacketEventHandler(OnPacket_LeaveStudent));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.KickStudentResult, new ClientConnection.PacketEventHandler(OnPacket_KickStudentResult));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.BeKickedByTeacher, new ClientConnection.PacketEventHandler(OnPacket_BeKickedByTeacher));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.LadderWinCountUpdate, new ClientConnection.PacketEventHandler(OnPacket_LadderWinCountUpdate));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.TeacherDeclare, new ClientConnection.PacketEventHandler(OnPacket_TeacherDeclareUpdate));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.LeaveTeacherSelect, new ClientConnection.PacketEventHandler(OnPacket_LeaveTeacherSelect));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.ApprenticeStudentRequest, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeStudentRequest));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.ApprenticeStudentResponse, new ClientConnection.PacketEventHandler(OnPacket_ApprenticeStudentResponse));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.AddTeacher, new ClientConnection.PacketEventHandler(OnPacket_AddTeacher));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.KickStudentSelect, new ClientConnection.PacketEventHandler(OnPacket_KickStudentSelect));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.RecommendStudentList, new ClientConnection.PacketEventHandler(OnPacket_RecommendStudentList));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.TeacherInvitePlayCount, new ClientConnection.PacketEventHandler(OnPacket_TeacherInvitePlayCount));
+			GameDll.NetFramework.GetInstance().RegisterPacket((int)ESocialPacket.TeacherWatchCount, new ClientConnection.PacketEventHandler(OnPacket_TeacherWatchCount));
 			GameDll.NetFramework.GetInstance().RegisterPacket(795, new ClientConnection.PacketEventHandler(OnPacket_TeacherAwardDataUpdate));
 			
 		}
@@ -305,7 +304,7 @@ namespace GameDll
 			// cooldown.
 			m_RefreshSendTime[(int)type] = Time.time;
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet packet = connection.BeginWritePacket(type == ETeacherType.Teacher?(int)ECorssMsgCode.EMsgCode_RecommendTeacherList:(int)ECorssMsgCode.EMsgCode_RecommendStudentList);
+			Packet packet = connection.BeginWritePacket(type == ETeacherType.Teacher?(int)ESocialPacket.RecommendTeacherList:(int)ESocialPacket.RecommendStudentList);
 			// The wire layout is a UInt16 count followed by that many 64-bit ids. The count is
 			// truncated to 16 bits.
 			packet.Write((UInt16)m_BeforeRecommendList[(int)type].Count);
@@ -318,7 +317,7 @@ namespace GameDll
 		public void SendApprenticeRequest(ulong id)
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet packet = connection.BeginWritePacket((int)GamePlugin.ECorssMsgCode.EMsgCode_ApprenticeRequest);
+			Packet packet = connection.BeginWritePacket((int)ESocialPacket.ApprenticeRequest);
 			packet.Write(id);
 			connection.EndPacket();
 		}
@@ -338,7 +337,7 @@ namespace GameDll
 		public static void SendApprenticeStuendtResponse(ulong id, ushort result)
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_ApprenticeStudentResponse);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.ApprenticeStudentResponse);
 			pkg.Write(id);
 			pkg.Write(result);
 			connection.EndPacket();
@@ -349,7 +348,7 @@ namespace GameDll
 		public static void SendApprenticeResponse(ulong id, ushort result)
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_ApprenticeResponse);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.ApprenticeResponse);
 			pkg.Write(id);
 			pkg.Write(result);
 			connection.EndPacket();
@@ -358,32 +357,32 @@ namespace GameDll
 		public void SendLeaveTeacherSelect()
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCOde_LeaveTeacherSelect);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.LeaveTeacherSelect);
 			connection.EndPacket();
 		}
 		public void SendLeaveTeacherRequest()
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_LeaveTeacherRequest);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.LeaveTeacherRequest);
 			connection.EndPacket();
 		}
 		public void SendKickStudentRequest(ulong id)
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_KickStudentRequest);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.KickStudentRequest);
 			pkg.Write(id);
 			connection.EndPacket();
 		}
 		public void SendGraduateRequest()
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet pkg = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_TeacherGraduateRequest);
+			Packet pkg = connection.BeginWritePacket((int)ESocialPacket.GraduateRequest);
 			connection.EndPacket();
 		}
 		public void SendApprenticeStudentRequest(ulong id)
 		{
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet packet = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_ApprenticeStudentRequest);
+			Packet packet = connection.BeginWritePacket((int)ESocialPacket.ApprenticeStudentRequest);
 			packet.Write(id);
 			connection.EndPacket();
 		}
@@ -400,7 +399,7 @@ namespace GameDll
 				return;
 			}
 			ClientConnection connection = GameDll.NetFramework.GetInstance().GetClientConnection();
-			Packet packet = connection.BeginWritePacket((int)ECorssMsgCode.EMsgCode_KickStudentSelect);
+			Packet packet = connection.BeginWritePacket((int)ESocialPacket.KickStudentSelect);
 			packet.Write(id);
 			packet.Write(name);
 			connection.EndPacket();
