@@ -57,15 +57,15 @@ public class FriendsMrg
     /// </summary>
     public void RegisterSocial()
     {
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewFriendList, new ClientConnection.PacketEventHandler(OnPacket_FriendListData));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewFriendInfoUpdate, new ClientConnection.PacketEventHandler(OnPacket_FriendInfoUpdate));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewRequestFriendInfo, new ClientConnection.PacketEventHandler(OnPacket_RequestFriendInfo));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewAddFriendOK, new ClientConnection.PacketEventHandler(OnPacket_AddFriendOK));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewFriendEntryGame, new ClientConnection.PacketEventHandler(OnPacket_FriendEntryGame));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewFriendLeaveGame, new ClientConnection.PacketEventHandler(OnPacket_FriendLeaveGame));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewFriendStatusUpdate, new ClientConnection.PacketEventHandler(OnPacket_FriendStatusUpdate));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewDelFriend, new ClientConnection.PacketEventHandler(OnPacket_DelFriend));
-        NetFramework.GetInstance().RegisterPacket((ushort)EGameMsg.SMSG_NewRecommendInfo, new ClientConnection.PacketEventHandler(OnPacket_RecommendInfo));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.FriendListData, new ClientConnection.PacketEventHandler(OnPacket_FriendListData));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.FriendInfoUpdate, new ClientConnection.PacketEventHandler(OnPacket_FriendInfoUpdate));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.RequestFriendInfo, new ClientConnection.PacketEventHandler(OnPacket_RequestFriendInfo));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.AddFriendOK, new ClientConnection.PacketEventHandler(OnPacket_AddFriendOK));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.FriendEntryGame, new ClientConnection.PacketEventHandler(OnPacket_FriendEntryGame));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.FriendLeaveGame, new ClientConnection.PacketEventHandler(OnPacket_FriendLeaveGame));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.FriendStatusUpdate, new ClientConnection.PacketEventHandler(OnPacket_FriendStatusUpdate));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.W2C_DelFriend, new ClientConnection.PacketEventHandler(OnPacket_DelFriend));
+        NetFramework.GetInstance().RegisterPacket((ushort)ESocialPacket.W2C_SendRecommendData, new ClientConnection.PacketEventHandler(OnPacket_RecommendInfo));
         /* 聊天 */
         ChatBox.GetInstance().Register();
     }
@@ -967,7 +967,7 @@ public class FriendsMrg
     public void SendInvitationFriendWatchRequest(ulong uid)
     {
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewInvitationFriendFight);
+        Packet packet = conn.BeginWritePacket((ushort)EMatchPacket.C2W_InvitationFriendWatchRequest);
         packet.Write(uid);
         conn.EndPacket();
     }
@@ -976,7 +976,7 @@ public class FriendsMrg
     public void RemoveFriend(ulong playerId)
     {
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewDelFriend);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_DelFriend);
         packet.Write(playerId);
         if (conn != null) { conn.EndPacket(); }
     }
@@ -991,7 +991,7 @@ public class FriendsMrg
         m_ShieldList.Add(friend.m_Id);
 
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewAddShield);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_AddShieldChat);
         packet.Write((ulong)friend.m_Id);
         if (conn != null) { conn.EndPacket(); }
     }
@@ -1006,7 +1006,7 @@ public class FriendsMrg
         m_ShieldList.Remove(friend.m_Id);
 
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewDelShield);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_DelShieldChat);
         packet.Write(friend.m_Id);
         if (conn != null) { conn.EndPacket(); }
     }
@@ -1015,7 +1015,7 @@ public class FriendsMrg
     public void WatchRequest(ulong friendid)
     {
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewWatchRequest);
+        Packet packet = conn.BeginWritePacket((ushort)EMatchPacket.C2W_WatchRequest);
         // The leading uint 0 comes before the friend id, and the order must stay as it is.
         packet.Write((uint)0);
         packet.Write(friendid);
@@ -1029,7 +1029,7 @@ public class FriendsMrg
         // where 0 removes a request-only entry.
         ushort statues = (ushort)(isflag ? 1 : 0);
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewAgreeInviteFriend);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_InviteFriendResult);
         packet.Write(statues);
         packet.Write(friend.m_Name);
         packet.Write(friend.m_Id);
@@ -1061,7 +1061,7 @@ public class FriendsMrg
         }
 
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewSearchPlayer);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_SearchPlayer);
         packet.Write(searchPlayName);
         conn.EndPacket();
     }
@@ -1075,7 +1075,7 @@ public class FriendsMrg
         }
 
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewAddFriendRequest);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_InviteFriendByName);
         packet.Write(addFriendId);
         // No tip or local changes happen when the send fails.
         if (!conn.EndPacket())
@@ -1101,7 +1101,7 @@ public class FriendsMrg
     {
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
 
-        Packet match = conn.BeginWritePacket((ushort)EGameMsg.CMSG_NewReplyMatch);
+        Packet match = conn.BeginWritePacket((ushort)EMatchPacket.C2W_ApplyFriendMatchResult);
         match.Write(isAgree);
         match.Write(targetPlayerId);
         // The applay id and deck index are sent only on agree; the server expects the shorter
@@ -1118,7 +1118,7 @@ public class FriendsMrg
     public void SendRecommend()
     {
         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-        Packet packet = conn.BeginWritePacket((ushort)EGameMsg.CMSG_Recommend);
+        Packet packet = conn.BeginWritePacket((ushort)ESocialPacket.C2W_RecommendData);
         packet.Write((ushort)1);
         conn.EndPacket();
     }
