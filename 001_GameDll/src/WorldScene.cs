@@ -46,22 +46,22 @@ namespace GameDll
         {
             m_NetFramework = NetFramework.GetInstance();
             NetFramework netFramework = NetFramework.GetInstance();
-            netFramework.RegisterPacket((ushort)ESceneMessage.ClientVerifyResult, this.OnPacket_ClientVerifyResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerList, this.OnPacket_PlayerListData);
-            netFramework.RegisterPacket((ushort)ESceneMessage.CreateRoleResult, this.OnPacket_CreatePlayerResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerData, this.OnPacket_PlayerData);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerDataOk, this.OnPacket_PlayerDataOK);
-            netFramework.RegisterPacket((ushort)ESceneMessage.Tip, this.OnPacket_Tip);
-            netFramework.RegisterPacket((ushort)ESceneMessage.TipString, this.OnPacket_TipString);
-            netFramework.RegisterPacket((ushort)ESceneMessage.UpdatePlayerStatus, this.OnPacket_UpdatePlayerStatus);
+            netFramework.RegisterPacket((ushort)ECommonPacket.ECommonPacket_ClientVerifyResult, this.OnPacket_ClientVerifyResult);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerListData, this.OnPacket_PlayerListData);
+            netFramework.RegisterPacket((ushort)ECommonPacket.ECommonPacket_CreatePlayerResult, this.OnPacket_CreatePlayerResult);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerData, this.OnPacket_PlayerData);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerDataOK, this.OnPacket_PlayerDataOK);
+            netFramework.RegisterPacket((ushort)ESocialPacket.Tip, this.OnPacket_Tip);
+            netFramework.RegisterPacket((ushort)ESocialPacket.TipString, this.OnPacket_TipString);
+            netFramework.RegisterPacket((ushort)ESocialPacket.W2C_UpdatePlayerStatus, this.OnPacket_UpdatePlayerStatus);
 
-            netFramework.RegisterPacket((ushort)ESceneMessage.SceneError, this.OnPacket_FightError);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerMatchResult, this.OnPacket_MatchResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.VisitSceneError, this.OnPacket_FighterLoadingError);
-            netFramework.RegisterPacket((ushort)ESceneMessage.CommonReward, this.OnPacket_CommonRewardTip);
-            netFramework.RegisterPacket((ushort)ESceneMessage.WAWatchReward, this.OnPacket_WatchRewardInfo);
-            netFramework.RegisterPacket((ushort)ESceneMessage.WAChangeName, OnPacket_ChangeName);
-            netFramework.RegisterPacket((ushort)ESceneMessage.SteamUserPwdRes, this.OnPacket_SteamUserPwd);
+            netFramework.RegisterPacket((ushort)EMatchPacket.FightError, this.OnPacket_FightError);
+            netFramework.RegisterPacket((ushort)EMatchPacket.W2C_MatchResult, this.OnPacket_MatchResult);
+            netFramework.RegisterPacket((ushort)EMatchPacket.FighterLoadingError, this.OnPacket_FighterLoadingError);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.CommonRewardTip, this.OnPacket_CommonRewardTip);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_WatchRewardInfo, this.OnPacket_WatchRewardInfo);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_ChangeName, OnPacket_ChangeName);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_SteamUserPwd, this.OnPacket_SteamUserPwd);
 
             MatchSys.Register();
             m_WatchSys.Register();
@@ -492,7 +492,7 @@ namespace GameDll
             m_SceneStartData.m_FighterIndex = packet.ReadUInt16();
             m_SceneStartData.m_IsReconnectGame = packet.ReadUInt16();
             SceneMgr.GetInstance().Register();
-            m_NetFramework.RegisterPacket((ushort)ESceneMessage.SceneVerifyResult, this.OnPacket_VerifyResult);
+            m_NetFramework.RegisterPacket((ushort)EScenePacket.VerifyResult, this.OnPacket_VerifyResult);
             MainMonoBehaviour.BeginFlashWindow();
             //老对战场景还没销毁
             Scene scene = Scene.Get();
