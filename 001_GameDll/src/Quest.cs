@@ -76,14 +76,14 @@ namespace GameDll
         {
             NetFramework nf = NetFramework.GetInstance();
 
-            nf.RegisterPacket((int)(PacketType.Sc_Quest_List), new ClientConnection.PacketEventHandler(OnPacket_QuestList));
-            nf.RegisterPacket((int)(PacketType.Sc_Quest_Update), new ClientConnection.PacketEventHandler(OnPacket_QuestUpdate));
-            nf.RegisterPacket((int)(PacketType.S2cQuest_Add), new ClientConnection.PacketEventHandler(OnPacket_AddQuest));
-            nf.RegisterPacket((int)(PacketType.S2c_QuestRemove), new ClientConnection.PacketEventHandler(OnPacket_RemoveQuest));
-            nf.RegisterPacket((int)(PacketType.S2c_Daily_Change_Ok), new ClientConnection.PacketEventHandler(OnPacket_ChangeDailyOK));
-            nf.RegisterPacket((int)(PacketType.Sc_Quest_GiveReward), new ClientConnection.PacketEventHandler(OnPacket_GiveReward));
+            nf.RegisterPacket((int)(EQuestPacket.QuestList), new ClientConnection.PacketEventHandler(OnPacket_QuestList));
+            nf.RegisterPacket((int)(EQuestPacket.QuestUpdate), new ClientConnection.PacketEventHandler(OnPacket_QuestUpdate));
+            nf.RegisterPacket((int)(EQuestPacket.AddQuest), new ClientConnection.PacketEventHandler(OnPacket_AddQuest));
+            nf.RegisterPacket((int)(EQuestPacket.RemoveQuest), new ClientConnection.PacketEventHandler(OnPacket_RemoveQuest));
+            nf.RegisterPacket((int)(EQuestPacket.ChangeDailyOK), new ClientConnection.PacketEventHandler(OnPacket_ChangeDailyOK));
+            nf.RegisterPacket((int)(EQuestPacket.GiveReward), new ClientConnection.PacketEventHandler(OnPacket_GiveReward));
 
-            nf.RegisterPacket((int)(PacketType.S2c_UpateActivityValue), new ClientConnection.PacketEventHandler(OnPacket_UpateActivityValue));
+            nf.RegisterPacket((int)(EQuestPacket.W2C_UpateActivityValue), new ClientConnection.PacketEventHandler(OnPacket_UpateActivityValue));
         }
 
         public void OnPacket_UpateActivityValue(Packet packet)

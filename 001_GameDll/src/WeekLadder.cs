@@ -51,13 +51,13 @@ namespace GameDll
         public void Register()
         {
             NetFramework nf = NetFramework.GetInstance();
-            nf.RegisterPacket((int)PacketType.Sc_WeekLadder_Data, new ClientConnection.PacketEventHandler(OnPacket_WeekLadder_Data));
-            nf.RegisterPacket((int)PacketType.Sc_WeekLadder_Info, new ClientConnection.PacketEventHandler(OnPacket_WeekLadder_Info));
-            nf.RegisterPacket((int)PacketType.S2C_WeekLadderMatchEntryResult, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchEntryResult));
-            nf.RegisterPacket((int)PacketType.S2C_WeekLadderMatchCancelEntryResult, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchCancelEntryResult));
-            nf.RegisterPacket((int)PacketType.Sc_WeekLadderMatch_GiveUp_Result, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchGiveupResult));
-            nf.RegisterPacket((int)PacketType.Sc_WeekLadderMatch_ScoreRank, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatch_ScoreRank));
-            nf.RegisterPacket((int)PacketType.S2C_WeekLadderMatchReplays, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchReplays));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadder_Data, new ClientConnection.PacketEventHandler(OnPacket_WeekLadder_Data));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatch_Info, new ClientConnection.PacketEventHandler(OnPacket_WeekLadder_Info));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatch_Entry, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchEntryResult));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatch_CancelEntry, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchCancelEntryResult));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatch_Giveup, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchGiveupResult));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatch_ScoreRank, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatch_ScoreRank));
+            nf.RegisterPacket((int)EMatchPacket.WeekLadderMatchReplays, new ClientConnection.PacketEventHandler(OnPacket_WeekLadderMatchReplays));
         }
 
         /// <summary>
