@@ -16,23 +16,23 @@ namespace GameDll
 			NetFramework framework = NetFramework.GetInstance();
 
 			// 匹配请求
-			framework.RegisterPacket((ushort) EServerPacketType.MatchRequestResult, OnMatchRequestResult);
+			framework.RegisterPacket((ushort) EMatchPacket.W2C_MatchRequestResult, OnMatchRequestResult);
 			// 停止匹配
-			framework.RegisterPacket((ushort) EServerPacketType.MatchCancelResult, OnMatchCancelResult);
+			framework.RegisterPacket((ushort) EMatchPacket.W2C_MatchCancelResult, OnMatchCancelResult);
 			// 今日好牌结算领取
-			framework.RegisterPacket((ushort) EServerPacketType.NowMatchGetReward, OnNowMatchGetReward);
+			framework.RegisterPacket((ushort) EMatchPacket.NowMatchGetReward, OnNowMatchGetReward);
 
 			// 观战相关
-			framework.RegisterPacket((ushort) EServerPacketType.ApplyTargetWatch, OnApplyTargetWatch);
+			framework.RegisterPacket((ushort) EMatchPacket.W2C_ApplyTargetWatch, OnApplyTargetWatch);
 			// OnFriendMatchResult is not registered here.
-			framework.RegisterPacket((ushort) EServerPacketType.InvitationFriendWatchResult, OnInvitationFriendWatchResult);
+			framework.RegisterPacket((ushort) EMatchPacket.W2C_InvitationFriendWatchResult, OnInvitationFriendWatchResult);
 
 			// 报名斗地主
-			framework.RegisterPacket((ushort) EServerPacketType.Now8MatchEntryResult, OnNow8MatchEntryResult);       // 服务器响应报名斗地主
-			framework.RegisterPacket((ushort) EServerPacketType.Now8MatchEntryCancelResult, OnNow8MatchEntryCancelResult);       // 服务器响应取消报名斗地主
+			framework.RegisterPacket((ushort) EMatchPacket.Now8MatchEntryResult, OnNow8MatchEntryResult);       // 服务器响应报名斗地主
+			framework.RegisterPacket((ushort) EMatchPacket.Now8MatchEntryCancelResult, OnNow8MatchEntryCancelResult);       // 服务器响应取消报名斗地主
 
-			framework.RegisterPacket((ushort) EServerPacketType.NewPlayerLadderEntryResult, OnNewPlayerMatchEntryResult);        // 通知报名新玩家赛
-			framework.RegisterPacket((ushort) EServerPacketType.NewPlayerLadderEntryCancelResult, OnNewPlayerMatchEntryCancelResult);        // 通知取消报名新玩家赛
+			framework.RegisterPacket((ushort) EMatchPacket.NewPlayerMatchEntryResult, OnNewPlayerMatchEntryResult);        // 通知报名新玩家赛
+			framework.RegisterPacket((ushort) EMatchPacket.NewPlayerMatchEntryCancelResult, OnNewPlayerMatchEntryCancelResult);        // 通知取消报名新玩家赛
 		}
 		
 		private static void OnInvitationFriendWatchResult(Packet packet)
@@ -64,7 +64,7 @@ namespace GameDll
 		{
 			UInt64 roomId = (UInt64) arg;
 			var client = NetFramework.GetInstance().GetClientConnection();
-			var msg = client.BeginWritePacket((ushort) EPlayerActionType.WatchMatchFriendAgre);
+			var msg = client.BeginWritePacket((ushort) EMatchPacket.C2W_ApplyTargetWatchResult);
 			// 1 means accept; RefuseWatch sends the same packet type with 0.
 			msg.Write((ushort) 1);
 			msg.Write(roomId);
@@ -78,7 +78,7 @@ namespace GameDll
 		{
 			UInt64 roomId = (UInt64) arg;
 			var client = NetFramework.GetInstance().GetClientConnection();
-			var msg = client.BeginWritePacket((ushort) EPlayerActionType.WatchMatchFriendAgre);
+			var msg = client.BeginWritePacket((ushort) EMatchPacket.C2W_ApplyTargetWatchResult);
 			msg.Write((ushort) 0);
 			msg.Write(roomId);
 			client.EndPacket();
