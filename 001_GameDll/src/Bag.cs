@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 using System;
 using GamePlugin;
 
@@ -35,14 +34,14 @@ namespace GameDll
 
         public void Register()
         {
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_ItemList, OnPacket_InitData);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_UseItemRsp, OnPacket_UseRsp);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_ItemUpdate, OnPacket_UpDate);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_BuyHeadResult, OnPacket_BuyHeadRsp);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_OpenCardPacketResult, OnPacket_OpenCardPacketResult);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_ChangeHeadResult, OnPacket_OnChangeHeadRsp);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_BuyLimitInfo, OnPacket_OnBuyLimitInfo);
-            m_NetFramework.RegisterPacket((ushort)EPacketID.SC_NewCardInfo, OnPacket_OnUpdateNewCards);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.EItem_Init, OnPacket_InitData);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.EItem_UseRsp, OnPacket_UseRsp);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.EItem_UpDate, OnPacket_UpDate);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.EItem_BuyHeadRsp, OnPacket_BuyHeadRsp);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.OpenCardPacketResult, OnPacket_OpenCardPacketResult);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.EItem_ChangeHeadRsp, OnPacket_OnChangeHeadRsp);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.W2C_BuyLimitInfo, OnPacket_OnBuyLimitInfo);
+            m_NetFramework.RegisterPacket((ushort)EItemPacket.C2W_NewCardList, OnPacket_OnUpdateNewCards);
         }
 
         //取得物品数量
@@ -227,7 +226,7 @@ namespace GameDll
         /// </summary>
         public void OnTestAdd(System.UInt16 itemId, System.UInt16 subId, System.UInt32 itemCount)
         {
-            Packet pkt = m_WorldConn.BeginWritePacket((ushort)EPacketID.CS_ItemAdd);
+            Packet pkt = m_WorldConn.BeginWritePacket((ushort)EItemPacket.EItem_TestAdd);
             pkt.Write(itemId);
             pkt.Write(subId);
             pkt.Write(itemCount);
