@@ -463,7 +463,7 @@ namespace GameDll
 
             TpSdk.TDM.ReportEvent("STEP", "GuestReg");
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket(PacketID.CS.TYPE_LOGIN_GUESTREG);
+            Packet packet = conn.BeginWritePacket((int)ELoginPacket.GuestRegRequest);
             packet.Write(MainMonoBehaviour.s_ChannelName);
             Util.WriteSystemInfo(packet);
             conn.EndPacket();
@@ -487,7 +487,7 @@ namespace GameDll
                         session = (string)data.GetObject("UserSession");
 
                         ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                        Packet packet = conn.BeginWritePacket(PacketID.CS.TYPE_LOGIN_STEAM_MOMO);
+                        Packet packet = conn.BeginWritePacket((int)ELoginPacket.ThirdLogin);
                         packet.Write(MainMonoBehaviour.s_ClientVersion);
                         packet.Write(userID);
                         packet.Write(session);
@@ -596,7 +596,7 @@ namespace GameDll
             if (!CheckMobile(mobile))
                 return;
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket(PacketID.CS.TYPE_LOGIN_FINDACCOUNT_BY_MOBILE);
+            Packet packet = conn.BeginWritePacket((int)ELoginPacket.FindAccountByMobile);
             packet.Write(mobile);
             conn.EndPacket();
         }
@@ -629,7 +629,7 @@ namespace GameDll
             string verifyCode = m_Panel_VerifySms.FindChild("Input_Sms").GetComponent<InputField>().text.Trim();
            
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket(PacketID.CS.TYPE_LOGIN_VERIFY_SMS);
+            Packet packet = conn.BeginWritePacket((int)ELoginPacket.VerifySms);
             packet.Write(m_UserId);
             packet.Write(verifyCode);
             conn.EndPacket();
@@ -661,7 +661,7 @@ namespace GameDll
 
   
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket(PacketID.CS.TYPE_LOGIN_RESET_PASSWORD);
+            Packet packet = conn.BeginWritePacket((int)ELoginPacket.ResetPwd);
             packet.Write(m_UserId);
             packet.Write(m_VerifyCode);
             packet.Write(newPwd);

@@ -467,9 +467,9 @@ namespace GameDll
                 }
                
                 var conn = NetFramework.GetInstance().GetClientConnection();
-                // The field order must match what the server reads for CL_REQ_LOGIN: version, uid,
+                // The field order must match what the server reads for ThirdLogin: version, uid,
                 // sid, the constant 2, channel, system info, then sign.
-                var packet = conn.BeginWritePacket((int)EGamePacketId.CL_REQ_LOGIN);
+                var packet = conn.BeginWritePacket((int)ELoginPacket.ThirdLogin);
                 packet.Write(MainMonoBehaviour.s_ClientVersion);
                 packet.Write(uid);
                 packet.Write(sid);
