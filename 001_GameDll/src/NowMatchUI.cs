@@ -130,7 +130,7 @@ namespace GameDll
                 // Asks the server for the one-time first reward until the player flag records it
                 // as received; each Init repeats the request while the flag is unset.
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-                connection.BeginWritePacket((ushort)CGPckGamePlay.ENCGPckTypeFirstNowMatch);
+                connection.BeginWritePacket((ushort)EDataSyncPacket.GetFreeNowTicket);
                 connection.EndPacket();
             }
         }
@@ -341,7 +341,7 @@ namespace GameDll
         public void OnEntry()
         {
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            connection.BeginWritePacket((ushort)CGPckGamePlay.ECGPckTypeEnrollMatchTest);
+            connection.BeginWritePacket((ushort)EMatchPacket.C2W_NowMatchEntry);
             connection.EndPacket();
         }
 
@@ -378,7 +378,7 @@ namespace GameDll
         public void OnStartConfirm(object arg)
         {
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            connection.BeginWritePacket((ushort)CGPckGamePlay.ENCGPckTypeMatchRequest);
+            connection.BeginWritePacket((ushort)EMatchPacket.C2W_NowMatchRequest);
             connection.EndPacket();
         }
 
@@ -391,14 +391,14 @@ namespace GameDll
         private void OnGiveupConfirm(object arg)
         {
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            connection.BeginWritePacket((ushort)CGPckGamePlay.ENCGPckTypeMatchTimesOut);
+            connection.BeginWritePacket((ushort)EMatchPacket.C2W_NowMatchGiveup);
             connection.EndPacket();
         }
 
         public void OnCancel()
         {
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            connection.BeginWritePacket((ushort)CGPckGamePlay.ENCGPckTypeMatchCancelRequest);
+            connection.BeginWritePacket((ushort)EMatchPacket.C2W_NowMatchCancel);
             connection.EndPacket();
             // The UI flips back to idle right after the cancel is sent, without waiting for a
             // reply.
@@ -409,7 +409,7 @@ namespace GameDll
         private void OnClick_GetReward()
         {
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            connection.BeginWritePacket((ushort)CGPckGamePlay.ENCGPckTypeMatchOpenReward);
+            connection.BeginWritePacket((ushort)EMatchPacket.NowMatchGetReward);
             connection.EndPacket();
         }
 

@@ -67,8 +67,8 @@ namespace GameDll
         {
             NetFramework NetFramework = NetFramework.GetInstance();
           
-            NetFramework.RegisterPacket((uint)NetPacket.SC_RankList_Season, new ClientConnection.PacketEventHandler(this.OnPacket_SeasonRankListResult));
-            NetFramework.RegisterPacket((uint)NetPacket.SC_RankList_RankList, new ClientConnection.PacketEventHandler(this.OnPacket_RankListResult));
+            NetFramework.RegisterPacket((int)EDataSyncPacket.W2C_SeasonRankListResult, new ClientConnection.PacketEventHandler(this.OnPacket_SeasonRankListResult));
+            NetFramework.RegisterPacket((int)EDataSyncPacket.W2C_RankListResult, new ClientConnection.PacketEventHandler(this.OnPacket_RankListResult));
 
         }
 
@@ -164,14 +164,14 @@ namespace GameDll
         //请求赛季排名列表
         public void OnRequstSeasonList()
         {
-            Packet packet = m_WorldConn.BeginWritePacket((uint)NetPacket.CS_RankList_Season);
+            Packet packet = m_WorldConn.BeginWritePacket((int)EDataSyncPacket.C2W_RequestSeasonRankList);
             m_WorldConn.EndPacket();
         }
 
         //请求排行列表
         public void OnRequstRankList(uint rankType, uint seasonDate, uint beginIndex)
         {
-            Packet packet = m_WorldConn.BeginWritePacket((uint)NetPacket.CS_RankList_Request);
+            Packet packet = m_WorldConn.BeginWritePacket((int)EDataSyncPacket.C2W_RequestRankList);
             packet.Write((ushort)rankType);
             packet.Write(seasonDate);
             packet.Write((ushort)beginIndex);
@@ -556,7 +556,7 @@ namespace GameDll
             // parent, the row itself.
             RankData rankData = (RankData)obj.transform.parent.GetComponent<DataComponent>().GetObject();
             ClientConnection worldConn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = worldConn.BeginWritePacket((uint)NetPacket.CS_PlayerSecurity_View);
+            Packet packet = worldConn.BeginWritePacket((int)ESocialPacket.PlayerDetailInfo);
             packet.Write((ushort)1);
             packet.Write(rankData.m_PlayerId);
             worldConn.EndPacket();

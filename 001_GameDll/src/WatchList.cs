@@ -69,8 +69,8 @@ namespace GameDll
         public void Register()
         {
             NetFramework framework = NetFramework.GetInstance();
-            framework.RegisterPacket((ushort)ECommandTag.ECmdGW2CutSceneInfo, new ClientConnection.PacketEventHandler(OnPacket_WatchRoomList));
-            framework.RegisterPacket((ushort)ECommandTag.ECmdGW2CutSceneStatus, new ClientConnection.PacketEventHandler(OnPacket_QuerySceneStatus));
+            framework.RegisterPacket((ushort)EMatchPacket.W2C_WatchRoomList, new ClientConnection.PacketEventHandler(OnPacket_WatchRoomList));
+            framework.RegisterPacket((ushort)EMatchPacket.QuerySceneStatus, new ClientConnection.PacketEventHandler(OnPacket_QuerySceneStatus));
         }
 
         private int GetIndexByMatchType(EMatchType matchType)
@@ -319,7 +319,7 @@ namespace GameDll
             // The count is truncated to ushort; more than 65535 stored scenes would make the count
             // disagree with the ids written after it.
             ushort allCount = (ushort)m_AllSceneInfos[m_TabIndex].Count;
-            Packet packet = m_WorldConn.BeginWritePacket((ushort)ECommandTag.ECmdCW2GCutSceneInfo);
+            Packet packet = m_WorldConn.BeginWritePacket((ushort)EMatchPacket.C2W_WatchRoomList);
             packet.Write(m_UpdateSerialIds[m_TabIndex]);
             packet.Write(matchType);
             //  3 + 8 * n               ArrayOf     本地场景信息
@@ -511,7 +511,7 @@ namespace GameDll
                     if (info.m_SceneState < ESceneState.S_Battle_Reward)
                     {
                         ClientConnection wc = NetFramework.GetInstance().GetClientConnection();
-                        Packet w_packet = wc.BeginWritePacket((ushort)ECommandTag.ECmdGW2CutSceneStatus);
+                        Packet w_packet = wc.BeginWritePacket((ushort)EMatchPacket.QuerySceneStatus);
                         w_packet.Write(info.m_FightSceneId);
                         wc.EndPacket();
                     }
@@ -526,7 +526,7 @@ namespace GameDll
             ulong fightSceneId = (ulong)obj.transform.parent.GetComponent<DataComponent>().GetObject();
 
             ClientConnection wc = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = wc.BeginWritePacket((ushort)ECommandTag.ECmdSelfSpaceOP);
+            Packet packet = wc.BeginWritePacket((ushort)ESocialPacket.PlayerDetailInfo);
             packet.Write((ushort)1);
             packet.Write(fightSceneId);
             
@@ -552,7 +552,7 @@ namespace GameDll
             if (playerIndex < 0) return;
 
             ClientConnection wc = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = wc.BeginWritePacket((ushort)ECommandTag.ECmdGW2CutSceneRequest);
+            Packet packet = wc.BeginWritePacket((ushort)EMatchPacket.C2W_WatchRequest);
             // The watch request carries a constant 1, the scene id and the fighter index as a
             // ushort.
             packet.Write((UInt32)1);

@@ -110,6 +110,8 @@ public enum EMatchPacket
     CustomRoomSubmitDeck,//PACKET_MATCH_CUSTOMROOM_SUBMITDECK = 2127,
     CustomRoomStart,//PACKET_MATCH_CUSTOMROOM_START = 2128,
     CustomRoomInvite,//PACKET_MATCH_CUSTOMROOM_INVITE = 2129,
+    C2W_NowMatchEntry,
+    C2W_NowMatchGiveup,
 
     /// <summary>
     /// TestCommand is pinned at 2287, below Max at 2303, so ordinary additions cannot move it.
