@@ -9,6 +9,7 @@ namespace GameDll
         PlayerListData,
         PlayerData,
         PlayerDataOK,
+        FinishedGetAllData,
         Max = 767
     }
 }

@@ -409,7 +409,7 @@ namespace GameDll
                 Player.m_LocalPlayer.m_IsFirstInitHall = false;
 
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                conn.BeginWritePacket((uint)EMessageType.FinishedGetAllData);
+                conn.BeginWritePacket((int)EWorldLoginPacket.FinishedGetAllData);
                 conn.EndPacket();
             }
 
@@ -747,7 +747,7 @@ namespace GameDll
             {
                 UiMgr.GetInstance().OpenUi(EUiTag.WeekLadder, UiOpenOptionAndStyle.OPEN_FULL_SCENE_HIDDEN);
                 // 进入
-                m_WorldConn.BeginWritePacket((uint)EMessageType.GetIn);
+                m_WorldConn.BeginWritePacket((int)EMatchPacket.WeekLadder_GetIn);
                 m_WorldConn.EndPacket();
             }
             else

@@ -112,6 +112,7 @@ public enum EMatchPacket
     CustomRoomInvite,//PACKET_MATCH_CUSTOMROOM_INVITE = 2129,
     C2W_NowMatchEntry,
     C2W_NowMatchGiveup,
+    WeekLadder_GetIn,
 
     /// <summary>
     /// TestCommand is pinned at 2287, below Max at 2303, so ordinary additions cannot move it.
