@@ -257,14 +257,14 @@ namespace GameDll
                 }
             }
             ClientConnection ServerCon = NetFramework.GetInstance().GetClientConnection();
-            Packet request = ServerCon.BeginWritePacket((UInt16)Command.CsPlayerConfig);
+            Packet request = ServerCon.BeginWritePacket((UInt16)EDataSyncPacket.C2W_Setting);
             request.Write(Setting);
             ServerCon.EndPacket();
 
             Player.GetLocalPlayer().m_Setting = Setting;
 
             ClientConnection ServerCon2 = NetFramework.GetInstance().GetClientConnection();
-            Packet request2 = ServerCon2.BeginWritePacket((UInt16)Command.CsWatchPlayerSettingForFighter);
+            Packet request2 = ServerCon2.BeginWritePacket((UInt16)EScenePacket.UpdateSetting);
             request2.Write(Setting);
             ServerCon2.EndPacket();
         }
@@ -278,7 +278,7 @@ namespace GameDll
             if (isChecked)
                 Setting |= ((UInt32)1 << 18);
             ClientConnection ServerCon = NetFramework.GetInstance().GetClientConnection();
-            Packet request = ServerCon.BeginWritePacket((UInt16)Command.CsPlayerConfig);
+            Packet request = ServerCon.BeginWritePacket((UInt16)EDataSyncPacket.C2W_Setting);
             request.Write(Setting);
             ServerCon.EndPacket();
 
@@ -436,7 +436,7 @@ namespace GameDll
             // to follow that watcher.
             ulong entityId = ((Watcher)obj.transform.parent.GetComponent<DataComponent>().GetObject()).m_PlayerId;
             ClientConnection ServerCon = NetFramework.GetInstance().GetClientConnection();
-            Packet req = ServerCon.BeginWritePacket((UInt16)Command.CsWatchPlayerOper);
+            Packet req = ServerCon.BeginWritePacket((UInt16)ESocialPacket.PlayerDetailInfo);
             req.Write((UInt16)WatchPlayerOper.WatchOperSet2Trace);
             req.Write(entityId);
             ServerCon.EndPacket();
@@ -516,7 +516,7 @@ namespace GameDll
         {
             Watcher watcher = (Watcher)obj.transform.parent.GetComponent<DataComponent>().GetObject();
             ClientConnection ServerCon = NetFramework.GetInstance().GetClientConnection();
-            Packet req = ServerCon.BeginWritePacket((UInt16)Command.CsUpdateWatcherOpenHand);
+            Packet req = ServerCon.BeginWritePacket((UInt16)EScenePacket.OpenHandToWatcher);
             req.Write(watcher.m_PlayerId);
             // This sends the flipped flag, 0 becoming 1 and 1 becoming 0. The local watcher is not
             // changed here. The buttons only switch when the watcher's flag changes and UpdateUI
@@ -601,5 +601,10 @@ namespace GameDll
                 m_FighterInfos[i].m_Setting = packet.ReadUint();
             }
         }
+    }
+
+    public enum WatchPlayerOper
+    {
+        WatchOperSet2Trace = 1,
     }
 }
