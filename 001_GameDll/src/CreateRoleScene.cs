@@ -334,7 +334,7 @@ namespace GameDll
 
             ClientConnection client = NetFramework.GetInstance().GetClientConnection();
             // Field order in the packet is name, sex, head id, invite code, then system info.
-            Packet msg = client.BeginWritePacket((int)PacketTypes.MSG_PLAYER_CREATE);
+            Packet msg = client.BeginWritePacket((int)ECommonPacket.ECommonPacket_CreatePlayerRequest);
             msg.Write(m_Name);
             msg.Write(m_Sex);
             msg.Write((uint)m_SelectHeadID.m_HeadId);

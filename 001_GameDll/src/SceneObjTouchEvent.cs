@@ -219,8 +219,8 @@ namespace GameDll
                         GuideMgr.GetInstance().m_CurGuide.m_SceneBhv.OnCompleted();
                         GuideMgr.GetInstance().FinishGuide();
                     }
-                    scene.m_GameConn.BeginWritePacket((ushort)EC2GMessageType.StepOver);
-                    // UI state changes only when the StepOver packet was sent; the button is
+                    scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.EndActionSelf);
+                    // UI state changes only when the EndActionSelf packet was sent; the button is
                     // re-enabled after the three-second count.
                     if (scene.m_GameConn.EndPacket())
                     {

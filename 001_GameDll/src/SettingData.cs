@@ -563,7 +563,7 @@ namespace GameDll
                 ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
                 if (connection != null)
                 {
-                    connection.BeginWritePacket((ushort)ERequestPacketType.ChangeSetting).Write(serverSetting);
+                    connection.BeginWritePacket((ushort)EDataSyncPacket.C2W_Setting).Write(serverSetting);
                     connection.EndPacket();
 
                     // The local copy is updated only after the packet is written, and the toggles

@@ -13,8 +13,8 @@ namespace GameDll
         public static void RegisterWorld()
         {
             NetFramework nf = NetFramework.GetInstance();
-            nf.RegisterPacket((ushort)S2CMessageID.S2CMessage_WorldSystemNoticeMsg, new ClientConnection.PacketEventHandler(OnPacket_SystemNotice));
-            nf.RegisterPacket((ushort)S2CMessageID.S2CMessage_WorldSystemBroadcastMsg, new ClientConnection.PacketEventHandler(OnPacket_SystemBroadcast));
+            nf.RegisterPacket((ushort)ESocialPacket.SystemNotice, new ClientConnection.PacketEventHandler(OnPacket_SystemNotice));
+            nf.RegisterPacket((ushort)ESocialPacket.SystemBroadcast, new ClientConnection.PacketEventHandler(OnPacket_SystemBroadcast));
         }
 
         // System Notice
