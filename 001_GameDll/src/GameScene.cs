@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GamePlugin;
 using DG.Tweening;
-using GameProtocol;
 namespace GameDll
 {
     //游戏单局界面类.处理某局游戏界面的创建和更新
@@ -2099,7 +2098,7 @@ namespace GameDll
             {
                 // A spectator's give-up sends a quit-watch message and then leaves. It never sends
                 // a surrender.
-                scene.m_GameConn.BeginWritePacket((int)R2C_WATCHOPTION.R2CWATCH_WATCH_QUIT);
+                scene.m_GameConn.BeginWritePacket((int)EScenePacket.WatchExit);
                 scene.m_GameConn.EndPacket();
                 Scene.Get().BackToHall(scene.m_EntityId);
                 return;
@@ -2142,7 +2141,7 @@ namespace GameDll
                  && (scene.m_SceneState >= ESceneState.TurnStart && scene.m_SceneState <= ESceneState.ActionEnd))
             {
                 ClientConnection connection = scene.m_GameConn;
-                connection.BeginWritePacket((int)INTERNAL_GAME_CMD_START.C2GAME_INTERNAL_SURRENDER_REQ).Write((ushort)0);
+                connection.BeginWritePacket((int)EScenePacket.Giveup).Write((ushort)0);
                 connection.EndPacket();
             }
             else
@@ -2506,7 +2505,7 @@ namespace GameDll
             if (Player.m_LocalPlayer.m_WatchRewardTimer > ValueConfigs.GetInstance().m_WatchRewardTime)
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                conn.BeginWritePacket((int)CHALLENGE_COMMAND.CHALLENGE_WATCH_REWARD_COIN_REQ);
+                conn.BeginWritePacket((int)EDataSyncPacket.C2W_GetWatchReward);
                 conn.EndPacket();
             }
         }

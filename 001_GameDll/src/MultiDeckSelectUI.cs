@@ -278,7 +278,7 @@ namespace GameDll
             if (m_CreateArg.m_IsCustomRoom)
             {
                 var connection = NetFramework.GetInstance().GetClientConnection();
-                var packet = connection.BeginWritePacket((ushort)CSPacket.CS_PACKET_CUSTOM_ROOM_SETDECK);
+                var packet = connection.BeginWritePacket((ushort)EMatchPacket.CustomRoomSubmitDeck);
                 packet.Write(m_CreateArg.m_RoomId);
                 packet.Write(deckIndexs);
                 // The custom-room screen closes only when the packet is sent; the PvpFriend path
@@ -291,7 +291,7 @@ namespace GameDll
             else if (m_CreateArg.m_SceneType >= ESceneType.PvpFriend_PHJK && m_CreateArg.m_SceneType <= ESceneType.PvpFriend_BFZK)
             {
                 var connection = NetFramework.GetInstance().GetClientConnection();
-                var packet = connection.BeginWritePacket((ushort)CSPacket.CS_PACKET_PVPFRIEND_SETDECK);
+                var packet = connection.BeginWritePacket((ushort)EMatchPacket.WeekLadderMatch_Entry);
                 packet.Write(deckIndexs);
                 connection.EndPacket();
             }

@@ -316,7 +316,7 @@ namespace GameDll
             if (QuestDataMgr.GetInstance().m_DayActivityRewardList.ContainsKey(value))
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = conn.BeginWritePacket((int)CSProto.CS_C2S_GET_ACTIVITY_REWARD);
+                Packet packet = conn.BeginWritePacket((int)EQuestPacket.C2W_GetActivityValueReward);
                 // 0 selects the daily table here, and 1 selects the weekly one in
                 // OnGetWeekActivityReward.
                 packet.Write((ushort)0);
@@ -352,7 +352,7 @@ namespace GameDll
             if (QuestDataMgr.GetInstance().m_WeekActivityRewardList.ContainsKey(listKey[index]))
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                Packet packet = conn.BeginWritePacket((int)CSProto.CS_C2S_GET_ACTIVITY_REWARD);
+                Packet packet = conn.BeginWritePacket((int)EQuestPacket.C2W_GetActivityValueReward);
                 packet.Write((ushort)1);
                 packet.Write(listKey[index]);
                 conn.EndPacket();
@@ -530,7 +530,7 @@ namespace GameDll
 		    else if (questData.m_State == PlayerQuestData.STATE_DONE)
 		    {
 			    ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-			    Packet packet = conn.BeginWritePacket((int)CSProto.CS_C2S_GET_QUEST_REWARD);
+			    Packet packet = conn.BeginWritePacket((int)EQuestPacket.GetReward);
                 packet.Write(questId);
 			    conn.EndPacket();
 			    // Closed locally right after the request is sent, then the full rebuild moves the
@@ -554,7 +554,7 @@ namespace GameDll
         public void SendChangeDaily(ushort questId)
         {
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            Packet packet = conn.BeginWritePacket((int)CSProto.CS_C2S_CHANGE_DAILY);
+            Packet packet = conn.BeginWritePacket((int)EQuestPacket.ChangeDaily);
             packet.Write(questId);
             conn.EndPacket();
         }
