@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using G3DFrame;
 using GameDll;
 
 namespace GameDll

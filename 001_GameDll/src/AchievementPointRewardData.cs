@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MessageID;
-using Protocol;
-using G3DFrame;
-using Ionic.Zlib.CF;
 
 namespace GameDll
 {

@@ -1,5 +1,3 @@
-using BYDataModule;
-using GameCmd;
 using UnityEngine;
 
 namespace GameDll

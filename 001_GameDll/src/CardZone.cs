@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DetailedData;
 
 namespace GameDll {
     // Token: 0x020009E6 RID: 2534

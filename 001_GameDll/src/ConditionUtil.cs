@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DetailedData;
 
 namespace GameDll {
     // Token: 0x02000E9A RID: 3738

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GamePlugin;
 using DG.Tweening;
-using GameProtocol;
 namespace GameDll
 {
     //游戏单局界面类.处理某局游戏界面的创建和更新

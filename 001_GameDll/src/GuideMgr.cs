@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using UnityEngine.UI;
 using DG.Tweening;
-using UI.UserCenter.SetTabView;
 using GamePlugin;
 
 namespace GameDll

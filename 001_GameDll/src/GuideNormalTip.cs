@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
 using GamePlugin;
-using GameData;
 using System.Collections.Generic;
 
 namespace GameDll

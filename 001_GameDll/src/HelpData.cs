@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using com.game.module.test;
 using LitJson;
 
 namespace GameDll

@@ -4,7 +4,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using GamePlugin;
-using Protocol;
 
 namespace GameDll
 {

@@ -1,11 +1,7 @@
 using UnityEngine;
 using System;
-using DigitalOpusCard;
-using S2c;
-using GameWebApi;
 using UnityEngine.UI;
 using DG.Tweening;
-using GameCmd;
 
 namespace GameDll
 {

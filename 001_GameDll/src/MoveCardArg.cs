@@ -1,4 +1,3 @@
-using DetailedData;
 
 namespace GameDll {
     // Token: 0x02000AF1 RID: 2801

@@ -2,7 +2,6 @@ namespace GameDll
 {
     using GamePlugin;
     using System.Collections;
-    using UI;
     using UnityEngine;
     using UnityEngine.UI;
 

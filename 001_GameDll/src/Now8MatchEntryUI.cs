@@ -4,7 +4,6 @@ namespace GameDll
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using UI;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 namespace GameDll
 {
     using GamePlugin;
-    using UI;
     using UnityEngine;
 
     /// <summary>

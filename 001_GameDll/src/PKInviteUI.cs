@@ -1,6 +1,5 @@
 using System;
 using GamePlugin;
-using Message;
 using UnityEngine;
 using UnityEngine.UI;
 

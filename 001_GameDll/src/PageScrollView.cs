@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using GamePlugin;
-using Message;
 using UnityEngine;
 using UnityEngine.UI;
 

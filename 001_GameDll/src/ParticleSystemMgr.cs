@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
-using TableConfig;
 using UnityEngine.Events;
 using DG.Tweening;
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using System.Net.Sockets;
-using MessageID;
-using Protocol;
-using G3DFrame;
-using Ionic.Zlib.CF;
 
 namespace GameDll
 {

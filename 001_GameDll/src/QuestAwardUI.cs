@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using GamePlugin;
-using ProtoTable;
 
 namespace GameDll
 {

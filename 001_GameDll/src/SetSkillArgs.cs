@@ -3,8 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using TableConfig;
-using MeltaVia;
 using UnityEngine.Events;
 
 namespace GameDll

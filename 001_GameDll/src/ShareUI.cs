@@ -1,13 +1,8 @@
 using System;
 using System.IO;
-using DigitalOpusCard;
 using GamePlugin;
-using MIROVIAUpdate;
 using UnityEngine;
 using UnityEngine.UI;
-using TpSdk;
-using S2c;
-using GameCmd;
 
 namespace GameDll
 {

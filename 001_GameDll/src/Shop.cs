@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using GamePlugin;
-using GamePlugin.Net;
-using GameDll.Util;
 using UnityEngine;
-using GamePlugin.Xml;
 
 namespace GameDll
 {

@@ -1,7 +1,6 @@
 using GamePlugin;
 using UnityEngine;
 using UnityEngine.UI;
-using GameEvent;
 using DG.Tweening;
 
 namespace GameDll

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GamePlugin;
-using UI;
 using UnityEngine.UI;
 using DG.Tweening;
 

@@ -2,7 +2,6 @@ using System;
 using GamePlugin;
 using UnityEngine;
 using UnityEngine.Events;
-using UI;
 using UnityEngine.UI;
 using DG.Tweening;
 using LitJson;

@@ -7,9 +7,7 @@ using UnityEngine.Events;
 
 using GamePlugin;
 
-using UnReal;
 using UnityEngine.EventSystems;
-using NewProto;
 
 namespace GameDll
 {
