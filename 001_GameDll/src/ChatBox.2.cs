@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using GamePlugin;
+using RalriVel.USpeak.Core;
 using LitJson;
 using DG.Tweening;
 

@@ -4,6 +4,7 @@ using DG.Tweening;
 using UnityEngine.EventSystems;
 using LitJson;
 using System.Collections.Generic;
+using GamePlugin;
 using Random = UnityEngine.Random;
 
 namespace GameDll

@@ -28,6 +28,7 @@ namespace GameDll
         String,
     }
 
+#if FIRST_COMMIT_DUPLICATE // the ECardOption of ECardOption.cs is the one built
     // 卡片操作类型
     public enum ECardOption
     {
@@ -47,7 +48,9 @@ namespace GameDll
         /// </summary>
         Max					= 0x0008,
     };
+#endif
 
+#if FIRST_COMMIT_DUPLICATE // the ESlotOption of ESlotOption.cs is the one built
     public enum ESlotOption
     {
         None				= 0x0000,
@@ -72,6 +75,7 @@ namespace GameDll
 
         Max					= 0x0020,
     };
+#endif
 
     /// <summary>
     /// Explicit group bases; e.g. CardMaxLife is 16 and CardSlotInStack is pinned at 18.
