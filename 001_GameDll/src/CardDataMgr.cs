@@ -1046,7 +1046,7 @@ namespace GameDll
 		}
 
 		/// <summary>
-		/// Maps the element name to an EOValueType and a boxed value; an unknown name sets None and
+		/// Maps the element name to an EOptionType and a boxed value; an unknown name sets None and
 		/// fails. The arg is assigned before parsing, so on failure it still holds a partly filled
 		/// object.
 		/// </summary>
@@ -1056,12 +1056,12 @@ namespace GameDll
 
 			if ("Fighter" == nodeName)
 			{
-				optionType = (short)EOValueType.Fighter;
+				optionType = (short)EOptionType.Fighter;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("Card" == nodeName)
 			{
-				optionType = (short)EOValueType.Card;
+				optionType = (short)EOptionType.Card;
 				CardOption card = new CardOption();
 				arg = card;
 				if (!ReadCardOption(ref card, argNode))
@@ -1072,22 +1072,22 @@ namespace GameDll
 			}
 			else if ("CardType" == nodeName)
 			{
-				optionType = (short)EOValueType.CardType;
+				optionType = (short)EOptionType.CardType;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("CardColor" == nodeName)
 			{
-				optionType = (short)EOValueType.CardColor;
+				optionType = (short)EOptionType.CardColor;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("CardZone" == nodeName)
 			{
-				optionType = (short)EOValueType.CardZone;
+				optionType = (short)EOptionType.CardZone;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("Slot" == nodeName)
 			{
-				optionType = (short)EOValueType.Slot;
+				optionType = (short)EOptionType.Slot;
 				SlotOption slot = new SlotOption();
 				arg = slot;
 				if (!ReadSlotOption(slot, argNode))
@@ -1098,7 +1098,7 @@ namespace GameDll
 			}
 			else if ("Number" == nodeName)
 			{
-				optionType = (short)EOValueType.Number;
+				optionType = (short)EOptionType.Number;
 				Number num = new Number();
 				arg = num;
 				if (!num.ReadNumberFromXml(argNode))
@@ -1109,7 +1109,7 @@ namespace GameDll
 			}
 			else if ("CompareValue" == nodeName)
 			{
-				optionType = (short)EOValueType.CompareValue;
+				optionType = (short)EOptionType.CompareValue;
 				CompareValue compareValue = new CompareValue();
 				arg = compareValue;
 				if (!ReadCompareValue(compareValue, argNode))
@@ -1120,7 +1120,7 @@ namespace GameDll
 			}
 			else if ("FighterControl" == nodeName)
 			{
-				optionType = (short)EOValueType.FighterControl;
+				optionType = (short)EOptionType.FighterControl;
 				FighterControl fighterControl = new FighterControl();
 				arg = fighterControl;
 				fighterControl.m_FighterOption = (EFighterOption)Int32.Parse(argNode.GetAttribute("Fighter"));
@@ -1128,7 +1128,7 @@ namespace GameDll
 			}
 			else if ("FighterCardZone" == nodeName)
 			{
-				optionType = (short)EOValueType.FighterCardZone;
+				optionType = (short)EOptionType.FighterCardZone;
 				FighterCardZone fighterCardZone = new FighterCardZone();
 				arg = fighterCardZone;
 				if (argNode.HasAttribute("Fighter"))
@@ -1140,7 +1140,7 @@ namespace GameDll
 			}
 			else if ("SpecialAbility" == nodeName)
 			{
-				optionType = (short)EOValueType.SpecialAbility;
+				optionType = (short)EOptionType.SpecialAbility;
 				SpecialAbility specialAblity = new SpecialAbility();
 				arg = specialAblity;
 				// Passing null for the card means a failure inside logs no card id.
@@ -1152,22 +1152,22 @@ namespace GameDll
 			}
 			else if ("DamageType" == nodeName)
 			{
-				optionType = (short)EOValueType.DamageType;
+				optionType = (short)EOptionType.DamageType;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("SkillFlag" == nodeName)
 			{
-				optionType = (short)EOValueType.SkillFlag;
+				optionType = (short)EOptionType.SkillFlag;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("Time" == nodeName)
 			{
-				optionType = (short)EOValueType.Time;
+				optionType = (short)EOptionType.Time;
 				arg = (object)Int32.Parse(argNode.GetAttribute("Value"));
 			}
 			else if ("TriggerSkill" == nodeName)
 			{
-				optionType = (short)EOValueType.TriggerSkill;
+				optionType = (short)EOptionType.TriggerSkill;
 
 				TriggerSkillData triggerSkillData = new TriggerSkillData();
 				arg = triggerSkillData;
@@ -1190,12 +1190,12 @@ namespace GameDll
 			}
 			else if ("String" == nodeName)
 			{
-				optionType = (short)EOValueType.String;
+				optionType = (short)EOptionType.String;
 				arg = argNode.GetAttribute("Value");
 			}
 			else
 			{
-				optionType = (short)EOValueType.None;
+				optionType = (short)EOptionType.None;
 				LogUtil.LogError("ReadArg Error optionType : " + nodeName);
 				return false;
 			}

@@ -277,14 +277,14 @@ namespace GameDll
                 }
                 else
                 {// 按照要求的控制权
-                    if ((cardOption.m_ControlOption & (uint)ECardControlOption.Control) > 0)
+                    if ((cardOption.m_ControlOption & (uint)EControlType.Control) > 0)
                     {// 要求控制权
                         if (whose != targetCard.m_Controler)
                         {
                             return false;
                         }
                     }
-                    if ((cardOption.m_ControlOption & (uint)ECardControlOption.Owner) > 0)
+                    if ((cardOption.m_ControlOption & (uint)EControlType.Own) > 0)
                     {// 要求所有权
                         if (whose != targetCard.m_Owner)
                         {

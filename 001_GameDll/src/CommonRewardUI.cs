@@ -355,7 +355,7 @@ namespace GameDll
 
                             _render.transform.Find("cardCanvas/info_Text").gameObject.SetActive(false);
 
-                            ELevel _rarity = _data.m_Rarity;
+                            ushort _rarity = _data.m_Rarity;
                             bool _isXiyou = _data.IsXiyouCard();
                             EOwnCardType _ownType = EOwnCardType.Normal;
                             // Ids above 10000 count as the Flash ownership type when the break

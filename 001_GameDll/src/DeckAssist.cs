@@ -80,7 +80,7 @@ namespace GameDll
             MessageBox.Show(new MessageBoxArg("DeckAssist", "组牌求助", string.Format("<color=#ff3600ff>{0}</color>:\n{1}", playerName, words), "同意", OnClick_Agree, "婉拒", OnClick_Refuse) { m_CallbackArg = playerId, m_IsClickAnywhereToClose = false });
             ChatBox.Message chatMessage = new ChatBox.Message()
             {
-                channelId = (int)EChatType.CHAT_MSG_WHISPER,
+                channelId = (int)EChatChannel.EChatChannel_Person,
                 senderId = playerId.ToString(),
                 senderName = playerName,
                 senderIcon = (int)headIcon,
@@ -142,7 +142,7 @@ namespace GameDll
             }
             ChatBox.Message chatMessage = new ChatBox.Message()
             {
-                channelId = (int)EChatType.CHAT_MSG_WHISPER,
+                channelId = (int)EChatChannel.EChatChannel_Person,
                 senderId = m_TargetPlayerId.ToString(),
                 senderName = m_TargetPlayerName,
                 senderIcon = (int)headIcon,

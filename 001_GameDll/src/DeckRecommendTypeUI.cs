@@ -74,7 +74,7 @@ namespace GameDll
             // goes straight on to custom editing.
             Player.GetLocalPlayer().m_Setting2 |= 0x00000008;
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
-            PacketSender packetSender = connection.BeginWritePacket(778);
+            Packet packetSender = connection.BeginWritePacket(778);
             packetSender.Write(Player.GetLocalPlayer().m_Setting2);
             connection.EndPacket();
 

@@ -430,7 +430,7 @@ namespace GameDll
                         {
                             m_Root.FindChild("Buy_Deck").gameObject.SetActive(true);
                         }
-                        List<ShopDataRecord> deckShopData = ShopDataMgr.GetInstance().m_DeckShopData;
+                        List<DeckShopData> deckShopData = ShopDataMgr.GetInstance().m_DeckShopData;
                         for (int i = 0; i < deckShopData.Count; i++)
                         {
                             // The buy label changes only when the shop sells this tryout deck's
@@ -602,7 +602,7 @@ namespace GameDll
                             {
                                 m_Root.FindChild("Buy_Deck").gameObject.SetActive(true);
                             }
-                            List<ShopDataRecord> deckShopData = ShopDataMgr.GetInstance().m_DeckShopData;
+                            List<DeckShopData> deckShopData = ShopDataMgr.GetInstance().m_DeckShopData;
                             for (int i2 = 0; i2 < deckShopData.Count; i2++)
                             {
                                 if (deckShopData[i2].m_DeckId == CardDataMgr.GetInstance().m_TryoutDecks[deckIndex].m_Id)

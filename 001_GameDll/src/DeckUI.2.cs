@@ -470,7 +470,7 @@ namespace GameDll
                 // The X mark is shown when the hero isn't unlocked or open, or the deck is
                 // invalid. It is never shown on an empty deck.
                 t.FindChild("Image_X").gameObject.SetActive(!flag && !deck.IsEmptyDeck());
-                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= Player.DeckAssist.EStatus.Sharing && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
+                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
                 {
                     t.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
                 }
@@ -544,7 +544,7 @@ namespace GameDll
                 flag = deck.IsValid();
             }
             cell.FindChild("Image_X").gameObject.SetActive(!flag && !deck.IsEmptyDeck());
-            if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= Player.DeckAssist.EStatus.Sharing && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
+            if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
             {
                 cell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
                 return;
@@ -564,7 +564,7 @@ namespace GameDll
             for (int i = 0; i < transform.childCount && i < Player.GetLocalPlayer().m_Decks.GetDeckCount(); i++)
             {
                 Transform cell = transform.GetChild(i);
-                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= Player.DeckAssist.EStatus.Sharing && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == i)
+                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == i)
                 {
                     cell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
                 }
@@ -649,7 +649,7 @@ namespace GameDll
                 Deck deckByIndex = decks.GetDeckByIndex(deckIndex);
                 // Opening the deck that is currently shared for assistance resets the assist
                 // state.
-                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= Player.DeckAssist.EStatus.Sharing && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deckIndex)
+                if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deckIndex)
                 {
                     Player.GetLocalPlayer().m_DeckAssist.Reset();
                 }

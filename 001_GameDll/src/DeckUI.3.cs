@@ -29,7 +29,7 @@ namespace GameDll
             // Any open selection or preview is dismissed before the unlock popup opens.
             OnClick_EmptySpace((GameObject) null);
             UiOpenOptionAndStyle s = UiOpenOptionAndStyle.OPEN_POPUP_SCENE;
-            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, s, (DataParam) null, (DataParam) null);
+            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, s, (string) null, (string) null);
         }
 
         public static void InitCardWithNumFromDeck(Deck deck, List<CardWithNum>[] cardWithNums)

@@ -327,7 +327,7 @@ namespace GameDll
                 foreach (var p in FriendsMrg.GetInstance().m_FriendMap)
                 {
                     var f = (Friend) ((DictionaryEntry) p).Value;
-                    if (f.HasState(FriendState.Friend) && f.m_Online == 1)
+                    if (f.HasState((ushort)EFriendState.EFriendState_OK) && f.m_Online == 1)
                     {
                         count++;
                     }
@@ -727,7 +727,7 @@ namespace GameDll
             Transform teacherTran = cell.FindChild("teacher");
             // Exactly one of the three mentor icons is shown: teacher, or for a student one of the
             // two student images depending on whether GetGraduatedStudentInfo returns an entry.
-            if (friend.HasState(FriendState.Teacher) || friend.HasState(FriendState.Student))
+            if (friend.HasState((ushort)EFriendState.EFriendState_Teacher) || friend.HasState((ushort)EFriendState.EFriendState_Student))
             {
                 teacherTran.gameObject.SetActive(true);
 
@@ -738,7 +738,7 @@ namespace GameDll
                 studentImgTran.gameObject.SetActive(false);
                 graduatedImgTran.gameObject.SetActive(false);
 
-                if (friend.HasState(FriendState.Teacher))
+                if (friend.HasState((ushort)EFriendState.EFriendState_Teacher))
                 {
                     teacherImgTran.gameObject.SetActive(true);
                 }
@@ -777,14 +777,14 @@ namespace GameDll
             // Temporary-tab invitations and mentor requests hide the detail button and make the
             // whole cell open details. Every other cell uses the button for details and the cell
             // body for chat.
-            if (friend.HasState(FriendState.BeInvited) && m_EFriendUI == EFriendUI.Temporary) //组队
+            if (friend.HasState((ushort)EFriendState.EFriendState_BeInvited) && m_EFriendUI == EFriendUI.Temporary) //组队
             {
                 btnDetailTran.gameObject.SetActive(false);
                 BtnAddFriendCellClickListener(touchTran.gameObject, OnTouchDetail, friend);
             }
             else
             { //临时
-                if ((friend.HasState(FriendState.RequestStudent) || friend.HasState(FriendState.RequestTeacher))
+                if ((friend.HasState((ushort)EFriendState.EFriendState_StudentReq) || friend.HasState((ushort)EFriendState.EFriendState_TeacherReq))
                     && m_EFriendUI == EFriendUI.Temporary)
                 {
                     btnDetailTran.gameObject.SetActive(false);
@@ -822,7 +822,7 @@ namespace GameDll
             if (IsShowPersonView())
             {
                 UInt64 personPalyerID = ChatBox.GetInstance().m_curChatPersonID;
-                if (friend.m_Id == personPalyerID && !friend.HasState(FriendState.BeInvited))
+                if (friend.m_Id == personPalyerID && !friend.HasState((ushort)EFriendState.EFriendState_BeInvited))
                 {
                     return;
                 }
@@ -831,7 +831,7 @@ namespace GameDll
             bool isHavaMessage = false;
             if (headtran && m_EFriendUI == EFriendUI.Temporary)
             {
-                if (friend.m_IsNewMessage || friend.HasState(FriendState.BeInvited))
+                if (friend.m_IsNewMessage || friend.HasState((ushort)EFriendState.EFriendState_BeInvited))
                 {
                     isHavaMessage = true;
                 }
@@ -839,7 +839,7 @@ namespace GameDll
 
             if (headtran && m_EFriendUI == EFriendUI.Temporary)
             {
-                if (friend.HasState(FriendState.RequestTeacher) || friend.HasState(FriendState.RequestStudent))
+                if (friend.HasState((ushort)EFriendState.EFriendState_TeacherReq) || friend.HasState((ushort)EFriendState.EFriendState_StudentReq))
                 {
                     isHavaMessage = true;
                 }
@@ -1120,13 +1120,13 @@ namespace GameDll
             // online or offline. Other tabs go by m_Online alone.
             if (m_EFriendUI == EFriendUI.Temporary || m_EFriendUI == EFriendUI.Recommend)
             {
-                if (!friend.HasState(FriendState.Friend))
+                if (!friend.HasState((ushort)EFriendState.EFriendState_OK))
                 {
                     SetCellBgColor(cell, 3);
                 }
                 else
                 {
-                    if (friend.HasState(FriendState.Friend) && friend.m_Online == 1)
+                    if (friend.HasState((ushort)EFriendState.EFriendState_OK) && friend.m_Online == 1)
                     {
                         SetCellBgColor(cell, 1);
                     }
@@ -1155,19 +1155,19 @@ namespace GameDll
         private string GetStateTextString(Friend friend)
         {
             string strState = "";
-            if (friend.HasState(FriendState.RequestTeacher))
+            if (friend.HasState((ushort)EFriendState.EFriendState_TeacherReq))
             {
                 strState = "请求拜师";
             }
-            else if (friend.HasState(FriendState.RequestStudent))
+            else if (friend.HasState((ushort)EFriendState.EFriendState_StudentReq))
             {
                 strState = "请求收徒";
             }
-            else if (friend.HasState(FriendState.BeInvited))
+            else if (friend.HasState((ushort)EFriendState.EFriendState_BeInvited))
             {
                 strState = Util.GetString("Friend_State_BeInvited");
             }
-            else if (friend.HasState(FriendState.FriendFull))
+            else if (friend.HasState((ushort)EFriendState.EFriendState_NO))
             {
                 strState = Util.GetString("Friend_State_No");
             }
@@ -1286,11 +1286,11 @@ namespace GameDll
                 {
                     return true;
                 }
-                if (friend.HasState(FriendState.BeInvited))
+                if (friend.HasState((ushort)EFriendState.EFriendState_BeInvited))
                 {
                     return true;
                 }
-                if (friend.HasState(FriendState.RequestStudent) || friend.HasState(FriendState.RequestTeacher))
+                if (friend.HasState((ushort)EFriendState.EFriendState_StudentReq) || friend.HasState((ushort)EFriendState.EFriendState_TeacherReq))
                 {
                     return true;
                 }

@@ -558,7 +558,7 @@ namespace GameDll
             // With this hero ability, once a color has been used this turn, only cards of that
             // same color may be played.
             if (caster.GetHeroCard().HasSpecialAbility(ESpecialAbilityType.OnlyOneColorOneTurn) &&
-                caster.m_LastUseCardColorThisTurn != EColor.None &&
+                caster.m_LastUseCardColorThisTurn != ECardColor.None &&
                 handCard.GetCardData().GetColor() != caster.m_LastUseCardColorThisTurn) {
                 if (showTip) {
                     Scene.ShowTipsText("Tips_OnlyOneColor");

@@ -2571,7 +2571,7 @@ namespace GameDll
                         }
 
                         // 对局结束不需要这个计时了
-                        if (Scene.Get().m_BattleResultType != EBattleResult.NotStart)
+                        if (Scene.Get().m_BattleResultType != EResultType.None)
                         {
                             awardObj.gameObject.SetActive(false);
                         }

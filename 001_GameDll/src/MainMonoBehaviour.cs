@@ -392,7 +392,7 @@ public partial class MainMonoBehaviour : MonoBehaviour
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
                 // Packet 22 carries the local player's entity id and is only sent when a local
                 // player exists.
-                ByteBuffer buff = conn.BeginWritePacket(22);
+                Packet buff = conn.BeginWritePacket(22);
                 buff.Write(Player.GetLocalPlayer().m_EntityId);
                 conn.EndPacket();
             }

@@ -165,7 +165,7 @@ namespace GameDll
         public void UpdateMoney()
         {
             UiUtil.UpdateMoneyNumAll(GetObject().transform.FindChild("EntryNode"));
-            bool isHaveTicket = Player.GetLocalPlayer().m_Bag.GetItemCount((ushort)ECreateItem.ECreateItem_OpenNowMatchTicket) > 0;
+            bool isHaveTicket = Player.GetLocalPlayer().m_Bag.GetItemCount((ushort)EItemId.NowTicket) > 0;
             GetObject().transform.FindChild("EntryNode/TicketNum").gameObject.SetActive(isHaveTicket);
             GetObject().transform.FindChild("EntryNode/MoneyNum").gameObject.SetActive(!isHaveTicket);
             GetObject().transform.FindChild("EntryNode/Fee_Ticket").gameObject.SetActive(isHaveTicket);

@@ -30,23 +30,23 @@ namespace GameDll
         /// </summary>
         public void Init()
         {
-            this.m_NumberCallbacks.Add((int)ENumber.None, new NumberCallback(OnNone));
-            this.m_NumberCallbacks.Add((int)ENumber.Input, new NumberCallback(OnInput));
-            this.m_NumberCallbacks.Add((int)ENumber.CardCount, new NumberCallback(OnCardCount));
-            this.m_NumberCallbacks.Add((int)ENumber.CardLevel, new NumberCallback(OnCardLevel));
-            this.m_NumberCallbacks.Add((int)ENumber.CardLife, new NumberCallback(OnCardLife));
-            this.m_NumberCallbacks.Add((int)ENumber.CardPower, new NumberCallback(OnCardPower));
-            this.m_NumberCallbacks.Add((int)ENumber.CardSlot, new NumberCallback(OnCardSlot));
-            this.m_NumberCallbacks.Add((int)ENumber.CardId, new NumberCallback(OnCardId));
-            this.m_NumberCallbacks.Add((int)ENumber.CardMaxLife, new NumberCallback(OnCardMaxLife));
-            this.m_NumberCallbacks.Add((int)ENumber.CardSndType, new NumberCallback(OnCardSndType));
-            this.m_NumberCallbacks.Add((int)ENumber.CardControler, new NumberCallback(OnCardControler));
-            this.m_NumberCallbacks.Add((int)ENumber.CardOwner, new NumberCallback(OnCardOwner));
-            this.m_NumberCallbacks.Add((int)ENumber.MaxCardPower, new NumberCallback(OnMaxCardPower));
-            this.m_NumberCallbacks.Add((int)ENumber.FighterMana, new NumberCallback(OnFighterMana));
-            this.m_NumberCallbacks.Add((int)ENumber.FighterXiuwei, new NumberCallback(OnFighterXiuwei));
-            this.m_NumberCallbacks.Add((int)ENumber.FighterLife, new NumberCallback(OnFighterLife));
-            this.m_NumberCallbacks.Add((int)ENumber.TurnCount, new NumberCallback(OnTurnCount));
+            this.m_NumberCallbacks.Add((int)ENumberType.None, new NumberCallback(OnNone));
+            this.m_NumberCallbacks.Add((int)ENumberType.Input, new NumberCallback(OnInput));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardCount, new NumberCallback(OnCardCount));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardLevel, new NumberCallback(OnCardLevel));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardLife, new NumberCallback(OnCardLife));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardPower, new NumberCallback(OnCardPower));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardSlot, new NumberCallback(OnCardSlot));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardId, new NumberCallback(OnCardId));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardMaxLife, new NumberCallback(OnCardMaxLife));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardSndType, new NumberCallback(OnCardSndType));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardControler, new NumberCallback(OnCardControler));
+            this.m_NumberCallbacks.Add((int)ENumberType.CardOwner, new NumberCallback(OnCardOwner));
+            this.m_NumberCallbacks.Add((int)ENumberType.MaxCardPower, new NumberCallback(OnMaxCardPower));
+            this.m_NumberCallbacks.Add((int)ENumberType.FighterMana, new NumberCallback(OnFighterMana));
+            this.m_NumberCallbacks.Add((int)ENumberType.FighterXiuwei, new NumberCallback(OnFighterXiuwei));
+            this.m_NumberCallbacks.Add((int)ENumberType.FighterLife, new NumberCallback(OnFighterLife));
+            this.m_NumberCallbacks.Add((int)ENumberType.TurnCount, new NumberCallback(OnTurnCount));
         }
 
         public static int ToInt(float f, ENumberRoundingType numberRoundingType)

@@ -1382,7 +1382,7 @@ namespace GameDll
         /// </summary>
         public static bool CannotOperateBattle()
         {
-            if (UiMgr.GetInstance().GetCurActiveFullUI() != UiID.UiBattle)
+            if (UiMgr.GetInstance().GetCurActiveFullUI() != EUiTag.Game)
             {
                 return true;
             }

@@ -378,7 +378,7 @@ namespace GameDll
                 return false;
             }
 
-            CardBackData cardBack = CardDataMgr.GetInstance().GetCardBack(cardBackId);
+            CardBack cardBack = CardDataMgr.GetInstance().GetCardBack(cardBackId);
             if (cardBack == null)
             {
                 return false;

@@ -208,7 +208,7 @@ namespace GameDll
             Transform ladderLvl = GetDetailChildByName("Text_Xj_Des");
             if (ladderLvl != null)
             {
-                Util.SetPlayerLadderLvlShow(ladderLvl, (int)pd.m_LadderLvl, (int)pd.m_LadderStar, true, 0, (int)PlayerMode.Ladder);
+                Util.SetPlayerLadderLvlShow(ladderLvl, (int)pd.m_LadderLvl, (int)pd.m_LadderStar, true, 0, (int)EMatchType.Ladder);
             }
             if (pd.m_isShowAllInfo == 1)
             {
@@ -408,9 +408,9 @@ namespace GameDll
 			}
 			if (m_BtnAdd.activeInHierarchy == true)
 			{
-				// A nonzero social setting lacking the NONONO bit greys the Add button;
+				// A nonzero social setting lacking the AllowAddFreind bit greys the Add button;
 				// OnEventAddFriend applies the same test and shows a tip instead of sending.
-				if (m_PlayerDetail.m_PlayerSetting != 0 && (m_PlayerDetail.m_PlayerSetting & (uint)ESocialSetting.NONONO) == 0)
+				if (m_PlayerDetail.m_PlayerSetting != 0 && (m_PlayerDetail.m_PlayerSetting & (uint)EPlayerSetFlag.AllowAddFreind) == 0)
 				{
 					UiUtil.SetImageGrayStyle(m_BtnAdd, true);
 				}
@@ -530,7 +530,7 @@ namespace GameDll
                 // Listeners are removed before setting isOn so the initial value does not trigger
                 // SendOnlineRemind and send a packet.
                 toggle.onValueChanged.RemoveAllListeners();
-                toggle.isOn = friend.HasState((uint)FriendStatus.FRIENDSTATUS_REMIND);
+                toggle.isOn = friend.HasState((uint)EFriendState.EFriendOnlineRemoind);
                 toggle.onValueChanged.AddListener((isChecked) =>
                 {
                     SendOnlineRemind(isChecked);
@@ -565,11 +565,11 @@ namespace GameDll
             {
                 if (isChecked)
                 {
-                    friend.AddState((uint)FriendStatus.FRIENDSTATUS_REMIND);
+                    friend.AddState((uint)EFriendState.EFriendOnlineRemoind);
                 }
                 else
                 {
-                    friend.RemoveState((uint)FriendStatus.FRIENDSTATUS_REMIND);
+                    friend.RemoveState((uint)EFriendState.EFriendOnlineRemoind);
                 }
                 ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
                 Packet packet = clientConnection.BeginWritePacket(2356);
@@ -605,7 +605,7 @@ namespace GameDll
         {
             // Challenge is enabled only when neither side is fighting, the local player is not
             // loading a map, and the target allows invites.
-            if ((!Player.GetLocalPlayer().HasStatus(EPlayerStatus.AllFighting | EPlayerStatus.LoadingMap) && (m_PlayerDetail.m_PlayerStatus & (uint)EPlayerStatus.AllFighting) == 0 && (m_PlayerDetail.m_PlayerSetting & (uint)ESocialSetting.INVITE) != 0))
+            if ((!Player.GetLocalPlayer().HasStatus(EPlayerStatus.AllFighting | EPlayerStatus.LoadingMap) && (m_PlayerDetail.m_PlayerStatus & (uint)EPlayerStatus.AllFighting) == 0 && (m_PlayerDetail.m_PlayerSetting & (uint)EPlayerSetFlag.AllowFreindBattle) != 0))
             {
                 UiUtil.SetImageGrayStyle(m_PkBtn, false);
             }
@@ -626,7 +626,7 @@ namespace GameDll
             {
                 // Spectating a fighting player needs their setting to allow anybody, or friends
                 // when a friend relation exists.
-                if ((m_PlayerDetail.m_PlayerSetting & (uint)ESocialSetting.ANYBODY) > 0 || ((m_PlayerDetail.m_PlayerSetting & (uint)ESocialSetting.FRIEND) > 0 && FriendsMrg.GetInstance().IsFriend(m_PlayerDetail.m_Id, true, true)))
+                if ((m_PlayerDetail.m_PlayerSetting & (uint)EPlayerSetFlag.AllowAllWatch) > 0 || ((m_PlayerDetail.m_PlayerSetting & (uint)EPlayerSetFlag.AllowFreindWatch) > 0 && FriendsMrg.GetInstance().IsFriend(m_PlayerDetail.m_Id, true, true)))
                 {
                     SetGameObjectText(m_BtnGuanZhan, Util.GetString("Friend_Detail_Watch"));
                     UiUtil.SetImageGrayStyle(m_BtnGuanZhan, false);
@@ -634,7 +634,7 @@ namespace GameDll
                 return;
             }
             //战斗状态，主城邀请
-            if (((Player.GetLocalPlayer().m_Setting & (uint)ESocialSetting.ANYBODY) > 0 || ((Player.GetLocalPlayer().m_Setting & (uint)ESocialSetting.FRIEND) > 0 && FriendsMrg.GetInstance().IsFriend(m_PlayerDetail.m_Id, true, true))))
+            if (((Player.GetLocalPlayer().m_Setting & (uint)EPlayerSetFlag.AllowAllWatch) > 0 || ((Player.GetLocalPlayer().m_Setting & (uint)EPlayerSetFlag.AllowFreindWatch) > 0 && FriendsMrg.GetInstance().IsFriend(m_PlayerDetail.m_Id, true, true))))
             {
                 // While the local player fights and the target is idle, the button invites the
                 // target to watch, subject to the local player's own watch setting.
@@ -811,7 +811,7 @@ namespace GameDll
 
         public void OnEventAddFriend()
         {
-            if (m_PlayerDetail.m_PlayerSetting != 0 && (m_PlayerDetail.m_PlayerSetting & (uint)ESocialSetting.NONONO) == 0)
+            if (m_PlayerDetail.m_PlayerSetting != 0 && (m_PlayerDetail.m_PlayerSetting & (uint)EPlayerSetFlag.AllowAddFreind) == 0)
             {
                 MessageBox.ShowUpTipString(Util.GetString("Friend_Detail_Tip_No"));
             }

@@ -195,10 +195,10 @@ namespace GameDll
                 for (int i = 0; i < listCount && m_Behaviours.Count > 0; ++i)
                 {
                     SceneBehaviour bhv = m_Behaviours[0];
-                    // When the result screen shows a result of type PlayerOffLine or above, every
+                    // When the result screen shows a result of type Disconnect or above, every
                     // node except the head GameEnd node is marked active and complete. This lets
                     // the queue drain down to the game end.
-                    if (scene != null && scene.m_SceneState == ESceneState.ShowResult && scene.m_BattleResultType >= EBattleResultType.PlayerOffLine)
+                    if (scene != null && scene.m_SceneState == ESceneState.ShowResult && scene.m_BattleResultType >= EResultType.Disconnect)
                     {
                         SceneBehaviour gameEndBhv = GetBehaviourByType(BhvArgType.GameEnd);
                         if (bhv != gameEndBhv)

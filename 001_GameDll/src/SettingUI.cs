@@ -390,7 +390,7 @@ namespace GameDll
             MessageBox.Show(new MessageBoxArg("操作确认", content, "确定", delegate(object go)
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                PacketOutStream outs = conn.BeginWritePacket(22);
+                Packet outs = conn.BeginWritePacket(22);
                 outs.Write(Player.GetLocalPlayer().m_EntityId);
                 conn.EndPacket();
                 MainMonoBehaviour.Instance.StartCoroutine(QuitNextSecond(isRestart));
@@ -422,7 +422,7 @@ namespace GameDll
                 UiMgr.GetInstance().CloseUi(EUiTag.Setting);
                 // 发送退角色选择协议
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                PacketOutStream outs = conn.BeginWritePacket(22);
+                Packet outs = conn.BeginWritePacket(22);
                 outs.Write(Player.GetLocalPlayer().m_EntityId);
                 conn.EndPacket();
 
@@ -525,7 +525,7 @@ namespace GameDll
             else if (!player.HasFlag(256u))
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                PacketOutStream outs = conn.BeginWritePacket(787);
+                Packet outs = conn.BeginWritePacket(787);
                 conn.EndPacket();
             }
         }
@@ -542,7 +542,7 @@ namespace GameDll
             else if (!player.HasFlag(512u))
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                PacketOutStream outs = conn.BeginWritePacket(788);
+                Packet outs = conn.BeginWritePacket(788);
                 conn.EndPacket();
             }
             else
@@ -563,7 +563,7 @@ namespace GameDll
             else if (!player.HasFlag(32768u))
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                PacketOutStream outs = conn.BeginWritePacket(791);
+                Packet outs = conn.BeginWritePacket(791);
                 conn.EndPacket();
             }
         }
@@ -603,7 +603,7 @@ namespace GameDll
 
             // 发送修改密码消息
             ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-            PacketOutStream outs = conn.BeginWritePacket(803);
+            Packet outs = conn.BeginWritePacket(803);
             outs.WriteString( md5pwd );
             if( conn.EndPacket() ) {
                 this.CloseSteamPwd();

@@ -72,7 +72,7 @@ namespace GameDll
                 }
 
             }
-            CardDataZone zone = scene.GetOpponentFighter().m_HandZone;
+            CardZone zone = scene.GetOpponentFighter().m_HandZone;
             foreach (Card cd in zone.m_CardModels)
             {
                 if (cd != null && cd.GetCardRender() != null)

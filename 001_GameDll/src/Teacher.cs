@@ -407,7 +407,7 @@ namespace GameDll
 
 		public void UpdateUi()
 		{
-			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(GamePlugin.EUiTag.TeccherUi) as TeacherUI;
+			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.TeccherUi) as TeacherUI;
 			if (ui != null)
 			{
 				ui.UpdateUI(-1);
@@ -521,7 +521,7 @@ namespace GameDll
 				// accumulate across refreshes until ClearBeforeRecommendList runs.
 				m_BeforeRecommendList[(int)ETeacherType.Teacher].Add(friendData);
 			}
-			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(GamePlugin.EUiTag.TeccherUi) as TeacherUI;
+			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.TeccherUi) as TeacherUI;
 			if (ui != null)
 				ui.UpdateRecommendList(ETeacherType.Teacher, true);
 		}
@@ -538,7 +538,7 @@ namespace GameDll
 				m_RecommendList[(int)ETeacherType.Student].Add(friendData);
 				m_BeforeRecommendList[(int)ETeacherType.Student].Add(friendData);
 			}
-			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(GamePlugin.EUiTag.TeccherUi) as TeacherUI;
+			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.TeccherUi) as TeacherUI;
 			if (ui != null)
 				ui.UpdateRecommendList(ETeacherType.Student, true);
 		}
@@ -808,7 +808,7 @@ namespace GameDll
 			});
 			if (fr != null)
 				list.Remove(fr);
-			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(GamePlugin.EUiTag.TeccherUi) as TeacherUI;
+			TeacherUI ui = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.TeccherUi) as TeacherUI;
 			if (ui != null)
 				ui.UpdateRecommendList(type, true);
 		}

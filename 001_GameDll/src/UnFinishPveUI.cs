@@ -262,7 +262,7 @@ namespace GameDll
             DupData duData = DupDataMgr.GetInstance().GetDupData(duId);
             for (int i = 0; i < duData.m_DupList.Count; ++i)
             {
-                CarbonData cData = duData.m_DupList[i];
+                LevelData cData = duData.m_DupList[i];
                 for (int j = 0; j < cData.m_DropItem.Count; ++j)
                 {
                     MultiItemData mData = cData.m_DropItem[j];

@@ -78,10 +78,10 @@ namespace GameDll
         // 客户端验证结果
         void OnPacket_ClientVerifyResult(Packet packet)
         {
-            // Any code other than GetActorDataOK is treated as a failure, and the only way out is
-            // back to the login scene.
+            // Any code other than OK (the role data is to be fetched) is treated as a failure, and
+            // the only way out is back to the login scene.
             uint errorId = packet.ReadUint();
-            if (errorId != (uint)EErrorID.GetActorDataOK)
+            if (errorId != (uint)EErrorId.OK)
             {
                 //GetActorDataOK			需要拉取角色数据
                 var message = new MessageBoxArg(Util.GetString("Prompt"), "获取角色数据失败:" + Util.GetString("EErrorId_" + errorId), "返回", UiMgr.GetInstance().GotoLoginSceneWithArg, "", (UnityActionParameter)null)
@@ -99,7 +99,7 @@ namespace GameDll
             uint errorId = packet.ReadUint();
             uint type = packet.ReadUint();
 
-            if (errorId == (uint)EErrorID.Success)
+            if (errorId == (uint)EErrorId.OK)
             {
                 // Type 0 means the account has no role yet. The NewPlayer flag is saved so later
                 // code can tell a fresh account. On success with any other type, nothing is done
@@ -129,7 +129,7 @@ namespace GameDll
         {
             uint errorId = packet.ReadUint();
 
-            if (errorId == (uint)EErrorID.Success)
+            if (errorId == (uint)EErrorId.OK)
             {
                 LogUtil.Log("创建角色成功");
                 try
@@ -246,7 +246,7 @@ namespace GameDll
             player.m_Setting2 = setting1;
             player.m_Sex = sex;
 
-            ClientDataModel.Player.m_LocalPlayer = player;
+            Player.m_LocalPlayer = player;
             // Marking the config as not loaded makes the player's config load again after every
             // data refresh.
             player.m_HasLoadedConfig = false;
@@ -476,7 +476,7 @@ namespace GameDll
         {
             UInt32 result = packet.ReadUint();
 
-            if (result != (uint)EErrorID.Success)
+            if (result != (uint)EErrorId.OK)
             {
                 MessageBox.ShowNormalTip(Util.GetString("Prompt"), "匹配失败:" + Util.GetString("EErrorId_" + result), "__MessageBoxNormalTip__");
                 return;
@@ -520,7 +520,7 @@ namespace GameDll
             ClientConnection clientCon = NetFramework.GetInstance().GetClientConnection();
             // The fields written must match the battle server's expected order for message 0x401.
             Packet packet = clientCon.BeginWritePacket(0x401);
-            packet.Write(ClientDataModel.Player.m_LocalPlayer.m_EntityId);
+            packet.Write(Player.m_LocalPlayer.m_EntityId);
             packet.Write(NetFramework.GetInstance().m_VerifyCode);
             packet.Write(m_SceneStartData.m_SceneId);
             packet.Write(m_SceneVerifyCode);
@@ -551,7 +551,7 @@ namespace GameDll
             TipsCanvas.Instance().RemoveUiByFixName("GameNet");
             uint errorId = packet.ReadUint();
             LogUtil.LogFormat("战斗服务器验证结果:{0}", errorId);
-            if (errorId != (uint)EErrorID.Success)
+            if (errorId != (uint)EErrorId.OK)
             {
                 MessageBox.Show(new MessageBoxArg("GameNet", Util.GetString("Prompt"), "对战服务器验证失败:" + Util.GetString("EErrorId_" + errorId), "确定"));
             }
