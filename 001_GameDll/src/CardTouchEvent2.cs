@@ -425,7 +425,7 @@ namespace GameDll
                             Scene.GetSetSkillArgs().OnUseSkillCancel();
                         }
 
-                        // Status is a bit mask: CanUse and CanActive can both be set. 3 means
+                        // Status is a bit mask: Xiulian and DirectActive can both be set. 3 means
                         // both, and 0 cancels.
                         int nUseStatus = OperatorMgr.GetHandCardUseStatus(cte2.m_Card,false);  //0不能使用 1可以使用 2可以触发 3二者都可以
 
@@ -438,14 +438,14 @@ namespace GameDll
                         {
                             SetCardOnUse(cte2.m_Card);
 
-                            if ((nUseStatus & (int)ECardUseStatus.CanUse)==(int)ECardUseStatus.CanUse)
+                            if ((nUseStatus & (int)E_HandCardUseStatus.Xiulian)==(int)E_HandCardUseStatus.Xiulian)
                             {
-                                // The CanUse bit highlights the mana zone slot as a target for
+                                // The Xiulian bit highlights the mana zone slot as a target for
                                 // placing the card.
                                 SlotOperationTip.SetZoneSlotTip(true, Scene.Get().GetLocalFighter().m_ManaZone, 0);
                             }
 
-                            if ((nUseStatus & (int)ECardUseStatus.CanActive) == (int)ECardUseStatus.CanActive)
+                            if ((nUseStatus & (int)E_HandCardUseStatus.DirectActive) == (int)E_HandCardUseStatus.DirectActive)
                             {
                                 // When the card needs a confirm step, the choices are laid out
                                 // under the confirm root in a row centred on zero. With 3 cards

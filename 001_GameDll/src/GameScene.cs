@@ -2440,7 +2440,7 @@ namespace GameDll
                                 // After closing, the mana-slot hint comes back only if a card is
                                 // still being dragged that can be used as mana.
                                 Card dragCard = OperatorMgr.Get().GetDragCard();
-                                if (dragCard != null && (OperatorMgr.GetHandCardUseStatus(dragCard, false) & HandCardUseFlag.CanUseAsMana) != 0)
+                                if (dragCard != null && (OperatorMgr.GetHandCardUseStatus(dragCard, false) & (int)E_HandCardUseStatus.Xiulian) != 0)
                                 {
                                     SlotOperationTip.SetZoneSlotTip(true, Scene.Get().GetLocalFighter().m_ManaZone, 0);
                                 }

@@ -258,14 +258,14 @@ namespace GameDll
             }
 
             if (
-                    ((getSkillData.GetActiveSkillData().m_UseSkillLimitType & (byte)EActiveSkillLimitTypeFlag.NotLimitPerRound) == 0)
+                    ((getSkillData.GetActiveSkillData().m_UseSkillLimitType & (byte)EUseSkillLimitType.Continue) == 0)
                     &&
                     getSkillData.m_UseCount > card.GetSpecialAbilityArg(ESpecialAbilityType.ExtraActiveSkillCount)
                )
             {
                 return true;
             }
-            else if (getSkillData.GetActiveSkillData().m_UseSkillLimitType == (byte)EActiveSkillLimitTypeFlag.OnlyInNextTurn
+            else if (getSkillData.GetActiveSkillData().m_UseSkillLimitType == (byte)EUseSkillLimitType.NextTurn
                    && card.m_TurnCount == 0
                )
             {
