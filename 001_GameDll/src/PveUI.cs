@@ -520,7 +520,7 @@ namespace GameDll
             pArg.m_ShowType = ERewardUIStyle.PveRewardShow;
             // Card rewards are shown by card ID alone. Other items pass ID, sub-ID and count, with
             // the ID narrowed to ushort.
-            if (temp.m_ItemId == (int)EMultiItemType.MultiItemCard)
+            if (temp.m_ItemId == (int)EItemId.Card)
             {
                 pArg.AddCard(temp.m_SubId);
             }

@@ -563,7 +563,7 @@ namespace GameDll
                         num += 1.5f;
                     }
                 }
-                else if (Scene.Get().m_ShowCardType == EShowCardType.Re_Init && dealHandCardsBhvArg.m_Fighter == Scene.Get().GetLocalFighter())
+                else if (Scene.Get().m_ShowCardType == (ushort)EShowCardType.Re_Init && dealHandCardsBhvArg.m_Fighter == Scene.Get().GetLocalFighter())
                 {
                     foreach (Card card2 in dealHandCardsBhvArg.m_Cards)
                     {
@@ -1104,7 +1104,7 @@ namespace GameDll
             // fighter in Re_Init mode, whose hand was already placed during the deal.
             if (dealHandCardsReslt.m_NumChanged == 0)
             {
-                if (!(dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter()) || Scene.Get().m_ShowCardType != EShowCardType.Re_Init)
+                if (!(dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter()) || Scene.Get().m_ShowCardType != (ushort)EShowCardType.Re_Init)
                 {
                     RunHandCardEnterZoneAction(dealHandCardsReslt.m_Fighter);
                 }
