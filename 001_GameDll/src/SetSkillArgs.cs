@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using TableConfig;
 using UnityEngine.Events;
 
 namespace GameDll
@@ -659,7 +658,7 @@ namespace GameDll
                 }
             }
 
-            Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.PutHandCardToManaZone);
+            Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOperationXiulian);
             packet.Write(card.m_SerialId);
             m_Scene.m_GameConn.EndPacket();
 
@@ -727,7 +726,7 @@ namespace GameDll
                         // indices must stay below ten.
                         int slotValue = cardzone.m_Fighter.m_FighterIndex * 10 + index;
 
-                        Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
+                        Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
                         packet.Write(m_CasterCard.m_SerialId);
                         packet.Write((uint)slotValue);
                         m_Scene.m_GameConn.EndPacket();
@@ -1229,7 +1228,7 @@ namespace GameDll
                     return false;
                 }
 
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(targetCard.m_SerialId);
                 m_Scene.m_GameConn.EndPacket();
@@ -1274,7 +1273,7 @@ namespace GameDll
                         m_SelectCards.Add(targetCard);
                         if (m_SelectCards.Count >= m_NeedSelectCardCount)
                         {
-                            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
+                            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
                             packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
                             packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
                             packet.Write(m_SelectCards.Count);
@@ -1877,7 +1876,7 @@ namespace GameDll
                 }
                 else
                 {
-                    Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
+                    Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
                     packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
                     packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
                     packet.Write(selectCards.Count);
@@ -1903,7 +1902,7 @@ namespace GameDll
             // Nothing is sent unless a battle card was picked from the search first.
             if (m_CurToBattleCard == null) return;
 
-            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
+            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
             packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
             packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
             packet.Write(1);
@@ -1989,7 +1988,7 @@ namespace GameDll
                 // 主角装备
                 if (m_CasterCard.m_CardData.GetType() == ECardType.HeroWeapon)
                 {
-                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
+                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
                     packet.Write(m_CasterCard.m_SerialId);
                     m_Scene.m_GameConn.EndPacket();
                     LogUtil.LogFormat("使用主角装备卡:{0}", m_CasterCard.GetCardData().GetName());
@@ -2066,7 +2065,7 @@ namespace GameDll
                             }
                         }
                     }
-                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
+                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
                     packet.Write(m_CasterCard.m_SerialId);
                     // Packet order for a magic card: card serial, skill index, then the discard
                     // count and ids only if a discard was required, then every skill argument in
@@ -2111,7 +2110,7 @@ namespace GameDll
 
                 // Active skills send the caster and the acquired-skill serial id rather than a
                 // skill index.
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseActiveSkill);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSHeroSkill);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(m_GetSkillSerialId);
 
@@ -2139,7 +2138,7 @@ namespace GameDll
             {
                 // Pending skill args are sent with effect card, caster, source card, skill type
                 // and index so the server can find the waiting effect.
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.SetPendingSkillArgs);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSResolveResidentSkillBhv);
                 packet.Write(m_EffectCardSerialId);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(m_SourceCard.m_SerialId);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GamePlugin;
-using GameDll.Util;
 using UnityEngine;
 
 namespace GameDll
@@ -37,8 +36,8 @@ namespace GameDll
         public void Register()
         {
             NetFramework net = NetFramework.GetInstance();
-            net.RegisterPacket((int)EItemPacket.EItem_ShopDataInit, OnPacket_ShopDataInit);
-            net.RegisterPacket((int)EItemPacket.EItem_BuyRsp, OnPacket_BuyCardRsp);
+            net.RegisterPacket((int)EGamePacketId.SC_RSP_SHOP_CARD_DATA_INIT, OnPacket_ShopDataInit);
+            net.RegisterPacket((int)EGamePacketId.SC_NTF_BUY_CARD_SUCCESS, OnPacket_BuyCardRsp);
         }
 
 
@@ -92,7 +91,7 @@ namespace GameDll
         /// <param name="headId"></param>
         public void SendBuyHead(ushort headId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_BuyHead);
+            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_BUY_LENGHTHEAD);
             packet.Write(headId);
             m_WorldConn.EndPacket();
         }
@@ -102,7 +101,7 @@ namespace GameDll
         /// <param name="shopId"></param>
         public void SendBuyMsg(int shopId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_ShopBuy);
+            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_BUY_CARD);
             // The shop id is narrowed to ushort on the wire, so values above 65535 wrap.
             packet.Write((ushort)shopId);
             m_WorldConn.EndPacket();
@@ -115,13 +114,13 @@ namespace GameDll
         public void SendRefreshMsg()
         {
             // The request has an empty body; the packet id alone asks for a refresh.
-            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_Refresh);
+            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_RSP_RESH_SHOP);
             m_WorldConn.EndPacket();
         }
 
         public void SendChangeHead(ushort headId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_ChangeHead);
+            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_HEAD);
             packet.Write(headId);
             m_WorldConn.EndPacket();
         }
