@@ -221,22 +221,22 @@ namespace GameDll
         }
 
         /// <summary>
-        /// Usable unless the CanNotPlayerUse bit is set.
+        /// Usable unless the PlayerCantUse bit is set.
         /// </summary>
         public bool CanPlayerUse()
         {
-            return (m_OtherFlag & (uint)(ECardOtherFlag.CanNotPlayerUse)) == 0;
+            return (m_OtherFlag & (uint)(ECardOtherFlag.PlayerCantUse)) == 0;
         }
         public bool IsXiyouCard()
         {
-            return HasOtherFlag((uint)(ECardOtherFlag.isSdhy));
+            return HasOtherFlag((uint)(ECardOtherFlag.Xiyou));
         }
         public bool IsCommemorateCard()
         {
-            return HasOtherFlag((uint)(ECardOtherFlag.ResetVersion));
+            return HasOtherFlag((uint)(ECardOtherFlag.CommemorateCard));
         }
         /// <summary>
-        /// Cards flagged isSdhy or ResetVersion cannot be built.
+        /// Cards flagged Xiyou or CommemorateCard cannot be built.
         /// </summary>
         public bool CanBuildCard()
         {

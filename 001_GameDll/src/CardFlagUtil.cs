@@ -35,26 +35,26 @@ namespace GameDll
 		/// </summary>
 		public void Init(){
 			m_CardFlagCallbacks.Add ((int)ECardFlag.IsToken, new CardFlagCallback(IsToken));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreCard, new CardFlagCallback(IsIgnoreCard));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreCasterCard, new CardFlagCallback(IsIgnoreCasterCard));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsCanBeTarget, new CardFlagCallback(IsCanBeTarget));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsOppositeHasCreature, new CardFlagCallback(IsOppositeHasCreature));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreOppositeCreature, new CardFlagCallback(IsIgnoreOppositeCreature));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsOppositeEmpty, new CardFlagCallback(IsOppositeEmpty));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsWithWeapons, new CardFlagCallback(IsWithWeapons));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreTopCard, new CardFlagCallback(IsIgnoreTopCard));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsTurnCountEqual, new CardFlagCallback(IsTurnCountEqual));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsTurnCountGreaterEqual, new CardFlagCallback(IsTurnCountGreaterEqual));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsAbsGreaterEqual, new CardFlagCallback(IsAbsGreaterEqual));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsTurnCountZero, new CardFlagCallback(IsTurnCountZero));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreTarget1, new CardFlagCallback(IsIgnoreTarget1));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsDiffColorWithCasterCard, new CardFlagCallback(IsDiffColorWithCasterCard));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsIgnoreTriggerSkill, new CardFlagCallback(IsIgnoreTriggerSkill));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsFullLife, new CardFlagCallback(IsFullLife));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsTargetCardIsSelf, new CardFlagCallback(IsTargetCardIsSelf));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsTargetCardIsCreature, new CardFlagCallback(IsTargetCardIsCreature));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsHasActiveSkill, new CardFlagCallback(IsHasActiveSkill));
-			m_CardFlagCallbacks.Add ((int)ECardFlag.IsHasEntryTriggerSkill, new CardFlagCallback(IsHasEntryTriggerSkill));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreCard, new CardFlagCallback(IsIgnoreCard));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreCasterCard, new CardFlagCallback(IsIgnoreCasterCard));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.CanBeTarget, new CardFlagCallback(IsCanBeTarget));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.OppositeHasCreature, new CardFlagCallback(IsOppositeHasCreature));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreOppositeCreature, new CardFlagCallback(IsIgnoreOppositeCreature));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.OppositeEmpty, new CardFlagCallback(IsOppositeEmpty));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.WithWeapons, new CardFlagCallback(IsWithWeapons));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreTopCard, new CardFlagCallback(IsIgnoreTopCard));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.TurnCountEqual, new CardFlagCallback(IsTurnCountEqual));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.TurnCountGreaterEqual, new CardFlagCallback(IsTurnCountGreaterEqual));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.AbsGreaterEqual, new CardFlagCallback(IsAbsGreaterEqual));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.TurnCountZero, new CardFlagCallback(IsTurnCountZero));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreTarget1, new CardFlagCallback(IsIgnoreTarget1));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.DiffColorWithCasterCard, new CardFlagCallback(IsDiffColorWithCasterCard));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.IgnoreTriggerSkill, new CardFlagCallback(IsIgnoreTriggerSkill));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.FullLife, new CardFlagCallback(IsFullLife));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.TargetCardIsSelf, new CardFlagCallback(IsTargetCardIsSelf));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.TargetCardIsCreature, new CardFlagCallback(IsTargetCardIsCreature));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.HasActiveSkill, new CardFlagCallback(IsHasActiveSkill));
+			m_CardFlagCallbacks.Add ((int)ECardFlag.HasEntryTriggerSkill, new CardFlagCallback(IsHasEntryTriggerSkill));
 		}
 		//卡牌回调
 		public delegate bool CardFlagCallback(Fighter caster, Card casterCard, Card targetCard, CardFlag cardFlag, SkillEffectData skillEffectData, System.Object stackArg);
@@ -445,7 +445,7 @@ namespace GameDll
 				// Matches when the played card is the caster itself and the third arg names the
 				// graveyard zone; the second arg is read but never compared.
 				if (cardOption.m_CardOption == ECardOption.Caster) {
-					if (fighterCardZone1.m_CardZone == (uint)ECardZone.GraveYard) {
+					if (fighterCardZone1.m_CardZone == (uint)ECardZone.Graveyard) {
 						return true;
 					}
 				}

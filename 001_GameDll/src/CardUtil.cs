@@ -459,7 +459,7 @@ namespace GameDll
                 return false;
             }
 
-            if (slotOption.m_SlotRelationOption == ESlotRelationOption.Indifferent)
+            if (slotOption.m_SlotRelationOption == ESlotRelationOption.None)
             {
                 return true;
             }

@@ -344,7 +344,7 @@ namespace GameDll
                 //相同卡牌数量
                 int maxSameCardCount = 3;
                 //命运英雄相同卡牌数量限制
-                if (heroData.HasOtherFlag((uint)ECardOtherFlags.LimitSelfDeckCount))
+                if (heroData.HasOtherFlag((uint)ECardOtherFlag.OneSameCard))
                 {
                     maxSameCardCount = 1;
                 }

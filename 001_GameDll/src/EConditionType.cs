@@ -7,6 +7,10 @@ namespace GameDll
 		WhoseTurn,
 		OppositeCard,
 		OppositeEmpty,
+		PlayCard,
+		IsNeedMana,
+		IsNeedLife,
+		IsNeedDiscardCard,
 		/// <summary>
 		/// NumberEqual to NumberLessEqual follow the ECompareType order, so each one is 10 plus the
 		/// matching ECompareType value.

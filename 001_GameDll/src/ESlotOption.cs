@@ -3,7 +3,7 @@ using System;
 namespace GameDll
 {
     /// <summary>
-    /// Codes are sparse but grouped. Slot1 to Slot6 are 0x1f to 0x24 in order, and Top, Bottom and
+    /// Codes are sparse but grouped. Slot0 to Slot6 are 0x1e to 0x24 in order, and Top, Bottom and
     /// Random are 10001 to 10003.
     /// </summary>
     public enum ESlotOption
@@ -13,6 +13,7 @@ namespace GameDll
         CasterOpposite = 2,
         AllEmpty = 3,
         Target = 0xa,
+        Slot0 = 0x1e,
         Slot1 = 0x1f,
         Slot2 = 0x20,
         Slot3 = 0x21,

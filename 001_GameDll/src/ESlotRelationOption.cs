@@ -13,6 +13,7 @@ namespace GameDll
         UnsignedEqual = 0xb,
         UnsignedGreaterEqual = 14,
         UnsignedLessEqual = 0x10,
+        Face = 0x11,
         Opposite = 0x15
     }
 }

@@ -33,7 +33,7 @@ namespace GameDll
             m_FighterSearchCallbacks.Add((int)EFighterOption.Caster, new FighterSearchCallback(OnCaster));
             m_FighterSearchCallbacks.Add((int)EFighterOption.CasterOpponent, new FighterSearchCallback(OnCasterOpponent));
             m_FighterSearchCallbacks.Add((int)EFighterOption.CasterCardOwner, new FighterSearchCallback(OnCasterCardOwner));
-            m_FighterSearchCallbacks.Add((int)EFighterOption.CasterCardController, new FighterSearchCallback(OnCasterCardControler));
+            m_FighterSearchCallbacks.Add((int)EFighterOption.CasterCardControler, new FighterSearchCallback(OnCasterCardControler));
         }
         /// <summary>
         /// Every lookup shares one signature so the table can hold them all; most ignore the later

@@ -203,7 +203,7 @@ public class FriendsMrg
 
             if (m_FriendsScene != null)
             {
-                if (pFriendData.HasState((int)EFriendState.OnlineRemind))
+                if (pFriendData.HasState((int)EFriendState.EFriendOnlineRemoind))
                 {
                     m_FriendsScene.PushOnlineRemid(pFriendData.m_Name);
                 }
@@ -287,7 +287,7 @@ public class FriendsMrg
         pFriendData.ParseFriendStream(packet);
         // Clearing both bits moves the player out of the request and temporary sections. They stay
         // in the friend list only if the parsed stream set the Friend bit.
-        pFriendData.RemoveState((uint)(EFriendState.RequestAdd | EFriendState.FriendTem));  //删除申请状态
+        pFriendData.RemoveState((uint)(EFriendState.EFriendState_BeInvited | EFriendState.FriendTem));  //删除申请状态
 		pFriendData.m_ReceiveTime = Util.GetNowTime();
 
 		if (IsFriendListUIActive())
@@ -437,7 +437,7 @@ public class FriendsMrg
         Friend friend = GetFriendDataById(otherPlayerId);
         if (friend != null)
         {
-            friend.RemoveState((uint)EFriendState.Friend);    // 移除好友状态
+            friend.RemoveState((uint)EFriendState.EFriendState_OK);    // 移除好友状态
         }
 
         // Status 1 means the request was refused. Otherwise this is a removal, and the refresh
@@ -535,7 +535,7 @@ public class FriendsMrg
     // 判断陌生人关系链
     public bool IsTeacherRelationShip(Friend fe)
     {
-        return fe.HasState((int)EFriendState.Student) || fe.HasState((int)EFriendState.Teacher);
+        return fe.HasState((int)EFriendState.EFriendState_Student) || fe.HasState((int)EFriendState.EFriendState_Teacher);
     }
 
     public ArrayList GetTeacherList()
@@ -573,7 +573,7 @@ public class FriendsMrg
         foreach (DictionaryEntry de in m_FriendMap)
         {
             Friend friend = (Friend)de.Value;
-            if (friend.HasState((int)EFriendState.Friend))
+            if (friend.HasState((int)EFriendState.EFriendState_OK))
             {
                 friendArray[(int)(friend.m_Online)].Add(friend);
             }
@@ -630,7 +630,7 @@ public class FriendsMrg
         foreach (DictionaryEntry de in m_FriendMap)
         {
             Friend fe = (Friend)de.Value;
-            if (fe.HasState((int)EFriendState.RequestAdd) ||
+            if (fe.HasState((int)EFriendState.EFriendState_BeInvited) ||
                 fe.HasState((int)EFriendState.FightingApply) ||
                 fe.HasState((int)EFriendState.WatchingApply))
             {
@@ -690,7 +690,7 @@ public class FriendsMrg
         int sum = 0;
         foreach (object temList in temLists)
         {
-            if (!((Friend)temList).HasState((int)EFriendState.RequestAdd))
+            if (!((Friend)temList).HasState((int)EFriendState.EFriendState_BeInvited))
             {
                 sum++;
             }
@@ -787,15 +787,15 @@ public class FriendsMrg
     public bool IsFriend(ulong playerId, bool includeTeacher, bool includeStudent)
     {
         Friend friend = GetFriendById(playerId);
-        if (friend != null && friend.HasState((int)EFriendState.Friend))
+        if (friend != null && friend.HasState((int)EFriendState.EFriendState_OK))
         {
             return true;
         }
-        if (includeTeacher && friend != null && friend.HasState((int)EFriendState.Teacher))
+        if (includeTeacher && friend != null && friend.HasState((int)EFriendState.EFriendState_Teacher))
         {
             return true;
         }
-        if (includeStudent && friend != null && friend.HasState((int)EFriendState.Student))
+        if (includeStudent && friend != null && friend.HasState((int)EFriendState.EFriendState_Student))
         {
             return true;
         }
@@ -1036,7 +1036,7 @@ public class FriendsMrg
         conn.EndPacket();
 
         // 当前状态下的请求添加状态,如果服务器同意添加好友则清空列表数据，界面统一刷新，数据同步(DB已经保存更新数据),服务器
-        ClearRequestState(friend.m_Id, (ushort)EFriendState.RequestAdd, statues);
+        ClearRequestState(friend.m_Id, (ushort)EFriendState.EFriendState_BeInvited, statues);
         DelRecommendByName(friend.m_Name);
         m_FriendsScene.ReloadAppointSview(EFriendUI.Recommend);
     }

@@ -946,7 +946,7 @@ namespace GameDll
                         if ((cardOption.m_CardType & (int)ECardType.Creature) > 0)
                             cardTypeTipName += "生灵";
 
-                        if ((cardOption.m_CardType & (int)ECardType.WeaponMask) > 0)
+                        if ((cardOption.m_CardType & (int)ECardType.AllWeapon) > 0)
                             cardTypeTipName += (cardTypeTipName == "" ? "" : "/") + "装备";
 
                         if (cardOption.m_CardType == (int)ECardType.Hero)

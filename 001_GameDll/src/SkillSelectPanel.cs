@@ -343,7 +343,7 @@ namespace GameDll
         }
 
         /// <summary>
-        /// Returns the mana value of the first ManaCostEnough condition. Returns -1 when there is
+        /// Returns the mana value of the first IsNeedMana condition. Returns -1 when there is
         /// no such condition, no number, or a value that depends on a target card that is not known
         /// yet.
         /// </summary>
@@ -358,7 +358,7 @@ namespace GameDll
             for (var i = 0; i < activeConditions.Length; i++)
             {
                 var condition = activeConditions[i];
-                if (condition.m_ConditionType != (byte)EConditionType.ManaCostEnough)
+                if (condition.m_ConditionType != (byte)EConditionType.IsNeedMana)
                 {
                     continue;
                 }

@@ -344,7 +344,7 @@ namespace GameDll
 			connection.EndPacket();
 			// The local request flag is cleared right after sending, without waiting for a server
 			// reply.
-			FriendsMrg.GetInstance().ClearRequestState(id, (int)EFriendState.EFriendState_TeacherRequester, result);		
+			FriendsMrg.GetInstance().ClearRequestState(id, (int)EFriendState.EFriendState_TeacherReq, result);		
 		}
 		public static void SendApprenticeResponse(ulong id, ushort result)
 		{
@@ -353,7 +353,7 @@ namespace GameDll
 			pkg.Write(id);
 			pkg.Write(result);
 			connection.EndPacket();
-			FriendsMrg.GetInstance().ClearRequestState(id, (int)EFriendState.EFriendState_StudentRequest, result);
+			FriendsMrg.GetInstance().ClearRequestState(id, (int)EFriendState.EFriendState_StudentReq, result);
 		}
 		public void SendLeaveTeacherSelect()
 		{
@@ -550,7 +550,7 @@ namespace GameDll
 			friendData.m_Id = packet.ReadUint64();
 			friendData.ParsePlayerInfo(packet);
 			LogUtil.Log("OnPacket_ApprenticeRequest Id=" + friendData.m_Id + " Name=" + friendData.m_Name);
-			AddToFriendData(friendData, (uint)EFriendState.EFriendState_StudentRequest);
+			AddToFriendData(friendData, (uint)EFriendState.EFriendState_StudentReq);
 			FriendsMrg.GetInstance().ShowNewMsgNotify();
 		}
 		public void OnPacket_ApprenticeResponse(Packet packet)
@@ -797,7 +797,7 @@ namespace GameDll
 			Friend friendData = new Friend();
 			friendData.ParseStreamDetail(packet);
 			LogUtil.Log("OnPacket_ApprenticeRequest Id=" + friendData.m_Id + " Name=" + friendData.m_Name);
-			AddToFriendData(friendData, (uint)EFriendState.EFriendState_TeacherRequester);
+			AddToFriendData(friendData, (uint)EFriendState.EFriendState_TeacherReq);
 			FriendsMrg.GetInstance().ShowNewMsgNotify();
 		}
 		public void RemoveRecommentByTypeId(ETeacherType type,ulong id)

@@ -503,7 +503,7 @@ namespace GameDll
             return color;
         }
         /// <summary>
-        /// Returns the element suffix for frame image names. Element and unknown colours give "",
+        /// Returns the element suffix for frame image names. Other and unknown colours give "",
         /// which gives names such as "name_0".
         /// </summary>
         public string getResColorName()
@@ -528,7 +528,7 @@ namespace GameDll
                 case ECardColor.Earth:
                     resname = "_tu";
                     break;
-                case ECardColor.Element:
+                case ECardColor.Other:
                     break;
             }
             return resname;
