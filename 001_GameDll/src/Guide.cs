@@ -142,7 +142,7 @@ namespace GameDll
                     guideBoundleData.m_SelfCardSid = (int)packet.ReadUint();
                     guideBoundleData.m_OppCardSid = (int)packet.ReadUint();
                 }
-                else if (guideId == (ushort)EGuideType.ShowHandCards)
+                else if (guideId == (ushort)EGuideType.ShowCardsTips)
                 {
                     // Each of these three lists is replaced by the latest packet, not merged.
                     m_ShowCards.Clear();
@@ -153,7 +153,7 @@ namespace GameDll
                         m_ShowCards.Add(id2);
                     }
                 }
-                else if (guideId == (ushort)EGuideType.RequestSeeCards)
+                else if (guideId == (ushort)EGuideType.SeeCardsTips)
                 {
                     m_SeeCards.Clear();
                     ushort count2 = packet.ReadUInt16();
@@ -230,7 +230,7 @@ namespace GameDll
                 {
                     return;
                 }
-                else if (guideId == (ushort)EGuideType.GameMaskTemp)
+                else if (guideId == (ushort)EGuideType.ShowTalk_NPC)
                 {
                     string tempStr = packet.ReadString();
                     ushort delayTime = packet.ReadUInt16();
@@ -239,7 +239,7 @@ namespace GameDll
                     data.m_TalkNeedDelay = delayTime;
                     guideBoundleData.m_TalksData.Add(data);
                 }
-                else if (guideId == (ushort)EGuideType.TalkToScreen)
+                else if (guideId == (ushort)EGuideType.ShowTalk_Tip)
                 {
                     string str = packet.ReadString();
                     string spname = packet.ReadString();
