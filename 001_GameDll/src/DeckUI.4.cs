@@ -444,7 +444,7 @@ namespace GameDll
 					}
 					// The copy limit is only enforced for Undefined, Invite and LadderMatch;
 					// exceeding it aborts and returns null instead of an invalid deck.
-					bool flag11 = this.m_SceneType == ESceneType.Undefined || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
+					bool flag11 = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
 					if (flag11)
 					{
 						bool flag12 = (int)hashtable[cardData.GetId()] > num;
@@ -693,7 +693,7 @@ namespace GameDll
 			else
 			{
 				// Other scenes send the saved deck's index; NowMatch sends no index at all.
-				bool flag2 = this.m_SceneType == ESceneType.Undefined || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
+				bool flag2 = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
 				if (flag2)
 				{
 					ClientConnection clientConnection2 = NetFramework.GetInstance().GetClientConnection();
@@ -729,7 +729,7 @@ namespace GameDll
 			}
 			else
 			{
-				bool flag3 = sceneType == ESceneType.Undefined || sceneType == ESceneType.Invite || sceneType == ESceneType.LadderMatch;
+				bool flag3 = sceneType == ESceneType.None || sceneType == ESceneType.Invite || sceneType == ESceneType.LadderMatch;
 				if (flag3)
 				{
 					packet.Write(deck.m_DeckIndex);

@@ -106,7 +106,7 @@ namespace GameDll
         /// </summary>
         public bool IsSupportAutoSave()
         {
-            return (((((this.m_SceneType == ESceneType.No) || (this.m_SceneType == ESceneType.Invite)) || ((this.m_SceneType == ESceneType.LadderMatch) || (this.m_SceneType == ESceneType.NowMatch))) || (this.m_SceneType == ESceneType.Now8Match)));
+            return (((((this.m_SceneType == ESceneType.None) || (this.m_SceneType == ESceneType.Invite)) || ((this.m_SceneType == ESceneType.LadderMatch) || (this.m_SceneType == ESceneType.NowMatch))) || (this.m_SceneType == ESceneType.Now8Match)));
         }
 
         private void OnClick_SwitchBreakRarity(Toggle toggle, bool isChecked)

@@ -2106,10 +2106,10 @@ namespace GameDll
             }
 
             // Giving up sends a surrender request only while the security session is set up and
-            // the state is no later than ActionEnd. Otherwise the player goes straight back to the
+            // the state is no later than Attack. Otherwise the player goes straight back to the
             // hall.
             if (scene.m_GameConn.IsSecurityInited()
-                && scene.m_SceneState <= ESceneState.ActionEnd)
+                && scene.m_SceneState <= ESceneState.Attack)
             {
                 OnGiveUp(scene.m_EntityId);
             }
@@ -2136,10 +2136,10 @@ namespace GameDll
                 return;
             }
 
-            // The surrender packet is only sent between TurnStart and ActionEnd. Outside that
+            // The surrender packet is only sent between Deal and Attack. Outside that
             // window, giving up just leaves to the hall.
             if (scene.m_GameConn.IsSecurityInited()
-                 && (scene.m_SceneState >= ESceneState.TurnStart && scene.m_SceneState <= ESceneState.ActionEnd))
+                 && (scene.m_SceneState >= ESceneState.Deal && scene.m_SceneState <= ESceneState.Attack))
             {
                 ClientConnection connection = scene.m_GameConn;
                 connection.BeginWritePacket((int)INTERNAL_GAME_CMD_START.C2GAME_INTERNAL_SURRENDER_REQ).Write((ushort)0);

@@ -128,7 +128,7 @@ namespace GameDll
 				LadderMatchUI ladderMatchUI = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.LadderMatch) as LadderMatchUI;
 				if (ladderMatchUI != null) ladderMatchUI.OnMatchRequestResult(ELadderType.NormalMode, success, outString);
 			}
-			else if (ladderType == (uint)ELadderType.Now)
+			else if (ladderType == (uint)ESceneType.NowMatch)
 			{
 				NowMatchUI nowMatchUI = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.NowMatch) as NowMatchUI;
 				if (nowMatchUI != null)
@@ -211,7 +211,7 @@ namespace GameDll
 
 			// A sign-up reply for the new-player ladder also arrives here and only refreshes that
 			// entry screen.
-			if (ladderType == (uint)ELadderType.Now8)
+			if (ladderType == (uint)ESceneType.Now8Match)
 			{
 				Now8MatchEntryUI instance = Now8MatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())
@@ -231,7 +231,7 @@ namespace GameDll
 					}
 				}
 			}
-			else if (ladderType == (uint)ELadderType.NewPlayerLadder)
+			else if (ladderType == (uint)ESceneType.NewPlayerLadder)
 			{
 				NewPlayerLadderMatchEntryUI instance = NewPlayerLadderMatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())
@@ -253,7 +253,7 @@ namespace GameDll
 				MessageBox.ShowNormalTip(Util.GetString("Prompt"), outString, "");
 			}
 
-			if (ladderType == (uint)ELadderType.Now8)
+			if (ladderType == (uint)ESceneType.Now8Match)
 			{
 				Now8MatchEntryUI instance = Now8MatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())
@@ -263,7 +263,7 @@ namespace GameDll
 					instance.UpdateUIByStatus(Player.GetLocalPlayer().HasStatus(EPlayerStatus.Now8Queue), Player.GetLocalPlayer().HasStatus(EPlayerStatus.Now8Matching));
 				}
 			}
-			else if (ladderType == (uint)ELadderType.NewPlayerLadder)
+			else if (ladderType == (uint)ESceneType.NewPlayerLadder)
 			{
 				NewPlayerLadderMatchEntryUI instance = NewPlayerLadderMatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())
@@ -281,7 +281,7 @@ namespace GameDll
 			string outString = packet.ReadString();
 			ESceneType sceneType = (ESceneType)packet.ReadUint();
 
-			if (ladderType == (uint)ELadderType.NewPlayerLadder)
+			if (ladderType == (uint)ESceneType.NewPlayerLadder)
 			{
 				NewPlayerLadderMatchEntryUI instance = NewPlayerLadderMatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())
@@ -309,7 +309,7 @@ namespace GameDll
 				MessageBox.ShowNormalTip(Util.GetString("Prompt"), outString, "");
 			}
 
-			if (ladderType == (uint)ELadderType.NewPlayerLadder)
+			if (ladderType == (uint)ESceneType.NewPlayerLadder)
 			{
 				NewPlayerLadderMatchEntryUI instance = NewPlayerLadderMatchEntryUI.GetInstance();
 				if (null != instance && instance.IsInited())

@@ -197,7 +197,7 @@ namespace GameDll
                 }
             }
 
-            MatchInfo info = Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.NowMatch];
+            MatchInfo info = Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Now];
             //战绩
             string word = info.m_WinStreakCount + "连胜";
             UiUtil.SetText(obj.transform.Find("Image_ZhanjiBg"), "Text_Zhanji", word);

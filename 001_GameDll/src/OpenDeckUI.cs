@@ -389,7 +389,7 @@ namespace GameDll
             {
                 ushort cardId = cardIds[i];
                 int lingshi = lingshis[i];
-                EOwnCardType eCardType = CardData.IsFlashCard(cardId) ? EOwnCardType.Flash : EOwnCardType.Main;
+                EOwnCardType eCardType = CardData.IsFlashCard(cardId) ? EOwnCardType.Flash : EOwnCardType.Normal;
                 // A card with a crystal value of 0 was kept and goes to the opened table; any
                 // positive value means it was turned into crystals and goes to the break table.
                 // The index is 0 for normal cards and 1 for flash cards.
@@ -525,7 +525,7 @@ namespace GameDll
             UiMgr.GetInstance().OpenUi(EUiTag.Deck, UiOpenOptionAndStyle.OPEN_FULL_SCENE_WITH_ARG(arg));
         }
 
-        // 获取卡牌数量.【ownType EOwnCardType.All 闪卡、非闪卡都算。 EOwnCardType.Flash 闪卡，EOwnCardType.Main 非闪卡】
+        // 获取卡牌数量.【ownType EOwnCardType.All 闪卡、非闪卡都算。 EOwnCardType.Flash 闪卡，EOwnCardType.Normal 非闪卡】
         public static int GetCardCount(ushort cardId, EOwnCardType ownType)
         {
             if (ownType == EOwnCardType.All)
@@ -557,7 +557,7 @@ namespace GameDll
                 }
                 return marin;
             }
-            else if (ownType == EOwnCardType.Main || ownType == EOwnCardType.Flash)
+            else if (ownType == EOwnCardType.Normal || ownType == EOwnCardType.Flash)
             {
                 int marin = 0;
                 if (ownType == EOwnCardType.Flash)

@@ -156,8 +156,8 @@ namespace GameDll
 			m_Teacher = new Teacher ();
 			m_Teacher.RegisterWorld ();
 
-			m_MatchInfos = new MatchInfo[(ushort)(EMatchType.MtNum)];
-			for (int i = 0; i < (ushort)(EMatchType.MtNum); ++i)
+			m_MatchInfos = new MatchInfo[(ushort)(EMatchType.Count)];
+			for (int i = 0; i < (ushort)(EMatchType.Count); ++i)
 			{
 				m_MatchInfos[i] = new MatchInfo();
 				m_MatchInfos[i].m_MatchType = (EMatchType)i;
@@ -563,7 +563,7 @@ namespace GameDll
 		{
 			ushort type = packet.ReadUInt16();
 			// The type read from the packet is used directly as the index; it must be below
-			// EMatchType.MtNum.
+			// EMatchType.Count.
 			m_MatchInfos[type].ParseStream(packet);
 		}
 
@@ -632,7 +632,7 @@ namespace GameDll
 			short starChange = packet.ReadInt16();
 			// A valid ladder type means one ladder changed, in a per-type layout. Anything else is
 			// a full sync of every ladder followed by both season maxima.
-			if(ladderType < ELadderType.MaxLadderType)
+			if(ladderType < ELadderType.Count)
 			{
 				// The old level and star are taken before overwriting, because the change pop-up
 				// animates from them.
@@ -673,7 +673,7 @@ namespace GameDll
 			}
 			else
 			{
-				for(int i = 0; i < (ushort)ELadderType.MaxLadderType; ++i)
+				for(int i = 0; i < (ushort)ELadderType.Count; ++i)
 				{
 					m_LadderLvls[i] = packet.ReadUInt16();
 					m_LadderStars[i] = packet.ReadUInt16();
@@ -711,11 +711,11 @@ namespace GameDll
             {
                 m_Yuanbao = newValue;
             }
-            else if (addOrRemove == (ushort)EMoneyType.LingshiBySign)
+            else if (addOrRemove == (ushort)EMoneyType.Lingshi)
             {
                 m_Lingshi = newValue;
             }
-			else if (addOrRemove == (ushort)EMoneyType.Achievement)
+			else if (addOrRemove == (ushort)EMoneyType.AchievementPoint)
 			{
 				m_AchievementPoint = newValue;
 			}
@@ -1027,7 +1027,7 @@ namespace GameDll
 		public void OnPacket_QueuePlayerInfos(Packet packet)
 		{
 			uint id = packet.ReadUint();
-			if(id == (uint)EMatchType.Daily1v1)//daily
+			if(id == (uint)ESceneType.Now8Match)//daily
 			{
 				Now8MatchEntryUI.s_QueuePlayerNum = packet.ReadInt();
 				bool needHide = (packet.ReadInt() == 1);
@@ -1037,7 +1037,7 @@ namespace GameDll
 					ui.UpdateQueuePlayerInfos(needHide);
 				}
 			}
-			else if(id >= (uint)EMatchType.WeekLadderMatch && id <= (uint)EMatchType.EliteMatch)//weekladder
+			else if(id >= (uint)ESceneType.WeekQualifier && id <= (uint)ESceneType.WeekMonthend)//weekladder
 			{
 				WeekLadderUI.s_QueuePlayerInfos.Clear();
 				for(int i = 0; i < 100; i++)
@@ -1052,7 +1052,7 @@ namespace GameDll
 				    ui.UpdateQueuePlayerInfos();
 				}
 			}
-			else if(id == (uint)EMatchType.NewPlayerLadderMatch)
+			else if(id == (uint)ESceneType.NewPlayerLadder)
 			{
 				NewPlayerLadderMatchEntryUI.s_QueuePlayerNum = packet.ReadInt();
 				// useTime is read only to advance the stream.
@@ -1264,9 +1264,9 @@ namespace GameDll
 
 			m_Lingshi = lingshi;
 
-			// One list per owned-card type, from 0 up to but not including Equip, each prefixed by
+			// One list per owned-card type, from 0 up to but not including Count, each prefixed by
 			// its entry count.
-			for(int i = 0; i < (int)EOwnCardType.Equip; ++i)
+			for(int i = 0; i < (int)EOwnCardType.Count; ++i)
 			{
 				ushort num = packet.ReadUInt16();
 				for(int j = 0; j < num; ++j)	

@@ -1500,13 +1500,13 @@ namespace GameDll
         {
             uint allCount = Player.m_LocalPlayer.m_MatchInfos[(int)etype].m_TotalWinCount + Player.m_LocalPlayer.m_MatchInfos[(int)etype].m_TotalLoseCount;
             uint winCount = Player.m_LocalPlayer.m_MatchInfos[(int)etype].m_TotalWinCount;
-            // The WeekMonthend total also adds the Month and Week records.
+            // The WeekMonthend total also adds the WeekQualifier and WeekWeekend records.
             if (etype == EMatchType.WeekMonthend)
             {
-                allCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Month].m_TotalWinCount + Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Month].m_TotalLoseCount;
-                winCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Month].m_TotalWinCount;
-                allCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Week].m_TotalWinCount + Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Week].m_TotalLoseCount;
-                winCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.Week].m_TotalWinCount;
+                allCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekQualifier].m_TotalWinCount + Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekQualifier].m_TotalLoseCount;
+                winCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekQualifier].m_TotalWinCount;
+                allCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekWeekend].m_TotalWinCount + Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekWeekend].m_TotalLoseCount;
+                winCount += Player.m_LocalPlayer.m_MatchInfos[(int)EMatchType.WeekWeekend].m_TotalWinCount;
             }
             string winCountStr;
             // Any zero, including wins only from losses, shows zero wins. No rate is shown in this

@@ -13,10 +13,10 @@ namespace GameDll
 
         private uint m_SelectedSeasonDate = 0;
 
-        private SeasonList[] m_SeasonLists = new SeasonList[(int)ERankType.Max];//赛季数据
+        private SeasonList[] m_SeasonLists = new SeasonList[(int)ERankType.CountOfRankList];//赛季数据
 
         private int m_TabIndex = 0;//标签索引
-        private Toggle[] m_TabButtons = new Toggle[(int)ERankType.Max];
+        private Toggle[] m_TabButtons = new Toggle[(int)ERankType.CountOfRankList];
 
         private Transform m_CellInfoBase = null;
 
@@ -31,7 +31,7 @@ namespace GameDll
 
         public RankList()
         {
-            for (uint i = 0; i < (uint)ERankType.Max; ++i)
+            for (uint i = 0; i < (uint)ERankType.CountOfRankList; ++i)
             {
                 m_SeasonLists[i] = new SeasonList();
                 m_SeasonLists[i].m_RankType = (ERankType)i;
@@ -188,7 +188,7 @@ namespace GameDll
             for (int i = 0; i < rankCount; ++i)
             {
                 // The i-th category block fills m_SeasonLists[i], so the server must send the
-                // categories in ERankType order. A rankCount above ERankType.Max would run past
+                // categories in ERankType order. A rankCount above ERankType.CountOfRankList would run past
                 // the end of the array.
                 SeasonList seasonList = m_SeasonLists[i];
                 seasonList.m_SelfRankNo = packet.ReadInt();
@@ -236,7 +236,7 @@ namespace GameDll
             ushort type = packet.ReadUInt16();
             uint seasonDate = packet.ReadUint();
             // The type sent back by the server indexes the category array directly, so it must be
-            // below ERankType.Max. A reply for a season this client never listed is dropped.
+            // below ERankType.CountOfRankList. A reply for a season this client never listed is dropped.
             SeasonData seasonData = m_SeasonLists[type].GetData(seasonDate);
             if (seasonData == null)
             {
@@ -492,7 +492,7 @@ namespace GameDll
 
             UiUtil.ShowPlayerName(newData.FindChild("Text_Name"), rankData.m_PlayerName, rankData.m_BlueLevel);
 
-            if (rankType == ERankType.Ladders)
+            if (rankType == ERankType.Ladder)
             {
                 RectTransform rect = Util.SetPlayerLadderLvlShow(text_Data1.transform, rankData.m_LadderLvl, (int)rankData.m_Data1, false, rankData.m_Data1);
                 rect.localPosition = new Vector3(-rect.sizeDelta.x / 2, rect.sizeDelta.y / 2, 0);
@@ -526,19 +526,19 @@ namespace GameDll
             str = "";
             // The win-streak line and the Data1 column header change with the category. Any
             // category not handled here leaves the line empty and keeps the previous header.
-            if (m_TabIndex == (int)ERankType.Ladders)
+            if (m_TabIndex == (int)ERankType.Ladder)
             {
-                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.LadderMatch].m_MaxWinStreakCount + "连胜";
+                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.Ladder].m_MaxWinStreakCount + "连胜";
                 this.GetObject().transform.FindChild("Head_Data1/Text").GetComponent<Text>().text = "当前实力";
             }
-            else if (m_TabIndex == (int)ERankType.ReturnAward)
+            else if (m_TabIndex == (int)ERankType.Now)
             {
-                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.ReturnAward].m_MaxWinStreakCount + "连胜";
+                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.Now].m_MaxWinStreakCount + "连胜";
                 this.GetObject().transform.FindChild("Head_Data1/Text").GetComponent<Text>().text = "十胜次数";
             }
-            else if (m_TabIndex == (int)ERankType.RankMatch)
+            else if (m_TabIndex == (int)ERankType.Now8)
             {
-                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.RankMatch].m_MaxWinStreakCount + "连胜";
+                str = "最长连胜:" + Player.GetLocalPlayer().m_MatchInfos[(int)EMatchType.Now8].m_MaxWinStreakCount + "连胜";
                 this.GetObject().transform.FindChild("Head_Data1/Text").GetComponent<Text>().text = "夺冠次数";
             }
             m_Text_SelfData2.gameObject.SetActive(true);

@@ -1609,7 +1609,7 @@ public class Scene
         // stay empty.
         string winnerName = m_WinnerIndex >= 0 ? m_Fighters[m_WinnerIndex].m_PlayerName : "";
         string loserName = m_WinnerIndex >= 0 ? m_Fighters[(m_WinnerIndex + 1) % 2].m_PlayerName : "";
-        int resultState = (bRestart == 1 ) ? (int)ESceneState.Restart : (int)ESceneState.Summary;
+        int resultState = (bRestart == 1 ) ? (int)ESceneState.WaitRestart : (int)ESceneState.ShowResult;
         m_SceneState = (ESceneState)resultState;
 
         // Any behaviour still waiting for input is force-finished, so that the end-of-game
@@ -1873,7 +1873,7 @@ public class Scene
         {
             arg.m_OpenSubTag = EUiTag.MatchRoom;
         }
-        else if (m_SceneType >= ESceneType.WeekFreeLadder && m_SceneType <= ESceneType.WeekTeamLadder)
+        else if (m_SceneType >= ESceneType.WeekQualifier && m_SceneType <= ESceneType.WeekMonthend)
         {
             arg.m_OpenSubTag = EUiTag.WeekLadder;
             arg.m_OptionAndStyle = UiOpenOptionAndStyle.OPEN_FULL_SCENE_L1;
@@ -3184,9 +3184,9 @@ public class Scene
 
         // A finished game is not rebuilt. Restart waits for the new game, and any other end state
         // offers to leave.
-        if (sceneState >= (int)ESceneState.Summary)
+        if (sceneState >= (int)ESceneState.ShowResult)
         {
-            if (sceneState ==  (int)ESceneState.Restart)
+            if (sceneState ==  (int)ESceneState.WaitRestart)
             {
                 GameScene.SetOptionTipString("WaitRestart");
             }
@@ -3657,9 +3657,9 @@ public class Scene
 
 	public static bool IsDupScene(ESceneType sceneType)
 	{
-		// This range check relies on dungeon scene types lying strictly between DupEasyScene and
-		// WelecomeScene in the enum.
-		if (sceneType > ESceneType.DupEasyScene && sceneType < ESceneType.WelecomeScene)
+		// This range check relies on dungeon scene types lying strictly between PVE_SCENE_BEGIN and
+		// PVE_SCENE_END in the enum.
+		if (sceneType > ESceneType.PVE_SCENE_BEGIN && sceneType < ESceneType.PVE_SCENE_END)
 			return true;
 		return false;
 	}

@@ -75,7 +75,7 @@ namespace GameDll
 
             // When watching, or once the fight is closing, giving up just means leaving, so the
             // button is relabeled.
-            if (scene.m_IsWatchMode || scene.m_SceneState >= ESceneState.FIGHT_CLOSING)
+            if (scene.m_IsWatchMode || scene.m_SceneState >= ESceneState.ShowResult)
             {
                 m_Panel_Option.FindChild("Button_Giveup/Text").GetComponent<Text>().text = "退出";
             }

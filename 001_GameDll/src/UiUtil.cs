@@ -1174,7 +1174,7 @@ namespace GameDll
             {
                 switch (SceneType)
                 {
-                    case ESceneType.NewbieScene:
+                    case ESceneType.WelecomeScene:
                         break;
                     case ESceneType.LadderMatch:
                         uiTag = EUiTag.LadderMatch;

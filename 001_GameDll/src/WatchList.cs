@@ -477,9 +477,9 @@ namespace GameDll
                     Transform trans = m_View.GetChild(i);
                     FightSceneInfo info = (FightSceneInfo)trans.GetComponent<DataComponent>().GetObject();
                     // The timer only advances for scenes in the battle states, from
-                    // S_Battle_Battle1 up to but not including S_Battle_End. It counts up locally
+                    // Deal up to but not including ShowResult. It counts up locally
                     // by one per second until a status packet overwrites it.
-                    if (info.m_SceneState >= ESceneState.S_Battle_Battle1 && info.m_SceneState < ESceneState.S_Battle_End)
+                    if (info.m_SceneState >= ESceneState.Deal && info.m_SceneState < ESceneState.ShowResult)
                     {
                         Text timeText = trans.FindChild("timeTxt").GetComponent<Text>();
                         info.m_StartTime++;
@@ -496,7 +496,7 @@ namespace GameDll
 
         /// <summary>
         /// Every 10 seconds, asks for the status of each shown scene that has not yet reached
-        /// S_Battle_Reward.
+        /// End.
         /// </summary>
         private IEnumerator RefreshSceneStatus()
         {
@@ -508,7 +508,7 @@ namespace GameDll
                     Transform trans = m_View.GetChild(i);
                     FightSceneInfo info = (FightSceneInfo)trans.GetComponent<DataComponent>().GetObject();
                     // > 客户端轮训最后一场
-                    if (info.m_SceneState < ESceneState.S_Battle_Reward)
+                    if (info.m_SceneState < ESceneState.End)
                     {
                         ClientConnection wc = NetFramework.GetInstance().GetClientConnection();
                         Packet w_packet = wc.BeginWritePacket((ushort)ECommandTag.ECmdGW2CutSceneStatus);

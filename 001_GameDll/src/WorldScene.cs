@@ -388,25 +388,25 @@ namespace GameDll
                 ushort itemType = packet.ReadUInt16();
                 ushort subId = packet.ReadUInt16();
                 UInt32 count = packet.ReadUint();
-                if (itemType == (ushort)EItemType.Gold ||
-                    itemType == (ushort)EItemType.Yuanbao ||
-                    itemType == (ushort)EItemType.Lingshi ||
-                    itemType == (ushort)EItemType.Card ||
-                    itemType == (ushort)EItemType.FlashCard ||
-                    itemType == (ushort)EItemType.Equipment ||
-                    itemType == (ushort)EItemType.UnblockableEquip ||
-                    itemType == (ushort)EItemType.Talent ||
-                    itemType == (ushort)EItemType.ChatBox ||
-                    itemType == (ushort)EItemType.AchievementPoint ||
-                    itemType == (ushort)EItemType.WingShi ||
-                    itemType == (ushort)EItemType.PrettyGirl ||
-                    itemType == (ushort)EItemType.ActivityAward ||
-                    itemType == (ushort)EItemType.OpenedBox ||
-                    (itemType >= (ushort)EItemType.StarGemStart && itemType <= (ushort)EItemType.StarGemEnd))
+                if (itemType == (ushort)EItemId.Money ||
+                    itemType == (ushort)EItemId.YuanBao ||
+                    itemType == (ushort)EItemId.Lingshi ||
+                    itemType == (ushort)EItemId.Card ||
+                    itemType == (ushort)EItemId.FlashCard ||
+                    itemType == (ushort)EItemId.Equipment ||
+                    itemType == (ushort)EItemId.UnblockableEquip ||
+                    itemType == (ushort)EItemId.Talent ||
+                    itemType == (ushort)EItemId.ChatBox ||
+                    itemType == (ushort)EItemId.Achievement ||
+                    itemType == (ushort)EItemId.WingShi ||
+                    itemType == (ushort)EItemId.PrettyGirl ||
+                    itemType == (ushort)EItemId.ActivityAward ||
+                    itemType == (ushort)EItemId.OpenedBox ||
+                    (itemType >= (ushort)EItemId.StarGemStart && itemType <= (ushort)EItemId.StarGemEnd))
                 {
                     arg.AddItem(itemType, subId, count);
                 }
-                else if (itemType == (ushort)EItemType.RandomCard)
+                else if (itemType == (ushort)EItemId.RandomCard)
                 {
                     for (ushort index = 0; index < count; ++index)
                     {
@@ -496,10 +496,10 @@ namespace GameDll
             MainMonoBehaviour.BeginFlashWindow();
             //老对战场景还没销毁
             Scene scene = Scene.Get();
-            // If an older battle scene has not yet reached LevelFinish, the verify request waits
+            // If an older battle scene has not yet reached End, the verify request waits
             // for it to close. The delay coroutine restarts on each new match, so only one request
             // is ever pending.
-            if (scene != null && scene.m_EntityId != m_SceneStartData.m_SceneId && scene.m_SceneState < ESceneState.LevelFinish)
+            if (scene != null && scene.m_EntityId != m_SceneStartData.m_SceneId && scene.m_SceneState < ESceneState.End)
             {
                 scene.m_NextSceneId = m_SceneStartData.m_SceneId;
                 Util.StopCoroutineEx(null, m_DelaySceneStart);

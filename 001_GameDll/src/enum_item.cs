@@ -58,6 +58,20 @@ public enum EItemId
     /// </summary>
     ItemBoxBegin = 39000,
     ItemBoxEnd = 39999,
+    FlashCard = 40000,
+    Equipment = 41000,
+    UnblockableEquip = 42000,
+    Talent = 43000,
+    ChatBox = 44000,
+    WingShi = 45000,
+    PrettyGirl = 46000,
+    ActivityAward = 47000,
+    OpenedBox = 48000,
+    /// <summary>
+    /// Star gem items take up the whole 49000 to 49999 range.
+    /// </summary>
+    StarGemStart = 49000,
+    StarGemEnd = 49999,
 };
 
 public enum EOwnType
