@@ -658,7 +658,7 @@ namespace GameDll
                 }
             }
 
-            Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOperationXiulian);
+            Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.PutHandCardToManaZone);
             packet.Write(card.m_SerialId);
             m_Scene.m_GameConn.EndPacket();
 
@@ -726,7 +726,7 @@ namespace GameDll
                         // indices must stay below ten.
                         int slotValue = cardzone.m_Fighter.m_FighterIndex * 10 + index;
 
-                        Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
+                        Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
                         packet.Write(m_CasterCard.m_SerialId);
                         packet.Write((uint)slotValue);
                         m_Scene.m_GameConn.EndPacket();
@@ -1228,7 +1228,7 @@ namespace GameDll
                     return false;
                 }
 
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(targetCard.m_SerialId);
                 m_Scene.m_GameConn.EndPacket();
@@ -1273,7 +1273,7 @@ namespace GameDll
                         m_SelectCards.Add(targetCard);
                         if (m_SelectCards.Count >= m_NeedSelectCardCount)
                         {
-                            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
+                            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
                             packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
                             packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
                             packet.Write(m_SelectCards.Count);
@@ -1876,7 +1876,7 @@ namespace GameDll
                 }
                 else
                 {
-                    Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
+                    Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
                     packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
                     packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
                     packet.Write(selectCards.Count);
@@ -1902,7 +1902,7 @@ namespace GameDll
             // Nothing is sent unless a battle card was picked from the search first.
             if (m_CurToBattleCard == null) return;
 
-            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EClientToServerMessageID.CSSearchCardResolveOK);
+            Packet packet = SceneMgr.GetConn().BeginWritePacket((ushort)EScenePacket.SearchCard);
             packet.Write(m_SkillPacketInfo.m_ResolveSerialId);
             packet.Write(m_SkillPacketInfo.m_CasterCardSerialId);
             packet.Write(1);
@@ -1988,7 +1988,7 @@ namespace GameDll
                 // 主角装备
                 if (m_CasterCard.m_CardData.GetType() == ECardType.HeroWeapon)
                 {
-                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
+                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
                     packet.Write(m_CasterCard.m_SerialId);
                     m_Scene.m_GameConn.EndPacket();
                     LogUtil.LogFormat("使用主角装备卡:{0}", m_CasterCard.GetCardData().GetName());
@@ -2065,7 +2065,7 @@ namespace GameDll
                             }
                         }
                     }
-                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSOPerationSummon);
+                    Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseHandCard);
                     packet.Write(m_CasterCard.m_SerialId);
                     // Packet order for a magic card: card serial, skill index, then the discard
                     // count and ids only if a discard was required, then every skill argument in
@@ -2110,7 +2110,7 @@ namespace GameDll
 
                 // Active skills send the caster and the acquired-skill serial id rather than a
                 // skill index.
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSHeroSkill);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.UseActiveSkill);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(m_GetSkillSerialId);
 
@@ -2138,7 +2138,7 @@ namespace GameDll
             {
                 // Pending skill args are sent with effect card, caster, source card, skill type
                 // and index so the server can find the waiting effect.
-                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EClientToServerMessageID.CSResolveResidentSkillBhv);
+                Packet packet = m_Scene.m_GameConn.BeginWritePacket((ushort)EScenePacket.SetPendingSkillArgs);
                 packet.Write(m_EffectCardSerialId);
                 packet.Write(m_CasterCard.m_SerialId);
                 packet.Write(m_SourceCard.m_SerialId);

@@ -36,8 +36,8 @@ namespace GameDll
         public void Register()
         {
             NetFramework net = NetFramework.GetInstance();
-            net.RegisterPacket((int)EGamePacketId.SC_RSP_SHOP_CARD_DATA_INIT, OnPacket_ShopDataInit);
-            net.RegisterPacket((int)EGamePacketId.SC_NTF_BUY_CARD_SUCCESS, OnPacket_BuyCardRsp);
+            net.RegisterPacket((int)EItemPacket.EItem_ShopDataInit, OnPacket_ShopDataInit);
+            net.RegisterPacket((int)EItemPacket.EItem_BuyRsp, OnPacket_BuyCardRsp);
         }
 
 
@@ -91,7 +91,7 @@ namespace GameDll
         /// <param name="headId"></param>
         public void SendBuyHead(ushort headId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_BUY_LENGHTHEAD);
+            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_BuyHead);
             packet.Write(headId);
             m_WorldConn.EndPacket();
         }
@@ -101,7 +101,7 @@ namespace GameDll
         /// <param name="shopId"></param>
         public void SendBuyMsg(int shopId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_BUY_CARD);
+            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_ShopBuy);
             // The shop id is narrowed to ushort on the wire, so values above 65535 wrap.
             packet.Write((ushort)shopId);
             m_WorldConn.EndPacket();
@@ -114,13 +114,13 @@ namespace GameDll
         public void SendRefreshMsg()
         {
             // The request has an empty body; the packet id alone asks for a refresh.
-            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_RSP_RESH_SHOP);
+            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_Refresh);
             m_WorldConn.EndPacket();
         }
 
         public void SendChangeHead(ushort headId)
         {
-            var packet = m_WorldConn.BeginWritePacket((int)EGamePacketId.CS_REQ_HEAD);
+            var packet = m_WorldConn.BeginWritePacket((int)EItemPacket.EItem_ChangeHead);
             packet.Write(headId);
             m_WorldConn.EndPacket();
         }
