@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GamePlugin;
 using DG.Tweening;
-using GameProtocol;
 namespace GameDll
 {
     //游戏单局界面类.处理某局游戏界面的创建和更新
@@ -2099,17 +2098,17 @@ namespace GameDll
             {
                 // A spectator's give-up sends a quit-watch message and then leaves. It never sends
                 // a surrender.
-                scene.m_GameConn.BeginWritePacket((int)R2C_WATCHOPTION.R2CWATCH_WATCH_QUIT);
+                scene.m_GameConn.BeginWritePacket((int)EScenePacket.WatchExit);
                 scene.m_GameConn.EndPacket();
                 Scene.Get().BackToHall(scene.m_EntityId);
                 return;
             }
 
             // Giving up sends a surrender request only while the security session is set up and
-            // the state is no later than ActionEnd. Otherwise the player goes straight back to the
+            // the state is no later than Attack. Otherwise the player goes straight back to the
             // hall.
             if (scene.m_GameConn.IsSecurityInited()
-                && scene.m_SceneState <= ESceneState.ActionEnd)
+                && scene.m_SceneState <= ESceneState.Attack)
             {
                 OnGiveUp(scene.m_EntityId);
             }
@@ -2136,13 +2135,13 @@ namespace GameDll
                 return;
             }
 
-            // The surrender packet is only sent between TurnStart and ActionEnd. Outside that
+            // The surrender packet is only sent between Deal and Attack. Outside that
             // window, giving up just leaves to the hall.
             if (scene.m_GameConn.IsSecurityInited()
-                 && (scene.m_SceneState >= ESceneState.TurnStart && scene.m_SceneState <= ESceneState.ActionEnd))
+                 && (scene.m_SceneState >= ESceneState.Deal && scene.m_SceneState <= ESceneState.Attack))
             {
                 ClientConnection connection = scene.m_GameConn;
-                connection.BeginWritePacket((int)INTERNAL_GAME_CMD_START.C2GAME_INTERNAL_SURRENDER_REQ).Write((ushort)0);
+                connection.BeginWritePacket((int)EScenePacket.Giveup).Write((ushort)0);
                 connection.EndPacket();
             }
             else
@@ -2441,7 +2440,7 @@ namespace GameDll
                                 // After closing, the mana-slot hint comes back only if a card is
                                 // still being dragged that can be used as mana.
                                 Card dragCard = OperatorMgr.Get().GetDragCard();
-                                if (dragCard != null && (OperatorMgr.GetHandCardUseStatus(dragCard, false) & HandCardUseFlag.CanUseAsMana) != 0)
+                                if (dragCard != null && (OperatorMgr.GetHandCardUseStatus(dragCard, false) & (int)E_HandCardUseStatus.Xiulian) != 0)
                                 {
                                     SlotOperationTip.SetZoneSlotTip(true, Scene.Get().GetLocalFighter().m_ManaZone, 0);
                                 }
@@ -2506,7 +2505,7 @@ namespace GameDll
             if (Player.m_LocalPlayer.m_WatchRewardTimer > ValueConfigs.GetInstance().m_WatchRewardTime)
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                conn.BeginWritePacket((int)CHALLENGE_COMMAND.CHALLENGE_WATCH_REWARD_COIN_REQ);
+                conn.BeginWritePacket((int)EDataSyncPacket.C2W_GetWatchReward);
                 conn.EndPacket();
             }
         }
@@ -2572,7 +2571,7 @@ namespace GameDll
                         }
 
                         // 对局结束不需要这个计时了
-                        if (Scene.Get().m_BattleResultType != EBattleResult.NotStart)
+                        if (Scene.Get().m_BattleResultType != EResultType.None)
                         {
                             awardObj.gameObject.SetActive(false);
                         }
