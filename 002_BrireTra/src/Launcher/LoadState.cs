@@ -1,8 +1,9 @@
 namespace Launcher
 {
     /// <summary>
-    /// Normal steps run from 0 to 13. Failure states start at 100, so a value of 100 or more marks
-    /// an error.
+    /// Normal steps run from 0 to 14 and end at Idle_Max (LoadOtherState for the updater), so
+    /// `state < Idle_Max` means no failure. Failure states start at 100, so a value of 100 or more
+    /// marks an error.
     /// </summary>
     public enum LoadState
     {
@@ -20,6 +21,9 @@ namespace Launcher
         Finished = 11,
         Exit = 12,
         WaitingDownLoadThread = 13,
+        CheckLauncherVersion = 14,
+        Idle_Max = 15,
+        LoadOtherState = Idle_Max,
         Error = 100,
         LoadConfigError = 101,
         LoadServerFilesIniError = 102,

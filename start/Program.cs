@@ -1,0 +1,167 @@
+// The host's part (DESIGN.md, "The start"): plays Unity's role for the launcher scene. It builds the scene
+// objects the code finds by name and does not create, passes its command line on (the launcher reads
+// Environment.GetCommandLineArgs), runs frames and takes a player's hand and eye as commands on standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public static class Program
+    {
+        /// <summary>
+        /// The scenes the host can build. A first argument that names one picks it; otherwise the launcher's
+        /// scene is built. Another program of 002 (the launcher updater, the card-editor tools) adds its scene here.
+        /// </summary>
+        static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>
+        {
+            { "launcher", BuildLauncherScene },
+        };
+
+        static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
+
+        public static int Main(string[] args)
+        {
+            Engine.HostFolder = AppContext.BaseDirectory.TrimEnd('/', '\\');
+            // The game assembly, loaded later from the bytes of the gamedll bundle, finds its own
+            // dependencies next to this binary.
+            AssemblyLoadContext.Default.Resolving += ResolveBesideHost;
+
+            string scene = args.Length > 0 && s_Scenes.ContainsKey(args[0]) ? args[0] : "launcher";
+            s_Scenes[scene]();
+
+            var reader = new Thread(ReadCommands);
+            reader.IsBackground = true;
+            reader.Start();
+
+            // Commands run between frames; without any (standard input at its end) frames run until Application.Quit.
+            while (!Engine.QuitRequested)
+            {
+                string command;
+                if (s_Commands.TryDequeue(out command))
+                    Execute(command);
+                else
+                    Engine.Step();
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The launcher's scene: "Main Camera" holds the launcher; the other objects are those the launcher
+        /// finds by name. The launcher creates "MainMonoBehaviour" itself, and the game its own roots.
+        /// </summary>
+        static void BuildLauncherScene()
+        {
+            Engine.CreatePlaceholder("fullCamera").AddComponent<Camera>();
+            Engine.CreatePlaceholder("MainCanvas");
+            Engine.CreatePlaceholder("MainBgSky");
+            Engine.CreatePlaceholder("launcherui");
+            GameObject topCanvas = Engine.CreatePlaceholder("TopInterfaceCanvas");
+            Engine.CreatePlaceholder("Warning").transform.SetParent(topCanvas.transform, false);
+
+            GameObject mainCamera = Engine.CreatePlaceholder("Main Camera");
+            mainCamera.AddComponent<Camera>();
+            mainCamera.AddComponent<Launcher.LauncherMain>();
+        }
+
+        static Assembly ResolveBesideHost(AssemblyLoadContext context, AssemblyName name)
+        {
+            string path = Path.Combine(Engine.HostFolder, name.Name + ".dll");
+            return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
+        }
+
+        static void ReadCommands()
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null)
+            {
+                if (line.Trim().Length > 0)
+                    s_Commands.Enqueue(line.Trim());
+            }
+        }
+
+        static void Execute(string command)
+        {
+            int space = command.IndexOf(' ');
+            string verb = space < 0 ? command : command.Substring(0, space);
+            string rest = space < 0 ? string.Empty : command.Substring(space + 1).Trim();
+            switch (verb)
+            {
+                case "frames":
+                    int count;
+                    if (int.TryParse(rest, out count)) Engine.Run(count);
+                    else Console.WriteLine("frames: a number of frames is needed");
+                    break;
+                case "click":
+                    {
+                        GameObject target = FindTarget(rest);
+                        if (target != null) HostPointer.Click(target);
+                    }
+                    break;
+                case "type":
+                    {
+                        // PATH may hold spaces ("Main Camera/…"): it is the longest start of the line that
+                        // names an active object; the rest is the text.
+                        string path = rest, text = string.Empty;
+                        while (GameObject.Find(path) == null && path.LastIndexOf(' ') > 0)
+                        {
+                            int cut = path.LastIndexOf(' ');
+                            text = rest.Substring(cut + 1);
+                            path = path.Substring(0, cut);
+                        }
+                        GameObject target = FindTarget(path);
+                        if (target != null) HostPointer.Type(target, text);
+                    }
+                    break;
+                case "key":
+                    Input.HoldKey(Input.ParseKey(rest));
+                    break;
+                case "tree":
+                    if (rest.Length == 0)
+                    {
+                        foreach (GameObject root in Engine.RootObjects())
+                            PrintTree(root, 0);
+                    }
+                    else
+                    {
+                        GameObject target = FindTarget(rest);
+                        if (target != null) PrintTree(target, 0);
+                    }
+                    Console.Out.Flush();
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + command);
+                    break;
+            }
+        }
+
+        static GameObject FindTarget(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go == null) Console.WriteLine("no active object at " + path);
+            return go;
+        }
+
+        /// <summary>One line per active object, indented by depth, with the contents of its Text components.</summary>
+        static void PrintTree(GameObject go, int depth)
+        {
+            if (!go.activeInHierarchy) return;
+            string line = new string(' ', depth * 2) + go.name;
+            foreach (Text text in go.GetComponents<Text>())
+                line += " \"" + (text.text ?? string.Empty).Replace("\n", "\\n") + "\"";
+            Console.WriteLine(line);
+            for (int i = 0; i < go.transform.childCount; i++)
+                PrintTree(go.transform.GetChild(i).gameObject, depth + 1);
+        }
+    }
+}
