@@ -10,10 +10,9 @@ namespace UnityEngine
 {
     public partial class AssetBundle : Object
     {
-        class Entry { public string m_Name; public string m_Path; public string m_Extension; public byte[] m_Bytes; public Object[] m_Assets; }
+        class Entry { public string m_Name; public string m_Extension; public byte[] m_Bytes; public Object[] m_Assets; }
 
         readonly List<Entry> m_Entries = new List<Entry>();
-        bool m_Unloaded;
 
         /// <summary>Reads a bundle from a file; a missing file or one that is no bundle gives null and Unity's error line.</summary>
         public static AssetBundle LoadFromFile(string path)
@@ -41,7 +40,6 @@ namespace UnityEngine
                         bundle.m_Entries.Add(new Entry
                         {
                             m_Name = Path.GetFileNameWithoutExtension(e.Name),
-                            m_Path = e.FullName.ToLowerInvariant(),
                             m_Extension = Path.GetExtension(e.Name).ToLowerInvariant(),
                             m_Bytes = bytes.ToArray()
                         });
@@ -86,42 +84,14 @@ namespace UnityEngine
             return e.m_Assets;
         }
 
-        IEnumerable<Entry> Live { get { return m_Unloaded ? Enumerable.Empty<Entry>() : m_Entries; } }
-
-        Entry Find(string name)
+        /// <summary>The main asset of the entry of that name (any case): for a .png its Texture2D.</summary>
+        public Object LoadAsset(string name)
         {
-            if (name == null) return null;
-            string n = name.ToLowerInvariant();
-            return Live.FirstOrDefault(e => e.m_Name.ToLowerInvariant() == n || e.m_Path == n
-                || Path.GetFileNameWithoutExtension(n) == e.m_Name.ToLowerInvariant() && n.EndsWith(e.m_Extension));
+            Entry e = name == null ? null : m_Entries.FirstOrDefault(x => string.Equals(x.m_Name, name, StringComparison.OrdinalIgnoreCase));
+            return e == null ? null : Assets(e)[0];
         }
-
-        public Object mainAsset { get { Entry e = Live.FirstOrDefault(); return e == null ? null : Assets(e)[0]; } }
-        public bool Contains(string name) { return Find(name) != null; }
-        public string[] GetAllAssetNames() { return Live.Select(e => e.m_Path).ToArray(); }
-
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
-        public Object LoadAsset(string name, Type type)
-        {
-            Entry e = Find(name);
-            return e == null ? null : Assets(e).FirstOrDefault(type.IsInstanceOfType);
-        }
-        public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type) { return Live.SelectMany(Assets).Where(type.IsInstanceOfType).ToArray(); }
-
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            Object asset = LoadAsset(name, type);
-            return new AssetBundleRequest(asset, asset == null ? new Object[0] : new[] { asset });
-        }
-        public AssetBundleRequest LoadAllAssetsAsync()
-        {
-            Object[] all = LoadAllAssets();
-            return new AssetBundleRequest(all.FirstOrDefault(), all);
-        }
+        public Object[] LoadAllAssets() { return m_Entries.SelectMany(Assets).ToArray(); }
+        public AssetBundleRequest LoadAllAssetsAsync() { return new AssetBundleRequest(LoadAllAssets()); }
 
         /// <summary>Frees the bundle; with unloadAllLoadedObjects its loaded assets are destroyed too, as in Unity.</summary>
         public void Unload(bool unloadAllLoadedObjects)
@@ -131,27 +101,19 @@ namespace UnityEngine
                     if (e.m_Assets != null)
                         foreach (Object o in e.m_Assets) DestroyImmediate(o, true);
             m_Entries.Clear();
-            m_Unloaded = true;
         }
     }
 
     /// <summary>Loads at once: the request is done when made.</summary>
     public partial class AssetBundleRequest : AsyncOperation
     {
-        internal AssetBundleRequest(Object asset, Object[] allAssets) { this.asset = asset; this.allAssets = allAssets; }
-        public Object asset { get; }
+        internal AssetBundleRequest(Object[] allAssets) { this.allAssets = allAssets; }
         public Object[] allAssets { get; }
     }
 
-    /// <summary>No Resources folder here: Load answers a blank placeholder of the asked type.</summary>
+    /// <summary>No Resources folder here (the callers only unload).</summary>
     public static partial class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            return Engine.MakeBlank(systemTypeInstance, Path.GetFileName(path ?? string.Empty));
-        }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
         public virtual int height { get; set; } = 4;
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     /// <summary>No pixels: the texture keeps the image bytes it was given and reads its size from a PNG header.</summary>
     public partial class Texture2D : Texture
@@ -18,13 +18,10 @@ namespace UnityEngine
 
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { }
 
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-
-        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             m_Image = data;
@@ -37,11 +34,9 @@ namespace UnityEngine
             return true;
         }
         public byte[] EncodeToJPG() { return m_Image ?? new byte[0]; }
-        public byte[] EncodeToJPG(int quality) { return EncodeToJPG(); }
         public void LoadRawTextureData(byte[] data) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
     public partial class Sprite : Object
@@ -49,7 +44,6 @@ namespace UnityEngine
         public Texture2D texture { get; set; }
         public Rect rect { get; set; }
         public Rect textureRect { get { return rect; } }
-        public Vector2 pivot { get; set; }
         /// <summary>The texture coordinates of the sprite's four corners.</summary>
         public Vector2[] uv
         {
@@ -66,7 +60,7 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture == null ? string.Empty : texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture == null ? string.Empty : texture.name };
         }
     }
 

@@ -12,15 +12,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public AudioRolloffMode rolloffMode { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public float spatialBlend { get; set; }
-        public float time { get { return m_Playing ? Time.time - m_PlayTime : 0f; } set { m_PlayTime = Time.time - value; } }
         public bool isPlaying
         {
             get
@@ -33,18 +26,11 @@ namespace UnityEngine
         }
 
         public void Play() { m_Playing = true; m_PlayFrame = Time.frameCount; m_PlayTime = Time.time; }
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
-        public void UnPause() { m_Playing = true; }
     }
 
     public partial class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
     {
         static int s_Level = 5;
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-        public static int GetQualityLevel() { return s_Level; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
     }
 
@@ -72,17 +71,11 @@ namespace UnityEngine
     }
 
     /// <summary>No Java virtual machine here: calls do nothing and answer defaults.</summary>
-    public partial class AndroidJavaObject : IDisposable
+    public partial class AndroidJavaClass : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        public AndroidJavaClass(string className) { }
         public void CallStatic(string methodName, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
         public void Dispose() { }
-    }
-
-    public partial class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -7,36 +7,22 @@ namespace UnityEngine
         Vector3 m_Direction;
 
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
+        public Vector3 origin { get { return m_Origin; } }
+        public Vector3 direction { get { return m_Direction; } }
         public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }
 
     public partial struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return null; } }
     }
-
-    public partial class Rigidbody : Component { }
 
     /// <summary>No colliders are simulated: every ray misses.</summary>
     public static partial class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
     }
 
     public partial struct LayerMask
@@ -52,7 +38,6 @@ namespace UnityEngine
 
         /// <summary>The layer's index, or -1 for a name that is no layer.</summary>
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(s_Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : string.Empty; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -65,20 +50,9 @@ namespace UnityEngine
         }
     }
 
-    public partial class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-    }
+    public partial class BoxCollider : Collider { }
 
-    public partial class Collider2D : Behaviour
-    {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
-    }
+    public partial class Collider2D : Behaviour { }
 
-    public partial class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-    }
+    public partial class BoxCollider2D : Collider2D { }
 }

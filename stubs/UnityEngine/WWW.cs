@@ -37,7 +37,6 @@ namespace UnityEngine
         /// <summary>Null on success, otherwise what went wrong (an HTTP status line, or the file that could not be opened).</summary>
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
-        public int bytesDownloaded { get { return m_Bytes == null ? 0 : m_Bytes.Length; } }
         public string text { get { return TextAsset.Decode(bytes); } }
         public Texture2D texture
         {
