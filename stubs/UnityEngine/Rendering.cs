@@ -37,6 +37,7 @@ namespace UnityEngine
     /// <summary>No glyphs are rendered: a font has no character info, and callers use their own sizes.</summary>
     public partial class Font
     {
+        public void RequestCharactersInTexture(string characters, int size) { }
         public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style) { info = default(CharacterInfo); return false; }
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font { name = fontname }; }
