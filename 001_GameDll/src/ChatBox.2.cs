@@ -7,8 +7,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using GamePlugin;
+using RalriVel.USpeak.Core;
 using LitJson;
 using DG.Tweening;
+using RalriVel.USpeak.Core;
 
 namespace GameDll {
 
