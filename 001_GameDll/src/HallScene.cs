@@ -204,21 +204,21 @@ namespace GameDll
                 // Purchase button: the reminder dot appears until first-tier is bought and the
                 // button has been clicked once. After that it appears while second-tier is not yet
                 // bought.
-                if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasOrderFirstGearNo))) // 没有买过首冲
+                if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasFirstPay))) // 没有买过首冲
                 {
                     if (Util.GetSaveIndex("IsShowFirstPay") == -1) // 没有显示过
                     {
                         go.transform.FindChild("MainUiCanvas/FirstChargeBtn/point").gameObject.SetActive(true);
                     }
                 }
-                else if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasOrderSecondGearNo))) // 没有买过二档
+                else if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasOrderSecondGearNo))) // 没有买过二档
                 {
                     go.transform.FindChild("MainUiCanvas/FirstChargeBtn/point").gameObject.SetActive(true);
                 }
 
                 // Once second-tier is bought, the first-charge button gives way to the month-card
                 // button, or to the growth-fund button when a month card is already valid.
-                if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasOrderSecondGearNo))) // 买过2档
+                if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasOrderSecondGearNo))) // 买过2档
                 {
                     go.transform.FindChild("MainUiCanvas/FirstChargeBtn").gameObject.SetActive(false);
 
@@ -226,14 +226,14 @@ namespace GameDll
                     {
                         go.transform.FindChild("MainUiCanvas/MonathCardBtn").gameObject.SetActive(true);
                     }
-                    else if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasGetChengZhangJiJing)))
+                    else if (!Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasGetChengZhangJiJing)))
                     {
                         go.transform.FindChild("MainUiCanvas/ChengzBtn").gameObject.SetActive(true);
                     }
                 }
             }
 
-            if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasFinishJTDup)))
+            if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasGetNewPlayerLadderReward)))
             {
                 go.transform.FindChild("MainUiCanvas/NewPlayerLadderMatch").gameObject.SetActive(false);
             }
@@ -902,8 +902,8 @@ namespace GameDll
             GameObject go = GetObject();
             // On return, the first-charge dot is forced on between the first-tier and second-tier
             // purchases, matching Init.
-            if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasOrderFirstGearNo))
-                && !Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlagDesignes.HasOrderSecondGearNo))) // 没有买过二档
+            if (Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasFirstPay))
+                && !Player.GetLocalPlayer().HasFlag(((uint)EPlayerFlag.HasOrderSecondGearNo))) // 没有买过二档
             {
                     go.transform.FindChild("MainUiCanvas/FirstChargeBtn/point").gameObject.SetActive(true);
             }

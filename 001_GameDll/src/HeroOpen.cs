@@ -165,7 +165,7 @@ namespace GameDll
         /// </summary>
         public static bool IsHeroCanOpen(ushort heroId)
         {
-            if(Player.GetLocalPlayer()!=null && Player.GetLocalPlayer().HasFlag((uint)EPlayerFlags.Glod))
+            if(Player.GetLocalPlayer()!=null && Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.Glod))
             {
                 return true;
             }

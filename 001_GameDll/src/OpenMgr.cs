@@ -86,7 +86,7 @@ namespace GameDll
                     }
                 case (ushort)EUnlockUIType.FirstPassTraining:
                     {
-                        return Player.GetLocalPlayer().HasFlag((uint)EPlayerFlags.PASS_TRAINING);
+                        return Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.FirstWinTraining);
                     }
             // FinishQuest and unknown types count as open.
             default:

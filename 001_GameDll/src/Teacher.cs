@@ -215,9 +215,9 @@ namespace GameDll
 			// 自己是学生
 			if(IsStudent())
 			{
-				// An unset trigger flag means the student prompt has not been seen yet. The red
-				// dot shows until it is.
-				if (!Player.GetLocalPlayer().HasFlag((uint)Teacher_Add_Student_Select.ETpye_Student_Trigger))
+				// An unset flag means today's student reward is not claimed yet. The red dot
+				// shows until it is.
+				if (!Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.TodayStudentReward))
 				{
 					return true;
 				}
@@ -228,8 +228,8 @@ namespace GameDll
 			}
 			else if(IsTeacher())
 			{
-				// The teacher prompt counts only once at least one current student exists.
-				if (!Player.GetLocalPlayer().HasFlag((uint)Teacher_Add_Student_Select.ETpye_Tacher_Trigger) && m_StudentMap.Count > 0)
+				// Today's teacher reward counts only once at least one current student exists.
+				if (!Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.TodayTeacherReward) && m_StudentMap.Count > 0)
 				{
 					return true;
 				}

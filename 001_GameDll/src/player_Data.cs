@@ -64,5 +64,8 @@ public enum EPlayerFlag
     GuoqingPay = 0x100000,//国庆活动buff标记 1000
     BuyDeck = 0x200000,//PLAYER_FLAG_EVER_BUY_DECK
     RestPayDouble = 0x400000,//PLAYER_FLAG_CAN_RESPTPAY_DOUBLE
+    HasOrderSecondGearNo = 0x800000,//bought the second payment tier (HallScene)
+    HasGetChengZhangJiJing = 0x1000000,//took the growth fund (HallScene)
+    Glod = 0x2000000,//every hero can be opened (HeroOpen)
 }
 }
