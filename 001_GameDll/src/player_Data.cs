@@ -54,7 +54,7 @@ public enum EPlayerFlag
     HasRealNameData = 0x2000,
     NoFangChenMi = 0x4000,
     /// <summary>
-    /// Bits double up to 0x400000; each flag must stay a single bit.
+    /// Bits double up to 0x2000000; each flag must stay a single bit.
     /// </summary>
     HasGetRealNameReward = 0x08000,
     HasFreeBuyPack = 0x10000,//达成条件，可以点击购买赠送的卡包
