@@ -56,6 +56,19 @@ namespace GameDll
             public ushort m_LogId;
         }
 
+        /// <summary>
+        /// Guide sub-steps (GuideBase.m_Step and m_CurStep) the scene sets from outside the guide.
+        /// SelectCard2 and ActionOpperate are the steps a failed skill use goes back to, as
+        /// SetSkillArgs sets them (1 and 2); SelectTarget is the hand-card step after which the
+        /// target step (2) follows.
+        /// </summary>
+        public enum GuideStep
+        {
+            SelectTarget = 1,
+            SelectCard2 = 1,
+            ActionOpperate = 2,
+        }
+
         public GuideBase m_CurGuide;
 
         public class GuideCanvas : UiBase

@@ -15,6 +15,10 @@ namespace GameDll
         public QuestData m_QuestData;
         public ushort m_State;
 
+        public const ushort STATE_NONE = 0;
+        public const ushort STATE_DONE = 1;
+        public const ushort STATE_CLOSED = 2;
+
         //0:未开始,1:已完成,2:已领取
         public PlayerQuestData()
         {
