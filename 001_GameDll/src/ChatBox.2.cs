@@ -10,6 +10,7 @@ using GamePlugin;
 using RalriVel.USpeak.Core;
 using LitJson;
 using DG.Tweening;
+using RalriVel.USpeak.Core;
 
 namespace GameDll {
 

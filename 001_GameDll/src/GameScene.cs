@@ -2098,17 +2098,17 @@ namespace GameDll
             {
                 // A spectator's give-up sends a quit-watch message and then leaves. It never sends
                 // a surrender.
-                scene.m_GameConn.BeginWritePacket((int)R2C_WATCHOPTION.R2CWATCH_WATCH_QUIT);
+                scene.m_GameConn.BeginWritePacket((int)EScenePacket.WatchExit);
                 scene.m_GameConn.EndPacket();
                 Scene.Get().BackToHall(scene.m_EntityId);
                 return;
             }
 
             // Giving up sends a surrender request only while the security session is set up and
-            // the state is no later than ActionEnd. Otherwise the player goes straight back to the
+            // the state is no later than Attack. Otherwise the player goes straight back to the
             // hall.
             if (scene.m_GameConn.IsSecurityInited()
-                && scene.m_SceneState <= ESceneState.ActionEnd)
+                && scene.m_SceneState <= ESceneState.Attack)
             {
                 OnGiveUp(scene.m_EntityId);
             }
@@ -2135,13 +2135,13 @@ namespace GameDll
                 return;
             }
 
-            // The surrender packet is only sent between TurnStart and ActionEnd. Outside that
+            // The surrender packet is only sent between Deal and Attack. Outside that
             // window, giving up just leaves to the hall.
             if (scene.m_GameConn.IsSecurityInited()
-                 && (scene.m_SceneState >= ESceneState.TurnStart && scene.m_SceneState <= ESceneState.ActionEnd))
+                 && (scene.m_SceneState >= ESceneState.Deal && scene.m_SceneState <= ESceneState.Attack))
             {
                 ClientConnection connection = scene.m_GameConn;
-                connection.BeginWritePacket((int)INTERNAL_GAME_CMD_START.C2GAME_INTERNAL_SURRENDER_REQ).Write((ushort)0);
+                connection.BeginWritePacket((int)EScenePacket.Giveup).Write((ushort)0);
                 connection.EndPacket();
             }
             else
@@ -2505,7 +2505,7 @@ namespace GameDll
             if (Player.m_LocalPlayer.m_WatchRewardTimer > ValueConfigs.GetInstance().m_WatchRewardTime)
             {
                 ClientConnection conn = NetFramework.GetInstance().GetClientConnection();
-                conn.BeginWritePacket((int)CHALLENGE_COMMAND.CHALLENGE_WATCH_REWARD_COIN_REQ);
+                conn.BeginWritePacket((int)EDataSyncPacket.C2W_GetWatchReward);
                 conn.EndPacket();
             }
         }
