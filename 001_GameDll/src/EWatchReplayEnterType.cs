@@ -2,8 +2,8 @@ namespace GameDll
 {
     /// <summary>
     /// Leading field of a watch request: EWRET_WatchBattle enters a running battle by its scene id
-    /// (the Test "watch" command). FriendsMrg.WatchRequest leads with 0 when it asks by a friend's
-    /// id, so WatchBattle takes 1.
+    /// and a fighter index (the Test "watch" command; WatchList.OnWatch writes the same 1).
+    /// FriendsMrg.WatchRequest leads with 0 when it asks by a player's id.
     /// </summary>
     public enum EWatchReplayEnterType
     {
