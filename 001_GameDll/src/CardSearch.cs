@@ -19,6 +19,7 @@ namespace GameDll
         public bool m_HideFlashFullCards = false;
         public bool m_HideTotalFullCards = false;
         public bool m_IsDeckAssist = false;
+        public CardMaskSearch m_CardMaskSearch;
 
 
         /// <summary>
@@ -441,6 +442,25 @@ namespace GameDll
             }
 
             return 0;
+        }
+
+        /// <summary>
+        /// True when the colour or type filter leaves some cards out; all five colour toggles
+        /// and all three type toggles on give 31 each (see CardBookControl.GenerateCardFilter).
+        /// </summary>
+        public bool IsOpenCardFilter()
+        {
+            return m_CardFilter.m_Color != 31u || m_CardFilter.m_Type != 31u;
+        }
+
+        /// <summary>
+        /// Puts a mask over the card book that asks the player to confirm an action limited to the
+        /// filtered cards; okHandler runs when the player agrees.
+        /// </summary>
+        public void SwitchToCardMaskSearch(string name, CardMaskSearch.OnCardMaskOkHandler okHandler)
+        {
+            m_CardMaskSearch = new CardMaskSearch(name, okHandler);
+            m_CardMaskSearch.Show();
         }
     }
 }
