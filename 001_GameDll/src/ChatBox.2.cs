@@ -1924,7 +1924,7 @@ namespace GameDll {
         }
         /// <summary>
         /// Shows a speech bubble. Battle bubbles need a battle, hide watchers unless
-        /// ChatOppoObserverPopTip is set, and skip empty shouts. Other channels need the ChatPopTip
+        /// PopWatcherChat is set, and skip empty shouts. Other channels need the ChatPopTip
         /// setting.
         /// </summary>
         private void UpdateTalkBoxMsg(Message msgData)
@@ -1936,7 +1936,7 @@ namespace GameDll {
                     return;
                 }
                 if( Player.GetLocalPlayer() != null &&
-                    (Player.GetLocalPlayer().m_Setting & (uint)EPlayerSetFlag.ChatOppoObserverPopTip) == 0 )
+                    (Player.GetLocalPlayer().m_Setting & (uint)EPlayerSetFlag.PopWatcherChat) == 0 )
                 {
                     if (Scene.Get() != null && Scene.Get().HasWatcher(msgData.senderId) )
                     {

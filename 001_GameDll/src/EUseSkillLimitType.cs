@@ -9,6 +9,7 @@ namespace GameDll
         OneTurn = 1,
         Continue = 2,
         OneRound = 4,
-        NextTurn = 8
+        NextTurn = 8,
+        Menu = 16
     }
 }

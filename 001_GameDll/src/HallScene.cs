@@ -353,7 +353,7 @@ namespace GameDll
                 showMsgBox = false;
                 // Hall, Invalid and PlayerDetail are not opened here as sub-windows.
                 if (m_SubUi != null && m_SubUi.m_OpenSubTag != EUiTag.Hall 
-                    && m_SubUi.m_OpenSubTag != EUiTag.Invalid 
+                    && m_SubUi.m_OpenSubTag != EUiTag.None 
                     && m_SubUi.m_OpenSubTag != EUiTag.PlayerDetail)
                 {
                     UiMgr.GetInstance().OpenUi(m_SubUi.m_OpenSubTag, m_SubUi.m_OptionAndStyle, null);

@@ -326,11 +326,11 @@ namespace GameDll
                                         {
                                             hallScene.ShowUI(showHallUI);
                                         }
-                                        // Sub-tags from Confession onward are handed to the Lua
+                                        // Sub-tags from LuaUi1 onward are handed to the Lua
                                         // side instead of the hall. The reset is done here because
                                         // the break skips the shared reset and the screen-fit
                                         // call.
-                                        if(m_OpenArg.m_OpenSubTag >= EUiTag.Confession)
+                                        if(m_OpenArg.m_OpenSubTag >= EUiTag.LuaUi1)
                                         {
                                             JsonData jsonData = new JsonData();
                                             jsonData["fun"] = "ActivityGetCommonInfo";

@@ -604,7 +604,7 @@ namespace GameDll
         {
             uint type = packet.ReadUint();
             string mobile = packet.ReadString();
-            if (type != (uint)EUserErrorType.Success)
+            if (type != (uint)EUserErrorType.OK)
             {
                 MessageBox.ShowNormalTip(Util.GetString("Prompt"), Util.GetString("EUserErrorType_" + type), "__MessageBoxNormalTip__");
             }
@@ -613,7 +613,7 @@ namespace GameDll
         {
             uint type = packet.ReadUint();
             packet.ReadString();
-            if (type == (uint)EUserErrorType.Success)
+            if (type == (uint)EUserErrorType.OK)
             {
                 m_UserId = packet.ReadUint64();
                 OpenVerifySmsPanel();
@@ -639,7 +639,7 @@ namespace GameDll
         public void OnPacket_VerifySms(Packet packet)
         {
             uint type = packet.ReadUint();
-            if (type == (uint)EUserErrorType.Success)
+            if (type == (uint)EUserErrorType.OK)
             {
                 m_UserId = packet.ReadUint64();
                 m_UserName = packet.ReadString();

@@ -23,7 +23,7 @@ namespace GameDll
         {
             m_PlayerNos[0] = m_PlayerNos[1] = -1;
             m_Scores[0] = m_Scores[1] = 0;
-            m_PlayerStatus[0] = m_PlayerStatus[1] = EDeskPlayerStatus.Null;
+            m_PlayerStatus[0] = m_PlayerStatus[1] = EDeskPlayerStatus.None;
         }
 
          

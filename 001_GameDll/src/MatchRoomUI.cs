@@ -392,7 +392,7 @@ namespace GameDll
                         }
                         // Ready and preparing labels only apply before the desk is decided and
                         // override the give-up label.
-                        if(deskInfo.m_Status < EDeskStatus.WinAndFree)
+                        if(deskInfo.m_Status < EDeskStatus.Finish)
                         {
                             if(deskInfo.HasDeskPlayerStatus(index, EDeskPlayerStatus.Ready))
                             {

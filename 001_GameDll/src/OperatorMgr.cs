@@ -1152,7 +1152,7 @@ namespace GameDll
             if (card.ToWeaponCard() != null 
                 && card.ToWeaponCard().m_EquipTarget == Scene.Get().GetLocalFighter().m_HeroCard
                 && !Scene.Get().m_IsWatchMode
-                && Scene.GetSetSkillArgs().m_OperateType ==EOperateType.Invalid)
+                && Scene.GetSetSkillArgs().m_OperateType ==EOperateType.None)
             {
                 //二次点击主动技
                 CreatureCard heroCard = Scene.Get().GetLocalFighter().m_HeroCard;

@@ -269,7 +269,7 @@ namespace GameDll {
 		public object ReadVar() {
 			ETypeId etype = (ETypeId)ReadUInt16 ();
 			// A type id that is out of range returns null after only the 2-byte tag has been read.
-			if (etype == ETypeId.ETypeId_empty || etype >= ETypeId.ETypeId_Count) {
+			if (etype == ETypeId.ETypeId_None || etype >= ETypeId.ETypeId_Max) {
 				return null;
 			}
 			switch (etype) {

@@ -872,9 +872,9 @@ public class Scene
                     }
                 }
             }
-            else if ( priorityChangeType == (int)EPriorityChangeType.StartResolve )
+            else if ( priorityChangeType == (int)EPriorityChangeType.StackAndPendingResolveFinish )
             {
-                // Automatic pass on resolve start, except while the see-card guide is active,
+                // Automatic pass once the stack has resolved, except while the see-card guide is active,
                 // which needs the player to act.
                 if (!Player.GetLocalPlayer().m_Guide.HasGuide(EGuideType.SeeNpcCard ))
                 { 
@@ -3607,7 +3607,7 @@ public class Scene
         {
             if (GuideMgr.GetInstance().m_CurGuide.m_Type == EGuideType.HelpTipUse || GuideMgr.GetInstance().m_CurGuide.m_Type == EGuideType.HelpTipMana)
             {
-                if (Get().m_SetSkillArgs != null && Get().m_SetSkillArgs.m_OperateType != EOperateType.Null)
+                if (Get().m_SetSkillArgs != null && Get().m_SetSkillArgs.m_OperateType != EOperateType.None)
                 {
                     GuideMgr.GetInstance().SetGuideObjectsActive(false);
                 }

@@ -308,7 +308,7 @@ namespace GameDll
                 return;
             }
 
-            if ((activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.EveryRound) > 0 || (activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.EveryTurn) > 0)
+            if ((activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.OneRound) > 0 || (activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.OneTurn) > 0)
             {
                 // m_UseCount is compared against the extra-use allowance, so with an allowance of
                 // 0 the skill is refused only once it has been used more than zero times.
@@ -319,7 +319,7 @@ namespace GameDll
                     return;
                 }
             }
-            if ((activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.DelayOneRound) > 0)
+            if ((activeSkillData.m_UseSkillLimitType & (int)EUseSkillLimitType.NextTurn) > 0)
             {
                 // A turn count of zero or below means the creature entered this turn, so a delayed
                 // skill is refused.

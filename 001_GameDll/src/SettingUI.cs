@@ -103,7 +103,7 @@ namespace GameDll
             {
                 try
                 {
-                    if (data.m_UiType == ESettingUiType.DropBox)// 下拉框
+                    if (data.m_UiType == ESettingUiType.Dropdown)// 下拉框
                     {
                         Transform nd = Prefab_SetUi.transform.FindChild(data.m_NdName).FindChild("Dropdown");
                         Dropdown dd = nd.GetComponent<Dropdown>();

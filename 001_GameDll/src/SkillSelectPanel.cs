@@ -368,10 +368,10 @@ namespace GameDll
                     return -1;
                 }
 
-                // Number types from AttrDynamicValue to CardOptionStatic are read off a card
+                // Number types from CardCount to MaxCardPower are read off a card
                 // option, so a Target option cannot be resolved here.
-                if (num.m_NumberType >= (UInt16)ENumberType.AttrDynamicValue
-                    && num.m_NumberType <= (UInt16)ENumberType.CardOptionStatic
+                if (num.m_NumberType >= (UInt16)ENumberType.CardCount
+                    && num.m_NumberType <= (UInt16)ENumberType.MaxCardPower
                     )
                 {
                     var cardOption = num.GetCardOption(0);

@@ -58,7 +58,7 @@ namespace GameDll
             // regardless of the tip type.
             if (noticeType == (UInt16)ENoticeType.Notice_Tips || noticeType == (UInt16)ENoticeType.Notice_Chat)
             {
-                ChatBox.GetInstance().AddSystemMsg(1, (uint)EChatChannel.ECC_System, notice);
+                ChatBox.GetInstance().AddSystemMsg(1, (uint)EChatChannel.EChatChannel_System, notice);
             }
             LogUtil.Log("OnPacket_SystemNotice noticeType=" + " msg=" + notice);
         }

@@ -15,7 +15,7 @@ namespace GameDll
         /// Identifies the screen; it is copied from the prop in InitInner and picks the per-screen
         /// camera distance and sort order in SetDistanceFromCam.
         /// </summary>
-        public EUiTag m_UiTag = EUiTag.NullTag;
+        public EUiTag m_UiTag = EUiTag.None;
         public UiMgr.UiProp m_Prop = null;
         GameObject m_Obj = null;
         bool m_NeedDestroy = false;

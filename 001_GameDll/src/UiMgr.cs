@@ -704,7 +704,7 @@ namespace GameDll {
         /// </summary>
         public bool IsOpenFuncionUI() {
             bool isOpen = false;
-            for (EUiTag i = EUiTag.NowMatch; i < EUiTag.max; i++) {
+            for (EUiTag i = EUiTag.NowMatch; i < EUiTag.Max; i++) {
                 var ui = GetUiByTag(i);
                 if (ui != null) {
                     isOpen = true;

@@ -145,7 +145,7 @@ namespace GameDll
             }
             else
             {
-                if (errorId == (uint)EUserErrorType.StrangeName)
+                if (errorId == (uint)EUserErrorType.NameNotValid)
                 {
                     MessageBox.ShowNormalTip(Util.GetString("Prompt"), "创建角色失败:可能含有系统不支持的字符", "__MessageBoxNormalTip__");
                 }

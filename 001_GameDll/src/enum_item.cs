@@ -133,6 +133,7 @@ public enum ERewardUIStyle
     WinRewardShow,
     ForcePop,
     NomalReward,
+    Activity,
 }
 
 }

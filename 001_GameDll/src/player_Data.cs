@@ -54,7 +54,7 @@ public enum EPlayerFlag
     HasRealNameData = 0x2000,
     NoFangChenMi = 0x4000,
     /// <summary>
-    /// Bits double up to 0x400000; each flag must stay a single bit.
+    /// Bits double up to 0x800000; each flag must stay a single bit.
     /// </summary>
     HasGetRealNameReward = 0x08000,
     HasFreeBuyPack = 0x10000,//达成条件，可以点击购买赠送的卡包
@@ -64,5 +64,6 @@ public enum EPlayerFlag
     GuoqingPay = 0x100000,//国庆活动buff标记 1000
     BuyDeck = 0x200000,//PLAYER_FLAG_EVER_BUY_DECK
     RestPayDouble = 0x400000,//PLAYER_FLAG_CAN_RESPTPAY_DOUBLE
+    HasRecevieNowMatchFirstReward = 0x800000,
 }
 }
