@@ -213,7 +213,7 @@ namespace GameDll
             //便于处理，把now和now8合并一个场景处理
             else if (m_SceneType == ESceneType.NowMatch || m_SceneType == ESceneType.Now8Match)
             {
-                Deck deck = m_SceneType == ESceneType.NowMatch ? Player.GetLocalPlayer().m_NowMatchDeck : Player.GetLocalPlayer().m_Now8MatchDeck;
+                NowMatchDeck deck = m_SceneType == ESceneType.NowMatch ? Player.GetLocalPlayer().m_NowMatchDeck : Player.GetLocalPlayer().m_Now8MatchDeck;
                 foreach (ushort cardId in deck.m_CardMap.Keys)
                 {
                     CardData cardData = CardDataMgr.GetInstance().GetCardData(cardId);
@@ -279,7 +279,7 @@ namespace GameDll
             }
             else
             {
-                Deck deck = m_SceneType == ESceneType.NowMatch ? Player.GetLocalPlayer().m_NowMatchDeck : Player.GetLocalPlayer().m_Now8MatchDeck;
+                NowMatchDeck deck = m_SceneType == ESceneType.NowMatch ? Player.GetLocalPlayer().m_NowMatchDeck : Player.GetLocalPlayer().m_Now8MatchDeck;
                 return (ushort)deck.GetCardCountByCardId(cardId, EOwnCardType.All);
             }
         }

@@ -919,7 +919,7 @@ namespace GameDll
 						if (packet.m_PacketCommand == 24)
 						{
 							int wrapCmd = (int)packet.ReadUInt16();
-							packet.m_PacketCommand = wrapCmd;
+							packet.m_PacketCommand = (UInt16)wrapCmd;
 						}
                         if (s_DebugNetwork)
                         {

@@ -39,10 +39,18 @@ namespace GameDll
         }
 
         /// <summary>
+        /// Closes the pending request box whoever sent it; the reason only tells why.
+        /// </summary>
+        public void CloseExistMsgBox(EDeckAssistReason reason)
+        {
+            CloseExistMsgBox(0ul);
+        }
+
+        /// <summary>
         /// Refuses and removes the pending "DeckAssist" request box unless it belongs to
         /// cmpPlayerId. If the box's stored id is itself 0, it is neither refused nor removed.
         /// </summary>
-        public void CloseExistMsgBox(ulong cmpPlayerId)
+        public void CloseExistMsgBox(ulong cmpPlayerId = 0)
         {
             Transform textOrPic = TipsCanvas.Instance().GetUiByFixName("DeckAssist");
             if ((textOrPic != null))

@@ -129,7 +129,7 @@ namespace GameDll
         public void InitDupAwardCard()
         {
             UnFinishPveUI unFinishPveUi = UiMgr.GetInstance().GetUiByTag(EUiTag.UnFinishDup) as UnFinishPveUI;
-            if ((UnityEngine.Object) unFinishPveUi == (UnityEngine.Object) null)
+            if (unFinishPveUi == null)
                 return;
             // A negative unfinished index falls back to the first unfinished scene.
             int index = unFinishPveUi.m_unFinishIndex >= 0 ? unFinishPveUi.m_unFinishIndex : 0;

@@ -233,7 +233,7 @@ namespace GameDll
 					// The new entry is sorted in and the deck view is rebuilt, because the child
 					// index of each row has to keep matching its list index for the count updates
 					// above.
-					this.SortCardsInDeck(this.m_CardWithNums[this.m_TabIndex]);
+					SortCardsInDeck(this.m_CardWithNums[this.m_TabIndex]);
 					this.InitDeckControl(false);
 					this.m_CardBookControl.UpdateCardNum(addCardData);
 					this.UpdateStatNum();

@@ -104,7 +104,7 @@ namespace GameDll
                     if (optionType == EOptionType.Fighter) {
                         // Only this argument value of a Fighter option asks for a choice. Other
                         // Fighter arguments add nothing.
-                        if (effectData.GetArg(j) == 10) { // 攻击英雄
+                        if ((int)effectData.GetArg(j) == 10) { // 攻击英雄
                             checkerArgs.m_SkillArgs.Add(0);
                             checkerArgs.m_OptionTypes.Add(EOptionType.Fighter);
                             checkerArgs.m_Options.Add(null);
@@ -753,7 +753,7 @@ namespace GameDll
                 for (int j = 0; j < effectData.GetArgCount(); ++j) {
                     EOptionType optionType = effectData.GetOptionType(j);
                     if (optionType == EOptionType.Fighter) {
-                        if(effectData.GetArg(j) == 10) { // 攻击英雄
+                        if((int)effectData.GetArg(j) == 10) { // 攻击英雄
                             return true;
                         }
 

@@ -22,7 +22,7 @@ namespace GameDll
         public RectTransform m_ExtenTrans = null;
         public bool m_IsAutoExtenPos = true;
 
-        public MessageBoxArg(string fixName, string title, string text, string okString, UnityActionParameter okDelegate, string cancelString, UnityActionParameter cancelDelegate)
+        public MessageBoxArg(string fixName, string title, string text, string okString = null, UnityActionParameter okDelegate = null, string cancelString = null, UnityActionParameter cancelDelegate = null)
         {
             m_FixName = fixName;
             m_Title = title;
@@ -33,7 +33,7 @@ namespace GameDll
             m_CancelDelegate = cancelDelegate;
         }
 
-        public MessageBoxArg(string title, string text, string okString, UnityActionParameter okDelegate, string cancelString, UnityActionParameter cancelDelegate)
+        public MessageBoxArg(string title, string text, string okString, UnityActionParameter okDelegate, string cancelString, UnityActionParameter cancelDelegate = null)
         {
             m_Title = title;
             m_Text = text;

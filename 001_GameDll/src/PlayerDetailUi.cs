@@ -530,7 +530,7 @@ namespace GameDll
                 // Listeners are removed before setting isOn so the initial value does not trigger
                 // SendOnlineRemind and send a packet.
                 toggle.onValueChanged.RemoveAllListeners();
-                toggle.isOn = friend.HasState((uint)EFriendState.EFriendOnlineRemoind);
+                toggle.isOn = friend.HasState((ushort)EFriendState.EFriendOnlineRemoind);
                 toggle.onValueChanged.AddListener((isChecked) =>
                 {
                     SendOnlineRemind(isChecked);

@@ -187,7 +187,7 @@ namespace GameDll
             UiMgr.GetInstance().OpenUi(EUiTag.BanPick, option);
             // Passing 0 refuses and dismisses any pending deck-assist request box, unless that
             // box's stored id is itself 0, before the match screen takes over.
-            Player.GetLocalPlayer().m_DeckAssist.CloseExistMsgBox(0);
+            Player.GetLocalPlayer().m_DeckAssist.CloseExistMsgBox(0ul);
             LogUtil.Log("OnPacket_StartBan m_RoomId=" + this.m_RoomId + " Opponent=" + m_PlayerInfos[1].m_PlayerName);
         }
 

@@ -1229,7 +1229,7 @@ namespace GameDll
                 GetObject().transform.FindChild("StartPanel/Btn_Start").gameObject.SetActive(true);
                 Deck deck = m_DeckSelectControl.GetSelectedDeck();
                 bool unlock = true;
-                List<Deck> pList = Player.GetLocalPlayer().m_Decks.m_Decks;
+                Deck[] pList = Player.GetLocalPlayer().m_Decks.m_Decks;
                 // The hero lock is checked only for decks in the player's own list. Other selected
                 // decks, such as experience decks, count as unlocked.
                 foreach (Deck temp in pList)
@@ -1257,7 +1257,7 @@ namespace GameDll
                 GetObject().transform.FindChild("StartPanel/Btn_Start").gameObject.SetActive(true);
                 Deck deck = m_DeckSelectControl.GetSelectedDeck();
                 bool unlock = true;
-                List<Deck> pList = Player.GetLocalPlayer().m_Decks.m_Decks;
+                Deck[] pList = Player.GetLocalPlayer().m_Decks.m_Decks;
                 foreach(Deck temp in pList)
                 {
                     if(temp == deck)
@@ -1327,7 +1327,7 @@ namespace GameDll
             {
                 Deck deck = m_DeckSelectControl.GetSelectedDeck();
                 bool unlock = true;
-                List<Deck> pList = Player.GetLocalPlayer().m_Decks.m_Decks;
+                Deck[] pList = Player.GetLocalPlayer().m_Decks.m_Decks;
                 foreach (Deck temp in pList)
                 {
                     if (temp == deck)

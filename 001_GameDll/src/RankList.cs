@@ -490,7 +490,7 @@ namespace GameDll
 
             text_Name.text = rankData.m_PlayerName;
 
-            UiUtil.ShowPlayerName(newData.FindChild("Text_Name"), rankData.m_PlayerName, rankData.m_BlueLevel);
+            UiUtil.ShowPlayerName(newData.FindChild("Text_Name"), rankData.m_PlayerName, (int)rankData.m_BlueLevel);
 
             if (rankType == ERankType.Ladder)
             {

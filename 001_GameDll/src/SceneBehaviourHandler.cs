@@ -250,7 +250,7 @@ namespace GameDll
                     // a local index of 1 gives 1 then 0.
                     for (int ifi = 0; ifi < 2; ++ifi)
                     {
-                        Fighter fighter = scene.GetFighterByIndex((uint)(scene.m_LocalFighterIndex + ifi) % 2);
+                        Fighter fighter = scene.GetFighterByIndex((scene.m_LocalFighterIndex + ifi) % 2);
                         CardZoneLayout.ProcessSpecialShowZone(fighter.m_GraveyardZone);
                         CardZoneLayout.ProcessSpecialShowZone(fighter.m_ManaZone);
                         CardZoneLayout.ProcessSpecialShowZone(fighter.m_LibraryZone);

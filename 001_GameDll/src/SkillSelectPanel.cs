@@ -370,8 +370,8 @@ namespace GameDll
 
                 // Number types from CardCount to MaxCardPower are read off a card
                 // option, so a Target option cannot be resolved here.
-                if (num.m_NumberType >= (UInt16)ENumberType.CardCount
-                    && num.m_NumberType <= (UInt16)ENumberType.MaxCardPower
+                if (num.m_NumberType >= ENumberType.CardCount
+                    && num.m_NumberType <= ENumberType.MaxCardPower
                     )
                 {
                     var cardOption = num.GetCardOption(0);

@@ -271,7 +271,7 @@ namespace GameDll
             return m_IsInited;
         }
 
-        public GameObject GetObject()
+        public virtual GameObject GetObject()
         {
             return m_Obj;
         }

@@ -50,17 +50,17 @@ namespace GameDll
             netFramework.RegisterPacket((ushort)ECommonPacket.ECommonPacket_CreatePlayerResult, this.OnPacket_CreatePlayerResult);
             netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerData, this.OnPacket_PlayerData);
             netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerDataOK, this.OnPacket_PlayerDataOK);
-            netFramework.RegisterPacket((ushort)ESocialPacket.Tip, this.OnPacket_Tip);
-            netFramework.RegisterPacket((ushort)ESocialPacket.TipString, this.OnPacket_TipString);
+            netFramework.RegisterPacket((ushort)ESocialPacket.Tip, OnPacket_Tip);
+            netFramework.RegisterPacket((ushort)ESocialPacket.TipString, OnPacket_TipString);
             netFramework.RegisterPacket((ushort)ESocialPacket.W2C_UpdatePlayerStatus, this.OnPacket_UpdatePlayerStatus);
 
             netFramework.RegisterPacket((ushort)EMatchPacket.FightError, this.OnPacket_FightError);
             netFramework.RegisterPacket((ushort)EMatchPacket.W2C_MatchResult, this.OnPacket_MatchResult);
             netFramework.RegisterPacket((ushort)EMatchPacket.FighterLoadingError, this.OnPacket_FighterLoadingError);
-            netFramework.RegisterPacket((ushort)EDataSyncPacket.CommonRewardTip, this.OnPacket_CommonRewardTip);
-            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_WatchRewardInfo, this.OnPacket_WatchRewardInfo);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.CommonRewardTip, OnPacket_CommonRewardTip);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_WatchRewardInfo, OnPacket_WatchRewardInfo);
             netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_ChangeName, OnPacket_ChangeName);
-            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_SteamUserPwd, this.OnPacket_SteamUserPwd);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_SteamUserPwd, OnPacket_SteamUserPwd);
 
             MatchSys.Register();
             m_WatchSys.Register();
