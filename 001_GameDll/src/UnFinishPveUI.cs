@@ -245,7 +245,7 @@ namespace GameDll
 
         public void OnHelp()
         {
-            UiMgr.GetInstance().OpenUi(global::EUiTag.Help, UiOpenOptionAndStyle.OPEN_FULL_SCENE_WITH_ARG(EHelpOpenTag.EOpenFenShen, ELayerTag.UnTaged));
+            UiMgr.GetInstance().OpenUi(EUiTag.Help, UiOpenOptionAndStyle.OPEN_FULL_SCENE_WITH_ARG(EHelpOpenTag.EOpenFenShen, ELayerTag.UnTaged));
         }
 
 
