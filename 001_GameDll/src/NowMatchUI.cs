@@ -125,7 +125,7 @@ namespace GameDll
             UpdateUI(false);
 
             // 发送领取首次奖励的宝箱
-            if (!Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.HasRecevieNowMatchFirstReward))
+            if (!Player.GetLocalPlayer().HasFlag((uint)EPlayerFlag.HasGetFreeNowTicket))
             {
                 // Asks the server for the one-time first reward until the player flag records it
                 // as received; each Init repeats the request while the flag is unset.
