@@ -83,7 +83,7 @@ namespace GameDll
             LogUtil.LogFormat("观战验证结果:{0}", errorId);
             if (errorId != (uint)EErrorId.OK)
             {
-                MessageBox.Show(new MessageBoxArg("GameNet", Util.GetString("Prompt"), "观战验证失败:" + Util.GetString("EErrorId_" + errorId), "确定", null, "", null));
+                MessageBox.Show(new MessageBoxArg("GameNet", Util.GetString("Prompt"), "观战验证失败:" + Util.GetString("EErrorId_" + errorId), "确定"));
             }
         }
     }
