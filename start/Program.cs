@@ -23,6 +23,7 @@ namespace Start
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>
         {
             { "launcher", BuildLauncherScene },
+            { "launcherupdate", UpdaterScene.Build },
         };
 
         static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
