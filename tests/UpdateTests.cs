@@ -1,0 +1,290 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The launcher's update from the CDN and the launcher updater: start.dll run as a child process from a copy of
+    /// the host folder of its own (so downloads don't mix), against the CDN stand-in (stubs/cdn) served by python3's
+    /// http.server on a free 127.0.0.1 port.
+    /// </summary>
+    public class UpdateTests
+    {
+        /// <summary>tests/bin/CONFIGURATION/FRAMEWORK → the repository's root.</summary>
+        static string Root()
+        {
+            return new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\')).Parent.Parent.Parent.Parent.FullName;
+        }
+
+        static string BuiltHostFolder()
+        {
+            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
+            return Path.Combine(Root(), "start", "bin", output.Parent.Name, output.Name);
+        }
+
+        static void CopyFolder(string from, string to)
+        {
+            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+                Directory.CreateDirectory(to + dir.Substring(from.Length));
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                File.Copy(file, to + file.Substring(from.Length), true);
+        }
+
+        static string TempFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "updatetests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// The host folder as a fresh install has it: the built host with the data it ships (the launcher's and the
+        /// updater's lists at version 1), without a local list of the game's files. The launcher's config asks the
+        /// channel reply from the given address.
+        /// </summary>
+        static string CopyHost(string configUrl)
+        {
+            string host = Path.Combine(TempFolder(), "host");
+            CopyFolder(BuiltHostFolder(), host);
+            if (Directory.Exists(Path.Combine(host, "BundleDB")))
+                File.Delete(Path.Combine(host, "BundleDB", "files.ini"));
+            File.WriteAllText(Path.Combine(host, "Game_Data", "StreamingAssets", "LauncherConfig.json"),
+                "{ \"CDN_URL\": \"" + configUrl + "\", \"CDN_IP\": \"" + configUrl + "\" }");
+            return host;
+        }
+
+        /// <summary>The CDN stand-in: a copy of stubs/cdn whose channel reply names this server's port.</summary>
+        sealed class Cdn : IDisposable
+        {
+            public readonly string m_Folder = TempFolder();
+            public readonly int m_Port = FreePort();
+            readonly Process m_Server;
+
+            public Cdn(Action<string> change = null)
+            {
+                CopyFolder(Path.Combine(Root(), "stubs", "cdn"), m_Folder);
+                string reply = Path.Combine(m_Folder, "launcher.json");
+                File.WriteAllText(reply, File.ReadAllText(reply).Replace("127.0.0.1:8000", "127.0.0.1:" + m_Port));
+                change?.Invoke(m_Folder);
+                var info = new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + m_Port + " --directory \"" + m_Folder + "\"")
+                {
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    UseShellExecute = false,
+                };
+                m_Server = Process.Start(info);
+                m_Server.OutputDataReceived += delegate { };
+                m_Server.ErrorDataReceived += delegate { };
+                m_Server.BeginOutputReadLine();
+                m_Server.BeginErrorReadLine();
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        using (var client = new TcpClient())
+                        {
+                            client.Connect(IPAddress.Loopback, m_Port);
+                            return;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                throw new InvalidOperationException("the CDN stand-in did not start on port " + m_Port);
+            }
+
+            public string Url { get { return "http://127.0.0.1:" + m_Port + "/"; } }
+
+            public void Dispose()
+            {
+                m_Server.Kill(true);
+                m_Server.WaitForExit();
+                m_Server.Dispose();
+                Directory.Delete(m_Folder, true);
+            }
+        }
+
+        /// <summary>Runs the host copy's start.dll with the arguments and the commands; returns its output lines.</summary>
+        static string[] RunStart(string host, string arguments, params string[] commands)
+        {
+            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
+                "\"" + Path.Combine(host, "start.dll") + "\" " + arguments)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            using (Process process = Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEndAsync();
+                var error = process.StandardError.ReadToEndAsync();
+                foreach (string command in commands)
+                    process.StandardInput.WriteLine(command);
+                process.StandardInput.Close();
+                if (!process.WaitForExit(120000))
+                    process.Kill();
+                return (output.Result + error.Result).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            }
+        }
+
+        /// <summary>A local files.ini, as FlushConfig writes it.</summary>
+        static JsonElement ReadList(string path)
+        {
+            return JsonDocument.Parse(File.ReadAllText(path)).RootElement;
+        }
+
+        static void DeleteHost(string host)
+        {
+            Directory.Delete(Path.GetDirectoryName(host), true);
+        }
+
+        [Fact]
+        public void UpdateDownloadsTheTwoChangedFilesChecksAndSavesThemBeforeTheGameLoads()
+        {
+            using (var cdn = new Cdn())
+            {
+                string host = CopyHost(cdn.Url + "launcher.json?channel=");
+                try
+                {
+                    string[] lines = RunStart(host, "", "frames 150", "quit");
+
+                    Assert.Contains("====== GetUrlContent url=" + cdn.Url + "launcher.json?channel=&plat=2&ver=192", lines);
+                    // The updater's and the launcher's lists are as new as the CDN's; only the game's is newer.
+                    Assert.Contains("state: Idle -> CheckLauncherSelfVersion", lines);
+                    Assert.Contains("state: Idle -> CheckGameVersion", lines);
+                    Assert.DoesNotContain("state: Idle -> StartLauncherUpdate", lines);
+                    Assert.Contains("m_TotalPatchCount=2 m_TotalBytes=207", lines);
+                    int loaded = Array.IndexOf(lines, "Loaded File /patchnote.txt");
+                    Assert.True(Array.IndexOf(lines, "Loaded File /notice.txt") >= 0 && loaded >= 0);
+                    Assert.True(loaded < Array.IndexOf(lines, "state: LoadPatchOK -> ReflectionDll"));
+                    Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path"));
+
+                    string bundles = Path.Combine(host, "BundleDB");
+                    string served = Path.Combine(cdn.m_Folder, "AssetsBundles", "windows");
+                    foreach (string name in new[] { "notice.txt", "patchnote.txt" })
+                        Assert.Equal(File.ReadAllBytes(Path.Combine(served, name)), File.ReadAllBytes(Path.Combine(bundles, name)));
+                    JsonElement list = ReadList(Path.Combine(bundles, "files.ini"));
+                    Assert.Equal(2, list.GetProperty("VerNum").GetInt32());
+                    Assert.Equal(2, list.GetProperty("Files").GetArrayLength());
+                }
+                finally
+                {
+                    DeleteHost(host);
+                }
+            }
+        }
+
+        [Fact]
+        public void AFileWhoseMd5DoesNotMatchIsNotAccepted()
+        {
+            // The CDN serves patchnote.txt changed, while its list still gives the old file's MD5.
+            using (var cdn = new Cdn(folder => File.AppendAllText(Path.Combine(folder, "AssetsBundles", "windows", "patchnote.txt"), "changed\n")))
+            {
+                string host = CopyHost(cdn.Url + "launcher.json?channel=");
+                try
+                {
+                    string[] lines = RunStart(host, "", "frames 150", "quit");
+
+                    Assert.Contains("Loaded File /notice.txt", lines);
+                    Assert.Contains("[Error] File Sign Error : /patchnote.txt", lines);
+                    Assert.DoesNotContain("Loaded File /patchnote.txt", lines);
+                    // The launcher checks the game's version again instead of loading the game.
+                    Assert.Contains("state: InLoading -> CheckGameVersion", lines);
+                    Assert.DoesNotContain(lines, l => l.EndsWith("-> ReflectionDll"));
+
+                    JsonElement list = ReadList(Path.Combine(host, "BundleDB", "files.ini"));
+                    Assert.Equal(0, list.GetProperty("VerNum").GetInt32());
+                    JsonElement entry = list.GetProperty("Files").EnumerateArray().Single(f => f.GetProperty("NM").GetString() == "patchnote.txt");
+                    Assert.Equal(1, entry.GetProperty("ST").GetInt32());
+                    Assert.Equal(string.Empty, entry.GetProperty("SI").GetString());
+                }
+                finally
+                {
+                    DeleteHost(host);
+                }
+            }
+        }
+
+        [Fact]
+        public void ACdnThatDoesNotAnswerIsRetriedAndSkippedAfterTheFifthFailure()
+        {
+            // The channel reply answers, but names a CDN where nothing listens (by name and by IP, told apart by path).
+            int deadPort = FreePort();
+            string dead = "http://127.0.0.1:" + deadPort + "/";
+            using (var cdn = new Cdn(folder => File.WriteAllText(Path.Combine(folder, "launcher.json"),
+                "{ \"cdn\": \"" + dead + "\", \"cdnIp\": \"" + dead + "ip/\", \"and\": \"" + dead + "and/\" }")))
+            {
+                string host = CopyHost(cdn.Url + "launcher.json?channel=");
+                try
+                {
+                    // Three seconds before the first request, then five seconds after each failure.
+                    string[] lines = RunStart(host, "", "frames 900", "quit");
+
+                    string[] asked = lines.Where(l => l.StartsWith("====== Server files.ini url=")).ToArray();
+                    string byName = "====== Server files.ini url=" + dead + "LauncherUpdate/windows/files.ini";
+                    string byIp = "====== Server files.ini url=" + dead + "ip/LauncherUpdate/windows/files.ini";
+                    Assert.Equal(new[] { byName, byIp, byName, byIp, byName }, asked);
+                    Assert.Equal(5, lines.Count(l => l == "ResetAfterError state=LoadServerFilesIniError"));
+                    Assert.Contains("state: LoadServerFilesIniError -> ReflectionDll", lines);
+                    Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path"));
+                }
+                finally
+                {
+                    DeleteHost(host);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheUpdaterUpdatesTheLauncherOverItsConfigAndReportsTheLauncherItCannotStart()
+        {
+            using (var cdn = new Cdn())
+            {
+                string host = CopyHost(cdn.Url + "launcher.json?channel=");
+                try
+                {
+                    File.WriteAllText(Path.Combine(host, "LauncherUpdateConfig.json"), "{ \"CDN_URL\": \"" + cdn.Url + "\" }");
+                    // The launcher's local list is older than the CDN's.
+                    File.WriteAllText(Path.Combine(host, "files.ini"), "{\"Size\":0,\"VerNum\":0,\"Files\":[]}");
+
+                    string[] lines = RunStart(host, "launcherupdate", "frames 40", "tree LoadingTips", "quit");
+
+                    Assert.Contains("====== Server files.ini url=" + cdn.Url + "Launcher/windows/files.ini", lines);
+                    Assert.Contains("Loaded File /Game_Data/StreamingAssets/LauncherConfig.json", lines);
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(cdn.m_Folder, "Launcher", "windows", "Game_Data", "StreamingAssets", "LauncherConfig.json")),
+                        File.ReadAllBytes(Path.Combine(host, "Game_Data", "StreamingAssets", "LauncherConfig.json")));
+                    Assert.Equal(1, ReadList(Path.Combine(host, "files.ini")).GetProperty("VerNum").GetInt32());
+                    Assert.Contains("state: LoadPatchOK -> Finished", lines);
+                    Assert.Contains("state: Finished -> Exit", lines);
+                    // The launcher's program is not in this tree: its start fails and is logged, as Unity logs it.
+                    Assert.Contains(lines, l => l.StartsWith("[Exception] System.ComponentModel.Win32Exception") && l.Contains("bx.exe"));
+                    Assert.Contains("    TipStr \"启动 bx.exe\"", lines);
+                }
+                finally
+                {
+                    DeleteHost(host);
+                }
+            }
+        }
+    }
+}
