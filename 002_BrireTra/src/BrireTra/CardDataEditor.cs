@@ -10,7 +10,7 @@ namespace BrireTra
 
         public void Init()
         {
-            m_DirectoryPath = @"Assets\DataConfig\";
+            m_DirectoryPath = Application.dataPath + "/DataConfig/";
             CopyConfigFromCardEdit();
             Load(m_DirectoryPath + "Card1.xml");
             Load(m_DirectoryPath + "Card2.xml");
@@ -18,14 +18,62 @@ namespace BrireTra
             Load(m_DirectoryPath + "Card4.xml");
         }
 
+        // Reads one card table into CardDataMgr; a table that is not there adds no cards.
         private void Load(string path)
         {
+            if (File.Exists(path))
+            {
+                CardDataMgr.GetInstance().LoadCardData(File.ReadAllText(path));
+            }
         }
 
+        // The card editor keeps set N in N.xml; each set found there is copied over CardN.xml, so
+        // the tools read what the editor last wrote.
         private bool CopyConfigFromCardEdit()
         {
             bool copied = false;
+            Directory.CreateDirectory(m_DirectoryPath);
+            for (int setNo = 1; setNo <= 4; ++setNo)
+            {
+                string srcPath = TextEdit.m_CardEditPath + "/" + setNo + ".xml";
+                if (File.Exists(srcPath))
+                {
+                    CopyFile(srcPath, m_DirectoryPath + "Card" + setNo + ".xml");
+                    copied = true;
+                }
+            }
             return copied;
+        }
+
+        // Card art is named after the icon id; the first card that shows that icon answers.
+        private CardData GetCardByIconId(int iconId)
+        {
+            foreach (CardData card in CardDataMgr.GetInstance().m_CardDataMap.Values)
+            {
+                if (card.m_IconCardId == iconId)
+                {
+                    return card;
+                }
+            }
+            return null;
+        }
+
+        public string GetCardNameByIconId(int iconId)
+        {
+            CardData card = GetCardByIconId(iconId);
+            return card == null ? string.Empty : card.GetName();
+        }
+
+        public ECardType GetCardTypeByIconId(int iconId)
+        {
+            CardData card = GetCardByIconId(iconId);
+            return card == null ? ECardType.None : card.GetType();
+        }
+
+        public string GetCardRuleByIconId(int iconId)
+        {
+            CardData card = GetCardByIconId(iconId);
+            return card == null ? string.Empty : card.GetRule();
         }
 
         private void CopyFile(string srcPath, string tarPath)
@@ -53,7 +101,7 @@ namespace BrireTra
             }
             // The file is named after the card's set number, so a card of set 3 is written to
             // 3.xml under the editor's card folder.
-            path = path + @"\" + card.GetSetNo().ToString() + ".xml";
+            path = path + "/" + card.GetSetNo().ToString() + ".xml";
             if (File.Exists(path))
             {
                 XmlDocument doc = new XmlDocument();

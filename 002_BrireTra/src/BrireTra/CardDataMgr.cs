@@ -1,4 +1,5 @@
 using GamePlugin;
+using System.Collections;
 using System.Xml;
 using UnityEngine;
 
@@ -1097,5 +1098,285 @@ namespace BrireTra
             }
         }
 
+    }
+
+    /// <summary>
+    /// The card tables of the tools: the card XML in the format the game reads (a root of Card
+    /// elements with ID, SetNo, IconCardId, Type, Rarity, Color, Name and RulesText attributes),
+    /// keyed by card id. The tools show no stats or skills, so a card is read without them.
+    /// </summary>
+    public class CardDataMgr
+    {
+        private static CardDataMgr instance;
+        public Hashtable m_CardDataMap = new Hashtable();
+
+        public static CardDataMgr GetInstance()
+        {
+            if (instance == null)
+            {
+                instance = new CardDataMgr();
+            }
+            return instance;
+        }
+
+        public bool LoadCardData(string contex)
+        {
+            XmlDocument dom = new XmlDocument();
+            dom.XmlResolver = null;
+            dom.LoadXml(contex);
+            foreach (XmlNode node in dom.DocumentElement)
+            {
+                // A card that fails is skipped, so one bad entry does not stop the others.
+                if (node.Name == "Card")
+                {
+                    CardData cardData = new CardData();
+                    if (ReadCardNode(cardData, (XmlElement)node))
+                    {
+                        m_CardDataMap[cardData.m_Id] = cardData;
+                    }
+                }
+            }
+            return true;
+        }
+
+        private bool ReadCardNode(CardData cardData, XmlElement node)
+        {
+            cardData.m_Id = ushort.Parse(node.GetAttribute("ID"));
+            if (null != GetCardData(cardData.m_Id))
+            {
+                Debug.LogError("CardDataMgr.LoadCardData Exist CardId : " + cardData.m_Id);
+                return false;
+            }
+            cardData.m_SetNo = ushort.Parse(node.GetAttribute("SetNo"));
+            // The icon defaults to the card itself; an IconCardId of 0 keeps that default.
+            cardData.m_IconCardId = cardData.m_Id;
+            if (node.HasAttribute("IconCardId") && ushort.Parse(node.GetAttribute("IconCardId")) > 0)
+            {
+                cardData.m_IconCardId = ushort.Parse(node.GetAttribute("IconCardId"));
+            }
+            cardData.m_Type = (ECardType)int.Parse(node.GetAttribute("Type"));
+            cardData.m_Rarity = ushort.Parse(node.GetAttribute("Rarity"));
+            cardData.m_Color = (ECardColor)int.Parse(node.GetAttribute("Color"));
+            cardData.m_Name = node.GetAttribute("Name");
+            cardData.m_Rule = node.GetAttribute("RulesText");
+            return true;
+        }
+
+        public CardData GetCardData(ushort cardId)
+        {
+            return (CardData)m_CardDataMap[CardData.GetBaseCardId(cardId)];
+        }
+
+        public static bool ReadSkillConditions(string conditionName, ref Condition[] conditions, ref int conditionCount, XmlElement skillNode)
+        {
+            conditionCount = 0;
+            foreach (XmlNode child in skillNode.ChildNodes)
+            {
+                if (child.Name == conditionName)
+                    ++conditionCount;
+            }
+            if (conditionCount > 0)
+            {
+                conditions = new Condition[conditionCount];
+                int count = 0;
+                foreach (XmlNode child in skillNode.ChildNodes)
+                {
+                    if (child.Name != conditionName)
+                        continue;
+                    conditions[count] = new Condition();
+                    conditions[count].m_ConditionType = int.Parse(((XmlElement)child).GetAttribute("Type"));
+                    if (!conditions[count].ReadCardArgsFromXml((XmlElement)child))
+                    {
+                        Debug.LogError("ErrorSkillConditionData Index=" + count);
+                        return false;
+                    }
+                    ++count;
+                }
+            }
+            return true;
+        }
+
+        public static bool ReadSkillEffect(ref CardData cardData, ESkillType skillType, ref SkillEffectData skillEffectData, XmlElement skillEffectNode)
+        {
+            skillEffectData.m_SkillEffectType = (ESkillEffect)int.Parse(skillEffectNode.GetAttribute("Type"));
+            int conditionCount = 0;
+            if (!ReadSkillConditions("Condition", ref skillEffectData.m_Conditions, ref conditionCount, skillEffectNode)
+                || !skillEffectData.ReadCardArgsFromXml(skillEffectNode))
+            {
+                Debug.LogError("ReadSkillEffect Error CardId=" + cardData.m_Id);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Reads one argument element: its name gives the option type, its attributes and children
+        /// the value. An unknown name sets None and fails.
+        /// </summary>
+        public static bool ReadArg(ref object arg, ref short optionType, XmlElement argNode)
+        {
+            switch (argNode.Name)
+            {
+                case "Fighter":
+                case "CardType":
+                case "CardColor":
+                case "CardZone":
+                case "DamageType":
+                case "SkillFlag":
+                case "Time":
+                    optionType = (short)(EOptionType)System.Enum.Parse(typeof(EOptionType), argNode.Name);
+                    arg = int.Parse(argNode.GetAttribute("Value"));
+                    return true;
+                case "String":
+                    optionType = (short)EOptionType.String;
+                    arg = argNode.GetAttribute("Value");
+                    return true;
+                case "Card":
+                    optionType = (short)EOptionType.Card;
+                    CardOption card = new CardOption();
+                    arg = card;
+                    return ReadCardOption(card, argNode);
+                case "Slot":
+                    optionType = (short)EOptionType.Slot;
+                    SlotOption slot = new SlotOption();
+                    arg = slot;
+                    return ReadSlotOption(slot, argNode);
+                case "Number":
+                    optionType = (short)EOptionType.Number;
+                    Number number = new Number();
+                    arg = number;
+                    return number.ReadNumberFromXml(argNode);
+                case "CompareValue":
+                    optionType = (short)EOptionType.CompareValue;
+                    CompareValue compareValue = new CompareValue();
+                    arg = compareValue;
+                    return ReadCompareValue(compareValue, argNode);
+                case "FighterControl":
+                    optionType = (short)EOptionType.FighterControl;
+                    FighterControl fighterControl = new FighterControl();
+                    arg = fighterControl;
+                    fighterControl.m_FighterOption = (EFighterOption)int.Parse(argNode.GetAttribute("Fighter"));
+                    fighterControl.m_ControlOption = (EControlType)int.Parse(argNode.GetAttribute("Control"));
+                    return true;
+                case "FighterCardZone":
+                    optionType = (short)EOptionType.FighterCardZone;
+                    FighterCardZone fighterCardZone = new FighterCardZone();
+                    arg = fighterCardZone;
+                    if (argNode.HasAttribute("Fighter"))
+                        fighterCardZone.m_FighterOption = (EFighterOption)int.Parse(argNode.GetAttribute("Fighter"));
+                    fighterCardZone.m_CardZone = uint.Parse(argNode.GetAttribute("CardZone"));
+                    return true;
+                case "SpecialAbility":
+                    optionType = (short)EOptionType.SpecialAbility;
+                    SpecialAbility specialAbility = new SpecialAbility();
+                    arg = specialAbility;
+                    return ReadSpecialAbility(specialAbility, argNode);
+                case "TriggerSkill":
+                    optionType = (short)EOptionType.TriggerSkill;
+                    // Trigger skills read as arguments belong to no card.
+                    TriggerSkillData triggerSkillData = new TriggerSkillData();
+                    arg = triggerSkillData;
+                    int triggerCount = 0;
+                    return ReadSkillConditions("TriggerCondition", ref triggerSkillData.m_TriggerConditions, ref triggerCount, argNode)
+                        && triggerSkillData.ReadSkillDataFromXml(argNode);
+            }
+            optionType = (short)EOptionType.None;
+            Debug.LogError("ReadArg Error optionType : " + argNode.Name);
+            return false;
+        }
+
+        private static bool ReadCardOption(CardOption cardOption, XmlElement node)
+        {
+            cardOption.m_CardOption = (ECardOption)int.Parse(node.GetAttribute("Type"));
+            if (node.HasAttribute("Fighter"))
+                cardOption.m_FighterOption = (EFighterOption)int.Parse(node.GetAttribute("Fighter"));
+            if (node.HasAttribute("Control"))
+                cardOption.m_ControlOption = uint.Parse(node.GetAttribute("Control"));
+            if (node.HasAttribute("CardZone"))
+                cardOption.m_CardZone = uint.Parse(node.GetAttribute("CardZone"));
+            if (node.HasAttribute("CardType"))
+                cardOption.m_CardType = uint.Parse(node.GetAttribute("CardType"));
+            if (node.HasAttribute("CardColor"))
+                cardOption.m_CardColor = uint.Parse(node.GetAttribute("CardColor"));
+            if (node.HasAttribute("CardId"))
+                cardOption.m_CardId = ushort.Parse(node.GetAttribute("CardId"));
+
+            // Level, Power, Life, Slot and CardCount use only the first matching child.
+            XmlElement element = (XmlElement)node.SelectSingleNode("Level");
+            if (element != null && !ReadCompareValue(cardOption.m_LevelCompare = new CompareValue(), element))
+                return false;
+            element = (XmlElement)node.SelectSingleNode("Power");
+            if (element != null && !ReadCompareValue(cardOption.m_PowerCompare = new CompareValue(), element))
+                return false;
+            element = (XmlElement)node.SelectSingleNode("Life");
+            if (element != null && !ReadCompareValue(cardOption.m_LifeCompare = new CompareValue(), element))
+                return false;
+            element = (XmlElement)node.SelectSingleNode("Slot");
+            if (element != null && !ReadSlotOption(cardOption.m_SlotOption = new SlotOption(), element))
+                return false;
+            element = (XmlElement)node.SelectSingleNode("CardCount");
+            if (element != null && !(cardOption.m_CardCount = new Number()).ReadNumberFromXml(element))
+                return false;
+
+            // CardFlag, SndType and SpecialAbility children are gathered in document order; an
+            // array stays unset when no such child exists.
+            XmlNodeList cardFlags = node.SelectNodes("CardFlag");
+            if (cardFlags.Count > 0)
+            {
+                cardOption.m_CardFlags = new CardFlag[cardFlags.Count];
+                for (int nI = 0; nI < cardFlags.Count; ++nI)
+                {
+                    cardOption.m_CardFlags[nI] = new CardFlag();
+                    if (!cardOption.m_CardFlags[nI].ReadCardFlagFromXml((XmlElement)cardFlags[nI]))
+                        return false;
+                }
+            }
+            XmlNodeList sndTypes = node.SelectNodes("SndType");
+            if (sndTypes.Count > 0)
+            {
+                cardOption.m_SndTypes = new ushort[sndTypes.Count];
+                for (int nI = 0; nI < sndTypes.Count; ++nI)
+                    cardOption.m_SndTypes[nI] = ushort.Parse(((XmlElement)sndTypes[nI]).GetAttribute("Value"));
+            }
+            XmlNodeList specialAbilitys = node.SelectNodes("SpecialAbility");
+            if (specialAbilitys.Count > 0)
+            {
+                cardOption.m_SpecialAbilitys = new ESpecialAbilityType[specialAbilitys.Count];
+                for (int nI = 0; nI < specialAbilitys.Count; ++nI)
+                    cardOption.m_SpecialAbilitys[nI] = (ESpecialAbilityType)int.Parse(((XmlElement)specialAbilitys[nI]).GetAttribute("Type"));
+            }
+            return true;
+        }
+
+        private static bool ReadCompareValue(CompareValue compareValue, XmlElement node)
+        {
+            compareValue.m_CompareType = (ECompareType)int.Parse(node.GetAttribute("CompareType"));
+            return compareValue.ReadNumberFromXml(node);
+        }
+
+        private static bool ReadSlotOption(SlotOption slotOption, XmlElement node)
+        {
+            slotOption.m_SlotOption = (ESlotOption)int.Parse(node.GetAttribute("Type"));
+            if (node.HasAttribute("Fighter"))
+                slotOption.m_FighterOption = (EFighterOption)int.Parse(node.GetAttribute("Fighter"));
+            if (node.HasAttribute("SlotRelationType"))
+                slotOption.m_SlotRelationOption = (ESlotRelationOption)int.Parse(node.GetAttribute("SlotRelationType"));
+            if (node.HasAttribute("SlotCount"))
+                slotOption.m_SlotCount = int.Parse(node.GetAttribute("SlotCount"));
+            return slotOption.ReadCardArgsFromXml(node, "");
+        }
+
+        /// <summary>
+        /// Condition children are read before the ability's own arguments.
+        /// </summary>
+        private static bool ReadSpecialAbility(SpecialAbility specialAbility, XmlElement skillNode)
+        {
+            specialAbility.m_SpecialAbilityType = (ESpecialAbilityType)int.Parse(skillNode.GetAttribute("Type"));
+            if (skillNode.HasAttribute("Text"))
+                specialAbility.m_Text = skillNode.GetAttribute("Text");
+            int conditionCount = 0;
+            return ReadSkillConditions("Condition", ref specialAbility.m_Conditions, ref conditionCount, skillNode)
+                && specialAbility.ReadCardArgsFromXml(skillNode);
+        }
     }
 }

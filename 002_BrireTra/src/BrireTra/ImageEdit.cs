@@ -7,6 +7,7 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using GameDll;
 
 namespace BrireTra
 {
@@ -41,7 +42,7 @@ namespace BrireTra
         private int m_Index = 0;
         private Rect m_CurRect;
         private ImageManager m_ImageManager;
-        private CardDataManager m_CardDataManager;
+        private CardDataEditor m_CardDataManager;
 
         private Vector3 m_offset = Vector3.zero;
         private Vector3 m_MouseDownPos = Vector3.zero;
@@ -79,7 +80,7 @@ namespace BrireTra
             m_ImageManager = new ImageManager();
             m_ImageManager.Init();
 
-            m_CardDataManager = new CardDataManager();
+            m_CardDataManager = new CardDataEditor();
             m_CardDataManager.Init();
 
             // Delayed start gives the scene and managers time before the first image is opened and
@@ -290,28 +291,28 @@ namespace BrireTra
                 // Creature flags are checked first, so a card carrying several type flags is shown
                 // as a creature. If no branch matches, the small models keep their previous
                 // visibility.
-                if((type & ECardType.ECT_CREATURE) > 0 || (type & ECardType.ECT_CREATURE_ALTERABLE) > 0)
+                if((type & ECardType.Creature) > 0 || (type & ECardType.Hero) > 0)
                 {
                     name += "   (生物牌)";
                     transform.Find("weaponSmall").gameObject.SetActive(false);
                     transform.Find("heroweaponSmall").gameObject.SetActive(false);
                     transform.Find("creatureSmall").gameObject.SetActive(true);
                 }
-                else if ((type & ECardType.ECT_SPELL) > 0 || (type & ECardType.ECT_SPELL_ALTERABLE) > 0)
+                else if ((type & ECardType.Magic) > 0 || (type & ECardType.InstantMagic) > 0)
                 {
                     name += "   (法术牌)";
                     transform.Find("weaponSmall").gameObject.SetActive(false);
                     transform.Find("heroweaponSmall").gameObject.SetActive(false);
                     transform.Find("creatureSmall").gameObject.SetActive(false);
                 }
-                else if ((type & ECardType.ECT_WEAPON) > 0)
+                else if ((type & ECardType.CreatureWeapon) > 0)
                 {
                     name += "   (装备牌)";
                     transform.Find("weaponSmall").gameObject.SetActive(true);
                     transform.Find("heroweaponSmall").gameObject.SetActive(false);
                     transform.Find("creatureSmall").gameObject.SetActive(false);
                 }
-                else if ((type & ECardType.ECT_HEROWEAPON) > 0)
+                else if ((type & ECardType.HeroWeapon) > 0)
                 {
                     name += "   (装备牌)";
                     transform.Find("weaponSmall").gameObject.SetActive(false);

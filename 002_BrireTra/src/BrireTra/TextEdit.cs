@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
 using BrireTra;
+using GameDll;
 
 namespace BrireTra
 {
@@ -55,7 +56,7 @@ namespace BrireTra
             m_CardEditPath = PlayerPrefs.GetString("CardEditPath", string.Empty) ;
             // Editing starts only when the saved folder holds 1.xml; otherwise the path panel is
             // shown.
-            if (File.Exists(m_CardEditPath + @"\1.xml"))
+            if (File.Exists(m_CardEditPath + "/1.xml"))
             {
                 StartEdit();
             }
@@ -69,12 +70,12 @@ namespace BrireTra
         {
             m_CardEditPath = m_CardEditPathObj.text;
             // A path lacking "Data" or "Cards" gets the suffix appended, so "<root>" becomes
-            // "<root>\Data\Cards".
+            // "<root>/Data/Cards".
             if (!m_CardEditPath.Contains("Data") || !m_CardEditPath.Contains(@"Cards"))
             {
-                m_CardEditPath += @"\Data\Cards";
+                m_CardEditPath += "/Data/Cards";
             }
-            if (File.Exists(m_CardEditPath + @"\1.xml"))
+            if (File.Exists(m_CardEditPath + "/1.xml"))
             {
                 // Stored only after the check passes, so a wrong path is never remembered.
                 PlayerPrefs.SetString("CardEditPath", m_CardEditPath);
