@@ -23,6 +23,8 @@ namespace Start
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>
         {
             { "launcher", BuildLauncherScene },
+            { "imageedit", ToolScenes.BuildImageEditScene },
+            { "textedit", ToolScenes.BuildTextEditScene },
         };
 
         static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using System.Linq;
+using System.IO;
 
 namespace BrireTra
 {
@@ -27,7 +28,7 @@ namespace BrireTra
 
         public void Init()
         {
-            Load(@"Assets\DataConfig\Keywords.json");
+            Load(Application.dataPath + "/DataConfig/Keywords.json");
         }
 
         /// <summary>
@@ -59,6 +60,7 @@ namespace BrireTra
 
         private void Load(string path)
         {
+            InitKeyWords(File.ReadAllText(path));
         }
 
     }
