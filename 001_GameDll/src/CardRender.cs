@@ -3412,7 +3412,7 @@ namespace GameDll
 		}
 
 
-		public void HidenTextInHand(bool isInHand)
+		public void HidenTextInHand(bool isHid)
 		{
 		}
 

@@ -55,7 +55,7 @@ namespace GameDll
             m_CardSearchCallbacks.Add(ECardOption.IsValidCardTargetOpposite, new CardSearchCallback(OnIsValidCardTargetOpposite));
         }
 
-        public static int SearchCards(Fighter caster, Card casterCard, CardOption cardOption, SkillEffectData skillEffectData, object stackArg, List<Card> cardList, int maxCount)
+        public static int SearchCards(Fighter caster, Card casterCard, CardOption cardOption, SkillEffectData skillEffectData, object stackArg, List<Card> cardList, int maxCount = 0)
         {
             int totalCount = 0;
             // For Caster or All, the caster's zones are searched first and the opponent's only
@@ -211,7 +211,7 @@ namespace GameDll
             }
         }
 
-        public static bool IsValidCard(Fighter caster, Card casterCard, Card targetCard, CardOption cardOption, SkillEffectData skillEffectData, object stackArg)
+        public static bool IsValidCard(Fighter caster, Card casterCard, Card targetCard, CardOption cardOption, SkillEffectData skillEffectData = null, object stackArg = null)
         {
             // The card under test is parked on the singleton so that the IsValidCardTarget and
             // IsValidCardTargetOpposite callbacks, reached from nested option checks, can see it;

@@ -327,14 +327,14 @@ namespace GameDll
             RunEnterzoneAct(arg.m_Zone, arg.m_Card, arg.m_IsInCard);
         }
 
-        public static void RefreshCardZone(CardZone zone, Card card, bool isInCard)
+        public static void RefreshCardZone(CardZone zone, Card card = null, bool refreshENtryCardModel = false)
         {
             if (zone == null)
             {
                 return;
             }
 
-            RunEnterzoneAct(zone, card, isInCard);
+            RunEnterzoneAct(zone, card, refreshENtryCardModel);
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace GameDll
         /// already be set by SetBattleCardTransPos. A null acard animates every card in the battle
         /// zone.
         /// </summary>
-        public static void RunEnterzoneAct(CardZone zone, Card acard, bool isInCard)
+        public static void RunEnterzoneAct(CardZone zone, Card acard = null, bool isInCard = false)
         {
             UpdateLayout(zone);
             if (zone.m_CardZoneType == ECardZone.Battle)

@@ -994,7 +994,7 @@ namespace GameDll
         {
             CreatePageLayout();
         }
-        public void AppendToEmptySlot(Card cd, BhvArgType type, int page)
+        public void AppendToEmptySlot(Card cd, BhvArgType type, int page = 0)
         {
             HidenHandCardText(cd, false);
             string pageCtStr = "PageCt" + type + "_" + page;

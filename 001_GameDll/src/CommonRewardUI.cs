@@ -95,7 +95,7 @@ namespace GameDll
             /// Cards are never merged, so adding the same id twice shows it twice. The bool is the
             /// flag that ShowNext uses to add the extra effect label with the break value.
             /// </summary>
-            public void AddCard(ushort cardId,bool isLingshi)
+            public void AddCard(ushort cardId,bool isLingshi = false)
             {
                 KeyValuePair<ushort,bool> _item = new KeyValuePair<ushort,bool>(cardId,isLingshi);
                 m_Cards.Add(_item);

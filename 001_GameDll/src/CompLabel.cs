@@ -1305,7 +1305,7 @@ namespace GameDll
 		}
 
 		//开关事件响应
-		public void EnableTouchEvent(RectTransform trans,bool enable)
+		public void EnableTouchEvent(RectTransform trans,bool enable = true)
 		{
 			Text txt = trans.GetComponent<Text> ();
 			if (txt != null) {

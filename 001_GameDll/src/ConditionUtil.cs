@@ -41,7 +41,7 @@ namespace GameDll {
         }
 
         // Token: 0x060108B8 RID: 67768 RVA: 0x00509A24 File Offset: 0x00507C24
-        public bool CheckCondition(Fighter caster, Card casterCard, Condition[] conditions, object args) {
+        public bool CheckCondition(Fighter caster, Card casterCard, Condition[] conditions, object args = null) {
             // A null condition array means there is nothing to check, so it passes.
             if (conditions == null) {
                 return true;

@@ -118,7 +118,7 @@ namespace GameDll {
 		}
 
 		//当展示全屏需要对折牌进行遮罩
-		public void ShowAllCardSkillBtn(bool isShow) {
+		public void ShowAllCardSkillBtn(bool isShow = true) {
 			// Nothing is done unless the battle zone holds more than MAX_SLOT_COUNT entries.
 			if (m_BattleZone.m_Cards.Count <= CardZone.MAX_SLOT_COUNT)
 				return;

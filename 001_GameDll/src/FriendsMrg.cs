@@ -784,7 +784,7 @@ public class FriendsMrg
         }
     }
 
-    public bool IsFriend(ulong playerId, bool includeTeacher, bool includeStudent)
+    public bool IsFriend(ulong playerId, bool includeTeacher = false, bool includeStudent = false)
     {
         Friend friend = GetFriendById(playerId);
         if (friend != null && friend.HasState((int)EFriendState.EFriendState_OK))

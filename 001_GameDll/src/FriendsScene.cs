@@ -946,7 +946,7 @@ namespace GameDll
         /// <param name="friend"></param>
         /// <param name="isAddCell">没有cell是否自动刷新界面,处理添加新cell到界面上</param>
         /// <param name="cellPosIndex">cell位置,更新后移动指定的位置</param>
-        public void ReloadSingleCellUi(EFriendUI eui, Friend friend, bool isAddCell, int cellPosIndex)
+        public void ReloadSingleCellUi(EFriendUI eui, Friend friend, bool isAddCell, int cellPosIndex = -1)
         {
             if (friend == null)
             {

@@ -370,7 +370,7 @@ namespace GameDll
     {
         public FightUtil()
         { }
-        public static bool IsCardCanBeTarget(Fighter caster, Card card, Card targetCard, SkillEffectData skillEffectData)
+        public static bool IsCardCanBeTarget(Fighter caster, Card card, Card targetCard, SkillEffectData skillEffectData = null)
         {
             // Non-creatures, creatures outside the battle zone and silenced creatures have no
             // protection to apply, so they count as targetable.

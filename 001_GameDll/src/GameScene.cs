@@ -1831,7 +1831,7 @@ namespace GameDll
         }
 
         //显示弹出式提示
-        public void ShowTipDialog(bool isShow, string tip)
+        public void ShowTipDialog(bool isShow, string tip = null)
         {
             m_TipDialog.gameObject.SetActive(isShow);
             if (isShow)

@@ -1200,7 +1200,7 @@ namespace GameDll
         /// CommonTip turns that text into a string again and plays sound again, with the text as
         /// the key.
         /// </summary>
-        public GameObject ShowMsgTipOnTransPos(Transform trans3d, string sampleName, Vector3 offset, string tips = null, float lifeTime = -1)
+        public GameObject ShowMsgTipOnTransPos(Transform trans3d, string sampleName, Vector3 offset = default(Vector3), string tips = null, float lifeTime = -1)
         {
             string tipStr = "";
             if (tips != null)
@@ -1218,7 +1218,7 @@ namespace GameDll
         /// Tips are keyed "NTip" + sample under the guide root, so only one exists per sample, and
         /// a repeat returns null. The offset is a local position with z forced to 0.
         /// </summary>
-        public GameObject ShowMsgTip(string sampleName, Vector3 offset, string tips = null, float lifeTime = -1)
+        public GameObject ShowMsgTip(string sampleName, Vector3 offset = default(Vector3), string tips = null, float lifeTime = -1)
         {
             Transform root = GuideMgr.s_GuideRoot;
             string tempName = "NTip" + sampleName;

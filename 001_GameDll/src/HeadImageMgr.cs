@@ -574,7 +574,7 @@ namespace GameDll
         /// </summary>
         /// <param name="trans">目标Image控件</param>
         /// <param name="xjlv">仙阶等级</param>
-        public void SetXianJieIcon(Transform trans, int xjlv, int xjNum, bool withRankNum = true)
+        public void SetXianJieIcon(Transform trans, int xjlv, int xjNum = 0, bool withRankNum = true)
         {
             // Looks up the ladder-rank sprite by key. If none is found, the old sprite and any old
             // rank number stay.

@@ -14,7 +14,7 @@ namespace GameDll
             public Int16 m_MaxLadderLevel;
             public bool m_IsOnlyView = true;
 
-            public CreateArg(Int16 maxLadderLevel, bool isOnlyView)
+            public CreateArg(Int16 maxLadderLevel, bool isOnlyView = true)
             {
                 m_MaxLadderLevel = maxLadderLevel;
                 m_IsOnlyView = isOnlyView;

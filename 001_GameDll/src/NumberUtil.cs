@@ -72,7 +72,7 @@ namespace GameDll
             return (int)f;
         }
 
-        public int GetValue(Number number, Fighter caster, Card casterCard, SkillEffectData skillEffectData, object stackArg)
+        public int GetValue(Number number, Fighter caster, Card casterCard, SkillEffectData skillEffectData = null, object stackArg = null)
         {
             // An unregistered number type reads as null from the Hashtable and yields 0, with no
             // scaling applied.

@@ -194,7 +194,7 @@ namespace GameDll
         /// The result is capped at 255 after adding; the ushort sum can wrap first if it passes
         /// 65535.
         /// </summary>
-        public bool AddCard(ushort cardId, uint cardCount)
+        public bool AddCard(ushort cardId, uint cardCount = 1)
         {
             if (cardCount <= 0)
             {

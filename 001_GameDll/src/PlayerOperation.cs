@@ -59,7 +59,7 @@ namespace GameDll
 		/// Watch mode never changes local cards. cardStand true skips returning the card to its
 		/// zone.
 		/// </summary>
-		public static void RevertLocalOperatorCard(Card cd, bool cardStand)
+		public static void RevertLocalOperatorCard(Card cd, bool cardStand = false)
 		{
 			if (Scene.Get().m_IsWatchMode)
 				return;

@@ -454,7 +454,7 @@ public class Scene
         return null;
     }
 
-    public Card CreateNewCard(uint serialId, ushort cardId, Fighter controler, bool keepCard=true)
+    public Card CreateNewCard(uint serialId, ushort cardId, Fighter controler = null, bool keepCard=true)
     { 
         Card card = null;
         CardData cardData = CardDataMgr.GetInstance().GetCardData(cardId);

@@ -148,9 +148,9 @@ namespace GameDll
             m_Completed = false;
         }
 
-        public void SetForceFinish(bool finish)
+        public void SetForceFinish(bool isForce)
         {
-            m_ForceFinish = finish;
+            m_ForceFinish = isForce;
         }
         public bool IsForceFinish()
         {

@@ -150,7 +150,7 @@ namespace GameDll
                 {
                     if (moveCardBhvArg.m_Card.GetCardRender() != null)
                     {
-                        moveCardBhvArg.m_Card.GetCardRender().ShowArrow(isOn: true, moveCardBhvArg.m_ToZone, moveCardBhvArg.m_MoveCardArg);
+                        moveCardBhvArg.m_Card.GetCardRender().ShowArrow(isShow: true, moveCardBhvArg.m_ToZone, moveCardBhvArg.m_MoveCardArg);
                     }
 
                     MoveCard.ShowStackCardTips(moveCardBhvArg.m_Card, moveCardBhvArg.m_MoveCardArg);
@@ -160,7 +160,7 @@ namespace GameDll
                 {
                     if (moveCardBhvArg.m_Card.GetCardRender() != null)
                     {
-                        moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isHid: true);
+                        moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isInGraveyard: true);
                     }
 
                     Transform transform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
@@ -175,7 +175,7 @@ namespace GameDll
                     SoundPlayMgr.GetInstance().PlayEffect("xiulian");
                     if (Scene.Get() != null && Scene.Get().m_GameScene != null)
                     {
-                        Scene.Get().m_GameScene.ShowXLT_Anim(isOn: false, hasActTip: true, moveCardBhvArg.m_ToZone == Scene.Get().GetLocalFighter().m_ManaZone);
+                        Scene.Get().m_GameScene.ShowXLT_Anim(isOpen: false, addMana: true, moveCardBhvArg.m_ToZone == Scene.Get().GetLocalFighter().m_ManaZone);
                     }
                 }
 
@@ -195,12 +195,12 @@ namespace GameDll
                     {
                         if (moveCardBhvArg.m_Card.GetCardRender() != null)
                         {
-                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isOn: true);
+                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isShow: true);
                         }
 
                         if (moveCardBhvArg.m_Card.ToWeaponCard() != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.m_isHero && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetActiveSkillCount() > 0 && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender() != null)
                         {
-                            moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isOn: true);
+                            moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isShow: true);
                         }
                     }
                 }
@@ -210,19 +210,19 @@ namespace GameDll
                     {
                         if (moveCardBhvArg.m_Card.GetCardRender() != null)
                         {
-                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isOn: true);
+                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isShow: true);
                         }
 
                         if (moveCardBhvArg.m_Card.ToWeaponCard() != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.m_isHero && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetActiveSkillCount() > 0 && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender() != null)
                         {
-                            moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isOn: true);
+                            moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isShow: true);
                         }
                     }
                     else
                     {
                         if (moveCardBhvArg.m_Card.GetCardRender() != null)
                         {
-                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isOn: false);
+                            moveCardBhvArg.m_Card.GetCardRender().SetUI_ShowSkillBtn(isShow: false);
                         }
 
                         if (moveCardBhvArg.m_Card.ToWeaponCard() != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget != null)
@@ -232,7 +232,7 @@ namespace GameDll
                             // hero has no active skills.
                             if (moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.m_isHero && fighter.m_HeroCard.GetActiveSkillCount() <= 0 && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender() != null)
                             {
-                                moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isOn: false);
+                                moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isShow: false);
                             }
                         }
                     }
@@ -362,7 +362,7 @@ namespace GameDll
         public override void Active()
         {
             SetReady(ready: true);
-            SetActived(isActived: true);
+            SetActived(actv: true);
             if (m_BhvType == BhvArgType.InitScene)
             {
                 ActiveInitScene();
@@ -501,7 +501,7 @@ namespace GameDll
             // The first argument is true for the opponent's side of the UI.
             SceneMgr.GetInstance().m_GameScene.SetUI_LibraryNum(!isOn, initHeroBhvArg.m_Fighter.m_LibraryZone.GetCardCount());
             SceneMgr.GetInstance().m_GameScene.SetFighterName(initHeroBhvArg.m_Fighter);
-            SceneMgr.GetInstance().m_GameScene.SetUI_ManaNum(!isOn, initHeroBhvArg.m_Fighter.m_Mana, initHeroBhvArg.m_Fighter.m_Xiuwei, setAni: false, -1f);
+            SceneMgr.GetInstance().m_GameScene.SetUI_ManaNum(!isOn, initHeroBhvArg.m_Fighter.m_Mana, initHeroBhvArg.m_Fighter.m_Xiuwei, showChangeAction: false, -1f);
             initHeroBhvArg.m_CardHero.GetCardZone().AddCardModel(initHeroBhvArg.m_CardHero, (int)CardZone.MAX_SLOT_COUNT);
             initHeroBhvArg.m_CardHero.PushAction(CardAction.CreateEnterZone(0f, initHeroBhvArg.m_CardHero.GetCardZone(), (int)CardZone.MAX_SLOT_COUNT));
             initHeroBhvArg.m_CardHero.PushAction(CardAction.Create(ECardAct.EnterBattle, 0f));
@@ -1140,7 +1140,7 @@ namespace GameDll
             {
                 if (item != null && dealHandCardsReslt.m_DelCards.Contains(item))
                 {
-                    CardAction cardAction = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform, 0.5f, front: false);
+                    CardAction cardAction = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform, 0.5f, isBlack: false);
                     item.PushAction(cardAction);
                     card = item;
                 }
@@ -1234,7 +1234,7 @@ namespace GameDll
                     newCard2.GetGameObject().SetActive(value: true);
                     Transform parent2 = dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform;
                     newCard2.PushAction(CardAction.CreateInitPos(parent2, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
-                    CardAction cardAction2 = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_HandZone.m_Transform, 0.5f, front: false);
+                    CardAction cardAction2 = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_HandZone.m_Transform, 0.5f, isBlack: false);
                     newCard2.PushAction(cardAction2);
                     card = newCard2;
                 }
@@ -1307,11 +1307,11 @@ namespace GameDll
             AttackStepBhvArg attackStepBhvArg = (AttackStepBhvArg)m_Args;
             GameScene.CloseOperateTip();
             GameScene.SetOptionTipString("");
-            Scene.Get().GetLocalFighter().ShowAllCardSkillBtn(isOn: false);
-            Scene.Get().GetOpponentFighter().ShowAllCardSkillBtn(isOn: false);
+            Scene.Get().GetLocalFighter().ShowAllCardSkillBtn(isShow: false);
+            Scene.Get().GetOpponentFighter().ShowAllCardSkillBtn(isShow: false);
             CardOperationTip.SetCardsTipInHand(Scene.Get().GetLocalFighter().m_HandZone);
-            Scene.Get().m_GameScene.ShowCantToManaEffect(isOn: false);
-            Scene.Get().m_GameScene.SetTurnBtn(isOn: false);
+            Scene.Get().m_GameScene.ShowCantToManaEffect(show: false);
+            Scene.Get().m_GameScene.SetTurnBtn(visible: false);
             OnCompleted();
         }
 
@@ -1362,7 +1362,7 @@ namespace GameDll
                 // completed, so it can be activated again once the earlier move ends.
                 if (s_MovingCards.Contains(moveCardBhvArg.m_Card))
                 {
-                    SetActived(isActived: false);
+                    SetActived(actv: false);
                     return;
                 }
                 s_MovingCards.Add(moveCardBhvArg.m_Card);
@@ -1397,7 +1397,7 @@ namespace GameDll
             {
                 if (moveCardBhvArg.m_Card.GetCardData().GetType() == ECardType.CreatureWeapon || moveCardBhvArg.m_Card.GetCardData().GetType() == ECardType.HeroWeapon)
                 {
-                    moveCardBhvArg.m_Card.PushAction(CardAction.CreateShowEffect(ParticleConfig.ParticleType_KillEquip, front: true));
+                    moveCardBhvArg.m_Card.PushAction(CardAction.CreateShowEffect(ParticleConfig.ParticleType_KillEquip, isShow: true));
                 }
                 else
                 {
@@ -1414,7 +1414,7 @@ namespace GameDll
 
             if (moveCardBhvArg.m_ToZone != null && moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Mana && moveCardBhvArg.m_ToZone.GetFighter() == Scene.Get().GetOpponentFighter() && Scene.Get() != null && Scene.Get().m_GameScene != null)
             {
-                Scene.Get().m_GameScene.ShowXLT_Anim(isOn: true, hasActTip: false);
+                Scene.Get().m_GameScene.ShowXLT_Anim(isOpen: true, addMana: false);
             }
 
             if (moveCardBhvArg.m_ToZone != null && moveCardBhvArg.m_ToZone.GetCardZoneType() != ECardZone.Battle && moveCardBhvArg.m_Card != null && moveCardBhvArg.m_Card.GetCardRender() != null)
@@ -1438,7 +1438,7 @@ namespace GameDll
             {
                 if (moveCardBhvArg.m_Card.GetCardRender() != null)
                 {
-                    moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isHid: false);
+                    moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isInGraveyard: false);
                 }
 
                 Transform transform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
@@ -1588,7 +1588,7 @@ namespace GameDll
             // slot later.
             if (!attackArg.m_HasMulitAttackBuff)
             {
-                CardAction cardAction4 = CardAction.CreateMoveTo(castCard.GetTransform().parent, 0.1f, front: false);
+                CardAction cardAction4 = CardAction.CreateMoveTo(castCard.GetTransform().parent, 0.1f, isBlack: false);
                 castCard.PushAction(cardAction4);
             }
         }
@@ -1603,7 +1603,7 @@ namespace GameDll
             Card cardBySerialId = Scene.Get().GetCardBySerialId(atkedEnd.m_CastCardId);
             if (cardBySerialId != null)
             {
-                CardAction cardAction = CardAction.CreateMoveTo(cardBySerialId.GetTransform().parent, 0.1f, front: false);
+                CardAction cardAction = CardAction.CreateMoveTo(cardBySerialId.GetTransform().parent, 0.1f, isBlack: false);
                 cardBySerialId.PushAction(cardAction);
             }
             OnCompleted();
@@ -2229,7 +2229,7 @@ namespace GameDll
                         MoveCardArg moveCardArg = (MoveCardArg)refreshCardZoneBhvArg.m_MoveArgs[card2.m_SerialId];
                         if (moveCardArg != null)
                         {
-                            card2.GetCardRender().ShowArrow(isOn: true, refreshCardZoneBhvArg.m_Zone, moveCardArg);
+                            card2.GetCardRender().ShowArrow(isShow: true, refreshCardZoneBhvArg.m_Zone, moveCardArg);
                             MoveCard.ShowStackCardTips(card2, moveCardArg);
                         }
                     }
@@ -2518,7 +2518,7 @@ namespace GameDll
 
             if (pendingSkillBhvArg.m_CasterCard != null)
             {
-                pendingSkillBhvArg.m_CasterCard.GetCardRender().ShowUseSkillTips(isOn: false);
+                pendingSkillBhvArg.m_CasterCard.GetCardRender().ShowUseSkillTips(isAvtiveSkill: false);
             }
         }
 

@@ -57,7 +57,7 @@ namespace GameDll
             return true;
         }
 
-        public bool BeginUseCard(Card handCard, bool realUseCard)
+        public bool BeginUseCard(Card handCard, bool realUseCard = true)
         {
             // Starts from a clean state so arguments and tips from an earlier attempt do not leak
             // into this card.
@@ -194,7 +194,7 @@ namespace GameDll
             return true;
         }
 
-        public bool BeginUseCardBySkillIndex(int skillIndex, bool realUseCard)
+        public bool BeginUseCardBySkillIndex(int skillIndex, bool realUseCard = true)
         {
             if (m_CasterCard == null)
                 return false;

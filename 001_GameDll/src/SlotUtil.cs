@@ -257,7 +257,7 @@ namespace GameDll
         /// option selects. None and All accept either side.
         /// </summary>
         public static bool IsValidSlot(Fighter caster, Card casterCard, int slotValue,
-            SlotOption slotOption, SkillEffectData skillEffectData, object stackArg)
+            SlotOption slotOption, SkillEffectData skillEffectData, object stackArg = null)
         {
             if (!IsValidSlotValue(slotValue))
                 return false;

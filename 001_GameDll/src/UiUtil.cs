@@ -287,7 +287,7 @@ namespace GameDll
         /// <summary>
         /// A null transform is ignored.
         /// </summary>
-        public static void SafeActiveObject(Transform trans, bool isActive)
+        public static void SafeActiveObject(Transform trans, bool isActive = true)
         {
             if (trans != null)
             {
@@ -892,7 +892,7 @@ namespace GameDll
         }
 
         //灰度
-        public static void SetImageGrayStyle(GameObject tran, bool isShowGray, bool bindWithBtn = false)
+        public static void SetImageGrayStyle(GameObject tran, bool isShowGray = true, bool bindWithBtn = false)
         {
             if(tran == null)
             {
@@ -1167,7 +1167,7 @@ namespace GameDll
         /// exists, even if isOpenUI is false. It is false only when no target exists or the screen
         /// is not unlocked yet, and that case also shows a tip.
         /// </summary>
-        public static bool QuestGoto(ESceneType SceneType, EMatchType MatchType, EQuestType m_QuestType, bool isOpenUI)
+        public static bool QuestGoto(ESceneType SceneType, EMatchType MatchType, EQuestType m_QuestType, bool isOpenUI = false)
         {
             EUiTag uiTag = EUiTag.None;
             if (SceneType != ESceneType.None)

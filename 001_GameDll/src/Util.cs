@@ -1237,7 +1237,7 @@ namespace GameDll
         /// characters at 0.1 takes about 1 s. Null text or an empty string does nothing, and
         /// overCell is not called.
         /// </summary>
-        public static void DrawLineOrderText(Text text, string str, float times, OnDrawLineOverText overCell)
+        public static void DrawLineOrderText(Text text, string str, float times = 0.05f, OnDrawLineOverText overCell = null)
         {
             if (text == null)
             {

@@ -10,7 +10,7 @@ namespace GamePlugin
 
         private float m_Timer;
 
-        public void SetUpdateFun(ComponentUpdateFun fun, bool active)
+        public void SetUpdateFun(ComponentUpdateFun fun, bool active = true)
         {
             m_Hander = fun;
             m_IsActived = active;
