@@ -77,6 +77,24 @@ namespace GameDll
                 cardList.Sort(new Comparison<CardWithNum>(DeckUI.SortByCardLvl));
         }
 
+        /// <summary>
+        /// Runs when a sort toggle on the stat panel turns on. The toggles follow ESortType from
+        /// CardLvl, so toggle i stands for sort type i + 1; the choice is saved for the next
+        /// opening and both lists are sorted again.
+        /// </summary>
+        public void OnSortTypeChanged()
+        {
+            for (int i = 0; i < this.m_Toggle_SortType.Length; ++i)
+            {
+                if (this.m_Toggle_SortType[i].isOn)
+                    DeckUI.s_SortType = (ESortType)(i + 1);
+            }
+            Util.SetSaveIndex("DeckSortType", (int)DeckUI.s_SortType);
+            for (int i = 0; i < this.m_CardWithNums.Length; ++i)
+                DeckUI.SortCardsInDeck(this.m_CardWithNums[i]);
+            this.InitDeckControl(false);
+        }
+
         public static int SortByCardLvl(CardWithNum a, CardWithNum b)
         {
             return CardSearch.SortByCardLvl(a.m_CardData, b.m_CardData);

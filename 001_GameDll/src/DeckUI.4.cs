@@ -593,6 +593,24 @@ namespace GameDll
 			this.ShowStatInfo(true);
 		}
 
+		/// <summary>
+		/// The stat panel holds the sort toggles and the function buttons; the card count on
+		/// Button_Stat is refreshed each time it opens.
+		/// </summary>
+		public void ShowStatInfo(bool isShow)
+		{
+			this.m_Panel_StatInfo.gameObject.SetActive(isShow);
+			if (isShow)
+			{
+				this.UpdateStatNum();
+			}
+		}
+
+		public void OnClick_CloseStat()
+		{
+			this.ShowStatInfo(false);
+		}
+
 		public void OnAIAutoDeck()
 		{
 			this.OnClick_CloseStat();
@@ -628,6 +646,23 @@ namespace GameDll
 					UiMgr.GetInstance().OpenUi(EUiTag.AutoDeckSelectColor, uiOpenOptionAndStyle, null, null);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Confirmed from the Button_Empty box: takes every card out of the main and reserve lists
+		/// and keeps the hero and the deck name.
+		/// </summary>
+		public void OnClick_ClearDeck(object arg)
+		{
+			for (int i = 0; i < this.m_CardWithNums.Length; i++)
+			{
+				this.m_CardWithNums[i].Clear();
+			}
+			// The selected row goes away with the list, so its add/remove panel is closed too.
+			this.ShowAddRemoveButton(false, false);
+			this.InitDeckControl(false);
+			this.m_CardBookControl.UpdateAllCardNum();
+			this.SetModify(true);
 		}
 
 		public void OnButton_PlayWithNpc()
@@ -667,6 +702,26 @@ namespace GameDll
 			createArg.m_Author = Player.GetLocalPlayer().m_EntityName;
 			UiOpenOptionAndStyle options = UiOpenOptionAndStyle.CreateStyleWithArg(UiOpenOptionAndStyle.OPEN_POPUP_SCENE, createArg);
 			UiMgr.GetInstance().OpenUi(EUiTag.DeckInfor, options, null, null);
+		}
+
+		/// <summary>
+		/// The library info panel describes the card pool of the match scenes; only they keep
+		/// the Button_LibraryInfo that opens it.
+		/// </summary>
+		public void ShowLibraryInfo(bool isShow)
+		{
+			this.m_Panel_LibraryInfo.gameObject.SetActive(isShow);
+		}
+
+		public void OnButton_ShowLibraryInfo()
+		{
+			this.OnClick_EmptySpace(null);
+			this.ShowLibraryInfo(true);
+		}
+
+		public void OnClick_CloseInfo()
+		{
+			this.ShowLibraryInfo(false);
 		}
 
 		public void OnSaveAndPlayWithNpc(object arg)
@@ -982,6 +1037,60 @@ namespace GameDll
 			// already finished.
 			this.m_DelayPreviewCardCoroutine = null;
 			yield break;
+		}
+
+		/// <summary>
+		/// Shows cardData on the preview panel. A click shows it with the build panel (craft,
+		/// break and fuse); holding a deck row shows the card alone. The card is stored on the
+		/// panel so the build and description handlers can read it back.
+		/// </summary>
+		public void ShowPreviewCard(CardData cardData, bool showPanelBuild)
+		{
+			if (cardData == null)
+			{
+				return;
+			}
+			// The previous preview card is released first, so only one exists at a time.
+			if (this.m_PreCard != null)
+			{
+				this.m_PreCard.Destory();
+			}
+			this.m_PreCard = new Card();
+			this.m_PreCard.m_CardData = cardData;
+			DataComponent dataComponent = this.m_Panel_Preview.GetComponent<DataComponent>();
+			if (dataComponent == null)
+			{
+				dataComponent = this.m_Panel_Preview.gameObject.AddComponent<DataComponent>();
+			}
+			dataComponent.SetObject(cardData);
+			this.m_Panel_Preview.gameObject.SetActive(true);
+			this.m_Panel_Preview.FindChild("cardDesc").gameObject.SetActive(false);
+			this.m_Panel_Preview.FindChild("Panel_Build").gameObject.SetActive(showPanelBuild);
+			this.CreatPreviewCardObject(this.m_PreCard, cardData, false);
+			this.InitCardFromData(cardData, showPanelBuild);
+			if (showPanelBuild)
+			{
+				this.InitPanelBuild(cardData);
+				// Shows the normal or flash part the build toggle is on, and the flash card with
+				// it.
+				this.OnClick_BuildCardToggle(this.m_Panel_Preview.FindChild("Panel_Build/ToggleGroup/Toggle_Normal").GetComponent<Toggle>().isOn);
+			}
+		}
+
+		/// <summary>
+		/// Also cancels a pending delayed preview, so a late coroutine cannot reopen the panel
+		/// after it is hidden.
+		/// </summary>
+		public void HidePreviewCard()
+		{
+			this.m_Panel_Preview.gameObject.SetActive(false);
+			Util.SafeDestroyObjectChildren(this.m_Panel_Preview.FindChild("card"));
+			this.m_DelayPreviewCard = null;
+			if (this.m_DelayPreviewCardCoroutine != null)
+			{
+				this.GetObject().GetComponent<MyMonoBehaviour>().StopCoroutine(this.m_DelayPreviewCardCoroutine);
+				this.m_DelayPreviewCardCoroutine = null;
+			}
 		}
 
 		public bool HasCard(ushort cardid)

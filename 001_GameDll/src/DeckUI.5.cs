@@ -202,6 +202,63 @@ namespace GameDll
 
         }
 
+        /// <summary>
+        /// Flies a copy of the card from its cell in the card book to its row in the deck list.
+        /// A row made for this card (isInSrcoll false) is not laid out yet in this frame, so its
+        /// place is worked out from the scroll view, and the row grows in from nothing.
+        /// </summary>
+        void PlayAddCardInListAnim(CardData addCardData, Transform cardTrans, Transform listTrans, bool isInSrcoll)
+        {
+            Vector3 toPosition = (isInSrcoll && listTrans != null) ? listTrans.position : CalculatePositionInScrollView(addCardData, m_TabIndex);
+            if (!isInSrcoll && listTrans != null)
+            {
+                listTrans.localScale = Vector3.zero;
+                listTrans.DOScale(Vector3.one, 0.3f).SetDelay(m_DelayMoveCardTime);
+            }
+            // Without a cell in the card book there is nothing to fly from.
+            if (cardTrans == null)
+            {
+                return;
+            }
+
+            Card card = new Card();
+            card.m_CardData = addCardData;
+            GameObject go = CardRenderCreator.GetRenderInstance(card, cardTrans.Find("card"), false, HasCard(addCardData.GetId()));
+            go.transform.SetParent(GetObject().transform, true);
+            go.SetActive(true);
+            card.m_RenderObject = new CardRender(card, go);
+            card.m_RenderObject.SetAllCardInfo();
+
+            // The copy shrinks to half while it moves, then the temporary Card and its render
+            // object are destroyed.
+            Sequence seq = DOTween.Sequence();
+            seq.Append(go.transform.DOMove(toPosition, 0.3f).SetEase(Ease.InSine));
+            seq.Join(go.transform.DOScale(go.transform.localScale * 0.5f, 0.3f));
+            seq.AppendCallback(() =>
+            {
+                card.Destory();
+            });
+        }
+
+        /// <summary>
+        /// World position of the middle of the card's row in the deck list of tabIndex, from the
+        /// grid layout: one row per card, from the top of the content. A card not in the list
+        /// gets the place after the last row.
+        /// </summary>
+        Vector3 CalculatePositionInScrollView(CardData cardData, int tabIndex)
+        {
+            RectTransform content = m_Scroll_Deck.FindChild("Viewport/Content") as RectTransform;
+            GridLayoutGroup grid = content.GetComponent<GridLayoutGroup>();
+            int index = m_CardWithNums[tabIndex].FindIndex(cardWithNum => cardWithNum.m_CardData == cardData);
+            if (index < 0)
+            {
+                index = m_CardWithNums[tabIndex].Count;
+            }
+            Rect rect = content.rect;
+            float y = rect.yMax - index * (grid.cellSize.y + grid.spacing.y) - grid.cellSize.y / 2;
+            return content.TransformPoint(new Vector3(rect.center.x, y, 0));
+        }
+
         void OnClick_BuildCardToggle(bool isOn)
         {
             bool createNormalCard = isOn;
