@@ -1,7 +1,6 @@
 // The host's part for the card-editor tools of 002 (DESIGN.md, "The start"): the scene each tool's component runs
 // in, as a Unity scene of its own would hold it: the tool on a blank placeholder scene object, each of its UI
 // fields a scene object under it named after the field without "m_" (so `click ImageEdit/nextBtn` reaches it).
-using System.IO;
 using System.Reflection;
 using BrireTra;
 using UnityEngine;
@@ -18,7 +17,6 @@ namespace Start
         /// </summary>
         public static void BuildImageEditScene()
         {
-            Directory.SetCurrentDirectory(Engine.HostFolder);
             ImageEdit tool = Engine.CreatePlaceholder("ImageEdit").AddComponent<ImageEdit>();
             PlaceFields(tool);
             tool.m_SrcImage.rectTransform.sizeDelta = new Vector2(400f, 400f);
@@ -32,7 +30,6 @@ namespace Start
         /// </summary>
         public static void BuildTextEditScene()
         {
-            Directory.SetCurrentDirectory(Engine.HostFolder);
             GameObject canvas = Engine.CreatePlaceholder("Canvas");
             canvas.transform.Find("LogPanel/Text").gameObject.AddComponent<Text>();
             // Awake wires the fields, so they are placed while the object is inactive.
