@@ -32,7 +32,6 @@ namespace BrireTra
         private bool CopyConfigFromCardEdit()
         {
             bool copied = false;
-            Directory.CreateDirectory(m_DirectoryPath);
             for (int setNo = 1; setNo <= 4; ++setNo)
             {
                 string srcPath = TextEdit.m_CardEditPath + "/" + setNo + ".xml";
