@@ -24,6 +24,8 @@ namespace Start
         {
             { "launcher", BuildLauncherScene },
             { "launcherupdate", UpdaterScene.Build },
+            { "imageedit", ToolScenes.BuildImageEditScene },
+            { "textedit", ToolScenes.BuildTextEditScene },
         };
 
         static readonly ConcurrentQueue<string> s_Commands = new ConcurrentQueue<string>();
