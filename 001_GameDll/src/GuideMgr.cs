@@ -56,6 +56,19 @@ namespace GameDll
             public ushort m_LogId;
         }
 
+        /// <summary>
+        /// Guide sub-steps (GuideBase.m_Step and m_CurStep) the scene sets from outside the guide.
+        /// SelectCard2 and ActionOpperate are the steps a failed skill use goes back to, as
+        /// SetSkillArgs sets them (1 and 2); SelectTarget is the hand-card step after which the
+        /// target step (2) follows.
+        /// </summary>
+        public enum GuideStep
+        {
+            SelectTarget = 1,
+            SelectCard2 = 1,
+            ActionOpperate = 2,
+        }
+
         public GuideBase m_CurGuide;
 
         public class GuideCanvas : UiBase
@@ -1200,7 +1213,7 @@ namespace GameDll
         /// CommonTip turns that text into a string again and plays sound again, with the text as
         /// the key.
         /// </summary>
-        public GameObject ShowMsgTipOnTransPos(Transform trans3d, string sampleName, Vector3 offset, string tips = null, float lifeTime = -1)
+        public GameObject ShowMsgTipOnTransPos(Transform trans3d, string sampleName, Vector3 offset = default(Vector3), string tips = null, float lifeTime = -1)
         {
             string tipStr = "";
             if (tips != null)
@@ -1218,7 +1231,7 @@ namespace GameDll
         /// Tips are keyed "NTip" + sample under the guide root, so only one exists per sample, and
         /// a repeat returns null. The offset is a local position with z forced to 0.
         /// </summary>
-        public GameObject ShowMsgTip(string sampleName, Vector3 offset, string tips = null, float lifeTime = -1)
+        public GameObject ShowMsgTip(string sampleName, Vector3 offset = default(Vector3), string tips = null, float lifeTime = -1)
         {
             Transform root = GuideMgr.s_GuideRoot;
             string tempName = "NTip" + sampleName;
