@@ -39,10 +39,18 @@ namespace GameDll
         }
 
         /// <summary>
+        /// Closes the pending request box whoever sent it; the reason only tells why.
+        /// </summary>
+        public void CloseExistMsgBox(EDeckAssistReason reason)
+        {
+            CloseExistMsgBox(0ul);
+        }
+
+        /// <summary>
         /// Refuses and removes the pending "DeckAssist" request box unless it belongs to
         /// cmpPlayerId. If the box's stored id is itself 0, it is neither refused nor removed.
         /// </summary>
-        public void CloseExistMsgBox(ulong cmpPlayerId)
+        public void CloseExistMsgBox(ulong cmpPlayerId = 0)
         {
             Transform textOrPic = TipsCanvas.Instance().GetUiByFixName("DeckAssist");
             if ((textOrPic != null))
@@ -80,7 +88,7 @@ namespace GameDll
             MessageBox.Show(new MessageBoxArg("DeckAssist", "组牌求助", string.Format("<color=#ff3600ff>{0}</color>:\n{1}", playerName, words), "同意", OnClick_Agree, "婉拒", OnClick_Refuse) { m_CallbackArg = playerId, m_IsClickAnywhereToClose = false });
             ChatBox.Message chatMessage = new ChatBox.Message()
             {
-                channelId = (int)EChatType.CHAT_MSG_WHISPER,
+                channelId = (int)EChatChannel.EChatChannel_Person,
                 senderId = playerId.ToString(),
                 senderName = playerName,
                 senderIcon = (int)headIcon,
@@ -142,7 +150,7 @@ namespace GameDll
             }
             ChatBox.Message chatMessage = new ChatBox.Message()
             {
-                channelId = (int)EChatType.CHAT_MSG_WHISPER,
+                channelId = (int)EChatChannel.EChatChannel_Person,
                 senderId = m_TargetPlayerId.ToString(),
                 senderName = m_TargetPlayerName,
                 senderIcon = (int)headIcon,

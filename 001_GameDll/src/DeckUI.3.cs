@@ -29,7 +29,7 @@ namespace GameDll
             // Any open selection or preview is dismissed before the unlock popup opens.
             OnClick_EmptySpace((GameObject) null);
             UiOpenOptionAndStyle s = UiOpenOptionAndStyle.OPEN_POPUP_SCENE;
-            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, s, (DataParam) null, (DataParam) null);
+            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, s, (string) null, (string) null);
         }
 
         public static void InitCardWithNumFromDeck(Deck deck, List<CardWithNum>[] cardWithNums)
@@ -129,7 +129,7 @@ namespace GameDll
         public void InitDupAwardCard()
         {
             UnFinishPveUI unFinishPveUi = UiMgr.GetInstance().GetUiByTag(EUiTag.UnFinishDup) as UnFinishPveUI;
-            if ((UnityEngine.Object) unFinishPveUi == (UnityEngine.Object) null)
+            if (unFinishPveUi == null)
                 return;
             // A negative unfinished index falls back to the first unfinished scene.
             int index = unFinishPveUi.m_unFinishIndex >= 0 ? unFinishPveUi.m_unFinishIndex : 0;

@@ -104,7 +104,7 @@ namespace GameDll
                     if (optionType == EOptionType.Fighter) {
                         // Only this argument value of a Fighter option asks for a choice. Other
                         // Fighter arguments add nothing.
-                        if (effectData.GetArg(j) == 10) { // 攻击英雄
+                        if ((int)effectData.GetArg(j) == 10) { // 攻击英雄
                             checkerArgs.m_SkillArgs.Add(0);
                             checkerArgs.m_OptionTypes.Add(EOptionType.Fighter);
                             checkerArgs.m_Options.Add(null);
@@ -558,7 +558,7 @@ namespace GameDll
             // With this hero ability, once a color has been used this turn, only cards of that
             // same color may be played.
             if (caster.GetHeroCard().HasSpecialAbility(ESpecialAbilityType.OnlyOneColorOneTurn) &&
-                caster.m_LastUseCardColorThisTurn != EColor.None &&
+                caster.m_LastUseCardColorThisTurn != ECardColor.None &&
                 handCard.GetCardData().GetColor() != caster.m_LastUseCardColorThisTurn) {
                 if (showTip) {
                     Scene.ShowTipsText("Tips_OnlyOneColor");
@@ -753,7 +753,7 @@ namespace GameDll
                 for (int j = 0; j < effectData.GetArgCount(); ++j) {
                     EOptionType optionType = effectData.GetOptionType(j);
                     if (optionType == EOptionType.Fighter) {
-                        if(effectData.GetArg(j) == 10) { // 攻击英雄
+                        if((int)effectData.GetArg(j) == 10) { // 攻击英雄
                             return true;
                         }
 

@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using UnityEngine.UI;
 using DG.Tweening;
-using UI.UserCenter.SetTabView;
 using GamePlugin;
 
 namespace GameDll
@@ -55,6 +54,19 @@ namespace GameDll
             public string m_Sound0;
             public string m_Sound1;
             public ushort m_LogId;
+        }
+
+        /// <summary>
+        /// Guide sub-steps (GuideBase.m_Step and m_CurStep) the scene sets from outside the guide.
+        /// SelectCard2 and ActionOpperate are the steps a failed skill use goes back to, as
+        /// SetSkillArgs sets them (1 and 2); SelectTarget is the hand-card step after which the
+        /// target step (2) follows.
+        /// </summary>
+        public enum GuideStep
+        {
+            SelectTarget = 1,
+            SelectCard2 = 1,
+            ActionOpperate = 2,
         }
 
         public GuideBase m_CurGuide;

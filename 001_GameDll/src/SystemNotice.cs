@@ -13,8 +13,8 @@ namespace GameDll
         public static void RegisterWorld()
         {
             NetFramework nf = NetFramework.GetInstance();
-            nf.RegisterPacket((ushort)S2CMessageID.S2CMessage_WorldSystemNoticeMsg, new ClientConnection.PacketEventHandler(OnPacket_SystemNotice));
-            nf.RegisterPacket((ushort)S2CMessageID.S2CMessage_WorldSystemBroadcastMsg, new ClientConnection.PacketEventHandler(OnPacket_SystemBroadcast));
+            nf.RegisterPacket((ushort)ESocialPacket.SystemNotice, new ClientConnection.PacketEventHandler(OnPacket_SystemNotice));
+            nf.RegisterPacket((ushort)ESocialPacket.SystemBroadcast, new ClientConnection.PacketEventHandler(OnPacket_SystemBroadcast));
         }
 
         // System Notice
@@ -58,7 +58,7 @@ namespace GameDll
             // regardless of the tip type.
             if (noticeType == (UInt16)ENoticeType.Notice_Tips || noticeType == (UInt16)ENoticeType.Notice_Chat)
             {
-                ChatBox.GetInstance().AddSystemMsg(1, (uint)EChatChannel.ECC_System, notice);
+                ChatBox.GetInstance().AddSystemMsg(1, (uint)EChatChannel.EChatChannel_System, notice);
             }
             LogUtil.Log("OnPacket_SystemNotice noticeType=" + " msg=" + notice);
         }

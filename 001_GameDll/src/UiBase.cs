@@ -2,7 +2,6 @@ using System;
 using GamePlugin;
 using UnityEngine;
 using UnityEngine.Events;
-using UI;
 using UnityEngine.UI;
 using DG.Tweening;
 using LitJson;
@@ -15,7 +14,7 @@ namespace GameDll
         /// Identifies the screen; it is copied from the prop in InitInner and picks the per-screen
         /// camera distance and sort order in SetDistanceFromCam.
         /// </summary>
-        public EUiTag m_UiTag = EUiTag.NullTag;
+        public EUiTag m_UiTag = EUiTag.None;
         public UiMgr.UiProp m_Prop = null;
         GameObject m_Obj = null;
         bool m_NeedDestroy = false;
@@ -272,7 +271,7 @@ namespace GameDll
             return m_IsInited;
         }
 
-        public GameObject GetObject()
+        public virtual GameObject GetObject()
         {
             return m_Obj;
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ClientDataModel;
 using GamePlugin;
 
 namespace GameDll
@@ -46,22 +45,22 @@ namespace GameDll
         {
             m_NetFramework = NetFramework.GetInstance();
             NetFramework netFramework = NetFramework.GetInstance();
-            netFramework.RegisterPacket((ushort)ESceneMessage.ClientVerifyResult, this.OnPacket_ClientVerifyResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerList, this.OnPacket_PlayerListData);
-            netFramework.RegisterPacket((ushort)ESceneMessage.CreateRoleResult, this.OnPacket_CreatePlayerResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerData, this.OnPacket_PlayerData);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerDataOk, this.OnPacket_PlayerDataOK);
-            netFramework.RegisterPacket((ushort)ESceneMessage.Tip, this.OnPacket_Tip);
-            netFramework.RegisterPacket((ushort)ESceneMessage.TipString, this.OnPacket_TipString);
-            netFramework.RegisterPacket((ushort)ESceneMessage.UpdatePlayerStatus, this.OnPacket_UpdatePlayerStatus);
+            netFramework.RegisterPacket((ushort)ECommonPacket.ECommonPacket_ClientVerifyResult, this.OnPacket_ClientVerifyResult);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerListData, this.OnPacket_PlayerListData);
+            netFramework.RegisterPacket((ushort)ECommonPacket.ECommonPacket_CreatePlayerResult, this.OnPacket_CreatePlayerResult);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerData, this.OnPacket_PlayerData);
+            netFramework.RegisterPacket((ushort)EWorldLoginPacket.PlayerDataOK, this.OnPacket_PlayerDataOK);
+            netFramework.RegisterPacket((ushort)ESocialPacket.Tip, OnPacket_Tip);
+            netFramework.RegisterPacket((ushort)ESocialPacket.TipString, OnPacket_TipString);
+            netFramework.RegisterPacket((ushort)ESocialPacket.W2C_UpdatePlayerStatus, this.OnPacket_UpdatePlayerStatus);
 
-            netFramework.RegisterPacket((ushort)ESceneMessage.SceneError, this.OnPacket_FightError);
-            netFramework.RegisterPacket((ushort)ESceneMessage.PlayerMatchResult, this.OnPacket_MatchResult);
-            netFramework.RegisterPacket((ushort)ESceneMessage.VisitSceneError, this.OnPacket_FighterLoadingError);
-            netFramework.RegisterPacket((ushort)ESceneMessage.CommonReward, this.OnPacket_CommonRewardTip);
-            netFramework.RegisterPacket((ushort)ESceneMessage.WAWatchReward, this.OnPacket_WatchRewardInfo);
-            netFramework.RegisterPacket((ushort)ESceneMessage.WAChangeName, OnPacket_ChangeName);
-            netFramework.RegisterPacket((ushort)ESceneMessage.SteamUserPwdRes, this.OnPacket_SteamUserPwd);
+            netFramework.RegisterPacket((ushort)EMatchPacket.FightError, this.OnPacket_FightError);
+            netFramework.RegisterPacket((ushort)EMatchPacket.W2C_MatchResult, this.OnPacket_MatchResult);
+            netFramework.RegisterPacket((ushort)EMatchPacket.FighterLoadingError, this.OnPacket_FighterLoadingError);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.CommonRewardTip, OnPacket_CommonRewardTip);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_WatchRewardInfo, OnPacket_WatchRewardInfo);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_ChangeName, OnPacket_ChangeName);
+            netFramework.RegisterPacket((ushort)EDataSyncPacket.W2C_SteamUserPwd, OnPacket_SteamUserPwd);
 
             MatchSys.Register();
             m_WatchSys.Register();
@@ -79,10 +78,10 @@ namespace GameDll
         // 客户端验证结果
         void OnPacket_ClientVerifyResult(Packet packet)
         {
-            // Any code other than GetActorDataOK is treated as a failure, and the only way out is
-            // back to the login scene.
+            // Any code other than OK (the role data is to be fetched) is treated as a failure, and
+            // the only way out is back to the login scene.
             uint errorId = packet.ReadUint();
-            if (errorId != (uint)EErrorID.GetActorDataOK)
+            if (errorId != (uint)EErrorId.OK)
             {
                 //GetActorDataOK			需要拉取角色数据
                 var message = new MessageBoxArg(Util.GetString("Prompt"), "获取角色数据失败:" + Util.GetString("EErrorId_" + errorId), "返回", UiMgr.GetInstance().GotoLoginSceneWithArg, "", (UnityActionParameter)null)
@@ -100,7 +99,7 @@ namespace GameDll
             uint errorId = packet.ReadUint();
             uint type = packet.ReadUint();
 
-            if (errorId == (uint)EErrorID.Success)
+            if (errorId == (uint)EErrorId.OK)
             {
                 // Type 0 means the account has no role yet. The NewPlayer flag is saved so later
                 // code can tell a fresh account. On success with any other type, nothing is done
@@ -130,7 +129,7 @@ namespace GameDll
         {
             uint errorId = packet.ReadUint();
 
-            if (errorId == (uint)EErrorID.Success)
+            if (errorId == (uint)EErrorId.OK)
             {
                 LogUtil.Log("创建角色成功");
                 try
@@ -145,7 +144,7 @@ namespace GameDll
             }
             else
             {
-                if (errorId == (uint)EUserErrorType.StrangeName)
+                if (errorId == (uint)EUserErrorType.NameNotValid)
                 {
                     MessageBox.ShowNormalTip(Util.GetString("Prompt"), "创建角色失败:可能含有系统不支持的字符", "__MessageBoxNormalTip__");
                 }
@@ -247,7 +246,7 @@ namespace GameDll
             player.m_Setting2 = setting1;
             player.m_Sex = sex;
 
-            ClientDataModel.Player.m_LocalPlayer = player;
+            Player.m_LocalPlayer = player;
             // Marking the config as not loaded makes the player's config load again after every
             // data refresh.
             player.m_HasLoadedConfig = false;
@@ -388,25 +387,25 @@ namespace GameDll
                 ushort itemType = packet.ReadUInt16();
                 ushort subId = packet.ReadUInt16();
                 UInt32 count = packet.ReadUint();
-                if (itemType == (ushort)EItemType.Gold ||
-                    itemType == (ushort)EItemType.Yuanbao ||
-                    itemType == (ushort)EItemType.Lingshi ||
-                    itemType == (ushort)EItemType.Card ||
-                    itemType == (ushort)EItemType.FlashCard ||
-                    itemType == (ushort)EItemType.Equipment ||
-                    itemType == (ushort)EItemType.UnblockableEquip ||
-                    itemType == (ushort)EItemType.Talent ||
-                    itemType == (ushort)EItemType.ChatBox ||
-                    itemType == (ushort)EItemType.AchievementPoint ||
-                    itemType == (ushort)EItemType.WingShi ||
-                    itemType == (ushort)EItemType.PrettyGirl ||
-                    itemType == (ushort)EItemType.ActivityAward ||
-                    itemType == (ushort)EItemType.OpenedBox ||
-                    (itemType >= (ushort)EItemType.StarGemStart && itemType <= (ushort)EItemType.StarGemEnd))
+                if (itemType == (ushort)EItemId.Money ||
+                    itemType == (ushort)EItemId.YuanBao ||
+                    itemType == (ushort)EItemId.Lingshi ||
+                    itemType == (ushort)EItemId.Card ||
+                    itemType == (ushort)EItemId.FlashCard ||
+                    itemType == (ushort)EItemId.Equipment ||
+                    itemType == (ushort)EItemId.UnblockableEquip ||
+                    itemType == (ushort)EItemId.Talent ||
+                    itemType == (ushort)EItemId.ChatBox ||
+                    itemType == (ushort)EItemId.Achievement ||
+                    itemType == (ushort)EItemId.WingShi ||
+                    itemType == (ushort)EItemId.PrettyGirl ||
+                    itemType == (ushort)EItemId.ActivityAward ||
+                    itemType == (ushort)EItemId.OpenedBox ||
+                    (itemType >= (ushort)EItemId.StarGemStart && itemType <= (ushort)EItemId.StarGemEnd))
                 {
                     arg.AddItem(itemType, subId, count);
                 }
-                else if (itemType == (ushort)EItemType.RandomCard)
+                else if (itemType == (ushort)EItemId.RandomCard)
                 {
                     for (ushort index = 0; index < count; ++index)
                     {
@@ -477,7 +476,7 @@ namespace GameDll
         {
             UInt32 result = packet.ReadUint();
 
-            if (result != (uint)EErrorID.Success)
+            if (result != (uint)EErrorId.OK)
             {
                 MessageBox.ShowNormalTip(Util.GetString("Prompt"), "匹配失败:" + Util.GetString("EErrorId_" + result), "__MessageBoxNormalTip__");
                 return;
@@ -492,14 +491,14 @@ namespace GameDll
             m_SceneStartData.m_FighterIndex = packet.ReadUInt16();
             m_SceneStartData.m_IsReconnectGame = packet.ReadUInt16();
             SceneMgr.GetInstance().Register();
-            m_NetFramework.RegisterPacket((ushort)ESceneMessage.SceneVerifyResult, this.OnPacket_VerifyResult);
+            m_NetFramework.RegisterPacket((ushort)EScenePacket.VerifyResult, this.OnPacket_VerifyResult);
             MainMonoBehaviour.BeginFlashWindow();
             //老对战场景还没销毁
             Scene scene = Scene.Get();
-            // If an older battle scene has not yet reached LevelFinish, the verify request waits
+            // If an older battle scene has not yet reached End, the verify request waits
             // for it to close. The delay coroutine restarts on each new match, so only one request
             // is ever pending.
-            if (scene != null && scene.m_EntityId != m_SceneStartData.m_SceneId && scene.m_SceneState < ESceneState.LevelFinish)
+            if (scene != null && scene.m_EntityId != m_SceneStartData.m_SceneId && scene.m_SceneState < ESceneState.End)
             {
                 scene.m_NextSceneId = m_SceneStartData.m_SceneId;
                 Util.StopCoroutineEx(null, m_DelaySceneStart);
@@ -521,7 +520,7 @@ namespace GameDll
             ClientConnection clientCon = NetFramework.GetInstance().GetClientConnection();
             // The fields written must match the battle server's expected order for message 0x401.
             Packet packet = clientCon.BeginWritePacket(0x401);
-            packet.Write(ClientDataModel.Player.m_LocalPlayer.m_EntityId);
+            packet.Write(Player.m_LocalPlayer.m_EntityId);
             packet.Write(NetFramework.GetInstance().m_VerifyCode);
             packet.Write(m_SceneStartData.m_SceneId);
             packet.Write(m_SceneVerifyCode);
@@ -552,7 +551,7 @@ namespace GameDll
             TipsCanvas.Instance().RemoveUiByFixName("GameNet");
             uint errorId = packet.ReadUint();
             LogUtil.LogFormat("战斗服务器验证结果:{0}", errorId);
-            if (errorId != (uint)EErrorID.Success)
+            if (errorId != (uint)EErrorId.OK)
             {
                 MessageBox.Show(new MessageBoxArg("GameNet", Util.GetString("Prompt"), "对战服务器验证失败:" + Util.GetString("EErrorId_" + errorId), "确定"));
             }
