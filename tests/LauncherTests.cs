@@ -45,15 +45,16 @@ namespace Tests
         }
 
         [Fact]
-        public void SkipUpdateReachesTheGameAssemblyLoadAndReportsTheMissingBundle()
+        public void SkipUpdateLoadsTheGameAssemblyFromItsBundle()
         {
             string[] lines = RunStart("-skipupdate", "frames 110", "tree", "quit");
 
             Assert.Contains("state: Idle -> ReflectionDll", lines);
             Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path") && l.EndsWith("/BundleDB/gamedll"));
-            Assert.Contains(lines, l => l.Contains("Load gamedll Failed:"));
-            // The launcher hides its loading UI before the load and shows the skipped check on the version text.
-            Assert.Contains("  Version \"SkipCheck\"", lines);
+            // The build packs the game assembly into the gamedll bundle: the game's behaviour starts. (It hides the
+            // launcher's version text once its tables have loaded.)
+            Assert.Contains(" MMMMMMMMMAin Started", lines);
+            // The launcher hides its loading UI before the load.
             Assert.DoesNotContain("launcherui", lines);
         }
 
