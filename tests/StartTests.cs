@@ -53,7 +53,7 @@ namespace Tests
         [Fact]
         public void SkipUpdateLoadsTheTablesAndOpensTheLoginScreen()
         {
-            typeof(Program).GetMethod("BuildLauncherScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Program.BuildLauncherScene();
             // What -skipupdate sets, before the launcher's Start reads the command line.
             GameObject.Find("Main Camera").GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
 
