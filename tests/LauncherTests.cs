@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -12,36 +11,9 @@ namespace Tests
     /// </summary>
     public class LauncherTests
     {
-        /// <summary>start.dll beside this build: tests/bin/CONFIGURATION/FRAMEWORK → start/bin/CONFIGURATION/FRAMEWORK.</summary>
-        static string StartDll()
-        {
-            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
-            string root = output.Parent.Parent.Parent.Parent.FullName;
-            return Path.Combine(root, "start", "bin", output.Parent.Name, output.Name, "start.dll");
-        }
-
-        /// <summary>Runs start with the arguments and the commands; returns its output lines.</summary>
         static string[] RunStart(string arguments, params string[] commands)
         {
-            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
-                "\"" + StartDll() + "\" " + arguments)
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
-            };
-            using (Process process = Process.Start(info))
-            {
-                var output = process.StandardOutput.ReadToEndAsync();
-                var error = process.StandardError.ReadToEndAsync();
-                foreach (string command in commands)
-                    process.StandardInput.WriteLine(command);
-                process.StandardInput.Close();
-                if (!process.WaitForExit(60000))
-                    process.Kill();
-                return (output.Result + error.Result).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-            }
+            return StartProcess.Run(StartProcess.BuiltHostFolder(), arguments, 60000, commands);
         }
 
         [Fact]

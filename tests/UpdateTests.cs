@@ -23,12 +23,6 @@ namespace Tests
             return new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\')).Parent.Parent.Parent.Parent.FullName;
         }
 
-        static string BuiltHostFolder()
-        {
-            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
-            return Path.Combine(Root(), "start", "bin", output.Parent.Name, output.Name);
-        }
-
         static void CopyFolder(string from, string to)
         {
             foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
@@ -62,7 +56,7 @@ namespace Tests
         static string CopyHost(string configUrl)
         {
             string host = Path.Combine(TempFolder(), "host");
-            CopyFolder(BuiltHostFolder(), host);
+            CopyFolder(StartProcess.BuiltHostFolder(), host);
             if (Directory.Exists(Path.Combine(host, "BundleDB")))
                 File.Delete(Path.Combine(host, "BundleDB", "files.ini"));
             File.WriteAllText(Path.Combine(host, "Game_Data", "StreamingAssets", "LauncherConfig.json"),
@@ -123,28 +117,9 @@ namespace Tests
             }
         }
 
-        /// <summary>Runs the host copy's start.dll with the arguments and the commands; returns its output lines.</summary>
         static string[] RunStart(string host, string arguments, params string[] commands)
         {
-            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
-                "\"" + Path.Combine(host, "start.dll") + "\" " + arguments)
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
-            };
-            using (Process process = Process.Start(info))
-            {
-                var output = process.StandardOutput.ReadToEndAsync();
-                var error = process.StandardError.ReadToEndAsync();
-                foreach (string command in commands)
-                    process.StandardInput.WriteLine(command);
-                process.StandardInput.Close();
-                if (!process.WaitForExit(120000))
-                    process.Kill();
-                return (output.Result + error.Result).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
-            }
+            return StartProcess.Run(host, arguments, 120000, commands);
         }
 
         /// <summary>A local files.ini, as FlushConfig writes it.</summary>
