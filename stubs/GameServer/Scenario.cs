@@ -2,8 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Text.Json;
+using GameDll;
 
 namespace GameServer
 {
@@ -95,29 +95,29 @@ namespace GameServer
         /// </summary>
         public static ScenarioPacket Of(int command, params object[] fields)
         {
-            MemoryStream body = new MemoryStream();
+            Packet packet = NewPacket(command);
             foreach (object field in fields)
             {
                 switch (field)
                 {
-                    case byte value: WriteField(body, "u8", value); break;
-                    case ushort value: WriteField(body, "u16", value); break;
-                    case uint value: WriteField(body, "u32", value); break;
-                    case ulong value: WriteField(body, "u64", value); break;
-                    case int value: WriteField(body, "i32", value); break;
-                    case float value: WriteField(body, "f32", value); break;
-                    case string value: WriteField(body, "str", value); break;
-                    case byte[] value: body.Write(value, 0, value.Length); break;
+                    case byte value: WriteRaw(packet, new byte[] { value }); break;
+                    case ushort value: packet.Write(value); break;
+                    case uint value: packet.Write(value); break;
+                    case ulong value: packet.Write(value); break;
+                    case int value: packet.Write(value); break;
+                    case float value: packet.Write(value); break;
+                    case string value: packet.Write(value); break;
+                    case byte[] value: WriteRaw(packet, value); break;
                     default: throw new ArgumentException("no wire type for a field of type " + (field == null ? "null" : field.GetType().Name));
                 }
             }
-            return new ScenarioPacket(command, body.ToArray());
+            return FromPacket(packet);
         }
 
         public static ScenarioPacket Parse(JsonElement packetElement)
         {
             int command = packetElement.GetProperty("cmd").GetInt32();
-            MemoryStream body = new MemoryStream();
+            Packet packet = NewPacket(command);
             JsonElement fields;
             if (packetElement.TryGetProperty("fields", out fields))
             {
@@ -127,43 +127,46 @@ namespace GameServer
                     JsonElement value = field[1];
                     switch (type)
                     {
-                        case "u8": WriteField(body, type, value.GetByte()); break;
-                        case "u16": WriteField(body, type, value.GetUInt16()); break;
-                        case "u32": WriteField(body, type, value.GetUInt32()); break;
-                        case "u64": WriteField(body, type, value.GetUInt64()); break;
-                        case "i32": WriteField(body, type, value.GetInt32()); break;
-                        case "f32": WriteField(body, type, value.GetSingle()); break;
-                        case "str": WriteField(body, type, value.GetString()); break;
-                        case "hex": WriteField(body, type, value.GetString()); break;
+                        case "u8": WriteRaw(packet, new byte[] { value.GetByte() }); break;
+                        case "u16": packet.Write(value.GetUInt16()); break;
+                        case "u32": packet.Write(value.GetUInt32()); break;
+                        case "u64": packet.Write(value.GetUInt64()); break;
+                        case "i32": packet.Write(value.GetInt32()); break;
+                        case "f32": packet.Write(value.GetSingle()); break;
+                        case "str": packet.Write(value.GetString()); break;
+                        case "hex": WriteRaw(packet, Convert.FromHexString(value.GetString().Replace(" ", ""))); break;
                         default: throw new FormatException("unknown field type '" + type + "' in packet " + command);
                     }
                 }
             }
-            return new ScenarioPacket(command, body.ToArray());
+            return FromPacket(packet);
         }
 
-        /// <summary>One field in the client's byte order (BitConverter, as Packet.cs reads it).</summary>
-        static void WriteField(MemoryStream body, string type, object value)
+        /// <summary>
+        /// The fields are written with the client's own Packet (Packet.cs), so they lay out as its reads take them:
+        /// BitConverter byte order, a string as a u32 byte count and its UTF-8 bytes. The buffer is the size of the
+        /// client's own send buffer.
+        /// </summary>
+        static Packet NewPacket(int command)
         {
-            byte[] bytes;
-            switch (type)
-            {
-                case "u8": bytes = new byte[] { (byte)value }; break;
-                case "u16": bytes = BitConverter.GetBytes((ushort)value); break;
-                case "u32": bytes = BitConverter.GetBytes((uint)value); break;
-                case "u64": bytes = BitConverter.GetBytes((ulong)value); break;
-                case "i32": bytes = BitConverter.GetBytes((int)value); break;
-                case "f32": bytes = BitConverter.GetBytes((float)value); break;
-                case "str":
-                    byte[] utf8 = Encoding.UTF8.GetBytes((string)value);
-                    body.Write(BitConverter.GetBytes((uint)utf8.Length), 0, 4);
-                    bytes = utf8;
-                    break;
-                default:
-                    bytes = Convert.FromHexString(((string)value).Replace(" ", ""));
-                    break;
-            }
-            body.Write(bytes, 0, bytes.Length);
+            Packet packet = new Packet();
+            packet.SetMaxPacketSize(0x7800);
+            packet.Init(command);
+            return packet;
+        }
+
+        /// <summary>Bytes as they are, with no count (Packet has no writer for them; it writes as its own writes do).</summary>
+        static void WriteRaw(Packet packet, byte[] bytes)
+        {
+            bytes.CopyTo(packet.m_Data, packet.m_PacketLength);
+            packet.m_PacketLength += (uint)bytes.Length;
+        }
+
+        static ScenarioPacket FromPacket(Packet packet)
+        {
+            byte[] body = new byte[packet.m_PacketLength - Packet.PacketHeaderSize];
+            Array.Copy(packet.m_Data, Packet.PacketHeaderSize, body, 0, body.Length);
+            return new ScenarioPacket(packet.m_PacketCommand, body);
         }
 
         public override string ToString()
