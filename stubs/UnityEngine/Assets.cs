@@ -83,11 +83,8 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public bool HasProperty(string name) { return m_Values.ContainsKey(name) || name == "_Color"; }
         public void SetFloat(string name, float value) { m_Values[name] = value; }
         public float GetFloat(string name) { return m_Values.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void SetInt(string name, int value) { m_Values[name] = (float)value; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { m_Values[name] = value; }
         public Color GetColor(string name) { return m_Values.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
         public void SetTexture(string name, Texture value) { m_Values[name] = value; }
@@ -98,8 +95,6 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) { return m_Values.TryGetValue(name + "/offset", out object v) && v is Vector2 o ? o : Vector2.zero; }
         public void SetTextureScale(string name, Vector2 value) { m_Values[name + "/scale"] = value; }
         public Vector2 GetTextureScale(string name) { return m_Values.TryGetValue(name + "/scale", out object v) && v is Vector2 o ? o : Vector2.one; }
-        public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
-        public Vector4 GetVector(string name) { return m_Values.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero; }
     }
 
     public partial class Font : Object { }
@@ -107,12 +102,11 @@ namespace UnityEngine
     public partial class TextAsset : Object
     {
         public TextAsset() { }
-        public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty); }
         public byte[] bytes { get; internal set; } = new byte[0];
-        /// <summary>The bytes as UTF-8 (or the encoding a byte-order mark names; the mark is left out), as Unity decodes them.</summary>
-        public string text { get { return Decode(bytes); } }
-        public override string ToString() { return text; }
+        /// <summary>The bytes as text, as Unity decodes them.</summary>
+        public override string ToString() { return Decode(bytes); }
 
+        /// <summary>The bytes as UTF-8 (or the encoding a byte-order mark names; the mark is left out).</summary>
         internal static string Decode(byte[] data)
         {
             using (var reader = new System.IO.StreamReader(new System.IO.MemoryStream(data), System.Text.Encoding.UTF8, true))
@@ -144,11 +138,6 @@ namespace UnityEngine
     public partial class Camera : Behaviour
     {
         public static Camera main { get { return FindObjectOfType<Camera>(); } }
-        public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public Color backgroundColor { get; set; }
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
     }
 }

@@ -89,10 +89,10 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         static float aspect { get { return (float)Screen.width / Screen.height; } }
 
-        /// <summary>Half the height and width of the view at the given distance in front of the camera.</summary>
+        /// <summary>Half the height and width of the (perspective) view at the given distance in front of the camera.</summary>
         Vector2 HalfExtent(float distance)
         {
-            float h = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
