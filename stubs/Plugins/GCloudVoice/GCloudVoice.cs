@@ -13,11 +13,7 @@ namespace gcloud_voice
     {
         public enum GCloudVoiceCompleteCode
         {
-            GV_ON_JOINROOM_SUCC = 1,
-            GV_ON_JOINROOM_TIMEOUT = 2,
             GV_ON_JOINROOM_SVR_ERR = 3,
-            GV_ON_JOINROOM_UNKNOWN = 4,
-            GV_ON_NET_ERR = 5,
             GV_ON_QUITROOM_SUCC = 6,
         }
 

@@ -13,7 +13,7 @@ namespace Steamworks
             return new Callback<T>(func);
         }
 
-        public Callback(DispatchDelegate func)
+        private Callback(DispatchDelegate func)
         {
             m_Func = func;
         }

@@ -4,16 +4,14 @@ using System;
 namespace Steamworks
 {
     /// <summary>
-    /// Binds a callback struct to its native callback number.
+    /// Marks a callback struct with its native callback number; with no Steam client nothing is dispatched, so the
+    /// number is not kept.
     /// </summary>
     [AttributeUsage(AttributeTargets.Struct, AllowMultiple = false)]
     public partial class CallbackIdentityAttribute : Attribute
     {
-        public int Identity { get; set; }
-
         public CallbackIdentityAttribute(int callbackNum)
         {
-            Identity = callbackNum;
         }
     }
 
@@ -25,14 +23,10 @@ namespace Steamworks
 
     public enum EBroadcastUploadResult
     {
-        k_EBroadcastUploadResultNone = 0,
-        k_EBroadcastUploadResultOK = 1,
     }
 
     public enum ECheckFileSignature
     {
-        k_ECheckFileSignatureInvalidSignature = 0,
-        k_ECheckFileSignatureValidSignature = 1,
     }
 
     public partial struct CSteamID
@@ -42,7 +36,7 @@ namespace Steamworks
         /// </summary>
         public static readonly CSteamID Nil = new CSteamID();
 
-        public ulong m_SteamID;
+        private ulong m_SteamID;
 
         public override string ToString()
         {
@@ -52,7 +46,6 @@ namespace Steamworks
 
     public partial struct PublishedFileId_t
     {
-        public ulong m_PublishedFileId;
     }
 
     public partial struct AppId_t
@@ -60,14 +53,9 @@ namespace Steamworks
         /// <summary>
         /// The app id 0 is no app: what Steam gives when it is not running.
         /// </summary>
-        public static readonly AppId_t Invalid = new AppId_t(0);
+        public static readonly AppId_t Invalid = new AppId_t();
 
-        public uint m_AppId;
-
-        public AppId_t(uint value)
-        {
-            m_AppId = value;
-        }
+        internal uint m_AppId;
 
         public override string ToString()
         {
@@ -98,13 +86,6 @@ namespace Steamworks
         /// <summary>
         /// The handle 0 is no ticket.
         /// </summary>
-        public static readonly HAuthTicket Invalid = new HAuthTicket(0);
-
-        public uint m_HAuthTicket;
-
-        public HAuthTicket(uint value)
-        {
-            m_HAuthTicket = value;
-        }
+        public static readonly HAuthTicket Invalid = new HAuthTicket();
     }
 }
