@@ -81,13 +81,12 @@ namespace DG.Tweening
 
     public static class DOVirtual
     {
-        /// <summary>Calls callback after delay seconds (of unscaled time by default).</summary>
+        /// <summary>Calls callback after delay seconds (the stand-in's clock has no time scale to ignore).</summary>
         public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
             Sequence s = DOTween.Sequence();
             s.DoAppendInterval(delay);
             s.m_OnComplete = callback;
-            s.m_IgnoreTimeScale = ignoreTimeScale;
             return s;
         }
     }
@@ -128,7 +127,7 @@ namespace DG.Tweening
                 }
                 try
                 {
-                    t.Update(t.m_IgnoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime);
+                    t.Update(Time.deltaTime);
                 }
                 catch (Exception e)
                 {

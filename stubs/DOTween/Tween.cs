@@ -23,7 +23,6 @@ namespace DG.Tweening
         internal LoopType m_LoopType = LoopType.Restart;
         internal Ease m_Ease;
         internal bool m_IsRelative;
-        internal bool m_IgnoreTimeScale;
         internal TweenCallback m_OnStart;
         internal TweenCallback m_OnComplete;
         /// <summary>The sequence that drives this tween, or null for a tween the manager drives.</summary>
