@@ -30,11 +30,6 @@ namespace UnityEngine
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> s_MethodCache = new Dictionary<(Type, string), MethodInfo>();
-        static readonly object s_Lock = new object();
-        static readonly List<Action> s_MainThreadActions = new List<Action>();
-
-        /// <summary>Fired after every frame (the host reads its input between frames).</summary>
-        public static event Action FrameEnded;
 
         class InvokeEntry { public MonoBehaviour m_Target; public string m_Method; public float m_Time; public float m_Repeat; }
 
@@ -43,7 +38,7 @@ namespace UnityEngine
         internal static void Register(GameObject go) { s_Objects.Add(go); }
 
         /// <summary>Scene objects (assets such as prefabs and placeholder field values are left out).</summary>
-        public static IEnumerable<GameObject> SceneObjects()
+        internal static IEnumerable<GameObject> SceneObjects()
         {
             return s_Objects.Where(g => !g.m_Destroyed && !IsAssetTree(g)).ToList();
         }
@@ -67,7 +62,6 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.ToList()) go.m_Destroyed = true;
             s_Objects.Clear(); s_Behaviours.Clear(); s_Awoken.Clear(); s_Started.Clear(); s_Enabled.Clear();
             s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear();
-            lock (s_Lock) s_MainThreadActions.Clear();
             Time.Reset();
             QuitRequested = false;
             ResetHooks?.Invoke();
@@ -122,7 +116,7 @@ namespace UnityEngine
         }
 
         /// <summary>A blank value of a Unity object type: a placeholder object, one of its components, or a blank asset.</summary>
-        public static Object MakeBlank(Type type, string name)
+        internal static Object MakeBlank(Type type, string name)
         {
             if (type == typeof(GameObject) || type == typeof(Object)) return CreatePlaceholder(name, true);
             if (typeof(Component).IsAssignableFrom(type))
@@ -238,8 +232,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void OnParentChanged(GameObject go) { }
-
         internal static MethodInfo FindMethod(Type type, string name, int argCount = -1)
         {
             var key = (type, name + "/" + argCount);
@@ -263,22 +255,21 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a Unity message by name; an exception is logged and the frame goes on, as in Unity.</summary>
-        internal static bool Call(object target, string method, object arg = null, bool withArg = false)
+        internal static bool Call(object target, string method)
         {
-            MethodInfo m = FindMethod(target.GetType(), method, withArg ? -1 : 0);
-            if (m == null && !withArg) return false;
+            MethodInfo m = FindMethod(target.GetType(), method, 0);
             if (m == null) return false;
             try
             {
-                object result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (result is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, method);
+                object result = m.Invoke(target, null);
+                if (result is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (ArgumentException e) { Debug.LogException(e); }
             return true;
         }
 
-        internal static void SendMessage(GameObject go, string methodName, object value, SendMessageOptions options)
+        internal static void SendMessage(GameObject go, string methodName, object value, bool requireReceiver)
         {
             bool received = false;
             foreach (MonoBehaviour mb in go.m_Components.OfType<MonoBehaviour>().ToList())
@@ -292,7 +283,7 @@ namespace UnityEngine
                 try { m.Invoke(mb, ps.Length == 0 ? null : new[] { value }); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received && requireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
@@ -374,7 +365,6 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, src.m_Placeholder, false);
             go.m_ActiveSelf = src.m_ActiveSelf;
-            go.layer = src.layer; go.tag = src.tag;
             map[src] = go;
             map[src.transform] = go.transform;
             foreach (Component c in src.m_Components)
@@ -421,10 +411,10 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- coroutines and Invoke
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Advance(co);   // runs until its first yield, as Unity does
@@ -455,7 +445,6 @@ namespace UnityEngine
                 co.m_Wait = y;
                 co.m_YieldFrame = Time.frameCount;
                 if (y is WaitForSeconds w) co.m_WaitUntil = Time.time + w.m_Seconds;
-                if (y is WaitForSecondsRealtime wr) co.m_WaitUntil = Time.realtimeSinceStartup + wr.m_Seconds;
                 return;
             }
             co.m_Done = true;
@@ -470,9 +459,7 @@ namespace UnityEngine
             if (Time.frameCount <= co.m_YieldFrame) return false;
             if (y == null) return true;
             if (y is WaitForSeconds) return Time.time >= co.m_WaitUntil;
-            if (y is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= co.m_WaitUntil;
             if (y is Coroutine other) return other.m_Done;
-            if (y is CustomYieldInstruction cy) return !cy.keepWaiting;
             if (y is AsyncOperation op) return op.isDone;
             if (y is IWaitable wt) return wt.IsDone;
             return true;
@@ -495,10 +482,6 @@ namespace UnityEngine
         {
             s_Invokes.RemoveAll(i => i.m_Target == target && (method == null || i.m_Method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Any(i => i.m_Target == target && (method == null || i.m_Method == method));
-        }
 
         static void RunInvokes()
         {
@@ -515,20 +498,11 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- the frame loop
 
-        /// <summary>Queues work from another thread to run at the start of the next frame.</summary>
-        public static void RunOnMainThread(Action a) { lock (s_Lock) s_MainThreadActions.Add(a); }
-
         /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys.</summary>
         public static void Step()
         {
             DateTime began = DateTime.UtcNow;
             Time.Advance(FrameStep);
-            List<Action> actions;
-            lock (s_Lock) { actions = s_MainThreadActions.ToList(); s_MainThreadActions.Clear(); }
-            foreach (Action a in actions)
-            {
-                try { a(); } catch (Exception e) { Debug.LogException(e); }
-            }
             BeforeUpdate?.Invoke();
             foreach (MonoBehaviour mb in s_Behaviours.ToList())
             {
@@ -549,7 +523,6 @@ namespace UnityEngine
                 s_PendingDestroy.Remove(kv);
                 DestroyNow(kv.Key);
             }
-            FrameEnded?.Invoke();
             if (RealTime)
             {
                 TimeSpan left = TimeSpan.FromSeconds(FrameStep) - (DateTime.UtcNow - began);
@@ -587,11 +560,11 @@ namespace UnityEngine
     }
 
     /// <summary>Parts of the stand-in that set themselves up when added (UI components).</summary>
-    public interface IComponentSetup { void OnAdded(); }
+    interface IComponentSetup { void OnAdded(); }
     /// <summary>State objects that a copy by Instantiate must not share (UI events).</summary>
-    public interface ICloneableState { object CloneState(); }
+    interface ICloneableState { object CloneState(); }
     /// <summary>Anything a coroutine may yield and wait on (WWW, requests).</summary>
-    public interface IWaitable { bool IsDone { get; } }
+    interface IWaitable { bool IsDone { get; } }
 
     public class YieldInstruction { }
 
@@ -599,7 +572,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal float m_WaitUntil;
@@ -612,28 +584,11 @@ namespace UnityEngine
         internal float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal float m_Seconds;
-        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-        public override bool keepWaiting { get { return false; } }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
+    /// <summary>Everything loads at once here: an operation is done when made.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public virtual bool isDone { get; internal set; } = true;
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
+        public bool isDone { get { return true; } }
     }
 }

@@ -18,13 +18,13 @@ namespace UnityEngine.EventSystems
             if (target == null || !target.activeInHierarchy) return false;
             (target.FindComponent(typeof(Button)) as Button)?.Press();
             (target.FindComponent(typeof(Toggle)) as Toggle)?.Press();
-            var data = new PointerEventData(EventSystem.current) { pointerPress = target, pointerEnter = target, rawPointerPress = target };
+            var data = new PointerEventData(EventSystem.current);
             Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-            target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-            target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-            target.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+            Engine.SendMessage(target, "OnMouseDown", null, false);
+            Engine.SendMessage(target, "OnMouseUp", null, false);
+            Engine.SendMessage(target, "OnMouseUpAsButton", null, false);
             return true;
         }
 
