@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Loop = 2 }
 
     public partial class AnimationClip : Object
     {
@@ -40,7 +40,7 @@ namespace UnityEngine
             get
             {
                 if (!m_Playing) return false;
-                if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever) return true;
+                if (wrapMode == WrapMode.Loop) return true;
                 float t = time;
                 if (Time.frameCount <= m_PlayFrame || t >= 0f && t < length || speed < 0f && t > 0f) return true;
                 m_Playing = false;
@@ -105,26 +105,10 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
     }
 
-    /// <summary>No particles: the system keeps whether it plays.</summary>
+    /// <summary>No particles: playing and stopping show nothing.</summary>
     public partial class ParticleSystem : Component
     {
-        bool m_Playing;
-
-        public bool isPlaying { get { return m_Playing; } }
-
-        public void Play() { Play(true); }
-        public void Play(bool withChildren)
-        {
-            m_Playing = true;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
-        }
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren)
-        {
-            m_Playing = false;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
-        }
-
-        IEnumerable<ParticleSystem> Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this); }
+        public void Play(bool withChildren) { }
+        public void Stop(bool withChildren) { }
     }
 }

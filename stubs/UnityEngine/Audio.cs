@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's audio (AudioSource, AudioListener): nothing is heard; sources keep their state.
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+    public enum AudioRolloffMode { Linear = 1 }
 
     /// <summary>Plays for its clip's length (a blank clip: until the next frame), or until stopped when looping.</summary>
     public partial class AudioSource : Behaviour

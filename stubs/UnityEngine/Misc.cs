@@ -11,10 +11,6 @@ namespace UnityEngine
     public static partial class Random
     {
         static System.Random s_Random = new System.Random();
-        static int s_Seed;
-
-        public static int seed { get { return s_Seed; } set { InitState(value); } }
-        public static void InitState(int seed) { s_Seed = seed; s_Random = new System.Random(seed); }
 
         /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value { get { return (float)(s_Random.Next(0, 0x1000001) / (double)0x1000000); } }

@@ -7,15 +7,13 @@ namespace UnityEngine
         Vector3 m_Direction;
 
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-        public Vector3 origin { get { return m_Origin; } }
-        public Vector3 direction { get { return m_Direction; } }
         public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }
 
     public partial struct RaycastHit
     {
-        public Collider collider { get; set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
+        /// <summary>No collider is ever hit here, so a hit has no transform.</summary>
+        public Transform transform { get { return null; } }
     }
 
     /// <summary>No colliders are simulated: every ray misses.</summary>
@@ -30,24 +28,8 @@ namespace UnityEngine
         // Unity's built-in layers; a project's own layers are set in its editor settings, which are not here.
         static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-        int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
         /// <summary>The layer's index, or -1 for a name that is no layer.</summary>
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(s_Names, layerName); }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public partial class BoxCollider : Collider { }

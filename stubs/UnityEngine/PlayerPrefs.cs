@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static partial class PlayerPrefs
     {
-        // name -> [kind ("int", "float" or "string"), value as invariant text]
+        // name -> [kind ("int" or "string"), value as invariant text]
         static Dictionary<string, string[]> s_Values;
 
         static PlayerPrefs() { Engine.ResetHooks += () => { lock (typeof(PlayerPrefs)) s_Values = null; }; }
@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, "int", value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, "string", value ?? string.Empty); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
@@ -47,17 +46,10 @@ namespace UnityEngine
             string v = Get(key, "int");
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key, "float");
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { return Get(key, "string") ?? defaultValue; }
         public static bool HasKey(string key) { lock (typeof(PlayerPrefs)) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (typeof(PlayerPrefs)) { Values.Remove(key); Save(); } }
-        public static void DeleteAll() { lock (typeof(PlayerPrefs)) { Values.Clear(); Save(); } }
 
         public static void Save()
         {

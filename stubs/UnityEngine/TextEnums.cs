@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine: the text layout enums shared by UI Text and TextMesh.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
-    public enum TextAlignment { Left, Center, Right }
+    public enum VerticalWrapMode { Overflow = 1 }
+    public enum TextAlignment { Left, Center }
 }

@@ -12,19 +12,13 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
 
         /// <summary>Interactable, and no enabled CanvasGroup above turns interaction off (as in Unity).</summary>
-        public virtual bool IsInteractable()
+        internal bool IsInteractable()
         {
             if (!interactable) return false;
             for (Transform t = transform; t != null; t = t.m_Parent)
             {
-                bool stop = false;
                 foreach (Component c in t.gameObject.m_Components)
-                {
-                    if (!(c is CanvasGroup group) || c.m_Destroyed) continue;
-                    if (group.enabled && !group.interactable) return false;
-                    if (group.ignoreParentGroups) stop = true;
-                }
-                if (stop) break;
+                    if (c is CanvasGroup group && !c.m_Destroyed && group.enabled && !group.interactable) return false;
             }
             return true;
         }
@@ -52,7 +46,7 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); } }
+        internal ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); } }
 
         /// <summary>Fires onValueChanged on a change; in a group a toggle turned on turns the others off, and the
         /// last one on stays on unless the group allows switching off (as in Unity, the event fires then too).</summary>
@@ -63,7 +57,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (m_Group != null && isActiveAndEnabled && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                if (m_Group != null && isActiveAndEnabled && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.m_AllowSwitchOff)))
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
@@ -101,7 +95,7 @@ namespace UnityEngine.UI
 
         readonly ToggleList m_Toggles = new ToggleList();
 
-        public bool allowSwitchOff { get; set; }
+        internal bool m_AllowSwitchOff;
 
         internal void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         internal void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
@@ -116,13 +110,13 @@ namespace UnityEngine.UI
 
         public void SetAllTogglesOff()
         {
-            bool oldAllowSwitchOff = allowSwitchOff;
-            allowSwitchOff = true;
+            bool oldAllowSwitchOff = m_AllowSwitchOff;
+            m_AllowSwitchOff = true;
             foreach (Toggle t in m_Toggles.ToArray()) t.isOn = false;
-            allowSwitchOff = oldAllowSwitchOff;
+            m_AllowSwitchOff = oldAllowSwitchOff;
         }
 
-        public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
+        internal bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
     }
 
@@ -132,17 +126,15 @@ namespace UnityEngine.UI
 
         float m_Value;
 
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        /// <summary>Clamped to minValue..maxValue; fires onValueChanged on a change.</summary>
+        /// <summary>Clamped to 0..1 (the callers set no other range); fires onValueChanged on a change.</summary>
         public float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
@@ -197,7 +189,7 @@ namespace UnityEngine.UI
 
     public partial class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard = 0, IntegerNumber = 2, Password = 7 }
 
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
@@ -247,35 +239,11 @@ namespace UnityEngine.UI
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
-
         public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public bool inertia { get; set; } = true;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-        /// <summary>Kept as set (content at the top left at first); fires onValueChanged on a change.</summary>
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set
-            {
-                if (value == m_NormalizedPosition) return;
-                m_NormalizedPosition = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
-        public float verticalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.y; }
-            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        }
 
         void IComponentSetup.OnAdded()
         {

@@ -25,7 +25,7 @@ namespace UnityEngine.UI
 
     public partial class Image : MaskableGraphic, IComponentSetup
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Sliced = 1 }
 
         float m_FillAmount = 1f;
 

@@ -12,7 +12,7 @@ namespace UnityEngine.UI
 
     public partial class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public enum FitMode { PreferredSize = 2 }
 
         public FitMode verticalFit { get; set; }
     }
