@@ -54,7 +54,6 @@ namespace UnityEngine
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
 
-        public AnimationClip clip { get; set; }
         public WrapMode wrapMode { get; set; }
         public bool isPlaying { get { return m_States.Any(s => s.Playing); } }
 
@@ -73,8 +72,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Plays the default clip (the first one when none is set).</summary>
-        public bool Play() { return Play(clip != null ? clip.name : m_States.Count > 0 ? m_States[0].name : string.Empty); }
+        /// <summary>Plays the default clip: the blank art sets none, so the first one asked for.</summary>
+        public bool Play() { return Play(m_States.Count > 0 ? m_States[0].name : string.Empty); }
         public bool Play(string animation)
         {
             foreach (AnimationState s in m_States) s.m_Playing = false;

@@ -10,10 +10,7 @@ namespace UnityEngine
 {
     public static partial class Random
     {
-        static System.Random s_Random = new System.Random();
-
-        /// <summary>A float in [0, 1], both ends included.</summary>
-        public static float value { get { return (float)(s_Random.Next(0, 0x1000001) / (double)0x1000000); } }
+        static readonly System.Random s_Random = new System.Random();
 
         /// <summary>min included, max excluded; min when they are equal; (max, min] when max is below min.</summary>
         public static int Range(int min, int max)
@@ -22,7 +19,7 @@ namespace UnityEngine
             return min < max ? s_Random.Next(min, max) : max + 1 + s_Random.Next(min - max);
         }
         /// <summary>Both ends included.</summary>
-        public static float Range(float min, float max) { return min + (max - min) * value; }
+        public static float Range(float min, float max) { return min + (max - min) * (float)(s_Random.Next(0, 0x1000001) / (double)0x1000000); }
     }
 
     public static partial class SystemInfo
@@ -53,11 +50,11 @@ namespace UnityEngine
         public static string graphicsDeviceName { get { return "Null Device"; } }
     }
 
+    /// <summary>Unity's default quality levels; nothing is drawn, so choosing one changes nothing.</summary>
     public static partial class QualitySettings
     {
-        static int s_Level = 5;
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }
 
     /// <summary>No download cache here: cleaning it always succeeds.</summary>
