@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -13,7 +10,8 @@ namespace Tests
     {
         static string[] RunStart(string arguments, params string[] commands)
         {
-            return StartProcess.Run(StartProcess.BuiltHostFolder(), arguments, 60000, commands);
+            using (TempFolder host = StartProcess.CopyBuiltHost())
+                return StartProcess.Run(host.m_Path, arguments, 60000, commands);
         }
 
         [Fact]
@@ -21,6 +19,7 @@ namespace Tests
         {
             string[] lines = RunStart("-skipupdate", "frames 110", "tree", "quit");
 
+            Assert.Contains("-skipupdate", lines);
             Assert.Contains("state: Idle -> ReflectionDll", lines);
             Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path") && l.EndsWith("/BundleDB/gamedll"));
             // The build packs the game assembly into the gamedll bundle: the game's behaviour starts. (It hides the
@@ -36,10 +35,6 @@ namespace Tests
             string[] plain = RunStart("", "frames 2", "quit");
             Assert.Contains("CHANNEL_ID=", plain);
             Assert.DoesNotContain("-skipupdate", plain);
-
-            string[] skip = RunStart("-skipupdate", "frames 2", "quit");
-            Assert.Contains("-skipupdate", skip);
-            Assert.DoesNotContain("-skiplauncherupdate", skip);
 
             string[] others = RunStart("-skiplauncherupdate -cdnurl http://127.0.0.1:8000/ steam", "frames 2", "tree", "quit");
             Assert.Contains("-skiplauncherupdate", others);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Loader;
 using System.Text;
 using GamePlugin;
 using GameServer;
@@ -17,53 +15,27 @@ namespace Tests
     /// <summary>
     /// Logging in, from the launcher's scene to the hall, in-process against the game server's stand-in
     /// (stubs/GameServer) on a free port of 127.0.0.1, which the client reaches through its -ip switch. Each test
-    /// has a host folder of its own (the bundles the build packed beside this test), so saved accounts of other
-    /// runs play no part.
+    /// has a host folder of its own, so saved accounts of other runs play no part.
     /// </summary>
     [Collection("Engine")]
     public class LoginTests : IDisposable
     {
-        static readonly string s_BuildFolder = AppContext.BaseDirectory.TrimEnd('/', '\\');
         const string LoginPanel = "logincanvas(Clone)/LoginUi/Login";
         const string Hall = "hall(Clone)/MainUiCanvas";
-        readonly string m_HostFolder = Path.Combine(Path.GetTempPath(), "logintests-" + Guid.NewGuid().ToString("N"));
-        readonly string m_SavedHostFolder = Engine.HostFolder;
-        readonly bool m_SavedRealTime = Engine.RealTime;
+        readonly EngineHost m_Host = new EngineHost("BundleDB");
         Server m_Server;
-
-        public LoginTests()
-        {
-            string bundles = Path.Combine(s_BuildFolder, "BundleDB");
-            foreach (string file in Directory.GetFiles(bundles, "*", SearchOption.AllDirectories))
-            {
-                string copy = m_HostFolder + "/BundleDB/" + file.Substring(bundles.Length + 1);
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            AssemblyLoadContext.Default.Resolving += ResolveBesideBuild;
-        }
 
         public void Dispose()
         {
-            AssemblyLoadContext.Default.Resolving -= ResolveBesideBuild;
-            Engine.Reset();
-            Engine.RealTime = m_SavedRealTime;
-            Engine.HostFolder = m_SavedHostFolder;
+            m_Host.Dispose();
             if (m_Server != null)
                 m_Server.Stop();
-            Directory.Delete(m_HostFolder, true);
-        }
-
-        static Assembly ResolveBesideBuild(AssemblyLoadContext context, AssemblyName name)
-        {
-            string path = Path.Combine(s_BuildFolder, name.Name + ".dll");
-            return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
         }
 
         /// <summary>The stand-in server on a free port, answering from a scenario of tests/Scenarios (or its own login.json).</summary>
         void StartServer(string scenario)
         {
-            m_Server = new Server(Scenario.Load(Path.Combine(s_BuildFolder, "Scenarios", scenario)), TextWriter.Null);
+            m_Server = new Server(Scenario.Load(Path.Combine(EngineHost.s_BuildFolder, "Scenarios", scenario)), TextWriter.Null);
             m_Server.Start(0);
         }
 
@@ -73,9 +45,7 @@ namespace Tests
         /// </summary>
         void StartProgram()
         {
-            Engine.Reset();
-            Engine.RealTime = false;
-            Engine.HostFolder = m_HostFolder;
+            m_Host.Restart();
             Start.Program.BuildLauncherScene();
             GameObject camera = GameObject.Find("Main Camera");
             camera.GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
@@ -140,7 +110,7 @@ namespace Tests
         /// Creating the role (CreateBtn, then CreatePlayerRequest 18 and the hall) is held back: the screen picks a
         /// portrait among its toggles (Toggles/1…6, CreateRoleScene.RandomInit walks them with GetChild), which the
         /// blank placeholder prefab of ui/createrole does not have, so no portrait is chosen and OnCreatePlayer stops
-        /// on it. createrole.json holds the server's side of it (18 answered by 19, 514, 515).
+        /// on it.
         /// </summary>
         [Fact]
         public void AnAccountWithoutARoleGetsTheCreateRoleScreen()

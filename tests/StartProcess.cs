@@ -11,12 +11,22 @@ namespace Tests
     /// </summary>
     static class StartProcess
     {
-        /// <summary>The folder of start's build beside this one: tests/bin/CONFIGURATION/FRAMEWORK → start/bin/CONFIGURATION/FRAMEWORK.</summary>
-        public static string BuiltHostFolder()
+        /// <summary>The repository's root, four folders above this build's (tests/bin/CONFIGURATION/FRAMEWORK).</summary>
+        public static string RepositoryRoot()
         {
-            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
-            string root = output.Parent.Parent.Parent.Parent.FullName;
-            return Path.Combine(root, "start", "bin", output.Parent.Name, output.Name);
+            return new DirectoryInfo(EngineHost.s_BuildFolder).Parent.Parent.Parent.Parent.FullName;
+        }
+
+        /// <summary>
+        /// A copy of start's build beside this one (start/bin/CONFIGURATION/FRAMEWORK) in a folder of the test's own, as
+        /// a fresh install has it: the program saves into its host folder.
+        /// </summary>
+        public static TempFolder CopyBuiltHost()
+        {
+            var output = new DirectoryInfo(EngineHost.s_BuildFolder);
+            var host = new TempFolder();
+            host.CopyIn(Path.Combine(RepositoryRoot(), "start", "bin", output.Parent.Name, output.Name));
+            return host;
         }
 
         /// <summary>Runs the host folder's start.dll with the arguments and the commands; returns its output lines.</summary>

@@ -1,53 +1,19 @@
 using System;
-using System.IO;
-using System.Reflection;
-using System.Runtime.Loader;
 using Start;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// From the launcher's scene to the login screen, in-process, over a host folder of the test's own that holds the
-    /// bundles the build packed beside this test (build/Bundles.targets: the game's data and the game assembly), so
-    /// that saved settings of earlier runs play no part.
-    /// </summary>
+    /// <summary>From the launcher's scene to the login screen, in-process over a host folder of the test's own.</summary>
     [Collection("Engine")]
     public class StartTests : IDisposable
     {
-        static readonly string s_BuildFolder = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        readonly string m_HostFolder = Path.Combine(Path.GetTempPath(), "starttests-" + Guid.NewGuid().ToString("N"));
-        readonly string m_SavedHostFolder = Engine.HostFolder;
-
-        public StartTests()
-        {
-            Engine.Reset();
-            Engine.RealTime = false;
-            Engine.HostFolder = m_HostFolder;
-            string bundles = Path.Combine(s_BuildFolder, "BundleDB");
-            foreach (string file in Directory.GetFiles(bundles, "*", SearchOption.AllDirectories))
-            {
-                string copy = m_HostFolder + "/BundleDB/" + file.Substring(bundles.Length + 1);
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            // As the host does: the game assembly, loaded from the bundle's bytes, finds its own references beside it.
-            AssemblyLoadContext.Default.Resolving += ResolveBesideBuild;
-        }
+        readonly EngineHost m_Host = new EngineHost("BundleDB");
 
         public void Dispose()
         {
-            AssemblyLoadContext.Default.Resolving -= ResolveBesideBuild;
-            Engine.Reset();
-            Engine.HostFolder = m_SavedHostFolder;
-            Directory.Delete(m_HostFolder, true);
-        }
-
-        static Assembly ResolveBesideBuild(AssemblyLoadContext context, AssemblyName name)
-        {
-            string path = Path.Combine(s_BuildFolder, name.Name + ".dll");
-            return File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
+            m_Host.Dispose();
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Xml;
 using BrireTra;
 using GameDll;
@@ -12,48 +11,18 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The card-editor tools in the scenes start builds for them, each over a host folder of the test's own
-    /// (card art bundles, card tables, keywords, the card editor's folder), driven through the frame loop.
+    /// The card-editor tools in the scenes start builds for them, driven through the frame loop, over a host folder of
+    /// the test's own holding the tools' data of 002 (two cards' art bundles, their card table and keywords, the card
+    /// editor's folder).
     /// </summary>
     [Collection("Engine")]
     public class ToolTests : IDisposable
     {
-        const string Cards = "<Cards>"
-            + "<Card ID=\"1001\" SetNo=\"1\" Type=\"1\" Rarity=\"1\" Color=\"1\" Name=\"Blank Guard\" RulesText=\"Charge. Deal 2 damage.\" />"
-            + "<Card ID=\"1002\" SetNo=\"1\" Type=\"2\" Rarity=\"1\" Color=\"2\" Name=\"Blank Spell\" RulesText=\"Draw a card.\" />"
-            + "</Cards>";
-        // A 1x1 PNG.
-        static readonly byte[] s_Png = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
-
-        readonly string m_HostFolder = Path.Combine(Path.GetTempPath(), "tooltests-" + Guid.NewGuid().ToString("N"));
-        readonly string m_SavedHostFolder = Engine.HostFolder;
-
-        public ToolTests()
-        {
-            Engine.Reset();
-            Engine.RealTime = false;
-            Engine.HostFolder = m_HostFolder;
-            Directory.CreateDirectory(m_HostFolder + "/Game_Data/DataConfig");
-            File.WriteAllText(m_HostFolder + "/Game_Data/DataConfig/Card1.xml", Cards);
-            File.WriteAllText(m_HostFolder + "/Game_Data/DataConfig/Keywords.json",
-                "{ \"charge\": { \"priority\": 1, \"key\": \"Charge\", \"value\": \"Can attack at once.\" } }");
-            Directory.CreateDirectory(m_HostFolder + "/CardEditor/Data/Cards");
-            File.WriteAllText(m_HostFolder + "/CardEditor/Data/Cards/1.xml", Cards);
-            Directory.CreateDirectory(m_HostFolder + "/BundleDB/cardtexture/max");
-            foreach (string id in new[] { "1001", "1002" })
-            {
-                using (ZipArchive zip = ZipFile.Open(m_HostFolder + "/BundleDB/cardtexture/max/" + id, ZipArchiveMode.Create))
-                using (Stream entry = zip.CreateEntry(id + ".png").Open())
-                    entry.Write(s_Png, 0, s_Png.Length);
-            }
-        }
+        readonly EngineHost m_Host = new EngineHost("BundleDB/cardtexture", "Game_Data", "CardEditor");
 
         public void Dispose()
         {
-            Engine.Reset();
-            Engine.HostFolder = m_SavedHostFolder;
-            Directory.Delete(m_HostFolder, true);
+            m_Host.Dispose();
         }
 
         [Fact]
@@ -88,7 +57,7 @@ namespace Tests
             // Box 100 wide scaled by 100/|(50,50)| at (40,20) in a source 400 wide centred on 0.
             float scale = 100f / Mathf.Sqrt(5000f);
             var doc = new XmlDocument();
-            doc.Load(m_HostFolder + "/UVData.xml");
+            doc.Load(m_Host.Folder + "/UVData.xml");
             XmlElement saved = (XmlElement)doc.SelectSingleNode("UVDatas/UVData");
             Assert.Equal(name, saved.GetAttribute("ID"));
             Assert.Equal((40f - 50f * scale + 200f) / 400f, float.Parse(saved.GetAttribute("X")), 4);
@@ -103,7 +72,7 @@ namespace Tests
         {
             ToolScenes.BuildTextEditScene();
             TextEdit tool = GameObject.Find("Canvas").GetComponent<TextEdit>();
-            HostPointer.Type(tool.m_CardEditPathObj.gameObject, m_HostFolder + "/CardEditor");
+            HostPointer.Type(tool.m_CardEditPathObj.gameObject, m_Host.Folder + "/CardEditor");
             HostPointer.Click(tool.m_CardEditPathBtn.gameObject);
             Engine.Step();
             return tool;
@@ -124,7 +93,7 @@ namespace Tests
             HostPointer.Click(tool.m_SaveBtn.gameObject);
 
             var doc = new XmlDocument();
-            doc.Load(m_HostFolder + "/CardEditor/Data/Cards/1.xml");
+            doc.Load(m_Host.Folder + "/CardEditor/Data/Cards/1.xml");
             Assert.Equal("Charge. Draw two cards.", ((XmlElement)doc.SelectSingleNode("Cards/Card[@ID='1002']")).GetAttribute("RulesText"));
             Assert.Equal("Charge. Deal 2 damage.", ((XmlElement)doc.SelectSingleNode("Cards/Card[@ID='1001']")).GetAttribute("RulesText"));
             // The preview sets the keyword apart as a segment of its own.
@@ -136,7 +105,7 @@ namespace Tests
         {
             TextEdit tool = StartTextEdit();
             string shown = tool.m_CurrentCardId.text;
-            string file = File.ReadAllText(m_HostFolder + "/CardEditor/Data/Cards/1.xml");
+            string file = File.ReadAllText(m_Host.Folder + "/CardEditor/Data/Cards/1.xml");
 
             HostPointer.Type(tool.m_ToId.gameObject, "4242");
             HostPointer.Click(tool.m_ToIdBtn.gameObject);
@@ -144,7 +113,7 @@ namespace Tests
             Engine.Step();
 
             Assert.Equal(shown, tool.m_CurrentCardId.text);
-            Assert.Equal(file, File.ReadAllText(m_HostFolder + "/CardEditor/Data/Cards/1.xml"));
+            Assert.Equal(file, File.ReadAllText(m_Host.Folder + "/CardEditor/Data/Cards/1.xml"));
         }
     }
 }

@@ -17,28 +17,6 @@ namespace Tests
     /// </summary>
     public class UpdateTests
     {
-        /// <summary>tests/bin/CONFIGURATION/FRAMEWORK → the repository's root.</summary>
-        static string Root()
-        {
-            return new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\')).Parent.Parent.Parent.Parent.FullName;
-        }
-
-        static void CopyFolder(string from, string to)
-        {
-            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-                Directory.CreateDirectory(to + dir.Substring(from.Length));
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                File.Copy(file, to + file.Substring(from.Length), true);
-        }
-
-        static string TempFolder()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "updatetests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
-        }
-
         static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -53,13 +31,11 @@ namespace Tests
         /// updater's lists at version 1), without a local list of the game's files. The launcher's config asks the
         /// channel reply from the given address.
         /// </summary>
-        static string CopyHost(string configUrl)
+        static TempFolder CopyHost(string configUrl)
         {
-            string host = Path.Combine(TempFolder(), "host");
-            CopyFolder(StartProcess.BuiltHostFolder(), host);
-            if (Directory.Exists(Path.Combine(host, "BundleDB")))
-                File.Delete(Path.Combine(host, "BundleDB", "files.ini"));
-            File.WriteAllText(Path.Combine(host, "Game_Data", "StreamingAssets", "LauncherConfig.json"),
+            TempFolder host = StartProcess.CopyBuiltHost();
+            File.Delete(Path.Combine(host.m_Path, "BundleDB", "files.ini"));
+            File.WriteAllText(Path.Combine(host.m_Path, "Game_Data", "StreamingAssets", "LauncherConfig.json"),
                 "{ \"CDN_URL\": \"" + configUrl + "\", \"CDN_IP\": \"" + configUrl + "\" }");
             return host;
         }
@@ -67,17 +43,17 @@ namespace Tests
         /// <summary>The CDN stand-in: a copy of stubs/cdn whose channel reply names this server's port.</summary>
         sealed class Cdn : IDisposable
         {
-            public readonly string m_Folder = TempFolder();
+            readonly TempFolder m_Copy = new TempFolder();
             public readonly int m_Port = FreePort();
             readonly Process m_Server;
 
             public Cdn(Action<string> change = null)
             {
-                CopyFolder(Path.Combine(Root(), "stubs", "cdn"), m_Folder);
-                string reply = Path.Combine(m_Folder, "launcher.json");
+                m_Copy.CopyIn(Path.Combine(StartProcess.RepositoryRoot(), "stubs", "cdn"));
+                string reply = Path.Combine(Folder, "launcher.json");
                 File.WriteAllText(reply, File.ReadAllText(reply).Replace("127.0.0.1:8000", "127.0.0.1:" + m_Port));
-                change?.Invoke(m_Folder);
-                var info = new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + m_Port + " --directory \"" + m_Folder + "\"")
+                change?.Invoke(Folder);
+                var info = new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + m_Port + " --directory \"" + Folder + "\"")
                 {
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
@@ -106,6 +82,7 @@ namespace Tests
                 throw new InvalidOperationException("the CDN stand-in did not start on port " + m_Port);
             }
 
+            public string Folder { get { return m_Copy.m_Path; } }
             public string Url { get { return "http://127.0.0.1:" + m_Port + "/"; } }
 
             public void Dispose()
@@ -113,7 +90,7 @@ namespace Tests
                 m_Server.Kill(true);
                 m_Server.WaitForExit();
                 m_Server.Dispose();
-                Directory.Delete(m_Folder, true);
+                m_Copy.Dispose();
             }
         }
 
@@ -128,19 +105,14 @@ namespace Tests
             return JsonDocument.Parse(File.ReadAllText(path)).RootElement;
         }
 
-        static void DeleteHost(string host)
-        {
-            Directory.Delete(Path.GetDirectoryName(host), true);
-        }
-
         [Fact]
         public void UpdateDownloadsTheTwoChangedFilesChecksAndSavesThemBeforeTheGameLoads()
         {
             using (var cdn = new Cdn())
             {
-                string host = CopyHost(cdn.Url + "launcher.json?channel=");
-                try
+                using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
+                    string host = copy.m_Path;
                     string[] lines = RunStart(host, "", "frames 150", "quit");
 
                     Assert.Contains("====== GetUrlContent url=" + cdn.Url + "launcher.json?channel=&plat=2&ver=192", lines);
@@ -155,16 +127,12 @@ namespace Tests
                     Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path"));
 
                     string bundles = Path.Combine(host, "BundleDB");
-                    string served = Path.Combine(cdn.m_Folder, "AssetsBundles", "windows");
+                    string served = Path.Combine(cdn.Folder, "AssetsBundles", "windows");
                     foreach (string name in new[] { "notice.txt", "patchnote.txt" })
                         Assert.Equal(File.ReadAllBytes(Path.Combine(served, name)), File.ReadAllBytes(Path.Combine(bundles, name)));
                     JsonElement list = ReadList(Path.Combine(bundles, "files.ini"));
                     Assert.Equal(2, list.GetProperty("VerNum").GetInt32());
                     Assert.Equal(2, list.GetProperty("Files").GetArrayLength());
-                }
-                finally
-                {
-                    DeleteHost(host);
                 }
             }
         }
@@ -175,9 +143,9 @@ namespace Tests
             // The CDN serves patchnote.txt changed, while its list still gives the old file's MD5.
             using (var cdn = new Cdn(folder => File.AppendAllText(Path.Combine(folder, "AssetsBundles", "windows", "patchnote.txt"), "changed\n")))
             {
-                string host = CopyHost(cdn.Url + "launcher.json?channel=");
-                try
+                using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
+                    string host = copy.m_Path;
                     string[] lines = RunStart(host, "", "frames 150", "quit");
 
                     Assert.Contains("Loaded File /notice.txt", lines);
@@ -193,10 +161,6 @@ namespace Tests
                     Assert.Equal(1, entry.GetProperty("ST").GetInt32());
                     Assert.Equal(string.Empty, entry.GetProperty("SI").GetString());
                 }
-                finally
-                {
-                    DeleteHost(host);
-                }
             }
         }
 
@@ -209,9 +173,9 @@ namespace Tests
             using (var cdn = new Cdn(folder => File.WriteAllText(Path.Combine(folder, "launcher.json"),
                 "{ \"cdn\": \"" + dead + "\", \"cdnIp\": \"" + dead + "ip/\", \"and\": \"" + dead + "and/\" }")))
             {
-                string host = CopyHost(cdn.Url + "launcher.json?channel=");
-                try
+                using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
+                    string host = copy.m_Path;
                     // Three seconds before the first request, then five seconds after each failure.
                     string[] lines = RunStart(host, "", "frames 900", "quit");
 
@@ -223,10 +187,6 @@ namespace Tests
                     Assert.Contains("state: LoadServerFilesIniError -> ReflectionDll", lines);
                     Assert.Contains(lines, l => l.StartsWith("LLLLLLLLLLLLLoad DLL From Path"));
                 }
-                finally
-                {
-                    DeleteHost(host);
-                }
             }
         }
 
@@ -235,9 +195,9 @@ namespace Tests
         {
             using (var cdn = new Cdn())
             {
-                string host = CopyHost(cdn.Url + "launcher.json?channel=");
-                try
+                using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
+                    string host = copy.m_Path;
                     File.WriteAllText(Path.Combine(host, "LauncherUpdateConfig.json"), "{ \"CDN_URL\": \"" + cdn.Url + "\" }");
                     // The launcher's local list is older than the CDN's.
                     File.WriteAllText(Path.Combine(host, "files.ini"), "{\"Size\":0,\"VerNum\":0,\"Files\":[]}");
@@ -246,7 +206,7 @@ namespace Tests
 
                     Assert.Contains("====== Server files.ini url=" + cdn.Url + "Launcher/windows/files.ini", lines);
                     Assert.Contains("Loaded File /Game_Data/StreamingAssets/LauncherConfig.json", lines);
-                    Assert.Equal(File.ReadAllBytes(Path.Combine(cdn.m_Folder, "Launcher", "windows", "Game_Data", "StreamingAssets", "LauncherConfig.json")),
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(cdn.Folder, "Launcher", "windows", "Game_Data", "StreamingAssets", "LauncherConfig.json")),
                         File.ReadAllBytes(Path.Combine(host, "Game_Data", "StreamingAssets", "LauncherConfig.json")));
                     Assert.Equal(1, ReadList(Path.Combine(host, "files.ini")).GetProperty("VerNum").GetInt32());
                     Assert.Contains("state: LoadPatchOK -> Finished", lines);
@@ -254,10 +214,6 @@ namespace Tests
                     // The launcher's program is not in this tree: its start fails and is logged, as Unity logs it.
                     Assert.Contains(lines, l => l.StartsWith("[Exception] System.ComponentModel.Win32Exception") && l.Contains("bx.exe"));
                     Assert.Contains("    TipStr \"启动 bx.exe\"", lines);
-                }
-                finally
-                {
-                    DeleteHost(host);
                 }
             }
         }
