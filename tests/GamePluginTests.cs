@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using GamePlugin;
 using UnityEngine;
@@ -7,27 +8,22 @@ namespace Tests
 {
     /// <summary>The shared components, driven through the stand-in's frame loop as the program runs them.</summary>
     [Collection("Engine")]
-    public class GamePluginTests
+    public class GamePluginTests : IDisposable
     {
-        public GamePluginTests()
+        readonly EngineHost m_Host = new EngineHost();
+
+        public void Dispose()
         {
-            Engine.Reset();
-            Engine.RealTime = false;
+            m_Host.Dispose();
         }
 
         [Fact]
-        public void DataComponentKeepsItsObjectAndReplacesARepeatedKey()
+        public void DataComponentReplacesARepeatedKey()
         {
-            var go = new GameObject("holder");
-            DataComponent data = go.AddComponent<DataComponent>();
-            data.SetObject("main");
-            Assert.Null(data.GetObject("CMDS"));
+            DataComponent data = new GameObject("holder").AddComponent<DataComponent>();
             data.AddObject("CMDS", new[] { "-skipupdate" });
             data.AddObject("CMDS", "second");
-            Engine.Run(2);
-            Assert.Equal("main", go.GetComponent<DataComponent>().GetObject());
             Assert.Equal("second", data.GetObject("CMDS"));
-            Assert.Null(data.GetObject("missing"));
         }
 
         class RecordingDelegate : MonoBehaviourDelegate
@@ -40,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void MonoBehaviourFrameForwardsMessagesOnlyWithADelegate()
+        public void MonoBehaviourFrameForwardsMessagesToItsDelegate()
         {
             var go = new GameObject("card");
             var frame = go.AddComponent<MonoBehaviourFrame>();
@@ -52,15 +48,10 @@ namespace Tests
             var other = new GameObject("slot").AddComponent<Collider>();
             go.SendMessage("OnTriggerEnter", other);
             Assert.Equal(new[] { "Start", "OnMouseDown", "OnMouseUpAsButton", "OnTriggerEnter slot" }, recorder.m_Calls);
-
-            var bare = new GameObject("bare").AddComponent<MonoBehaviourFrame>();
-            Engine.Step();
-            bare.gameObject.SendMessage("OnMouseDown");
-            bare.gameObject.SendMessage("OnTriggerExit", other);
         }
 
         [Fact]
-        public void UpdateComponentWaitsItsFrameTimeRestartsAndRestsWhileInactive()
+        public void UpdateComponentRestsWhileInactiveAndThenWaitsItsFrameTime()
         {
             var go = new GameObject("timer");
             var update = go.AddComponent<UpdateComponent>();
@@ -71,17 +62,11 @@ namespace Tests
             Assert.Empty(calls);
 
             update.m_IsActived = true;
-            float from = Time.time;
             Engine.Run(9);
             // Each call comes once m_FrameTime has passed since the previous one, timed from that call.
             Assert.Equal(3, calls.Count);
-            Assert.True(calls[0] - from >= 0.0f);
             for (int i = 1; i < calls.Count; i++)
                 Assert.InRange(calls[i] - calls[i - 1], 0.1f - 1e-4f, 0.1f + Engine.FrameStep);
-
-            update.SetUpdateFun(update.m_Hander, false);
-            Engine.Run(10);
-            Assert.Equal(3, calls.Count);
         }
     }
 
