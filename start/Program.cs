@@ -32,7 +32,6 @@ namespace Start
 
         public static int Main(string[] args)
         {
-            Engine.HostFolder = AppContext.BaseDirectory.TrimEnd('/', '\\');
             // The game assembly, loaded later from the bytes of the gamedll bundle, finds its own
             // dependencies next to this binary.
             AssemblyLoadContext.Default.Resolving += ResolveBesideHost;
