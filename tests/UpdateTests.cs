@@ -212,8 +212,9 @@ namespace Tests
                     Assert.Contains("state: LoadPatchOK -> Finished", lines);
                     Assert.Contains("state: Finished -> Exit", lines);
                     // The launcher's program is not in this tree: its start fails and is logged, as Unity logs it.
-                    Assert.Contains(lines, l => l.StartsWith("[Exception] System.ComponentModel.Win32Exception") && l.Contains("bx.exe"));
-                    Assert.Contains("    TipStr \"启动 bx.exe\"", lines);
+                    string launcher = new Launcher.LauncherUpdateMain().m_LauncherExeName;
+                    Assert.Contains(lines, l => l.StartsWith("[Exception] System.ComponentModel.Win32Exception") && l.Contains(launcher));
+                    Assert.Contains("    TipStr \"启动 " + launcher + "\"", lines);
                 }
             }
         }
