@@ -21,14 +21,14 @@ namespace GameServer
     /// </summary>
     public class Scenario
     {
-        public List<ScenarioRule> Rules = new List<ScenarioRule>();
+        readonly List<ScenarioRule> m_Rules = new List<ScenarioRule>();
 
         public static Scenario Load(string path)
         {
             return Parse(File.ReadAllText(path));
         }
 
-        public static Scenario Parse(string json)
+        static Scenario Parse(string json)
         {
             Scenario scenario = new Scenario();
             using (JsonDocument document = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }))
@@ -43,34 +43,34 @@ namespace GameServer
                         rule.Command = when.GetInt32();
                     foreach (JsonElement packetElement in ruleElement.GetProperty("send").EnumerateArray())
                         rule.Send.Add(ScenarioPacket.Parse(packetElement));
-                    scenario.Rules.Add(rule);
+                    scenario.m_Rules.Add(rule);
                 }
             }
             return scenario;
         }
 
         /// <summary>The packets to send when a client connects (after the SecurityInit packet).</summary>
-        public List<ScenarioPacket> OnConnect()
+        internal List<ScenarioPacket> OnConnect()
         {
             List<ScenarioPacket> packets = new List<ScenarioPacket>();
-            foreach (ScenarioRule rule in Rules)
+            foreach (ScenarioRule rule in m_Rules)
                 if (rule.OnConnect)
                     packets.AddRange(rule.Send);
             return packets;
         }
 
         /// <summary>The packets to send when the client sends the given command.</summary>
-        public List<ScenarioPacket> ReplyTo(int command)
+        internal List<ScenarioPacket> ReplyTo(int command)
         {
             List<ScenarioPacket> packets = new List<ScenarioPacket>();
-            foreach (ScenarioRule rule in Rules)
+            foreach (ScenarioRule rule in m_Rules)
                 if (!rule.OnConnect && rule.Command == command)
                     packets.AddRange(rule.Send);
             return packets;
         }
     }
 
-    public class ScenarioRule
+    class ScenarioRule
     {
         public bool OnConnect;
         public int Command;
@@ -78,7 +78,7 @@ namespace GameServer
     }
 
     /// <summary>A packet to send: its command and its body, the fields already laid out as the client reads them.</summary>
-    public class ScenarioPacket
+    class ScenarioPacket
     {
         public int Command;
         public byte[] Body;
@@ -93,7 +93,7 @@ namespace GameServer
         /// Fields given as C# values, each type standing for one wire type: byte u8, ushort u16, uint u32,
         /// ulong u64, int i32, float f32, string str, byte[] hex.
         /// </summary>
-        public static ScenarioPacket Of(int command, params object[] fields)
+        internal static ScenarioPacket Of(int command, params object[] fields)
         {
             Packet packet = NewPacket(command);
             foreach (object field in fields)
@@ -114,7 +114,7 @@ namespace GameServer
             return FromPacket(packet);
         }
 
-        public static ScenarioPacket Parse(JsonElement packetElement)
+        internal static ScenarioPacket Parse(JsonElement packetElement)
         {
             int command = packetElement.GetProperty("cmd").GetInt32();
             Packet packet = NewPacket(command);

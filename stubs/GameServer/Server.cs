@@ -27,8 +27,8 @@ namespace GameServer
     /// </summary>
     public class Server : IDisposable
     {
-        public Scenario m_Scenario;
-        public TextWriter m_Log;
+        internal readonly Scenario m_Scenario;
+        readonly TextWriter m_Log;
         TcpListener m_Listener;
         Thread m_AcceptThread;
         readonly List<ClientSession> m_Sessions = new List<ClientSession>();
@@ -149,7 +149,7 @@ namespace GameServer
         }
 
         /// <summary>Sends a packet to the newest connected client; false if none is connected.</summary>
-        public bool Send(ScenarioPacket packet)
+        bool Send(ScenarioPacket packet)
         {
             List<ClientSession> sessions = Sessions();
             if (sessions.Count == 0)
