@@ -10,7 +10,6 @@ using GamePlugin;
 using RalriVel.USpeak.Core;
 using LitJson;
 using DG.Tweening;
-using RalriVel.USpeak.Core;
 
 namespace GameDll {
 
