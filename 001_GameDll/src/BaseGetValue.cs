@@ -7,7 +7,7 @@ namespace GameDll
 	public class BaseGetValue
 	{
 		public uint m_SerialId = 0;
-		public ushort m_ValueFromType = (ushort)EGetValueFromType.None;
+		public ushort m_ValueFromType = (ushort)EValueFromType.None;
 		public int m_Time = 0;
 		Card m_SourceCard = null;
 		public uint m_SourceCardSerialId = 0; 

@@ -29,7 +29,7 @@ namespace GameDll
 			base.ParseStream (packet);
 			// These bit tests go in priority order: if more than one source bit is set, only the
 			// first matching branch reads its extra fields.
-			if ((m_ValueFromType & (ushort)EGetValueFromType.SpecialAbilty) > 0) {
+			if ((m_ValueFromType & (ushort)EValueFromType.Self) > 0) {
 				ushort cardId = packet.ReadUInt16 ();
 				short index = packet.ReadInt16 ();
 				CardData cardData = CardDataMgr.GetInstance ().GetCardData (cardId);
@@ -44,7 +44,7 @@ namespace GameDll
 					return;
 				}
 				m_SpecialAbility = cardData.m_SpecialAbilitys [index];
-			} else if ((m_ValueFromType & (ushort)EGetValueFromType.SpecialAbiltyWithContinue) > 0) {
+			} else if ((m_ValueFromType & (ushort)EValueFromType.WeaponAttach) > 0) {
 				ushort cardId = packet.ReadUInt16 ();
 				short index = packet.ReadInt16 ();
 				CardData cardData = CardDataMgr.GetInstance ().GetCardData (cardId);
@@ -57,7 +57,7 @@ namespace GameDll
 					return;
 				}
 				m_SpecialAbility = cardData.m_AttachSpecialAbilitys [index];
-			} else if ((m_ValueFromType & (ushort)EGetValueFromType.SpecialAbiltyAttach) > 0) {
+			} else if ((m_ValueFromType & (ushort)EValueFromType.SkillEffect) > 0) {
 				ushort cardId = packet.ReadUInt16 ();
 				// cardId 0 means no reference follows: no further fields are read and the value
 				// stays null, which logs the error below.
@@ -111,8 +111,8 @@ namespace GameDll
 			m_UseCount = packet.ReadInt ();
 			// Both flags share one layout: cardId, skillType, then a 32-bit index. The attach
 			// branch uses 16-bit indices instead.
-			if ((m_ValueFromType & (ushort)EGetValueFromType.SkillDataFromCardData) > 0 || 
-				(m_ValueFromType & (ushort)EGetValueFromType.SkillDataFromCardDataWithContinue) > 0) {
+			if ((m_ValueFromType & (ushort)EValueFromType.Self) > 0 || 
+				(m_ValueFromType & (ushort)EValueFromType.WeaponAttach) > 0) {
 				ushort cardId = packet.ReadUInt16 ();
 				ushort skillType = packet.ReadUInt16 ();
 				int index = packet.ReadInt ();
@@ -122,7 +122,7 @@ namespace GameDll
 					return;
 				}
 				m_SkillData = cardData.GetSkillData ((ESkillType)skillType, index);
-			} else if ((m_ValueFromType & (ushort)EGetValueFromType.SkillDataAttach) > 0) {
+			} else if ((m_ValueFromType & (ushort)EValueFromType.SkillEffect) > 0) {
 				ushort cardId = packet.ReadUInt16 ();
 				if (cardId > 0) {
 					ushort skillType = packet.ReadUInt16 ();
