@@ -11,8 +11,6 @@ namespace GameDll
         WeekWeekend = 0x16,
         WeekMonthend = 0x17,
         NewPlayerLadder = 0x18,
-        PvpFriend_PHJK = 0x19,
-        PvpFriend_BFZK = 0x1a,
         TrainingScene = 0x1f,
         /// <summary>
         /// LadderPractice is 0x20 and NowPractice 0x21, counting on from TrainingScene.

@@ -281,14 +281,14 @@ namespace GameDll
                 var packet = connection.BeginWritePacket((ushort)EMatchPacket.CustomRoomSubmitDeck);
                 packet.Write(m_CreateArg.m_RoomId);
                 packet.Write(deckIndexs);
-                // The custom-room screen closes only when the packet is sent; the PvpFriend path
+                // The custom-room screen closes only when the packet is sent; the week-ladder path
                 // leaves the screen open.
                 if (connection.EndPacket())
                 {
                     UiMgr.GetInstance().CloseUi(m_UiTag);
                 }
             }
-            else if (m_CreateArg.m_SceneType >= ESceneType.PvpFriend_PHJK && m_CreateArg.m_SceneType <= ESceneType.PvpFriend_BFZK)
+            else if (m_CreateArg.m_SceneType >= ESceneType.WeekQualifier && m_CreateArg.m_SceneType <= ESceneType.WeekMonthend)
             {
                 var connection = NetFramework.GetInstance().GetClientConnection();
                 var packet = connection.BeginWritePacket((ushort)EMatchPacket.WeekLadderMatch_Entry);
