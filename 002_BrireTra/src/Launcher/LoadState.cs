@@ -1,9 +1,9 @@
 namespace Launcher
 {
     /// <summary>
-    /// Normal steps run from 0 to 14 and end at Idle_Max (LoadOtherState for the updater), so
-    /// `state < Idle_Max` means no failure. Failure states start at 100, so a value of 100 or more
-    /// marks an error.
+    /// Normal steps run from 0 to 14; Idle_Max and then LoadOtherState follow them, so
+    /// `state < Idle_Max` (`state < LoadOtherState` in the updater) means no failure. Failure states
+    /// start at 100, so a value of 100 or more marks an error.
     /// </summary>
     public enum LoadState
     {
@@ -23,7 +23,7 @@ namespace Launcher
         WaitingDownLoadThread = 13,
         CheckLauncherVersion = 14,
         Idle_Max = 15,
-        LoadOtherState = Idle_Max,
+        LoadOtherState = 16,
         Error = 100,
         LoadConfigError = 101,
         LoadServerFilesIniError = 102,
