@@ -1046,10 +1046,6 @@ namespace GameDll
 		/// </summary>
 		public void ShowPreviewCard(CardData cardData, bool showPanelBuild)
 		{
-			if (cardData == null)
-			{
-				return;
-			}
 			// The previous preview card is released first, so only one exists at a time.
 			if (this.m_PreCard != null)
 			{

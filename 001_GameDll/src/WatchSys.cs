@@ -61,7 +61,7 @@ namespace GameDll
         /// </summary>
         public void SendWatchVerifyRequest()
         {
-            if (m_SceneId == 0 || Player.m_LocalPlayer == null)
+            if (m_SceneId == 0)
             {
                 return;
             }

@@ -50,10 +50,6 @@ namespace GameDll
         {
             foreach (ChatLable lable in m_Lables)
             {
-                if (lable.m_MsgBox == null)
-                {
-                    continue;
-                }
                 if (destroy)
                 {
                     Util.SafeDestroyObject(lable.m_MsgBox.gameObject);
