@@ -19,7 +19,6 @@ namespace GameDll
         public bool m_HideFlashFullCards = false;
         public bool m_HideTotalFullCards = false;
         public bool m_IsDeckAssist = false;
-        public CardMaskSearch m_CardMaskSearch;
 
 
         /// <summary>
@@ -459,8 +458,7 @@ namespace GameDll
         /// </summary>
         public void SwitchToCardMaskSearch(string name, CardMaskSearch.OnCardMaskOkHandler okHandler)
         {
-            m_CardMaskSearch = new CardMaskSearch(name, okHandler);
-            m_CardMaskSearch.Show();
+            new CardMaskSearch(name, okHandler).Show();
         }
     }
 }
