@@ -1193,7 +1193,7 @@ namespace GameDll
 								ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
 								Packet packet2 = connection.BeginWritePacket((int)EDeckPacket.SaveNowMatchDeck);
 								packet2.Write(deck.m_DeckIndex);
-								packet2.Write((ushort)EDeckType.NowMatch);
+								packet2.Write((ushort)ESceneType.NowMatch);
 								connection.EndPacket();
 								if(ui != null)
 								{
@@ -1243,7 +1243,7 @@ namespace GameDll
 							ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
 							Packet packet2 = connection.BeginWritePacket((int)EDeckPacket.SaveNowMatchDeck);
 							packet2.Write(deck.m_DeckIndex);
-							packet2.Write((ushort)EDeckType.NowMatch);
+							packet2.Write((ushort)ESceneType.NowMatch);
 							connection.EndPacket();
 							if(ui != null)
 							{
