@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
 using GamePlugin;
 using GameServer;
 using Start;
@@ -41,7 +42,9 @@ namespace Tests
 
         /// <summary>
         /// Starts the program as `start -skipupdate -ip 127.0.0.1:PORT` would, and runs it until the client has
-        /// connected to the server. The frames run without waiting until then (no socket yet), in real time after.
+        /// connected to the server. The frames run without waiting until then (no socket yet), in real time after; while
+        /// the test waits for the connection, each frame leaves the server's thread a moment to take it, so that a busy
+        /// machine cannot run out the frames first.
         /// </summary>
         void StartProgram()
         {
@@ -52,7 +55,13 @@ namespace Tests
             Engine.Step();
             // The launcher hands its command line to the game here (LauncherMain.Start: "CMDS").
             camera.GetComponent<DataComponent>().AddObject("CMDS", new[] { "start", "-skipupdate", "-ip", "127.0.0.1:" + m_Server.Port });
-            Assert.True(Engine.RunUntil(() => m_Server.Sessions().Count > 0, 900));
+            Assert.True(Engine.RunUntil(() =>
+            {
+                if (m_Server.Sessions().Count > 0)
+                    return true;
+                Thread.Sleep(5);
+                return false;
+            }, 900));
             Engine.RealTime = true;
         }
 

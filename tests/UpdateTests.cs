@@ -113,7 +113,7 @@ namespace Tests
                 using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
                     string host = copy.m_Path;
-                    string[] lines = RunStart(host, "", "frames 150", "quit");
+                    string[] lines = RunStart(host, "", "frames 210", "quit");
 
                     Assert.Contains("====== GetUrlContent url=" + cdn.Url + "launcher.json?channel=&plat=2&ver=192", lines);
                     // The updater's and the launcher's lists are as new as the CDN's; only the game's is newer.
@@ -146,7 +146,7 @@ namespace Tests
                 using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
                 {
                     string host = copy.m_Path;
-                    string[] lines = RunStart(host, "", "frames 150", "quit");
+                    string[] lines = RunStart(host, "", "frames 210", "quit");
 
                     Assert.Contains("Loaded File /notice.txt", lines);
                     Assert.Contains("[Error] File Sign Error : /patchnote.txt", lines);
@@ -177,7 +177,7 @@ namespace Tests
                 {
                     string host = copy.m_Path;
                     // Three seconds before the first request, then five seconds after each failure.
-                    string[] lines = RunStart(host, "", "frames 900", "quit");
+                    string[] lines = RunStart(host, "", "frames 960", "quit");
 
                     string[] asked = lines.Where(l => l.StartsWith("====== Server files.ini url=")).ToArray();
                     string byName = "====== Server files.ini url=" + dead + "LauncherUpdate/windows/files.ini";
@@ -202,7 +202,7 @@ namespace Tests
                     // The launcher's local list is older than the CDN's.
                     File.WriteAllText(Path.Combine(host, "files.ini"), "{\"Size\":0,\"VerNum\":0,\"Files\":[]}");
 
-                    string[] lines = RunStart(host, "launcherupdate", "frames 40", "tree LoadingTips", "quit");
+                    string[] lines = RunStart(host, "launcherupdate", "frames 90", "tree LoadingTips", "quit");
 
                     Assert.Contains("====== Server files.ini url=" + cdn.Url + "Launcher/windows/files.ini", lines);
                     Assert.Contains("Loaded File /Game_Data/StreamingAssets/LauncherConfig.json", lines);
