@@ -59,7 +59,7 @@ namespace Start
         /// The launcher's scene: "Main Camera" holds the launcher; the other objects are those the launcher
         /// finds by name. The launcher creates "MainMonoBehaviour" itself, and the game its own roots.
         /// </summary>
-        internal static void BuildLauncherScene()
+        public static void BuildLauncherScene()
         {
             Engine.CreatePlaceholder("fullCamera").AddComponent<Camera>();
             Engine.CreatePlaceholder("MainCanvas");

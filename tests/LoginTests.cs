@@ -55,7 +55,7 @@ namespace Tests
             Engine.Step();
             // The launcher hands its command line to the game here (LauncherMain.Start: "CMDS").
             camera.GetComponent<DataComponent>().AddObject("CMDS", new[] { "start", "-skipupdate", "-ip", "127.0.0.1:" + m_Server.Port });
-            Assert.True(Engine.RunUntil(() =>
+            Assert.True(EngineHost.RunUntil(() =>
             {
                 if (m_Server.Sessions().Count > 0)
                     return true;
@@ -67,7 +67,7 @@ namespace Tests
 
         static bool RunUntilActive(string path, int frames = 300)
         {
-            return Engine.RunUntil(() => GameObject.Find(path) != null, frames);
+            return EngineHost.RunUntil(() => GameObject.Find(path) != null, frames);
         }
 
         void LogInAs(string account, string password)
@@ -158,7 +158,7 @@ namespace Tests
             LogInAs("player1", "wrong99");
 
             // LoginResult 4, EUserErrorType.UserNameOrPwdError, shows the string table's EUserErrorType_4.
-            Assert.True(Engine.RunUntil(() => Texts().Contains("账号或密码错误"), 300));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("账号或密码错误"), 300));
             Assert.Null(GameObject.Find(Hall));
         }
 
@@ -169,7 +169,7 @@ namespace Tests
             StartProgram();
             LogInAs("", "secret1");
 
-            Assert.True(Engine.RunUntil(() => Texts().Contains("账号名和密码不能为空"), 30));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("账号名和密码不能为空"), 30));
             Engine.Run(30);
             Assert.Null(m_Server.WaitForPacket(257, 0));
         }
@@ -184,8 +184,8 @@ namespace Tests
 
             m_Server.DropClients();
             // The client connects again and asks to resume its session (20: entity id, verify code); 21 answers.
-            Assert.True(Engine.RunUntil(() => m_Server.WaitForPacket(20, 0) != null, 300));
-            Assert.True(Engine.RunUntil(() => Texts().Contains("重连成功"), 30));
+            Assert.True(EngineHost.RunUntil(() => m_Server.WaitForPacket(20, 0) != null, 300));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("重连成功"), 30));
             string request = BodyText(m_Server.WaitForPacket(20, 0));
             Assert.Equal(20001UL, BitConverter.ToUInt64(m_Server.WaitForPacket(20, 0).Body, 0));
             Assert.Contains("standin-verify-code", request);
@@ -202,7 +202,7 @@ namespace Tests
 
             // AnotherClientLogin (25) carries the other device's address; an empty one adds nothing to the text.
             m_Server.Send(25, "");
-            Assert.True(Engine.RunUntil(() => Texts().Contains("已断线,其他设备正在登录"), 60));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("已断线,其他设备正在登录"), 60));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Tests
             GameObject.Find("Main Camera").GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
 
             // The login screen opens only once every table has loaded (CheckLoadFinished, then the auto-login).
-            Assert.True(Engine.RunUntil(() => GameObject.Find("logincanvas(Clone)/LoginUi/Login/loginBtn") != null, 600));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("logincanvas(Clone)/LoginUi/Login/loginBtn") != null, 600));
 
             MonoBehaviour main = Array.Find(GameObject.Find("MainMonoBehaviour").GetComponents<MonoBehaviour>(),
                 c => c.GetType().FullName == "GameDll.MainMonoBehaviour");

@@ -61,6 +61,18 @@ namespace Tests
             get { return m_Folder.m_Path; }
         }
 
+        /// <summary>Runs frames until the condition holds (true) or maxFrames have passed or the program has quit (false).</summary>
+        public static bool RunUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !Engine.QuitRequested; i++)
+            {
+                if (condition())
+                    return true;
+                Engine.Step();
+            }
+            return condition();
+        }
+
         /// <summary>An empty scene and the clock at 0 over the same host folder, as a new start of the program finds them.</summary>
         public void Restart()
         {

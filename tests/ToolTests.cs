@@ -30,7 +30,7 @@ namespace Tests
         {
             ToolScenes.BuildImageEditScene();
             ImageEdit tool = GameObject.Find("ImageEdit").GetComponent<ImageEdit>();
-            Assert.True(Engine.RunUntil(() => tool.m_IDText.text.Length > 0, 100));
+            Assert.True(EngineHost.RunUntil(() => tool.m_IDText.text.Length > 0, 100));
 
             HostPointer.Click(tool.m_nextBtn.gameObject);
             string name = tool.m_IDText.text.Split(' ')[1];

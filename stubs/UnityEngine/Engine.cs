@@ -539,17 +539,6 @@ namespace UnityEngine
             for (int i = 0; i < count && !QuitRequested; i++) Step();
         }
 
-        /// <summary>Runs frames until the condition holds (true) or maxFrames have passed (false).</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !QuitRequested; i++)
-            {
-                if (condition()) return true;
-                Step();
-            }
-            return condition();
-        }
-
         /// <summary>Calls Application.quit handlers: OnApplicationQuit on every behaviour.</summary>
         internal static void Quit()
         {
