@@ -61,7 +61,7 @@ namespace Start
         /// </summary>
         public static void BuildLauncherScene()
         {
-            Engine.CreatePlaceholder("fullCamera").AddComponent<Camera>();
+            Engine.CreatePlaceholder("fullCamera");
             Engine.CreatePlaceholder("MainCanvas");
             Engine.CreatePlaceholder("MainBgSky");
             Engine.CreatePlaceholder("launcherui");
