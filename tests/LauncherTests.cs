@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Tests
@@ -27,6 +28,20 @@ namespace Tests
             Assert.Contains(" MMMMMMMMMAin Started", lines);
             // The launcher hides its loading UI before the load.
             Assert.DoesNotContain("launcherui", lines);
+        }
+
+        [Fact]
+        public void AMissingGameBundleIsReportedAndNothingIsLoaded()
+        {
+            string[] lines;
+            using (TempFolder host = StartProcess.CopyBuiltHost())
+            {
+                File.Delete(Path.Combine(host.m_Path, "BundleDB", "gamedll"));
+                lines = StartProcess.Run(host.m_Path, "-skipupdate", 60000, "frames 110", "quit");
+            }
+
+            Assert.Contains(lines, l => l.StartsWith("[Error] Load gamedll Failed:"));
+            Assert.DoesNotContain(" MMMMMMMMMAin Started", lines);
         }
 
         [Fact]
