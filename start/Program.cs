@@ -63,10 +63,11 @@ namespace Start
         {
             Engine.CreatePlaceholder("fullCamera");
             Engine.CreatePlaceholder("MainCanvas");
-            Engine.CreatePlaceholder("MainBgSky");
+            Engine.CreatePlaceholder("bgcamera").transform.SetParent(Engine.CreatePlaceholder("MainBgSky").transform, false);
             Engine.CreatePlaceholder("launcherui");
             GameObject topCanvas = Engine.CreatePlaceholder("TopInterfaceCanvas");
             Engine.CreatePlaceholder("Warning").transform.SetParent(topCanvas.transform, false);
+            Engine.CreatePlaceholder("EventSystem").AddComponent<EventSystem>();
 
             GameObject mainCamera = Engine.CreatePlaceholder("Main Camera");
             mainCamera.AddComponent<Camera>();
@@ -103,8 +104,18 @@ namespace Start
                     break;
                 case "click":
                     {
-                        GameObject target = FindTarget(rest);
-                        if (target != null) HostPointer.Click(target);
+                        // click PATH [AT]: AT, when given, is the 3D object under the pointer.
+                        string[] paths = SplitPaths(rest, false);
+                        GameObject target = FindTarget(paths[0]);
+                        GameObject under = paths[1].Length == 0 ? null : FindTarget(paths[1]);
+                        if (target != null && (under != null || paths[1].Length == 0)) HostPointer.Click(target, under);
+                    }
+                    break;
+                case "drag":
+                    {
+                        string[] paths = SplitPaths(rest, true);
+                        GameObject from = FindTarget(paths[0]), to = FindTarget(paths[1]);
+                        if (from != null && to != null) HostPointer.Drag(from, to);
                     }
                     break;
                 case "type":
@@ -145,6 +156,21 @@ namespace Start
                     Console.WriteLine("unknown command: " + command);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Two paths in one line, either of which may hold spaces ("Main Camera/…"): the line is cut at the first space
+        /// where both halves name active objects; with none, the whole line is the first path, or, when a second is
+        /// needed, it is cut at the last space.
+        /// </summary>
+        static string[] SplitPaths(string line, bool secondNeeded)
+        {
+            if (!secondNeeded && GameObject.Find(line) != null) return new[] { line, string.Empty };
+            for (int cut = line.IndexOf(' '); cut > 0; cut = line.IndexOf(' ', cut + 1))
+                if (GameObject.Find(line.Substring(0, cut)) != null && GameObject.Find(line.Substring(cut + 1)) != null)
+                    return new[] { line.Substring(0, cut), line.Substring(cut + 1) };
+            int last = line.LastIndexOf(' ');
+            return !secondNeeded || last < 0 ? new[] { line, string.Empty } : new[] { line.Substring(0, last), line.Substring(last + 1) };
         }
 
         static GameObject FindTarget(string path)

@@ -1,103 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using System.Threading;
-using GamePlugin;
 using GameServer;
-using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Logging in, from the launcher's scene to the hall, in-process against the game server's stand-in
-    /// (stubs/GameServer) on a free port of 127.0.0.1, which the client reaches through its -ip switch. Each test
-    /// has a host folder of its own, so saved accounts of other runs play no part.
-    /// </summary>
-    [Collection("Engine")]
-    public class LoginTests : IDisposable
+    /// <summary>Logging in, from the launcher's scene to the hall.</summary>
+    public class LoginTests : GameTests
     {
-        const string LoginPanel = "logincanvas(Clone)/LoginUi/Login";
-        const string Hall = "hall(Clone)/MainUiCanvas";
-        readonly EngineHost m_Host = new EngineHost("BundleDB");
-        Server m_Server;
-
-        public void Dispose()
-        {
-            m_Host.Dispose();
-            if (m_Server != null)
-                m_Server.Stop();
-        }
-
-        /// <summary>The stand-in server on a free port, answering from a scenario of tests/Scenarios (or its own login.json).</summary>
-        void StartServer(string scenario)
-        {
-            m_Server = new Server(Scenario.Load(Path.Combine(EngineHost.s_BuildFolder, "Scenarios", scenario)), TextWriter.Null);
-            m_Server.Start(0);
-        }
-
-        /// <summary>
-        /// Starts the program as `start -skipupdate -ip 127.0.0.1:PORT` would, and runs it until the client has
-        /// connected to the server. The frames run without waiting until then (no socket yet), in real time after; while
-        /// the test waits for the connection, each frame leaves the server's thread a moment to take it, so that a busy
-        /// machine cannot run out the frames first.
-        /// </summary>
-        void StartProgram()
-        {
-            m_Host.Restart();
-            Start.Program.BuildLauncherScene();
-            GameObject camera = GameObject.Find("Main Camera");
-            camera.GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
-            Engine.Step();
-            // The launcher hands its command line to the game here (LauncherMain.Start: "CMDS").
-            camera.GetComponent<DataComponent>().AddObject("CMDS", new[] { "start", "-skipupdate", "-ip", "127.0.0.1:" + m_Server.Port });
-            Assert.True(EngineHost.RunUntil(() =>
-            {
-                if (m_Server.Sessions().Count > 0)
-                    return true;
-                Thread.Sleep(5);
-                return false;
-            }, 900));
-            Engine.RealTime = true;
-        }
-
-        static bool RunUntilActive(string path, int frames = 300)
-        {
-            return EngineHost.RunUntil(() => GameObject.Find(path) != null, frames);
-        }
-
-        void LogInAs(string account, string password)
-        {
-            Assert.True(RunUntilActive(LoginPanel + "/loginBtn"));
-            HostPointer.Type(GameObject.Find(LoginPanel + "/zhanghao"), account);
-            HostPointer.Type(GameObject.Find(LoginPanel + "/mima"), password);
-            HostPointer.Click(GameObject.Find(LoginPanel + "/loginBtn"));
-        }
-
-        static string TextAt(string path)
-        {
-            return GameObject.Find(path).GetComponent<Text>().text;
-        }
-
-        /// <summary>Every active Text in the scene.</summary>
-        static List<string> Texts()
-        {
-            List<string> texts = new List<string>();
-            foreach (GameObject root in Engine.RootObjects())
-                foreach (Text text in root.GetComponentsInChildren<Text>())
-                    texts.Add(text.text);
-            return texts;
-        }
-
-        static string BodyText(ReceivedPacket packet)
-        {
-            return Encoding.UTF8.GetString(packet.Body);
-        }
-
         [Fact]
         public void TypedAccountAndPasswordReachTheHall()
         {
@@ -113,6 +24,17 @@ namespace Tests
             // The password goes out as md5("player1_secret1") (LoginSceneUI.GeneratePasswordMd5).
             Assert.Contains("f2324c8ba442a0d02a06feb2dfaf6195", request);
             Assert.NotNull(m_Server.WaitForPacket(16, 0));
+        }
+
+        [Fact]
+        public void TheHallFinishesItsSetup()
+        {
+            EnterHall();
+
+            // HallScene.Init ran to its end: FinishedGetAllData 516 went out and the social panel shows.
+            Assert.NotNull(RunUntilSent(516));
+            Assert.True(RunUntilActive("MainCanvas/socialpanel(Clone)/chatBtn"));
+            Assert.NotNull(GameObject.Find("MainCanvas/socialpanel(Clone)/friendsBtn"));
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Tests
     /// runs play no part. As the host does, the game assembly, loaded from its bundle's bytes, finds its own
     /// references beside it.
     /// </summary>
-    sealed class EngineHost : IDisposable
+    public sealed class EngineHost : IDisposable
     {
         public static readonly string s_BuildFolder = AppContext.BaseDirectory.TrimEnd('/', '\\');
 

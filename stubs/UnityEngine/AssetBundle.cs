@@ -54,8 +54,8 @@ namespace UnityEngine
             return bundle;
         }
 
-        /// <summary>The assets of an entry, made once: .txt .xml .json .bytes a TextAsset, .prefab a blank placeholder
-        /// GameObject, .png a blank Texture2D and its Sprite, .wav a blank AudioClip, .mat a blank Material.
+        /// <summary>The assets of an entry, made once: .txt .xml .json .bytes a TextAsset, .prefab a placeholder
+        /// GameObject (blank, or laid out by its prefab text), .png a blank Texture2D and its Sprite, .wav a blank AudioClip, .mat a blank Material.
         /// An entry of another kind is read as a TextAsset of its bytes.</summary>
         Object[] Assets(Entry e)
         {
@@ -63,7 +63,7 @@ namespace UnityEngine
             switch (e.m_Extension)
             {
                 case ".prefab":
-                    e.m_Assets = new Object[] { Engine.CreatePlaceholder(e.m_Name, asset: true) };
+                    e.m_Assets = new Object[] { PrefabText.Read(e.m_Name, TextAsset.Decode(e.m_Bytes)) };
                     break;
                 case ".png":
                     var texture = new Texture2D { name = e.m_Name };

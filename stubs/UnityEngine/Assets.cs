@@ -41,7 +41,13 @@ namespace UnityEngine
 
     public partial class Sprite : Object
     {
-        public Texture2D texture { get; set; }
+        Texture2D m_Texture;
+        /// <summary>A blank sprite has a blank texture of its rect's size.</summary>
+        public Texture2D texture
+        {
+            get { return m_Texture ?? (m_Texture = new Texture2D((int)rect.width, (int)rect.height) { name = name }); }
+            set { m_Texture = value; }
+        }
         public Rect rect { get; set; }
         public Rect textureRect { get { return rect; } }
         /// <summary>The texture coordinates of the sprite's four corners.</summary>
@@ -49,7 +55,7 @@ namespace UnityEngine
         {
             get
             {
-                float w = texture == null || texture.width == 0 ? 1f : texture.width, h = texture == null || texture.height == 0 ? 1f : texture.height;
+                float w = texture.width == 0 ? 1f : texture.width, h = texture.height == 0 ? 1f : texture.height;
                 return new[]
                 {
                     new Vector2(rect.xMin / w, rect.yMax / h), new Vector2(rect.xMax / w, rect.yMax / h),
@@ -137,7 +143,17 @@ namespace UnityEngine
 
     public partial class Camera : Behaviour
     {
-        public static Camera main { get { return FindObjectOfType<Camera>(); } }
+        /// <summary>The camera of the object named "Main Camera" (Unity's MainCamera tag; no tags here), else the first one.</summary>
+        public static Camera main
+        {
+            get
+            {
+                Object[] cameras = FindObjectsOfType(typeof(Camera));
+                foreach (Object c in cameras)
+                    if (c.name == "Main Camera") return (Camera)c;
+                return cameras.Length > 0 ? (Camera)cameras[0] : null;
+            }
+        }
         public float fieldOfView { get; set; } = 60f;
     }
 }

@@ -126,7 +126,8 @@ namespace UnityEngine
         }
         public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.SetParent(null); }
 
-        /// <summary>Finds a child by name or by a path "a/b"; on a placeholder object a missing path is made as blank children.</summary>
+        /// <summary>Finds a child by name or by a path "a/b"; on a placeholder object a missing path is made as blank children
+        /// (not below a fixed object).</summary>
         public Transform Find(string n)
         {
             Transform found = FindExisting(n);

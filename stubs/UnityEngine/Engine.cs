@@ -77,7 +77,8 @@ namespace UnityEngine
             return new GameObject(name, true, asset);
         }
 
-        internal static Transform MakePlaceholderPath(Transform from, string path)
+        /// <summary>Finds or makes the blank children of a path; null where a missing child would go under a fixed object.</summary>
+        internal static Transform MakePlaceholderPath(Transform from, string path, bool pastFixed = false)
         {
             Transform t = from;
             foreach (string part in path.Split('/'))
@@ -86,6 +87,7 @@ namespace UnityEngine
                 Transform next = t.FindExisting(part);
                 if (next == null)
                 {
+                    if (t.gameObject.m_Fixed && !pastFixed) return null;
                     var go = new GameObject(part, true, false);
                     go.transform.SetParent(t, false);
                     next = go.transform;
@@ -95,9 +97,12 @@ namespace UnityEngine
             return t;
         }
 
+        /// <summary>A missing component of a placeholder: a new one for the stand-in's own (Unity) types only, and none
+        /// on an object whose prefab text lists its components.</summary>
         internal static Component PlaceholderComponent(GameObject go, Type type)
         {
-            if (!go.m_Placeholder || go.m_Destroyed || type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type))
+            if (!go.m_Placeholder || go.m_ListedComponents || go.m_Destroyed || type.IsAbstract || type.IsInterface
+                || !typeof(Component).IsAssignableFrom(type) || type.Assembly != typeof(Engine).Assembly)
                 return null;
             return AddComponent(go, type);
         }
@@ -159,7 +164,8 @@ namespace UnityEngine
             go.m_Components.Add(c);
             if (go.m_Placeholder) FillPlaceholderFields(c);
             OnComponentAdded(c);
-            if (c is MonoBehaviour mb)
+            // A prefab's components (assets, not in the scene) start their life cycle in the copies Instantiate makes.
+            if (c is MonoBehaviour mb && !IsAssetTree(go))
             {
                 s_Behaviours.Add(mb);
                 if (go.activeInHierarchy) Awaken(mb);
@@ -365,6 +371,8 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name, src.m_Placeholder, false);
             go.m_ActiveSelf = src.m_ActiveSelf;
+            go.m_ListedComponents = src.m_ListedComponents;
+            go.m_Fixed = src.m_Fixed;
             map[src] = go;
             map[src.transform] = go.transform;
             foreach (Component c in src.m_Components)

@@ -13,11 +13,12 @@ namespace UnityEngine
     /// <summary>
     /// No keyboard or mouse here. A key is down only when the host holds it with HoldKey (a stand-in API, not
     /// Unity's): GetKeyDown answers true in the next frame, GetKeyUp in the frame after. Mouse buttons
-    /// are the keys KeyCode.Mouse0.. (Mouse0 + button).
+    /// are the keys KeyCode.Mouse0.. (Mouse0 + button); the host's pointer holds one over frames with HoldMouse.
     /// </summary>
     public static partial class Input
     {
         static readonly HashSet<KeyCode> s_Requested = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_MouseHeld = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
@@ -27,7 +28,7 @@ namespace UnityEngine
             Engine.BeforeUpdate += OnFrame;
             Engine.ResetHooks += () =>
             {
-                lock (s_Requested) s_Requested.Clear();
+                lock (s_Requested) { s_Requested.Clear(); s_MouseHeld.Clear(); }
                 s_Held = new HashSet<KeyCode>(); s_Down = new HashSet<KeyCode>(); s_Up = new HashSet<KeyCode>();
                 mousePosition = Vector3.zero;
             };
@@ -35,6 +36,12 @@ namespace UnityEngine
 
         /// <summary>Stand-in API for the host: holds a key for the next frame.</summary>
         public static void HoldKey(KeyCode key) { lock (s_Requested) s_Requested.Add(key); }
+
+        /// <summary>Stand-in API for the host's pointer: holds a mouse button from the next frame on, until released.</summary>
+        public static void HoldMouse(int button, bool held)
+        {
+            lock (s_Requested) { if (held) s_MouseHeld.Add(KeyCode.Mouse0 + button); else s_MouseHeld.Remove(KeyCode.Mouse0 + button); }
+        }
 
         /// <summary>Stand-in API for the host: a key by its KeyCode name (any case); None when unknown.</summary>
         public static KeyCode ParseKey(string name)
@@ -45,7 +52,7 @@ namespace UnityEngine
         static void OnFrame()
         {
             HashSet<KeyCode> now;
-            lock (s_Requested) { now = new HashSet<KeyCode>(s_Requested); s_Requested.Clear(); }
+            lock (s_Requested) { now = new HashSet<KeyCode>(s_Requested); now.UnionWith(s_MouseHeld); s_Requested.Clear(); }
             var down = new HashSet<KeyCode>(now); down.ExceptWith(s_Held);
             var up = new HashSet<KeyCode>(s_Held); up.ExceptWith(now);
             s_Held = now; s_Down = down; s_Up = up;

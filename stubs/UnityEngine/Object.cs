@@ -78,6 +78,10 @@ namespace UnityEngine
         internal bool m_Placeholder;
         /// <summary>An asset (a prefab read from a bundle, or a placeholder field value): not part of the scene.</summary>
         internal bool m_IsAsset;
+        /// <summary>Its prefab text lists its components: none is made on demand.</summary>
+        internal bool m_ListedComponents;
+        /// <summary>Its prefab text marks it fixed: a missing child is not made on demand.</summary>
+        internal bool m_Fixed;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

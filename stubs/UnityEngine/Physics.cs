@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's physics (Ray, RaycastHit, Physics, LayerMask, colliders): nothing to hit here.
+// Stand-in for the Unity engine's physics (Ray, RaycastHit, Physics, LayerMask, colliders): no colliders are
+// simulated; a ray hits the object under the host's pointer.
 namespace UnityEngine
 {
     public partial struct Ray
@@ -12,15 +13,24 @@ namespace UnityEngine
 
     public partial struct RaycastHit
     {
-        /// <summary>No collider is ever hit here, so a hit has no transform.</summary>
-        public Transform transform { get { return null; } }
+        internal Transform m_Transform;
+        public Transform transform { get { return m_Transform; } }
     }
 
-    /// <summary>No colliders are simulated: every ray misses.</summary>
+    /// <summary>
+    /// No colliders are simulated: while the host's pointer is over an object (EventSystems.HostPointer.Under), any
+    /// ray hits that object, whatever the layer mask (the project's layers are editor settings, not here); with no
+    /// object under the pointer every ray misses.
+    /// </summary>
     public static partial class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, -1); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            GameObject under = EventSystems.HostPointer.Under;
+            hitInfo = new RaycastHit { m_Transform = under != null && under.activeInHierarchy ? under.transform : null };
+            return hitInfo.m_Transform != null;
+        }
     }
 
     public partial struct LayerMask

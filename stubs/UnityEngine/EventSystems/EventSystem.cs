@@ -1,5 +1,5 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): the event data, the handler interfaces and
-// EventTrigger. Nothing is drawn, so a raycast hits nothing; the host's hand (HostPointer) sends the pointer events.
+// EventTrigger. Nothing is drawn; the host's hand (HostPointer) sends the pointer events.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -41,9 +41,13 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 
     /// <summary>Receives every pointer and selection event; subclasses override the ones they want.</summary>
-    public partial class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    public partial class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
+        IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }

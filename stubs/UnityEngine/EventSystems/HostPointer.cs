@@ -1,5 +1,5 @@
-// Not a Unity type: the Unity stand-in's own API. The host's hand (start/ and the tests call it): a click or a
-// typed text on a UI object, sent the way Unity's event system and input would send them.
+// Not a Unity type: the Unity stand-in's own API. The host's hand (start/ and the tests call it): a click, a drag or
+// a typed text on a UI object, sent the way Unity's event system and input would send them.
 using System;
 using System.Linq;
 using UnityEngine.UI;
@@ -8,24 +8,89 @@ namespace UnityEngine.EventSystems
 {
     public static class HostPointer
     {
+        /// <summary>Frames a drag takes between its press and its release.</summary>
+        const int DragFrames = 4;
+
+        /// <summary>The object under the pointer: Physics.Raycast hits it, from any camera and whatever the layer mask.</summary>
+        public static GameObject Under { get; private set; }
+
         /// <summary>
-        /// Clicks an active object: a Button's onClick, a Toggle's flip, then OnPointerDown, OnPointerUp and
-        /// OnPointerClick of its enabled handlers, then the OnMouseDown, OnMouseUp and OnMouseUpAsButton messages.
-        /// False if the object is not active.
+        /// Clicks an active object over two frames, in Unity's order. The press: OnPointerDown of its enabled handlers and
+        /// OnMouseDown, then a frame in which Input.GetMouseButtonDown(0) is true. The release: OnPointerUp, then the
+        /// click (a Button's onClick, a Toggle's flip, OnPointerClick), OnMouseUpAsButton and OnMouseUp, then a frame in
+        /// which GetMouseButtonUp(0) is true. Meanwhile the 3D object under the pointer is `under` (the target itself
+        /// when null). False if the object is not active.
         /// </summary>
-        public static bool Click(GameObject target)
+        public static bool Click(GameObject target, GameObject under = null)
         {
             if (target == null || !target.activeInHierarchy) return false;
-            (target.FindComponent(typeof(Button)) as Button)?.Press();
-            (target.FindComponent(typeof(Toggle)) as Toggle)?.Press();
-            var data = new PointerEventData(EventSystem.current);
-            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Under = under ?? target;
+            var data = Press(target);
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-            Engine.SendMessage(target, "OnMouseDown", null, false);
+            if (target.activeInHierarchy)
+            {
+                (target.FindComponent(typeof(Button)) as Button)?.Press();
+                (target.FindComponent(typeof(Toggle)) as Toggle)?.Press();
+                Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+                Engine.SendMessage(target, "OnMouseUpAsButton", null, false);
+            }
             Engine.SendMessage(target, "OnMouseUp", null, false);
-            Engine.SendMessage(target, "OnMouseUpAsButton", null, false);
+            Release();
             return true;
+        }
+
+        /// <summary>
+        /// Drags from one active object to another: the press over `from` as in a click, begin-drag, then a few frames
+        /// with the button held in which the pointer moves from `from`'s screen point to `to`'s (OnDrag and OnMouseDrag
+        /// each frame, the object under the pointer `to` for the second half), then the release over `to`: OnPointerUp,
+        /// OnEndDrag and OnMouseUp on `from`, no click. False if either object is not active.
+        /// </summary>
+        public static bool Drag(GameObject from, GameObject to)
+        {
+            if (from == null || !from.activeInHierarchy || to == null || !to.activeInHierarchy) return false;
+            Vector3 start = ScreenPoint(from), end = ScreenPoint(to);
+            Input.mousePosition = start;
+            Under = from;
+            var data = Press(from);
+            Send<IBeginDragHandler>(from, h => h.OnBeginDrag(data));
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                Input.mousePosition = start + (end - start) * ((float)i / DragFrames);
+                data.position = Input.mousePosition;
+                if (i * 2 >= DragFrames) Under = to;
+                Send<IDragHandler>(from, h => h.OnDrag(data));
+                Engine.SendMessage(from, "OnMouseDrag", null, false);
+                Engine.Step();
+            }
+            Send<IPointerUpHandler>(from, h => h.OnPointerUp(data));
+            Send<IEndDragHandler>(from, h => h.OnEndDrag(data));
+            Engine.SendMessage(from, "OnMouseUp", null, false);
+            Release();
+            return true;
+        }
+
+        static PointerEventData Press(GameObject target)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+            Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            Engine.SendMessage(target, "OnMouseDown", null, false);
+            Input.HoldMouse(0, true);
+            Engine.Step();
+            return data;
+        }
+
+        static void Release()
+        {
+            Input.HoldMouse(0, false);
+            Engine.Step();
+            Under = null;
+        }
+
+        /// <summary>Where the main camera sees the object on the screen (the pointer's position over it).</summary>
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            Camera camera = Camera.main;
+            return camera == null ? Input.mousePosition : camera.WorldToScreenPoint(go.transform.position);
         }
 
         /// <summary>Types into an InputField: sets its text (onValueChanged), then ends the edit (onEndEdit).</summary>
