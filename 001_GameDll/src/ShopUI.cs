@@ -614,7 +614,7 @@ namespace GameDll
 
         public void UpdateHeadShop()
         {
-            foreach (int headId in m_ShopHeadCells.Keys)
+            foreach (ushort headId in m_ShopHeadCells.Keys)
             {
                 Transform cell = (Transform)m_ShopHeadCells[headId];
                 UpdateHeadShopCell(cell);
@@ -1040,6 +1040,7 @@ namespace GameDll
 
         public void OnBuyMoney()
         {
+            BuyTipUI.OnClick_BuyMoney(null);
         }
 
         public void UpdateUI()
