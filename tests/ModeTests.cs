@@ -1,0 +1,315 @@
+using System;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Entering a match in each mode, from the hall to the client's VerifyRequest 1025, which it sends once the world
+    /// has found the match (W2C_MatchResult 2050, whose scene verify code 1025 carries back).
+    /// </summary>
+    public class ModeTests : GameTests
+    {
+        const string Scene = "hall(Clone)/scene/";
+        const string Pve = "pve(Clone)/RectMask/Root";
+        const string Ladder = "laddermatchui(Clone)/RectMask/Root";
+        const string Room = "matchinglist(Clone)/Root";
+        const string BanPick = "banpick(Clone)/Root";
+        const string PkInvite = "pkinvite(Clone)/Root";
+
+        /// <summary>Taps the hall's scroll until its screen opens: one in slot 2 or 4 first turns to the front.</summary>
+        static void OpenScroll(string scroll, string screen)
+        {
+            for (int i = 0; i < 3 && GameObject.Find(screen) == null; i++)
+            {
+                Click(Scene + "TouchObj", Scene + scroll);
+                // A turn of the carousel takes half a second.
+                RunUntilActive(screen, 25);
+            }
+            Assert.True(RunUntilActive(screen));
+        }
+
+        void AssertMatchBegins()
+        {
+            ReceivedPacket verify = RunUntilSent(1025);
+            Assert.NotNull(verify);
+            Assert.Contains("standin-scene-code", BodyText(verify));
+        }
+
+        static ushort U16(ReceivedPacket packet, int offset)
+        {
+            return BitConverter.ToUInt16(packet.Body, offset);
+        }
+
+        [Fact]
+        public void TheCampaignStartsTheFirstLevelNotPassed()
+        {
+            EnterHall();
+            // The account has played the welcome levels (RecordData 1281), so no guide covers the hall.
+            Assert.Null(GameObject.Find("hall(Clone)/GuideCanvas"));
+            OpenScroll("juanzhou_RenJiDuiZhan", Pve);
+
+            // Level 10201 is passed, so the list stands on 10202, whose reward is card 2002.
+            Assert.True(EngineHost.RunUntil(() => TextAt(Pve + "/StartPanel/RewardBg/Button/Text") == "烈焰骑士", 30));
+            Assert.Equal("Gold", TextAt(Pve + "/StartPanel/DeckdBg/Button/DeckHead/Panel/Text"));
+            Click(Pve + "/StartPanel/Btn_Start");
+            ReceivedPacket start = RunUntilSent(1283);
+            Assert.Equal(10202, U16(start, 0));
+            Assert.Equal(0, U16(start, 2));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TrainingPlaysTheNpc()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_RenJiDuiZhan", Pve);
+            Click(Pve + "/BtnGroup/Btn_Toggle5");
+            // The training shows the first-win reward of valueconfig.xml, card 1003.
+            Assert.True(EngineHost.RunUntil(() => TextAt(Pve + "/StartPanel/RewardBg/Button/Text") == "金光术", 30));
+
+            Click(Pve + "/StartPanel/Btn_Start");
+            ReceivedPacket request = RunUntilSent(2071);
+            Assert.Equal(31u, BitConverter.ToUInt32(request.Body, 0));
+            Assert.Equal(0, U16(request, 4));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheWeeksTrialShowsItsAttemptsAndStartsItsDay()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_RenJiDuiZhan", Pve);
+            Click(Pve + "/BtnGroup/Btn_Toggle4");
+
+            // S2C_YuXuInfo 1289: none of the 3 attempts used, day 1 against hero 2, no creatures above level 4.
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("剩余次数:3"), 30));
+            Assert.Equal("炎阳法师", TextAt(Pve + "/YuXuGongPanel/Level1/level/name"));
+            Assert.Equal("禁用等级高于4的生物", TextAt(Pve + "/YuXuGongPanel/SceneBuff/tempText"));
+            Click(Pve + "/StartPanel/Btn_Start");
+            ReceivedPacket start = RunUntilSent(1283);
+            Assert.Equal(10801, U16(start, 0));
+            Assert.Equal(0, U16(start, 2));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void APuzzleStartsItsFirstLevel()
+        {
+            EnterHall();
+            const string Puzzles = "unfinishpve(Clone)/RectMask/Root/ShangguPanel2";
+            OpenScroll("juanzhou_Next", Puzzles);
+
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("残局·续"), 30));
+            // The second chapter asks level 10 (scenes.xml): its tab is the locked one.
+            Assert.NotNull(GameObject.Find("unfinishpve(Clone)/RectMask/Root/ShangguPanel/ShangguGroup/Btn_Hui2"));
+            Click(Puzzles + "/Btn_Start");
+            Assert.Equal(10711, U16(RunUntilSent(1283), 0));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheLadderQueuesAndFindsAMatch()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_TianTi", Ladder);
+
+            Click(Ladder + "/Btn_Start");
+            ReceivedPacket request = RunUntilSent(2053);
+            Assert.Equal(0, U16(request, 0));
+            Assert.Equal(0, U16(request, 2));
+            // The status 2309 puts the player in the queue: the cancel button replaces the start button.
+            Assert.True(RunUntilActive(Ladder + "/Btn_Cancel", 30));
+            Assert.Null(GameObject.Find(Ladder + "/Btn_Start"));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheLadderRefusesAnInvalidDeckItself()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_TianTi", Ladder);
+
+            // Deck 2 is empty: picking it greys the start, which then only shows a tip.
+            Click(Ladder + "/deckSelect1/Panel_0/2/Panel/Toggle");
+            Click(Ladder + "/Btn_Start");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("请选择有效的卡组"), 30));
+            Engine.Run(10);
+            Assert.Null(m_Server.WaitForPacket(2053, 0));
+        }
+
+        [Fact]
+        public void TheArenaSignsUpThenFindsAMatch()
+        {
+            EnterHall();
+            const string Arena = "nowmatchui(Clone)/RectMask/Root";
+            // The arena's scroll starts in slot 3, which a tap does not turn; the one in slot 2 turns the carousel a step.
+            Click(Scene + "TouchObj", Scene + "juanzhou_Next");
+            Engine.Run(20);
+            OpenScroll("juanzhou_XianMoZhanChang", Arena);
+
+            // The sign-up shows once the scroll has opened.
+            Assert.True(RunUntilActive(Arena + "/EntryNode/Btn_Entry"));
+            Assert.Null(GameObject.Find(Arena + "/PlayCount"));
+            Click(Arena + "/EntryNode/Btn_Entry");
+            Assert.NotNull(RunUntilSent(2130));
+            // The drafted pool (2566) and deck (2567) make the screen "signed up": the sign-up gives way to the losses left.
+            Assert.True(RunUntilActive(Arena + "/PlayCount/Count3", 30));
+            Assert.Null(GameObject.Find(Arena + "/EntryNode"));
+            Click(Arena + "/Btn_Start");
+            Assert.NotNull(RunUntilSent(2069));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheSealedEventSeatsThePlayerAndStartsWhenReady()
+        {
+            EnterHall();
+            Click(Hall + "/SealedDeck");
+            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
+            Click("sealeddeck(Clone)/Root/Button_Apply");
+            Assert.NotNull(RunUntilSent(2083));
+
+            // MatchRoomStart 2089 opens the room: the player and the opponent at the first desk.
+            Assert.True(RunUntilActive(Room + "/Button_Prepare", 60));
+            Assert.Equal("Tester", TextAt(Room + "/Panel/Player1/TempCell_Left(Clone)/name"));
+            Assert.Equal("Rival", TextAt(Room + "/Panel/Player2/TempCell_Left(Clone)/name"));
+            Click(Room + "/Button_Prepare");
+            Assert.NotNull(RunUntilSent(2087));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheBeginnerLadderSignsUpWithTheDefaultDeck()
+        {
+            EnterHall();
+            Click(Hall + "/NewPlayerLadderMatch");
+            Assert.True(RunUntilActive("newplayerladdermatch(Clone)/Root/Button_Entry"));
+            Click("newplayerladdermatch(Clone)/Root/Button_Entry");
+            Assert.Equal(0, U16(RunUntilSent(2115), 0));
+
+            // The room of scene type 24 shows the deck it plays with instead of the deck editing.
+            Assert.True(RunUntilActive(Room + "/Button_Prepare", 60));
+            Assert.Equal("Gold", TextAt(Room + "/Button_ChangeDeck/DeckHead/Panel/Text"));
+            Click(Room + "/Button_Prepare");
+            Assert.NotNull(RunUntilSent(2087));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheWeeklyQualifierBansAndPicksBeforeTheMatch()
+        {
+            EnterHall();
+            Click(Hall + "/ConstructDeck");
+            Assert.NotNull(RunUntilSent(2132));
+            Assert.True(RunUntilActive("weekladder(Clone)/Root/Button_Entry"));
+            Click("weekladder(Clone)/Root/Button_Entry");
+            const string Select = "multideckselect(Clone)/Root";
+            Assert.True(RunUntilActive(Select + "/Button_Save"));
+
+            // Three decks of different colours: gold|fire, gold|wood, gold|water.
+            Click(Select + "/Panel_Decks/0/Toggle");
+            Click(Select + "/Panel_Decks/3/Toggle");
+            Click(Select + "/Panel_Decks/4/Toggle");
+            Click(Select + "/Button_Save");
+            // The indexes plus one, six bits each.
+            Assert.Equal(1u | 4u << 6 | 5u << 12, BitConverter.ToUInt32(RunUntilSent(2105).Body, 0));
+
+            Assert.True(RunUntilActive(BanPick + "/Panel_Decks_Opponent/CellTemp(Clone)/Button_Select", 60));
+            Assert.Equal("Rival", TextAt(BanPick + "/Panel_Opponent/Text_PlayerName"));
+            Click(BanPick + "/Panel_Decks_Opponent/CellTemp(Clone)/Button_Select");
+            Click(BanPick + "/Button_Select");
+            ReceivedPacket ban = RunUntilSent(2111);
+            Assert.Equal(601u, BitConverter.ToUInt32(ban.Body, 0));
+            Assert.Equal(0, U16(ban, 4));
+
+            // The opponent banned the player's second deck; the pick takes the first.
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("<已封印>") && Texts().Contains("选择"), 30));
+            Click(BanPick + "/Panel_Decks_Self/CellTemp(Clone)/Button_Select");
+            Click(BanPick + "/Button_Select");
+            Assert.Equal(0, U16(RunUntilSent(2112), 4));
+            AssertMatchBegins();
+            // BanPickFinish 2114 closed the screen.
+            Assert.Null(GameObject.Find(BanPick));
+        }
+
+        [Fact]
+        public void TheWeeklyQualifierWantsThreeDecksOfDifferentColours()
+        {
+            EnterHall();
+            Click(Hall + "/ConstructDeck");
+            Assert.True(RunUntilActive("weekladder(Clone)/Root/Button_Entry"));
+            Click("weekladder(Clone)/Root/Button_Entry");
+            const string Select = "multideckselect(Clone)/Root";
+            Assert.True(RunUntilActive(Select + "/Button_Save"));
+
+            // Gold and Fire are both gold|fire: the second is refused and unticked.
+            Click(Select + "/Panel_Decks/0/Toggle");
+            Click(Select + "/Panel_Decks/1/Toggle");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("选择失败,五行重复"), 30));
+            Assert.Equal("Gold", TextAt(Select + "/Text_SelectedDeckNames"));
+            Click(Select + "/Button_Save");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("请选3套五行不同的牌组"), 30));
+            Engine.Run(10);
+            Assert.Null(m_Server.WaitForPacket(2105, 0));
+        }
+
+        [Fact]
+        public void AFriendIsChallengedFromTheirDetails()
+        {
+            EnterHall();
+            // A player's details (PlayerDetailInfo 2310, the short form: id, name, sex, icon, level, online, ladder levels).
+            m_Server.Send(2310, (ushort)0, 20002UL, "Rival", (ushort)0, 1u, (ushort)1, (ushort)1, (ushort)0, (ushort)0);
+            // PlayerDetailUi puts its Root on the main canvas.
+            Assert.True(RunUntilActive("MainCanvas/Root/Dt_obj/FriendBtns/Btn_Pk", 60));
+            Click("MainCanvas/Root/Dt_obj/FriendBtns/Btn_Pk");
+
+            Assert.True(RunUntilActive(PkInvite + "/Btn_OK"));
+            Assert.Equal("你邀请[Rival]切磋", TextAt(PkInvite + "/Text_Title"));
+            Click(PkInvite + "/Btn_OK");
+            ReceivedPacket request = RunUntilSent(2059);
+            Assert.Equal(20002UL, BitConverter.ToUInt64(request.Body, 0));
+            Assert.Equal(0, U16(request, 8));
+            AssertMatchBegins();
+        }
+
+        [Fact]
+        public void AFriendsChallengeIsAcceptedOnlyFromAFriend()
+        {
+            EnterHall();
+            // An invitation (2060: inviter, inviter's deck) from a player not on the friends list opens nothing.
+            m_Server.Send(2060, 20002UL, (ushort)1);
+            Engine.Run(20);
+            Assert.Null(GameObject.Find(PkInvite));
+
+            // FriendListData 2311: Rival as a friend (state 8), with no profile; no one blocked.
+            m_Server.Send(2311, (ushort)1, 20002UL, (ushort)8, 0u, (ushort)0, (ushort)0);
+            m_Server.Send(2060, 20002UL, (ushort)1);
+            Assert.True(RunUntilActive(PkInvite + "/Btn_Ignore", 60));
+            Click(PkInvite + "/Btn_OK");
+            ReceivedPacket reply = RunUntilSent(2061);
+            Assert.Equal(1, U16(reply, 0));
+            Assert.Equal(20002UL, BitConverter.ToUInt64(reply.Body, 2));
+            Assert.Equal(1, U16(reply, 10));
+            Assert.Equal(0, U16(reply, 12));
+        }
+
+        [Fact]
+        public void ANewAccountsHallGuideStartsTheFirstWelcomeLevel()
+        {
+            StartServer("newplayer.json");
+            StartProgram();
+            LogInAs("player3", "secret3");
+
+            // No welcome level played: the guide covers the hall with its first talk (guideconfig.xml).
+            Assert.True(RunUntilActive("hall(Clone)/GuideCanvas/ClickPanel"));
+            Assert.Contains("欢迎来到仙境，先随我学会出牌。", Texts());
+            Assert.Null(GameObject.Find(Scene + "juanzhou_RenJiDuiZhan"));
+            Click("hall(Clone)/GuideCanvas/ClickPanel");
+            ReceivedPacket start = RunUntilSent(1283);
+            Assert.Equal(10101, U16(start, 0));
+            Assert.Equal(0, U16(start, 2));
+        }
+    }
+}
