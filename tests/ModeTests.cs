@@ -37,6 +37,15 @@ namespace Tests
             Assert.Contains("standin-scene-code", BodyText(verify));
         }
 
+        /// <summary>StartDupScene 1283 of the level with the first deck, then the match.</summary>
+        void AssertLevelStarts(int level)
+        {
+            ReceivedPacket start = RunUntilSent(1283);
+            Assert.Equal(level, U16(start, 0));
+            Assert.Equal(0, U16(start, 2));
+            AssertMatchBegins();
+        }
+
         static ushort U16(ReceivedPacket packet, int offset)
         {
             return BitConverter.ToUInt16(packet.Body, offset);
@@ -54,10 +63,7 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => TextAt(Pve + "/StartPanel/RewardBg/Button/Text") == "烈焰骑士", 30));
             Assert.Equal("Gold", TextAt(Pve + "/StartPanel/DeckdBg/Button/DeckHead/Panel/Text"));
             Click(Pve + "/StartPanel/Btn_Start");
-            ReceivedPacket start = RunUntilSent(1283);
-            Assert.Equal(10202, U16(start, 0));
-            Assert.Equal(0, U16(start, 2));
-            AssertMatchBegins();
+            AssertLevelStarts(10202);
         }
 
         [Fact]
@@ -88,10 +94,7 @@ namespace Tests
             Assert.Equal("炎阳法师", TextAt(Pve + "/YuXuGongPanel/Level1/level/name"));
             Assert.Equal("禁用等级高于4的生物", TextAt(Pve + "/YuXuGongPanel/SceneBuff/tempText"));
             Click(Pve + "/StartPanel/Btn_Start");
-            ReceivedPacket start = RunUntilSent(1283);
-            Assert.Equal(10801, U16(start, 0));
-            Assert.Equal(0, U16(start, 2));
-            AssertMatchBegins();
+            AssertLevelStarts(10801);
         }
 
         [Fact]
@@ -105,8 +108,7 @@ namespace Tests
             // The second chapter asks level 10 (scenes.xml): its tab is the locked one.
             Assert.NotNull(GameObject.Find("unfinishpve(Clone)/RectMask/Root/ShangguPanel/ShangguGroup/Btn_Hui2"));
             Click(Puzzles + "/Btn_Start");
-            Assert.Equal(10711, U16(RunUntilSent(1283), 0));
-            AssertMatchBegins();
+            AssertLevelStarts(10711);
         }
 
         [Fact]
