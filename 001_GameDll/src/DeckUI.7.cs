@@ -690,7 +690,6 @@ namespace GameDll
 
         public enum ESubUIType
         {
-            None,
             DeckList,
             Deck,
             ViewOpenCard,
