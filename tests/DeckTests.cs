@@ -63,21 +63,17 @@ namespace Tests
             OpenDeck(0);
             Assert.Equal("10", TextAt(Deck + "/Panel_Deck/Button_Stat/Text"));
 
-            Search("金甲");
-            Click(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Panel_MouseEvent");
-            Click(Book + "/Panel_AddRemove/Button_Add");
+            AddCard("金甲");
             Assert.Contains("金甲战戟", DeckCards());
             Assert.Equal("11", TextAt(Deck + "/Panel_Deck/Button_Stat/Text"));
             Click(Deck + "/Panel_Deck/Button_Save");
 
-            BinaryReader body = Body(RunUntilSent(2562));
-            Assert.Equal(0, body.ReadUInt16());
-            Assert.Equal(0, body.ReadUInt16());
-            Assert.Equal("Gold", ReadString(body));
-            Assert.Equal(1, body.ReadUInt16());
-            Dictionary<int, int> main = ReadCards(body);
-            Assert.Equal(1, main[1004]);
-            Assert.Equal(3, main[1001]);
+            SavedDeck saved = ReadDeck(Body(RunUntilSent(2562)));
+            Assert.Equal(0, saved.m_Index);
+            Assert.Equal("Gold", saved.m_Name);
+            Assert.Equal(1, saved.m_Hero);
+            Assert.Equal(1, saved.m_Cards[1004]);
+            Assert.Equal(3, saved.m_Cards[1001]);
             Assert.True(EngineHost.RunUntil(() => Texts().Contains("牌组已保存"), 60));
         }
 
@@ -145,6 +141,26 @@ namespace Tests
         }
 
         /// <summary>
+        /// A newcomer's saved deck that is more than 80% creatures brings advice (DeckAdviseUI); ticking Toggle_CloseTip
+        /// before closing turns that advice off for good: the setting word goes to the world (778) with its bit 2.
+        /// </summary>
+        [Fact]
+        public void AdviceOnASavedDeckCanBeTurnedOff()
+        {
+            OpenCollection();
+            OpenDeck(1);
+            AddCard("金刃");
+            Click(Deck + "/Panel_Deck/Button_Save");
+            Assert.NotNull(RunUntilSent(2562));
+            Assert.True(RunUntilActive("deckadvise(Clone)/Root/Btn_Close"));
+            Assert.Equal("生灵牌最好只占60%~80%", TextAt("deckadvise(Clone)/Root/Text_Advise"));
+
+            Click("deckadvise(Clone)/Root/Toggle_CloseTip");
+            Click("deckadvise(Clone)/Root/Btn_Close");
+            Assert.Equal(new byte[] { 2, 0, 0, 0 }, RunUntilSent(778).Body);
+        }
+
+        /// <summary>
         /// What the deck screen refuses itself: a third colour for a level-2 hero (the box ColorLimitBox), and a deck
         /// saved short of the hero's minimum (the tip, and the deck goes out not valid); Button_Empty clears after its
         /// confirm.
@@ -155,26 +171,263 @@ namespace Tests
             OpenCollection();
             OpenDeck(0);
 
-            Search("藤蔓");
-            Click(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Panel_MouseEvent");
-            Click(Book + "/Panel_AddRemove/Button_Add");
+            AddCard("藤蔓");
             ClickInBox("【金锋将军】只能使用2种五行的卡牌", "Button_OK");
             Assert.DoesNotContain("藤蔓守卫", DeckCards());
 
             Click(Deck + "/Panel_Deck/Button_Empty");
             ClickInBox("确定要清空牌组吗?", "Button_OK");
             Assert.Empty(DeckCards());
-            Search("金甲");
-            Click(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Panel_MouseEvent");
-            Click(Book + "/Panel_AddRemove/Button_Add");
+            AddCard("金甲");
             Click(Deck + "/Panel_Deck/Button_Save");
 
             Assert.NotNull(Box("卡牌数量不足。\n需要包含10~40张卡牌"));
-            BinaryReader body = Body(RunUntilSent(2562));
-            body.ReadBytes(4);
-            ReadString(body);
-            body.ReadUInt16();
-            Assert.Equal(new Dictionary<int, int> { { 1004, 1 } }, ReadCards(body));
+            Assert.Equal(new Dictionary<int, int> { { 1004, 1 } }, ReadDeck(Body(RunUntilSent(2562))).m_Cards);
+        }
+
+        /// <summary>
+        /// The local autosave (AutoSaveDeckToLocalFile, every 3 seconds while an edit is unsaved) writes the edited
+        /// deck under SaveData/TmpDeckData; after the program ends without saving, the next start opens the deck with
+        /// the edit, since the file's modify count matches the world's.
+        /// </summary>
+        [Fact]
+        public void AnUnsavedEditComesBackAfterARestart()
+        {
+            OpenCollection();
+            OpenDeck(0);
+            AddCard("金甲");
+            string saved = Path.Combine(m_Host.Folder, "BundleDB", "SaveData", "TmpDeckData", "20001", "0.tmp");
+            Assert.True(EngineHost.RunUntil(() => File.Exists(saved), 150));
+
+            m_Server.DropClients();
+            StartProgram();
+            Assert.True(RunUntilActive(Hall));
+            Click(Hall + "/Down/kazu");
+            Assert.True(EngineHost.RunUntil(() => DeckCell(0) != null, 150));
+            OpenDeck(0);
+            Assert.Contains("金甲战戟", DeckCards());
+            Assert.Equal("11", TextAt(Deck + "/Panel_Deck/Button_Stat/Text"));
+        }
+
+        /// <summary>
+        /// Auto-build (Button_Capacity, AutoDeckSelectColorUI): wood and fire are ticked first (colour indices 1 and 3),
+        /// and the player owns 41 cards of them; AutoDeck takes up to three of each and hero 1672 (fire is among the
+        /// colours), and the deck is saved at once.
+        /// </summary>
+        [Fact]
+        public void AutoBuildMakesADeckOfTheTickedColours()
+        {
+            OpenCollection();
+            OpenDeck(0);
+            Click(Deck + "/Panel_Deck/Button_Capacity");
+            const string Colours = "autodeckselectcolor(Clone)/Root";
+            Assert.True(RunUntilActive(Colours + "/Button_Start"));
+            Assert.Equal("33", TextAt(Colours + "/Color2/Image_2/Text_Num"));
+            Assert.True(GameObject.Find(Colours + "/Color2/Toggle_Select").GetComponent<Toggle>().isOn);
+            Assert.True(GameObject.Find(Colours + "/Color4/Toggle_Select").GetComponent<Toggle>().isOn);
+            Click(Colours + "/Button_Start");
+
+            SavedDeck saved = ReadDeck(Body(RunUntilSent(2562)));
+            Assert.Equal(0, saved.m_Index);
+            Assert.Equal("智能.木火", saved.m_Name);
+            Assert.Equal(1672, saved.m_Hero);
+            Assert.Equal(new Dictionary<int, int> { { 3001, 1 }, { 3002, 3 }, { 2001, 3 }, { 2002, 2 }, { 2003, 2 } }, saved.m_Cards);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Deck + "/Panel_Hero/Text_HeroName") == "烈阳真君", 30));
+            Assert.Contains("藤蔓守卫", DeckCards());
+            Assert.DoesNotContain("铁甲卫士", DeckCards());
+        }
+
+        /// <summary>
+        /// The empty deck opens the choice of DeckRecommendTypeUI; its Btn_Recommend lists recommenddecks.xml's decks,
+        /// Btn_View shows one (ViewRecommendDeck) and Btn_SaveDeck saves it into the empty deck.
+        /// </summary>
+        [Fact]
+        public void ARecommendedDeckIsSavedIntoTheEmptyDeck()
+        {
+            OpenCollection();
+            Assert.True(HostPointer.Click(DeckCell(2).Find("Button_Name").gameObject));
+            Assert.True(RunUntilActive("deckrecommendtype(Clone)/Root/Btn_Recommend"));
+            Click("deckrecommendtype(Clone)/Root/Btn_Recommend");
+            const string Cell = "recommenddecks(Clone)/Root/ScrollDecks/Viewport/Content/TmpCell(Clone)";
+            Assert.True(RunUntilActive(Cell + "/Btn_View"));
+            Assert.Equal("金木入门", TextAt(Cell + "/Text_Name"));
+            Assert.Equal("制作卡牌还要:0灵石", TextAt(Cell + "/Text_Fee"));
+
+            Click(Cell + "/Btn_View");
+            Assert.True(EngineHost.RunUntil(() => PageCards(0).Count == 4, 60));
+            Assert.Equal("金木入门", TextAt(Deck + "/Panel_Hero/Button_Hero/Text"));
+            Click(Deck + "/Panel_PracticeInfo/Btn_SaveDeck");
+
+            SavedDeck saved = ReadDeck(Body(RunUntilSent(2562)));
+            Assert.Equal(2, saved.m_Index);
+            Assert.Equal("金木入门", saved.m_Name);
+            Assert.Equal(1, saved.m_Hero);
+            Assert.Equal(new Dictionary<int, int> { { 1001, 3 }, { 1002, 3 }, { 1003, 3 }, { 3001, 1 } }, saved.m_Cards);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("牌组已保存"), 60));
+        }
+
+        /// <summary>
+        /// A card's preview (Panel_Build): the fourth 1004 is disenchanted for 100 lingshi (Break Set1 Tian), which
+        /// pays for crafting a 2004 (Build Set2 Tian); the counts and the lingshi shown follow the world's answers.
+        /// </summary>
+        [Fact]
+        public void DisenchantingACardPaysForCraftingAnother()
+        {
+            OpenCollection();
+            Search("金甲");
+            ClickFirstCard();
+            Assert.True(RunUntilActive(Build + "/createNormalCard/break/Button_BreakNormal"));
+            Assert.Equal("4张", TextAt(Build + "/createNormalCard/Text_AllNum"));
+            Assert.Equal("+100", TextAt(Build + "/createNormalCard/break/Text_NormalBreakFee"));
+            Click(Build + "/createNormalCard/break/Button_BreakNormal");
+            Assert.Equal(new byte[] { 0xEC, 3, 0, 0, 4, 0, 1, 0 }, RunUntilSent(2577).Body);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/LingshiNum/Text_Num") == "100", 150));
+            Assert.Equal("3张", TextAt(Build + "/createNormalCard/Text_AllNum"));
+            Assert.Null(GameObject.Find(Build + "/createNormalCard/break/Button_BreakNormal"));
+            // The preview takes no clicks until its disenchant animation has shown the card again.
+            Assert.True(RunUntilActive(Deck + "/Panel_Preview/card/AllCard", 60));
+
+            Click(Deck + "/Panel_Preview/Button_Close");
+            Search("炎龙");
+            ClickFirstCard();
+            Assert.True(RunUntilActive(Build + "/createNormalCard/Button_BuildNormal"));
+            Assert.Equal("0张", TextAt(Build + "/createNormalCard/Text_AllNum"));
+            Click(Build + "/createNormalCard/Button_BuildNormal");
+            Assert.Equal(new byte[] { 0xD4, 7, 0, 0, 0, 0 }, RunUntilSent(2576).Body);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/createNormalCard/Text_AllNum") == "1张", 60));
+            Assert.Equal("0", TextAt(Build + "/LingshiNum/Text_Num"));
+            Assert.Equal("1", TextAt(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Image_Total2/Text_Total"));
+        }
+
+        [Fact]
+        public void CraftingWithoutEnoughLingshiIsRefused()
+        {
+            OpenCollection();
+            Search("炎龙");
+            ClickFirstCard();
+            Assert.True(RunUntilActive(Build + "/createNormalCard/Button_BuildNormal"));
+            Click(Build + "/createNormalCard/Button_BuildNormal");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("灵石不足"), 30));
+            Assert.Null(m_Server.ReceivedPackets().Find(p => p.Command == 2576));
+        }
+
+        /// <summary>Btn_Break: the batch disenchant panel sums what lies beyond three copies, per rarity; Btn_StartBreak asks the world (BatchBreakCard 2578).</summary>
+        [Fact]
+        public void BatchDisenchantTakesTheCopiesBeyondThree()
+        {
+            OpenCollection();
+            Click(Deck + "/Panel_DeckList/Btn_Break");
+            const string Panel = Deck + "/Panel_BatchBreak";
+            Assert.True(RunUntilActive(Panel + "/Btn_StartBreak"));
+            Assert.Equal("30", TextAt(Panel + "/Panel_Rarity_2"));
+            Assert.Equal("1", TextAt(Panel + "/Panel_Rarity_3"));
+            Assert.Equal("+250", TextAt(Panel + "/Lingshi_Total/Text_Num"));
+
+            Click(Panel + "/Btn_StartBreak");
+            // Only-full-flash off, colours and types all on (31), rarities 3, 2 and 1 on.
+            Assert.Equal(new byte[] { 0, 0, 31, 0, 0, 0, 31, 0, 0, 0, 1, 0, 1, 0, 1, 0 }, RunUntilSent(2578).Body);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("获得灵石:250颗"), 60));
+            Assert.True(EngineHost.RunUntil(() => TextAt(Panel + "/Lingshi_Total/Text_Num") == "+0", 90));
+            Assert.Equal("250", TextAt(Panel + "/LingshiNum/Text_Num"));
+        }
+
+        /// <summary>
+        /// The locked cell after the decks opens UnlockDeckUI; the fourth deck costs nothing (valueconfig.xml Decks),
+        /// so Button_Unlock1 asks the world (UnlockDeck 2564), which adds an empty deck. The fifth costs 50 yuanbao,
+        /// which the player lacks: the screen offers to buy some instead and asks nothing.
+        /// </summary>
+        [Fact]
+        public void ADeckSlotIsUnlockedWhileTheNextIsTooDear()
+        {
+            OpenCollection();
+            Assert.Equal("尚未解锁", DeckCell(3).Find("Button_Name/Text").GetComponent<Text>().text);
+            Assert.True(HostPointer.Click(DeckCell(3).Find("Button_Name").gameObject));
+            Assert.True(RunUntilActive("unlockdeck(Clone)/Root/Button_Unlock1"));
+            Assert.Equal("是否用0元宝,解锁下一个空牌组?", TextAt("unlockdeck(Clone)/Root/Text_Tip"));
+            Click("unlockdeck(Clone)/Root/Button_Unlock1");
+            Assert.Equal(new byte[] { 3, 0, 1, 0 }, RunUntilSent(2564).Body);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("获得一个空牌组"), 60));
+            Assert.Equal(5, GameObject.Find(DeckList).transform.childCount);
+            Assert.Equal("<空牌组>", DeckCell(3).Find("Button_Name/Text").GetComponent<Text>().text);
+            Assert.Equal("2/4", TextAt(Deck + "/Panel_DeckList/Text_DeckCount"));
+
+            Assert.True(HostPointer.Click(DeckCell(4).Find("Button_Name").gameObject));
+            Assert.True(RunUntilActive("unlockdeck(Clone)/Root/Button_Unlock1"));
+            Assert.Equal("是否用50元宝,解锁下一个空牌组?", TextAt("unlockdeck(Clone)/Root/Text_Tip"));
+            Click("unlockdeck(Clone)/Root/Button_Unlock1");
+            Assert.NotNull(Box("BuyYuanBaoTip"));
+            Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 2564));
+        }
+
+        /// <summary>Button_Stat, then Button_PlayWithNpc: PlayWithTestNpc 2052 (32, the deck); the world's match start 2050 brings the client's VerifyRequest 1025.</summary>
+        [Fact]
+        public void ADeckIsTriedAgainstAnNpc()
+        {
+            OpenCollection();
+            OpenDeck(1);
+            Click(Deck + "/Panel_Deck/Button_Stat");
+            Assert.True(RunUntilActive(Deck + "/Panel_StatInfo/Panel_Function/Button_PlayWithNpc"));
+            Click(Deck + "/Panel_StatInfo/Panel_Function/Button_PlayWithNpc");
+            Assert.Equal(new byte[] { 32, 0, 0, 0, 1, 0 }, RunUntilSent(2052).Body);
+            ReceivedPacket verify = RunUntilSent(1025);
+            Assert.NotNull(verify);
+            Assert.Contains("npc-scene-verify", BodyText(verify));
+        }
+
+        /// <summary>
+        /// A friend asks for help (DeckAssistRequest 2580, pushed by the world): the box's 同意 answers 2582, the world
+        /// sends the friend's deck and cards (2583) and the deck screen opens in DeckAssist mode on them; the save goes
+        /// out as DeckAssistSaveDeck 2584 for the friend, and Button_Finish ends the help (2585).
+        /// </summary>
+        [Fact]
+        public void HelpingAFriendEditsAndSavesTheirDeck()
+        {
+            EnterHall();
+            Assert.True(m_Server.Send(2580, (ulong)20002, "Mulan", (uint)1, (ushort)0, ""));
+            ClickInBox("<color=#ff3600ff>Mulan</color>:\n请帮忙组一套牌", "Button_OK");
+            BinaryReader answer = Body(RunUntilSent(2582));
+            Assert.Equal(20002UL, answer.ReadUInt64());
+            Assert.Equal(1, answer.ReadUInt16());
+
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Deck + "/Panel_Hero/Text_PlayerName") != null && DeckCards().Count > 0, 150));
+            Assert.Equal("为Mulan组牌", TextAt(Deck + "/Panel_Hero/Text_PlayerName"));
+            Assert.Equal(new List<string> { "铁甲卫士", "金光术", "金刃剑客", "青木树精" }, DeckCards());
+            AddCard("藤蔓");
+            Click(Deck + "/Panel_Deck/Button_Save");
+            BinaryReader body = Body(RunUntilSent(2584));
+            Assert.Equal(20002UL, body.ReadUInt64());
+            SavedDeck saved = ReadDeck(body);
+            Assert.Equal(0, saved.m_Index);
+            Assert.Equal("Wood", saved.m_Name);
+            Assert.Equal(1, saved.m_Cards[3002]);
+
+            Click(Deck + "/Button_Finish");
+            Assert.NotNull(RunUntilSent(2585));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("协助组牌完成"), 60));
+            Assert.Null(GameObject.Find(Deck));
+        }
+
+        /// <summary>Button_Stat's panel: Button_DeckInfor shows the deck's statistics (DeckInforUI); the sort toggles order the deck's cards.</summary>
+        [Fact]
+        public void TheStatPanelShowsDeckInfoAndSortsTheDeck()
+        {
+            OpenCollection();
+            OpenDeck(0);
+            Click(Deck + "/Panel_Deck/Button_Stat");
+            Assert.True(RunUntilActive(Deck + "/Panel_StatInfo/Panel_Function/Button_DeckInfor"));
+            Click(Deck + "/Panel_StatInfo/Panel_Function/Button_DeckInfor");
+            const string Info = "deckinfor(Clone)/Root";
+            Assert.True(RunUntilActive(Info + "/numbs/zk"));
+            Assert.Equal("总卡数：10", TextAt(Info + "/numbs/zk"));
+            Assert.Equal("生灵：7", TextAt(Info + "/numbs/sl"));
+            Assert.Equal("法术：3", TextAt(Info + "/numbs/fs"));
+            Assert.Equal("金锋将军", TextAt(Info + "/Button_Hero/heroName"));
+            Assert.Equal("Tester", TextAt(Info + "/zz"));
+            Click(Info + "/Btn_Back");
+
+            Assert.Equal(new List<string> { "铁甲卫士", "金光术", "火狐", "金刃剑客" }, DeckCards());
+            Click(Deck + "/Panel_StatInfo/Panel_Sort/Toggle_2");
+            Assert.Equal(new List<string> { "铁甲卫士", "金光术", "金刃剑客", "火狐" }, DeckCards());
         }
 
         /// <summary>The collection screen open (the hall's kazu button) with its first page built.</summary>
@@ -190,6 +443,20 @@ namespace Tests
         {
             Assert.True(HostPointer.Click(DeckCell(index).Find("Button_Name").gameObject));
             Assert.True(EngineHost.RunUntil(() => GameObject.Find(DeckCardList) != null && DeckCards().Count > 0 && GameObject.Find(Deck + "/Panel_Hero/Button_Hero") != null, 90));
+        }
+
+        /// <summary>Finds a card by its name in the collection and adds it to the open deck (Panel_AddRemove/Button_Add).</summary>
+        static void AddCard(string name)
+        {
+            Search(name);
+            ClickFirstCard();
+            Click(Book + "/Panel_AddRemove/Button_Add");
+        }
+
+        /// <summary>Clicks the first card of the collection's page (cells share one name, so only the first has a path).</summary>
+        static void ClickFirstCard()
+        {
+            Click(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Panel_MouseEvent");
         }
 
         static Transform DeckCell(int index)
@@ -223,9 +490,9 @@ namespace Tests
         static List<string> DeckCards()
         {
             List<string> names = new List<string>();
-            Transform list = GameObject.Find(DeckCardList).transform;
-            for (int i = 0; i < list.childCount; i++)
-                names.Add(list.GetChild(i).Find("Text_Name").GetComponent<Text>().text);
+            GameObject list = GameObject.Find(DeckCardList);
+            for (int i = 0; list != null && i < list.transform.childCount; i++)
+                names.Add(list.transform.GetChild(i).Find("Text_Name").GetComponent<Text>().text);
             return names;
         }
 
@@ -267,15 +534,26 @@ namespace Tests
             return Encoding.UTF8.GetString(body.ReadBytes((int)body.ReadUInt32()));
         }
 
-        /// <summary>The main cards of a deck as SaveDeck writes them: the main and reserve counts, then (id, count) pairs.</summary>
-        static Dictionary<int, int> ReadCards(BinaryReader body)
+        class SavedDeck
         {
+            public int m_Index;
+            public string m_Name;
+            public int m_Hero;
+            public Dictionary<int, int> m_Cards = new Dictionary<int, int>();
+        }
+
+        /// <summary>A deck as DeckUI.SendSaveDeck writes it: index, modify count, name, hero, the main and reserve counts, then the main cards' (id, count) pairs.</summary>
+        static SavedDeck ReadDeck(BinaryReader body)
+        {
+            SavedDeck deck = new SavedDeck { m_Index = body.ReadUInt16() };
+            body.ReadUInt16();
+            deck.m_Name = ReadString(body);
+            deck.m_Hero = body.ReadUInt16();
             int main = body.ReadUInt16();
             body.ReadUInt16();
-            Dictionary<int, int> cards = new Dictionary<int, int>();
             for (int i = 0; i < main; i++)
-                cards[body.ReadUInt16()] = body.ReadUInt16();
-            return cards;
+                deck.m_Cards[body.ReadUInt16()] = body.ReadUInt16();
+            return deck;
         }
     }
 }
