@@ -124,7 +124,7 @@ namespace Tests
             };
             foreach (int[] bad in badDecks)
             {
-                List<object> fields = new List<object> { (ushort)0, (ushort)0, (ushort)3, (ushort)2, (ushort)0, "Bad", (ushort)1, (ushort)bad[0], (ushort)((bad.Length - 1) / 2), (ushort)0 };
+                List<object> fields = new List<object> { (ushort)0, (ushort)0, (ushort)5, (ushort)2, (ushort)0, "Bad", (ushort)1, (ushort)bad[0], (ushort)((bad.Length - 1) / 2), (ushort)0 };
                 for (int i = 1; i < bad.Length; i++)
                     fields.Add((ushort)bad[i]);
                 int before = m_Server.ReceivedPackets().FindAll(p => p.Command == 2563).Count;

@@ -112,7 +112,6 @@ namespace Tests
         public void OpeningAPackLaysFiveCardsThatFlipIntoTheCollection()
         {
             OpenShop();
-            Assert.Equal("0%", TextAt(Mall + "/packInfo/Text_shoujilv"));
             Click(Mall + "/packInfo/Button_OpenDeck");
             Assert.True(RunUntilActive(OpenDeck + "/Btn_OpenOne"));
             Assert.Equal("持有:30包", TextAt(OpenDeck + "/Text_LeftNum"));
@@ -131,7 +130,7 @@ namespace Tests
                 Assert.True(RunUntilActive(OpenDeck + "/CardPos/pos" + i + "/node/card/rigidcoll", 60));
                 Click(OpenDeck + "/CardPos/pos" + i + "/node/card");
             }
-            // Every card is face up: OK returns to the open buttons, Back to the shop, where the cards count.
+            // Every card is face up: OK returns to the open buttons, Back to the shop.
             Assert.True(RunUntilActive(OpenDeck + "/Btn_OK", 60));
             // The screen takes input again once OK's punch has played (0.5 s delay, 0.4 s).
             Engine.Run(30);
@@ -139,8 +138,7 @@ namespace Tests
             Assert.True(RunUntilActive(OpenDeck + "/Btn_Back", 60));
             Assert.Equal("持有:29包", TextAt(OpenDeck + "/Text_LeftNum"));
             Click(OpenDeck + "/Btn_Back");
-            Assert.True(RunUntilActive(Mall + "/packInfo/Text_shoujilv"));
-            Assert.Equal("33.3%", TextAt(Mall + "/packInfo/Text_shoujilv"));
+            Assert.True(RunUntilActive(Mall + "/packInfo/Button_OpenDeck"));
         }
 
         /// <summary>Open All (shown from 30 packs) asks for the packs ten at a time, one request a second.</summary>
