@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using GameServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -38,10 +40,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// Creating the role (CreateBtn, then CreatePlayerRequest 18 and the hall) is held back: the screen picks a
-        /// portrait among its toggles (Toggles/1…6, CreateRoleScene.RandomInit walks them with GetChild), which the
-        /// blank placeholder prefab of ui/createrole does not have, so no portrait is chosen and OnCreatePlayer stops
-        /// on it.
+        /// The create-role screen picks a portrait among its toggles (Toggles/1…6) and a name of dataconfig/namedict for
+        /// the portrait's sex; CreateBtn sends them (CreatePlayerRequest 18), and the new role's data opens the hall.
         /// </summary>
         [Fact]
         public void AnAccountWithoutARoleGetsTheCreateRoleScreen()
@@ -52,6 +52,23 @@ namespace Tests
 
             Assert.True(RunUntilActive("createrole(Clone)/CreateBtn"));
             Assert.Null(GameObject.Find(Hall));
+            InputField nameInput = GameObject.Find("createrole(Clone)/InputField").GetComponent<InputField>();
+            Assert.True(EngineHost.RunUntil(() => nameInput.text != "", 100));
+            Click("createrole(Clone)/CreateBtn");
+
+            // Name, sex (u16), head id (u32): head.xml's login heads 1…6, the even ones female (sex 1).
+            byte[] body = RunUntilSent(18).Body;
+            int length = BitConverter.ToInt32(body, 0);
+            string name = Encoding.UTF8.GetString(body, 4, length);
+            ushort sex = BitConverter.ToUInt16(body, 4 + length);
+            uint head = BitConverter.ToUInt32(body, 6 + length);
+            Assert.Equal(nameInput.text, name);
+            Assert.InRange(head, 1u, 6u);
+            Assert.Equal(head % 2 == 0 ? 1 : 0, sex);
+            Assert.Contains(name.Substring(1), sex == 0 ? new[] { "远山", "长风" } : new[] { "月华", "雪晴" });
+            // CreatePlayerResult 19 OK, then the new role's PlayerData (money 500).
+            Assert.True(RunUntilActive(Hall));
+            Assert.Equal("500", TextAt(Hall + "/Panel_Money/MoneyNum/Text_Num"));
         }
 
         [Fact]
