@@ -84,6 +84,110 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => Engine.QuitRequested, 100));
         }
 
+        /// <summary>Register (NewReg): RegRequest 259 with the account and its password md5; RegResult 260 saves it and the saved account logs in (257).</summary>
+        [Fact]
+        public void ARegisteredAccountIsSavedAndLogsIn()
+        {
+            StartServer("login.json");
+            StartProgram();
+            Assert.True(RunUntilActive(LoginPanel + "/newRegBtn"));
+            Click(LoginPanel + "/newRegBtn");
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), "newbie1");
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/mima"), "newpass1");
+            Click(LoginUi + "/NewReg/registBtn");
+
+            // md5 of "newbie1_newpass1"
+            string request = BodyText(RunUntilSent(259));
+            Assert.Contains("newbie1", request);
+            Assert.Contains("42098c6e8cca6ce25fc41db5a91a6c9e", request);
+            string login = BodyText(RunUntilSent(257));
+            Assert.Contains("newbie1", login);
+            Assert.Contains("42098c6e8cca6ce25fc41db5a91a6c9e", login);
+            Assert.True(RunUntilActive(Hall));
+        }
+
+        /// <summary>Guest (Btn_Guest): GuestRegRequest 261; the guest account of GuestRegResult 262 logs in (257) and the hall opens.</summary>
+        [Fact]
+        public void AGuestAccountIsMadeAndLogsIn()
+        {
+            StartServer("login.json");
+            StartProgram();
+            Assert.True(RunUntilActive(LoginPanel + "/Btn_Guest"));
+            Click(LoginPanel + "/Btn_Guest");
+
+            Assert.NotNull(RunUntilSent(261));
+            string login = BodyText(RunUntilSent(257));
+            Assert.Contains("youke10004", login);
+            Assert.Contains("c145c578f1ca5f1acf90cbca8c118b2a", login);
+            Assert.True(RunUntilActive(Hall));
+        }
+
+        /// <summary>
+        /// Recover by SMS: the mobile (264), the SMS code with the user id of 265 (266), the new password for the
+        /// account 266 names (267); ResetPwd 267 saves the account and it logs in with the new password's md5.
+        /// </summary>
+        [Fact]
+        public void AnAccountRecoveredBySmsLogsInWithTheNewPassword()
+        {
+            StartServer("login.json");
+            StartProgram();
+            Assert.True(RunUntilActive(LoginPanel + "/Btn_FindAccount"));
+            Click(LoginPanel + "/Btn_FindAccount");
+            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_FindAccount/Input_Mobile"), "13800000000");
+            Click(LoginUi + "/Panel_FindAccount/Btn_OK");
+            Assert.Contains("13800000000", BodyText(RunUntilSent(264)));
+
+            Assert.True(RunUntilActive(LoginUi + "/Panel_VerifySms/Btn_OK"));
+            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_VerifySms/Input_Sms"), "123456");
+            Click(LoginUi + "/Panel_VerifySms/Btn_OK");
+            byte[] verify = RunUntilSent(266).Body;
+            Assert.Equal(10001UL, BitConverter.ToUInt64(verify, 0));
+            Assert.Contains("123456", Encoding.UTF8.GetString(verify));
+
+            Assert.True(RunUntilActive(LoginUi + "/Panel_ResetPwd/Btn_OK"));
+            Assert.Equal("player1", TextAt(LoginUi + "/Panel_ResetPwd/Text_UserName"));
+            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_ResetPwd/Input_NewPwd"), "newpass1");
+            Click(LoginUi + "/Panel_ResetPwd/Btn_OK");
+            string reset = BodyText(RunUntilSent(267));
+            Assert.Contains("standin-sms-verify", reset);
+            // md5 of "player1_newpass1"
+            Assert.Contains("8ae0c0ce87e434d9b5818d173768fce9", reset);
+            Assert.Contains("8ae0c0ce87e434d9b5818d173768fce9", BodyText(RunUntilSent(257)));
+            Assert.True(RunUntilActive(Hall));
+        }
+
+        /// <summary>The login screen's own checks refuse an all-digit or youke account name, an ID card whose check digit is wrong and a mobile that is not 11 digits; nothing is sent.</summary>
+        [Fact]
+        public void TheLoginScreenRefusesBadAccountsAndMobiles()
+        {
+            StartServer("login.json");
+            StartProgram();
+            Assert.True(RunUntilActive(LoginPanel + "/newRegBtn"));
+            Click(LoginPanel + "/newRegBtn");
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/mima"), "newpass1");
+            foreach (var (account, message) in new[] { ("12345678", "账号不能为纯数字"), ("youke123", "账号名不能以youke开头") })
+            {
+                HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), account);
+                Click(LoginUi + "/NewReg/registBtn");
+                Assert.True(EngineHost.RunUntil(() => Texts().Contains(message), 30), message);
+            }
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), "newbie1");
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/Input_RealName"), "林远山");
+            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/Input_IdCard"), "110101199003070000");
+            Click(LoginUi + "/NewReg/registBtn");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("身份证号码错误:效验失败"), 30));
+
+            Click(LoginUi + "/NewReg/closeBtn");
+            Click(LoginPanel + "/Btn_FindAccount");
+            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_FindAccount/Input_Mobile"), "1380000000");
+            Click(LoginUi + "/Panel_FindAccount/Btn_OK");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("手机号长度必须是11位"), 30));
+            Engine.Run(10);
+            Assert.Null(m_Server.WaitForPacket(259, 0));
+            Assert.Null(m_Server.WaitForPacket(264, 0));
+        }
+
+        const string LoginUi = "logincanvas(Clone)/LoginUi";
         const string Settings = "settingui(Clone)/Root";
 
         /// <summary>Clicks OK on the message box that shows the text.</summary>
