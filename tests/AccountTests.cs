@@ -35,11 +35,7 @@ namespace Tests
         [Fact]
         public void SettingsSendTheChangedInteractionFlagsOnClose()
         {
-            EnterHall();
-            Click(Hall + "/Down/setting");
-            Assert.True(RunUntilActive(Settings + "/Titles/Jiaohu"));
-
-            Click(Settings + "/Titles/Jiaohu");
+            OpenSettingsTab("Jiaohu");
             // The role's settings word (PlayerData 514) is 0: every interaction toggle starts off.
             Click(Settings + "/PlJiaohu/AllowAddFriends");
             Click(Settings + "/Btn_CloseInfo");
@@ -53,10 +49,7 @@ namespace Tests
         [Fact]
         public void LoggingOutReturnsToTheLoginScreenAndLogsInAgain()
         {
-            EnterHall();
-            Click(Hall + "/Down/setting");
-            Assert.True(RunUntilActive(Settings + "/Titles/Jichu"));
-            Click(Settings + "/Titles/Jichu");
+            OpenSettingsTab("Jichu");
             Click(Settings + "/PlJichu/Relogin");
             ConfirmBox("是否要退回登录界面?");
 
@@ -72,10 +65,7 @@ namespace Tests
         [Fact]
         public void QuittingSendsTheExitAndEndsTheProgram()
         {
-            EnterHall();
-            Click(Hall + "/Down/setting");
-            Assert.True(RunUntilActive(Settings + "/Titles/Jichu"));
-            Click(Settings + "/Titles/Jichu");
+            OpenSettingsTab("Jichu");
             Click(Settings + "/PlJichu/Quitgame");
             ConfirmBox("是否要退出游戏?");
 
@@ -88,12 +78,9 @@ namespace Tests
         [Fact]
         public void ARegisteredAccountIsSavedAndLogsIn()
         {
-            StartServer("login.json");
-            StartProgram();
-            Assert.True(RunUntilActive(LoginPanel + "/newRegBtn"));
-            Click(LoginPanel + "/newRegBtn");
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), "newbie1");
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/mima"), "newpass1");
+            ClickOnTheLoginScreen("newRegBtn");
+            Type(LoginUi + "/NewReg/zhanghao", "newbie1");
+            Type(LoginUi + "/NewReg/mima", "newpass1");
             Click(LoginUi + "/NewReg/registBtn");
 
             // md5 of "newbie1_newpass1"
@@ -110,10 +97,7 @@ namespace Tests
         [Fact]
         public void AGuestAccountIsMadeAndLogsIn()
         {
-            StartServer("login.json");
-            StartProgram();
-            Assert.True(RunUntilActive(LoginPanel + "/Btn_Guest"));
-            Click(LoginPanel + "/Btn_Guest");
+            ClickOnTheLoginScreen("Btn_Guest");
 
             Assert.NotNull(RunUntilSent(261));
             string login = BodyText(RunUntilSent(257));
@@ -129,16 +113,13 @@ namespace Tests
         [Fact]
         public void AnAccountRecoveredBySmsLogsInWithTheNewPassword()
         {
-            StartServer("login.json");
-            StartProgram();
-            Assert.True(RunUntilActive(LoginPanel + "/Btn_FindAccount"));
-            Click(LoginPanel + "/Btn_FindAccount");
-            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_FindAccount/Input_Mobile"), "13800000000");
+            ClickOnTheLoginScreen("Btn_FindAccount");
+            Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "13800000000");
             Click(LoginUi + "/Panel_FindAccount/Btn_OK");
             Assert.Contains("13800000000", BodyText(RunUntilSent(264)));
 
             Assert.True(RunUntilActive(LoginUi + "/Panel_VerifySms/Btn_OK"));
-            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_VerifySms/Input_Sms"), "123456");
+            Type(LoginUi + "/Panel_VerifySms/Input_Sms", "123456");
             Click(LoginUi + "/Panel_VerifySms/Btn_OK");
             byte[] verify = RunUntilSent(266).Body;
             Assert.Equal(10001UL, BitConverter.ToUInt64(verify, 0));
@@ -146,7 +127,7 @@ namespace Tests
 
             Assert.True(RunUntilActive(LoginUi + "/Panel_ResetPwd/Btn_OK"));
             Assert.Equal("player1", TextAt(LoginUi + "/Panel_ResetPwd/Text_UserName"));
-            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_ResetPwd/Input_NewPwd"), "newpass1");
+            Type(LoginUi + "/Panel_ResetPwd/Input_NewPwd", "newpass1");
             Click(LoginUi + "/Panel_ResetPwd/Btn_OK");
             string reset = BodyText(RunUntilSent(267));
             Assert.Contains("standin-sms-verify", reset);
@@ -160,26 +141,23 @@ namespace Tests
         [Fact]
         public void TheLoginScreenRefusesBadAccountsAndMobiles()
         {
-            StartServer("login.json");
-            StartProgram();
-            Assert.True(RunUntilActive(LoginPanel + "/newRegBtn"));
-            Click(LoginPanel + "/newRegBtn");
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/mima"), "newpass1");
+            ClickOnTheLoginScreen("newRegBtn");
+            Type(LoginUi + "/NewReg/mima", "newpass1");
             foreach (var (account, message) in new[] { ("12345678", "账号不能为纯数字"), ("youke123", "账号名不能以youke开头") })
             {
-                HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), account);
+                Type(LoginUi + "/NewReg/zhanghao", account);
                 Click(LoginUi + "/NewReg/registBtn");
                 Assert.True(EngineHost.RunUntil(() => Texts().Contains(message), 30), message);
             }
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/zhanghao"), "newbie1");
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/Input_RealName"), "林远山");
-            HostPointer.Type(GameObject.Find(LoginUi + "/NewReg/Input_IdCard"), "110101199003070000");
+            Type(LoginUi + "/NewReg/zhanghao", "newbie1");
+            Type(LoginUi + "/NewReg/Input_RealName", "林远山");
+            Type(LoginUi + "/NewReg/Input_IdCard", "110101199003070000");
             Click(LoginUi + "/NewReg/registBtn");
             Assert.True(EngineHost.RunUntil(() => Texts().Contains("身份证号码错误:效验失败"), 30));
 
             Click(LoginUi + "/NewReg/closeBtn");
             Click(LoginPanel + "/Btn_FindAccount");
-            HostPointer.Type(GameObject.Find(LoginUi + "/Panel_FindAccount/Input_Mobile"), "1380000000");
+            Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "1380000000");
             Click(LoginUi + "/Panel_FindAccount/Btn_OK");
             Assert.True(EngineHost.RunUntil(() => Texts().Contains("手机号长度必须是11位"), 30));
             Engine.Run(10);
@@ -189,6 +167,29 @@ namespace Tests
 
         const string LoginUi = "logincanvas(Clone)/LoginUi";
         const string Settings = "settingui(Clone)/Root";
+
+        /// <summary>The server of login.json, the program started, and a click on the login panel's button.</summary>
+        void ClickOnTheLoginScreen(string button)
+        {
+            StartServer("login.json");
+            StartProgram();
+            Assert.True(RunUntilActive(LoginPanel + "/" + button));
+            Click(LoginPanel + "/" + button);
+        }
+
+        /// <summary>The hall entered, its settings opened on the tab (Titles/…).</summary>
+        void OpenSettingsTab(string tab)
+        {
+            EnterHall();
+            Click(Hall + "/Down/setting");
+            Assert.True(RunUntilActive(Settings + "/Titles/" + tab));
+            Click(Settings + "/Titles/" + tab);
+        }
+
+        static void Type(string path, string text)
+        {
+            Assert.True(HostPointer.Type(GameObject.Find(path), text), "no input field at " + path);
+        }
 
         /// <summary>Clicks OK on the message box that shows the text.</summary>
         static void ConfirmBox(string text)
