@@ -35,6 +35,7 @@ namespace Tests
         [Fact]
         public void SettingsSendTheChangedInteractionFlagsOnClose()
         {
+            EnterHall();
             OpenSettingsTab("Jiaohu");
             // The role's settings word (PlayerData 514) is 0: every interaction toggle starts off.
             Click(Settings + "/PlJiaohu/AllowAddFriends");
@@ -49,6 +50,7 @@ namespace Tests
         [Fact]
         public void LoggingOutReturnsToTheLoginScreenAndLogsInAgain()
         {
+            EnterHall();
             OpenSettingsTab("Jichu");
             Click(Settings + "/PlJichu/Relogin");
             ConfirmBox("是否要退回登录界面?");
@@ -65,6 +67,7 @@ namespace Tests
         [Fact]
         public void QuittingSendsTheExitAndEndsTheProgram()
         {
+            EnterHall();
             OpenSettingsTab("Jichu");
             Click(Settings + "/PlJichu/Quitgame");
             ConfirmBox("是否要退出游戏?");
@@ -168,6 +171,50 @@ namespace Tests
         const string LoginUi = "logincanvas(Clone)/LoginUi";
         const string Settings = "settingui(Clone)/Root";
 
+        /// <summary>
+        /// Steam (the steam switch): the login panel shows only Btn_Steam, which sends ThirdLogin 268 with the Steam
+        /// stand-in's user and ticket; the hall opens. In Settings the Steam user sets a password: two that differ are
+        /// refused by the panel itself, equal ones go out as the account's md5 (803) and 804 is shown.
+        /// </summary>
+        [Fact]
+        public void ASteamUserLogsInWithTheTicketAndSetsAPassword()
+        {
+            // What the steam switch sets, before the launcher's Awake reads the command line.
+            Launcher.ChannelConfig.CHANNEL_ID = "steam";
+            try
+            {
+                StartServer("login.json");
+                StartProgram();
+                Assert.True(RunUntilActive(LoginPanel + "/Btn_Steam"));
+                Assert.Null(GameObject.Find(LoginPanel + "/loginBtn"));
+                Assert.Null(GameObject.Find(LoginPanel + "/Btn_Guest"));
+                Click(LoginPanel + "/Btn_Steam");
+
+                string login = BodyText(RunUntilSent(268));
+                Assert.Contains("76500000000000001", login);
+                Assert.Contains("0102030405060708", login);
+                Assert.True(RunUntilActive(Hall));
+
+                OpenSettingsTab("AccountSafe");
+                Click(Settings + "/PlAccountSafe/SteamUser/Btn_Bind");
+                Type(Settings + "/Panel_ResetPwd/Input_NewPwd", "steampw1");
+                Type(Settings + "/Panel_ResetPwd/Input_NewPwd2", "steampw2");
+                Click(Settings + "/Panel_ResetPwd/Btn_OK");
+                Assert.True(EngineHost.RunUntil(() => Texts().Contains("两次输入的密码不一致"), 30));
+                Assert.Null(m_Server.WaitForPacket(803, 0));
+
+                Type(Settings + "/Panel_ResetPwd/Input_NewPwd2", "steampw1");
+                Click(Settings + "/Panel_ResetPwd/Btn_OK");
+                // md5 of "steam@76500000000000001_steampw1", the account of the login's answer
+                Assert.Contains("a928971cbd0243afa75d4b90f466e9ca", BodyText(RunUntilSent(803)));
+                Assert.True(EngineHost.RunUntil(() => Texts().Contains("密码已设置,可用账号和密码登录"), 30));
+            }
+            finally
+            {
+                Launcher.ChannelConfig.CHANNEL_ID = string.Empty;
+            }
+        }
+
         /// <summary>The server of login.json, the program started, and a click on the login panel's button.</summary>
         void ClickOnTheLoginScreen(string button)
         {
@@ -177,10 +224,9 @@ namespace Tests
             Click(LoginPanel + "/" + button);
         }
 
-        /// <summary>The hall entered, its settings opened on the tab (Titles/…).</summary>
-        void OpenSettingsTab(string tab)
+        /// <summary>The hall's settings opened on the tab (Titles/…).</summary>
+        static void OpenSettingsTab(string tab)
         {
-            EnterHall();
             Click(Hall + "/Down/setting");
             Assert.True(RunUntilActive(Settings + "/Titles/" + tab));
             Click(Settings + "/Titles/" + tab);

@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: Callback<T> and the callback structs the callers register for, with the fields
-// they read (nothing is marshalled). With no Steam client no callback is ever dispatched; a handler is only kept.
+// they read (nothing is marshalled). The stand-in's client sends no callback; a handler is only kept.
 namespace Steamworks
 {
     public sealed partial class Callback<T>

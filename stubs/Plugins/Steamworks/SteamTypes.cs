@@ -4,7 +4,7 @@ using System;
 namespace Steamworks
 {
     /// <summary>
-    /// Marks a callback struct with its native callback number; with no Steam client nothing is dispatched, so the
+    /// Marks a callback struct with its native callback number; the stand-in dispatches nothing, so the
     /// number is not kept.
     /// </summary>
     [AttributeUsage(AttributeTargets.Struct, AllowMultiple = false)]
@@ -31,12 +31,12 @@ namespace Steamworks
 
     public partial struct CSteamID
     {
-        /// <summary>
-        /// The id 0 is no account: what Steam gives when no user is logged on.
-        /// </summary>
-        public static readonly CSteamID Nil = new CSteamID();
-
         private ulong m_SteamID;
+
+        public CSteamID(ulong ulSteamID)
+        {
+            m_SteamID = ulSteamID;
+        }
 
         public override string ToString()
         {
@@ -50,11 +50,6 @@ namespace Steamworks
 
     public partial struct AppId_t
     {
-        /// <summary>
-        /// The app id 0 is no app: what Steam gives when it is not running.
-        /// </summary>
-        public static readonly AppId_t Invalid = new AppId_t();
-
         internal uint m_AppId;
 
         public override string ToString()
@@ -84,8 +79,8 @@ namespace Steamworks
     public partial struct HAuthTicket
     {
         /// <summary>
-        /// The handle 0 is no ticket.
+        /// The ticket's handle; 0 is no ticket.
         /// </summary>
-        public static readonly HAuthTicket Invalid = new HAuthTicket();
+        internal uint m_HAuthTicket;
     }
 }
