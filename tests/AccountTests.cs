@@ -27,7 +27,7 @@ namespace Tests
             HostPointer.Type(nameInput.gameObject, "林badword");
             Click("createrole(Clone)/CreateBtn");
 
-            Assert.True(EngineHost.RunUntil(() => Texts().Contains("角色名含有敏感字"), 30));
+            WaitForShown("角色名含有敏感字");
             Assert.Null(m_Server.WaitForPacket(18, 0));
         }
 
@@ -87,12 +87,8 @@ namespace Tests
             Click(LoginUi + "/NewReg/registBtn");
 
             // md5 of "newbie1_newpass1"
-            string request = BodyText(RunUntilSent(259));
-            Assert.Contains("newbie1", request);
-            Assert.Contains("42098c6e8cca6ce25fc41db5a91a6c9e", request);
-            string login = BodyText(RunUntilSent(257));
-            Assert.Contains("newbie1", login);
-            Assert.Contains("42098c6e8cca6ce25fc41db5a91a6c9e", login);
+            AssertSent(259, "newbie1", "42098c6e8cca6ce25fc41db5a91a6c9e");
+            AssertSent(257, "newbie1", "42098c6e8cca6ce25fc41db5a91a6c9e");
             Assert.True(RunUntilActive(Hall));
         }
 
@@ -103,9 +99,7 @@ namespace Tests
             ClickOnTheLoginScreen("Btn_Guest");
 
             Assert.NotNull(RunUntilSent(261));
-            string login = BodyText(RunUntilSent(257));
-            Assert.Contains("youke10004", login);
-            Assert.Contains("c145c578f1ca5f1acf90cbca8c118b2a", login);
+            AssertSent(257, "youke10004", "c145c578f1ca5f1acf90cbca8c118b2a");
             Assert.True(RunUntilActive(Hall));
         }
 
@@ -119,7 +113,7 @@ namespace Tests
             ClickOnTheLoginScreen("Btn_FindAccount");
             Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "13800000000");
             Click(LoginUi + "/Panel_FindAccount/Btn_OK");
-            Assert.Contains("13800000000", BodyText(RunUntilSent(264)));
+            AssertSent(264, "13800000000");
 
             Assert.True(RunUntilActive(LoginUi + "/Panel_VerifySms/Btn_OK"));
             Type(LoginUi + "/Panel_VerifySms/Input_Sms", "123456");
@@ -132,11 +126,9 @@ namespace Tests
             Assert.Equal("player1", TextAt(LoginUi + "/Panel_ResetPwd/Text_UserName"));
             Type(LoginUi + "/Panel_ResetPwd/Input_NewPwd", "newpass1");
             Click(LoginUi + "/Panel_ResetPwd/Btn_OK");
-            string reset = BodyText(RunUntilSent(267));
-            Assert.Contains("standin-sms-verify", reset);
             // md5 of "player1_newpass1"
-            Assert.Contains("8ae0c0ce87e434d9b5818d173768fce9", reset);
-            Assert.Contains("8ae0c0ce87e434d9b5818d173768fce9", BodyText(RunUntilSent(257)));
+            AssertSent(267, "standin-sms-verify", "8ae0c0ce87e434d9b5818d173768fce9");
+            AssertSent(257, "8ae0c0ce87e434d9b5818d173768fce9");
             Assert.True(RunUntilActive(Hall));
         }
 
@@ -150,19 +142,19 @@ namespace Tests
             {
                 Type(LoginUi + "/NewReg/zhanghao", account);
                 Click(LoginUi + "/NewReg/registBtn");
-                Assert.True(EngineHost.RunUntil(() => Texts().Contains(message), 30), message);
+                WaitForShown(message);
             }
             Type(LoginUi + "/NewReg/zhanghao", "newbie1");
             Type(LoginUi + "/NewReg/Input_RealName", "林远山");
             Type(LoginUi + "/NewReg/Input_IdCard", "110101199003070000");
             Click(LoginUi + "/NewReg/registBtn");
-            Assert.True(EngineHost.RunUntil(() => Texts().Contains("身份证号码错误:效验失败"), 30));
+            WaitForShown("身份证号码错误:效验失败");
 
             Click(LoginUi + "/NewReg/closeBtn");
             Click(LoginPanel + "/Btn_FindAccount");
             Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "1380000000");
             Click(LoginUi + "/Panel_FindAccount/Btn_OK");
-            Assert.True(EngineHost.RunUntil(() => Texts().Contains("手机号长度必须是11位"), 30));
+            WaitForShown("手机号长度必须是11位");
             Engine.Run(10);
             Assert.Null(m_Server.WaitForPacket(259, 0));
             Assert.Null(m_Server.WaitForPacket(264, 0));
@@ -170,6 +162,8 @@ namespace Tests
 
         const string LoginUi = "logincanvas(Clone)/LoginUi";
         const string Settings = "settingui(Clone)/Root";
+        const string Profile = "personage(Clone)/Root";
+        const string Dialog = "accountsafeinput(Clone)/Root";
 
         /// <summary>
         /// Steam (the steam switch): the login panel shows only Btn_Steam, which sends ThirdLogin 268 with the Steam
@@ -190,9 +184,7 @@ namespace Tests
                 Assert.Null(GameObject.Find(LoginPanel + "/Btn_Guest"));
                 Click(LoginPanel + "/Btn_Steam");
 
-                string login = BodyText(RunUntilSent(268));
-                Assert.Contains("76500000000000001", login);
-                Assert.Contains("0102030405060708", login);
+                AssertSent(268, "76500000000000001", "0102030405060708");
                 Assert.True(RunUntilActive(Hall));
 
                 OpenSettingsTab("AccountSafe");
@@ -200,19 +192,207 @@ namespace Tests
                 Type(Settings + "/Panel_ResetPwd/Input_NewPwd", "steampw1");
                 Type(Settings + "/Panel_ResetPwd/Input_NewPwd2", "steampw2");
                 Click(Settings + "/Panel_ResetPwd/Btn_OK");
-                Assert.True(EngineHost.RunUntil(() => Texts().Contains("两次输入的密码不一致"), 30));
+                WaitForShown("两次输入的密码不一致");
                 Assert.Null(m_Server.WaitForPacket(803, 0));
 
                 Type(Settings + "/Panel_ResetPwd/Input_NewPwd2", "steampw1");
                 Click(Settings + "/Panel_ResetPwd/Btn_OK");
                 // md5 of "steam@76500000000000001_steampw1", the account of the login's answer
-                Assert.Contains("a928971cbd0243afa75d4b90f466e9ca", BodyText(RunUntilSent(803)));
-                Assert.True(EngineHost.RunUntil(() => Texts().Contains("密码已设置,可用账号和密码登录"), 30));
+                AssertSent(803, "a928971cbd0243afa75d4b90f466e9ca");
+                WaitForShown("密码已设置,可用账号和密码登录");
             }
             finally
             {
                 Launcher.ChannelConfig.CHANNEL_ID = string.Empty;
             }
+        }
+
+        /// <summary>Rename (Panel_Personage/Btn_Rename, free the first time): C2W_ChangeName 801 with the typed name; 802's name is shown.</summary>
+        [Fact]
+        public void RenamingTheRoleShowsTheNewName()
+        {
+            EnterHall();
+            OpenProfile();
+            Click(Profile + "/Panel_Personage/Btn_Rename");
+            Assert.Equal("0", TextAt(Profile + "/Panel_Personage/Rename_Tips/Tips2"));
+            Type(Profile + "/Panel_Personage/Rename_Tips/InputField", "飞云");
+            Click(Profile + "/Panel_Personage/Rename_Tips/Btn_Sure");
+
+            AssertSent(801, "飞云");
+            WaitForText(Profile + "/Panel_Personage/Name", "飞云");
+            Assert.Contains("改名成功,你的新名字是飞云", Texts());
+        }
+
+        /// <summary>The second rename costs valueconfig's base plus one step (0 + 50 yuanbao), which the role lacks: the buy tip, no request.</summary>
+        [Fact]
+        public void ASecondRenameThatCostsMoreYuanbaoThanTheRoleHasIsRefused()
+        {
+            EnterHall();
+            OpenProfile();
+            Click(Profile + "/Panel_Personage/Btn_Rename");
+            Type(Profile + "/Panel_Personage/Rename_Tips/InputField", "飞云");
+            Click(Profile + "/Panel_Personage/Rename_Tips/Btn_Sure");
+            WaitForText(Profile + "/Panel_Personage/Name", "飞云");
+
+            Click(Profile + "/Panel_Personage/Btn_Rename");
+            Assert.Equal("50", TextAt(Profile + "/Panel_Personage/Rename_Tips/Tips2"));
+            Type(Profile + "/Panel_Personage/Rename_Tips/InputField", "流云");
+            Click(Profile + "/Panel_Personage/Rename_Tips/Btn_Sure");
+            WaitForShown("元宝不足,是否购买元宝?");
+            Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 801));
+        }
+
+        /// <summary>Avatar (playerIcon/headbg → ChangeHead): the heads of EItem_Init 1793, the worn one ticked; Button_gh wears the selected one (1807 → 1808).</summary>
+        [Fact]
+        public void ChangingTheAvatarWearsTheSelectedHead()
+        {
+            EnterHall();
+            OpenProfile();
+            Click(Profile + "/Panel_Personage/playerIcon/headbg");
+
+            // The owned heads in reverse (101, 1), the first selected; head 1 is worn.
+            Transform page = GameObject.Find(Profile + "/ChangeHead/ScrollPanel/GridContent").transform.GetChild(0);
+            Assert.True(page.GetChild(0).Find("xz_kuang").gameObject.activeSelf);
+            Assert.False(page.GetChild(0).Find("gou").gameObject.activeSelf);
+            Assert.True(page.GetChild(1).Find("gou").gameObject.activeSelf);
+            Click(Profile + "/ChangeHead/Button_gh");
+
+            Assert.Equal((ushort)101, BitConverter.ToUInt16(RunUntilSent(1807).Body, 0));
+            Assert.True(EngineHost.RunUntil(() => page.GetChild(0).Find("gou").gameObject.activeSelf, 30));
+            Assert.False(page.GetChild(1).Find("gou").gameObject.activeSelf);
+            Assert.Contains("头像已更换", Texts());
+        }
+
+        /// <summary>Card backs (Toggle_cardback): cardbacks.xml's backs, only the owned one (2589 at login) with a use button; using it (2590 → 2591) marks it in use.</summary>
+        [Fact]
+        public void UsingAnOwnedCardBackMarksItInUse()
+        {
+            EnterHall();
+            OpenProfile();
+            Click(Profile + "/Toggle_Group/Toggle_cardback");
+
+            Transform backs = null;
+            Assert.True(EngineHost.RunUntil(() => (backs = GameObject.Find(Profile + "/Panel_cardBcak/ScrollPanel/content")?.transform) != null
+                && backs.childCount == 2 && backs.GetChild(1).Find("cardback").childCount == 1, 60));
+            Assert.Equal("默认卡背", backs.GetChild(0).Find("nameBg/name").GetComponent<Text>().text);
+            Assert.True(backs.GetChild(0).Find("btnChange").gameObject.activeSelf);
+            Assert.False(backs.GetChild(1).Find("btnChange").gameObject.activeSelf);
+            Assert.True(HostPointer.Click(backs.GetChild(0).Find("btnChange").gameObject));
+
+            Assert.Equal((ushort)1, BitConverter.ToUInt16(RunUntilSent(2590).Body, 0));
+            WaitForShown("卡背已更换");
+            backs = GameObject.Find(Profile + "/Panel_cardBcak/ScrollPanel/content").transform;
+            Assert.True(EngineHost.RunUntil(() => backs.GetChild(0).Find("useImage") != null && backs.GetChild(0).Find("useImage").gameObject.activeSelf, 30));
+        }
+
+        /// <summary>
+        /// Achievements (Toggle_chengjiu → 3330 with the role's id): 3329's values against achievement.xml's stages;
+        /// the point rewards (Bag_Btn) the role's 20 points reach are claimed (3331 → 3333), the others show progress.
+        /// </summary>
+        [Fact]
+        public void AchievementsShowTheirStagesAndAReachedPointRewardIsClaimed()
+        {
+            EnterHall();
+            OpenProfile();
+            Click(Profile + "/Toggle_Group/Toggle_chengjiu");
+
+            Assert.Equal(20001UL, BitConverter.ToUInt64(RunUntilSent(3330).Body, 0));
+            Transform cells = GameObject.Find(Profile + "/Panel_Allchengjiu/ScrollPanel/content").transform;
+            Assert.True(EngineHost.RunUntil(() => cells.childCount == 2, 30));
+            // 5 login days: the first stage (3) reached, the next (7) in progress; one pack purchase of 3: done.
+            Assert.Equal("5/7", cells.GetChild(0).Find("Progress").GetComponent<Text>().text);
+            Assert.Equal("连续登录7天", cells.GetChild(0).Find("CellTitle").GetComponent<Text>().text);
+            Assert.False(cells.GetChild(1).Find("Progress").gameObject.activeSelf);
+            Assert.True(cells.GetChild(1).Find("Finish_Reward").gameObject.activeSelf);
+
+            Click(Profile + "/Panel_Allchengjiu/Bag_Btn");
+            Transform rewards = GameObject.Find(Profile + "/Panel_Allchengjiu/Panel_JubaoBag/ScrollPanel/content").transform;
+            Assert.Equal("20/100", rewards.GetChild(1).Find("Progress").GetComponent<Text>().text);
+            Assert.False(rewards.GetChild(1).Find("Get").gameObject.activeSelf);
+            Assert.True(HostPointer.Click(rewards.GetChild(0).Find("Get").gameObject));
+
+            Assert.Equal((ushort)1, BitConverter.ToUInt16(RunUntilSent(3331).Body, 0));
+            Assert.True(rewards.GetChild(0).Find("Get_Reward").gameObject.activeSelf);
+            Assert.False(rewards.GetChild(0).Find("Get").gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// Account security, mobile: BindMobile 783 asks a code for the typed mobile, 784 binds it with the code and
+        /// 783's answer shows it bound; unbinding asks a code for the bound mobile (785) and 786 with the code, 785's
+        /// answer shows it unbound.
+        /// </summary>
+        [Fact]
+        public void AMobileIsBoundAndUnboundWithSmsCodes()
+        {
+            EnterHall();
+            OpenSettingsTab("AccountSafe");
+            Assert.Equal("未绑定", TextAt(Settings + "/PlAccountSafe/Txt_BindMobileStatus"));
+            OpenAccountDialog("Btn_BindMobile");
+            Type(Dialog + "/Input_UserName", "13800000000");
+            Click(Dialog + "/Btn_RequestVerifyCode");
+            AssertSent(783, "13800000000");
+            Type(Dialog + "/Input_Pwd", "123456");
+            Click(Dialog + "/Btn_OK");
+
+            AssertSent(784, "13800000000", "123456");
+            WaitForText(Settings + "/PlAccountSafe/Txt_BindMobileStatus", "已绑定");
+            Assert.Contains("已绑定手机13800000000", Texts());
+            // Its reward is still to claim (flag 512): the button claims (788), then unbinds.
+            Assert.Equal("领取", TextAt(Settings + "/PlAccountSafe/Btn_BindMobile/Text"));
+            Click(Settings + "/PlAccountSafe/Btn_BindMobile");
+            WaitForText(Settings + "/PlAccountSafe/Btn_BindMobile/Text", "解绑");
+
+            OpenAccountDialog("Btn_BindMobile");
+            Click(Dialog + "/Btn_RequestVerifyCode");
+            AssertSent(785, "13800000000");
+            Type(Dialog + "/Input_Pwd", "654321");
+            Click(Dialog + "/Btn_OK");
+            AssertSent(786, "654321");
+            WaitForText(Settings + "/PlAccountSafe/Txt_BindMobileStatus", "未绑定");
+        }
+
+        /// <summary>
+        /// Account security, rewards: the registered account's (787) and the real-name data's (791, flag 8192 of
+        /// PlayerData) are claimed; the flags of UpdatePlayerFlag 780 turn each button into its claimed tip.
+        /// </summary>
+        [Fact]
+        public void TheAccountAndRealNameRewardsAreClaimed()
+        {
+            EnterHall();
+            OpenSettingsTab("AccountSafe");
+            Assert.Equal("领取", TextAt(Settings + "/PlAccountSafe/Btn_GuestToReg/Text"));
+            Assert.Equal("已绑定", TextAt(Settings + "/PlAccountSafe/Panel_RealName/Txt_BindStatus"));
+            Assert.Equal("领取", TextAt(Settings + "/PlAccountSafe/Panel_RealName/Btn_Bind/Text"));
+            Click(Settings + "/PlAccountSafe/Btn_GuestToReg");
+            Assert.NotNull(RunUntilSent(787));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Settings + "/PlAccountSafe/Btn_GuestToReg") == null, 30));
+            Assert.NotNull(GameObject.Find(Settings + "/PlAccountSafe/Txt_GuestToRegRewardTip"));
+
+            Click(Settings + "/PlAccountSafe/Panel_RealName/Btn_Bind");
+            Assert.NotNull(RunUntilSent(791));
+            Assert.True(RunUntilActive(Settings + "/PlAccountSafe/Panel_RealName/Txt_RewardTip", 30));
+            Assert.Null(GameObject.Find(Settings + "/PlAccountSafe/Panel_RealName/Btn_Bind"));
+        }
+
+        /// <summary>A guest account (youke…) registers from Settings: GuestToReg 782 with the account and its md5; 782's answer saves it and shows it bound.</summary>
+        [Fact]
+        public void AGuestAccountBecomesARegisteredOne()
+        {
+            StartServer("guest.json");
+            StartProgram();
+            LogInAs("youke10004", "guest1234");
+            Assert.True(RunUntilActive(Hall));
+            OpenSettingsTab("AccountSafe");
+            Assert.Equal("未绑定", TextAt(Settings + "/PlAccountSafe/Txt_GuestToRegStatus"));
+            OpenAccountDialog("Btn_GuestToReg");
+            Type(Dialog + "/Input_UserName", "newbie2");
+            Type(Dialog + "/Input_Pwd", "newpass2");
+            Click(Dialog + "/Btn_OK");
+
+            // md5 of "newbie2_newpass2"
+            AssertSent(782, "newbie2", "af531702a23e0488776e87180cd34ab2");
+            WaitForText(Settings + "/PlAccountSafe/Txt_GuestToRegStatus", "已绑定");
+            Assert.Contains("已升级为正式账号newbie2", Texts());
         }
 
         /// <summary>The server of login.json, the program started, and a click on the login panel's button.</summary>
@@ -230,6 +410,38 @@ namespace Tests
             Click(Hall + "/Down/setting");
             Assert.True(RunUntilActive(Settings + "/Titles/" + tab));
             Click(Settings + "/Titles/" + tab);
+        }
+
+        static void OpenProfile()
+        {
+            Click(Hall + "/playerInfo/Image");
+            Assert.True(RunUntilActive(Profile + "/Panel_Personage/Btn_Rename"));
+        }
+
+        /// <summary>Runs frames until the client has sent the command; its body carries each of the texts.</summary>
+        void AssertSent(int command, params string[] texts)
+        {
+            string body = BodyText(RunUntilSent(command));
+            foreach (string text in texts)
+                Assert.Contains(text, body);
+        }
+
+        /// <summary>Opens the account dialog (ui/accountsafeinput) by the security tab's button.</summary>
+        static void OpenAccountDialog(string button)
+        {
+            Click(Settings + "/PlAccountSafe/" + button);
+            Assert.True(RunUntilActive(Dialog + "/Btn_OK"));
+        }
+
+        static void WaitForText(string path, string text)
+        {
+            Assert.True(EngineHost.RunUntil(() => TextAt(path) == text, 60), path + " never showed " + text);
+        }
+
+        /// <summary>Runs frames until an active Text in the scene shows the text (a message box, a tip).</summary>
+        static void WaitForShown(string text)
+        {
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains(text), 30), text + " never shown");
         }
 
         static void Type(string path, string text)
