@@ -304,8 +304,8 @@ namespace GameDll
                       
                       if (m_OpenTag == EUiTag.Game)
                       {
-                          UiMgr.GetInstance().DestroyFullUi();//关闭已有Ui为了不干扰游戏开始的黑动画
                           SceneMgr.GetInstance().m_GameScene = GameScene.Create(m_Scene);
+                          UiMgr.GetInstance().SwitchToGameScene(SceneMgr.GetInstance().m_GameScene);//关闭已有Ui为了不干扰游戏开始的黑动画
 
                           AssetMgr.Instance().DelToAssetMap("scene/gametabel" + m_Scene.m_GameSceneId, "gametabel" + m_Scene.m_GameSceneId);
                       }

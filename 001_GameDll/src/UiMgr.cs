@@ -513,6 +513,9 @@ namespace GameDll {
 
         public void SwitchToGameScene(GameScene scene) {
             DestroyFullUi();
+            scene.m_OptionAndStyle = UiOpenOptionAndStyle.NEW_FULL_SCENE;
+            m_UiMap.Add(EUiTag.Game, scene);
+            m_FullUiList.Add(scene);
         }
 
         public void CloseUi(EUiTag tag) {
