@@ -71,5 +71,167 @@ namespace Tests
             Assert.Null(GameObject.Find(Table + "/FighterDown/CZHand/Card13_0_Hand"));
             Assert.Equal("第1回合", TextAt(Table + "/TabelCanvas/Text_TurnCount"));
         }
+
+        [Fact]
+        public void TheHeroSkillDrawsAndTheEndedTurnComesBackAfterTheOpponentsAttack()
+        {
+            StartMatch();
+            SwapCard13();
+
+            // UseActiveSkill 1049: the hero (serial 1) and its skill (serial 2); the answer draws card 16.
+            Click(Down + "/Line/HeroSkillBtn");
+            Assert.Equal("0100000002000000", Convert.ToHexString(RunUntilSent(1049).Body));
+            Assert.True(RunUntilActive(Table + "/FighterDown/CZHand/Card16_0_Hand"));
+
+            // EndActionSelf 1041 (GameTabel/turn): the opponent's turn 2 plays Flame Knight, which hits the hero for 3;
+            // turn 3 is the player's again and draws card 17.
+            Click(Table + "/GameTabel/turn");
+            Assert.NotNull(RunUntilSent(1041));
+            Assert.True(RunUntilText(Table + "/TabelCanvas/Text_TurnCount", "第3回合", 600));
+            Assert.NotNull(GameObject.Find(Table + "/FighterUp/CZBattle/Zone1/Card100000011_1_Battle"));
+            Assert.Equal("27", TextAt(Down + "/Line/Life/LifeNum"));
+            Assert.True(RunUntilActive(Table + "/FighterDown/CZHand/Card17_0_Hand"));
+        }
+
+        /// <summary>
+        /// The hero skill is once a turn: after UpdateGetSkill counts it used, the button turns gray and a second click
+        /// is refused by the client (SetSkillArgs.BeginUseActiveSkill) with nothing sent.
+        /// </summary>
+        [Fact]
+        public void AUsedHeroSkillIsRefusedWithoutAsking()
+        {
+            StartMatch();
+            SwapCard13();
+            Click(Down + "/Line/HeroSkillBtn");
+            Assert.True(RunUntilActive(Table + "/FighterDown/CZHand/Card16_0_Hand"));
+            Assert.True(RunUntilActive(Down + "/Line/HeroSkillBtn/skillgray"));
+
+            Click(Down + "/Line/HeroSkillBtn");
+            Engine.Run(30);
+            Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 1049));
+        }
+
+        [Fact]
+        public void GivingUpShowsTheResultAndContinueGoesBackToTheHall()
+        {
+            StartMatch();
+            SwapCard13();
+
+            // TabelCanvasTop/Button_Option opens ui/sceneoption; its Button_Giveup sends Giveup 1093 (0: give up).
+            Click(Table + "/TabelCanvasTop/Button_Option");
+            Assert.True(RunUntilActive("sceneoption(Clone)/Panel_Option/Button_Giveup"));
+            Click("sceneoption(Clone)/Panel_Option/Button_Giveup");
+            Assert.Equal("0000", Convert.ToHexString(RunUntilSent(1093).Body));
+
+            // Result 1037 (the opponent wins by Giveup) closes the table; ui/result shows FightResult 2096's experience.
+            Assert.True(RunUntilActive("result(Clone)/Center/Result/btns/Continue", 300));
+            Assert.NotNull(GameObject.Find("result(Clone)/Center/Result/Image_Lose"));
+            Assert.Null(GameObject.Find("result(Clone)/Center/Result/Image_Win"));
+            Assert.Equal("+10", TextAt("result(Clone)/Center/Result/AddExp"));
+
+            Click("result(Clone)/Center/Result/btns/Continue");
+            // No pop-up waits, so the scene goes back to the hall, which reopens the ladder's screen (LadderMatch).
+            Assert.True(RunUntilActive("hall(Clone)", 300));
+            Assert.Null(GameObject.Find(Table));
+            Assert.Null(GameObject.Find("result(Clone)"));
+        }
+
+        [Fact]
+        public void TheWatcherListShowsWhoWatchesAndOpensTheHandToThem()
+        {
+            EnterHall();
+            MatchFound();
+
+            // AddWatcher 1114 comes with the match's opening: Fan watches the player.
+            Assert.True(RunUntilActive(Table + "/TabelCanvasTop/Button_WatcherList", 600));
+            Assert.Equal("1", TextAt(Table + "/TabelCanvasTop/Button_WatcherList/Text"));
+            Click(Table + "/TabelCanvasTop/Button_WatcherList");
+            const string cell = "watcherlist(Clone)/Root/Panel_Watchers/Cell_Temp(Clone)";
+            Assert.True(RunUntilActive(cell + "/Button_OpenHand"));
+            Assert.Equal("Fan", TextAt(cell + "/Text_Name"));
+
+            // OpenHandToWatcher 1116: Fan's id and 1 (open); the answer turns the cell's button into CloseHand.
+            Click(cell + "/Button_OpenHand");
+            Assert.Equal("244E0000000000000100", Convert.ToHexString(RunUntilSent(1116).Body));
+            Assert.True(RunUntilActive(cell + "/Button_CloseHand"));
+            Assert.Null(GameObject.Find(cell + "/Button_OpenHand"));
+        }
+
+        [Fact]
+        public void WatchingALiveMatchLoadsItsTableAndLeavingSendsWatchExit()
+        {
+            EnterHall();
+            Click(Hall + "/Down/watchRoomBtn");
+
+            // C2W_WatchRoomList 2080 (ladder); W2C_WatchRoomList 2081 lists Rival against Ace.
+            const string cell = "watchlist(Clone)/Root/RoomList/Viewport/CellInfo(Clone)";
+            Assert.True(RunUntilActive(cell + "/player1/Button_Watch"));
+            Assert.Equal("Rival", TextAt(cell + "/player1/NameTxt"));
+            Assert.Equal("Ace", TextAt(cell + "/player2/NameTxt"));
+            Click(cell + "/player1/Button_Watch");
+
+            // C2W_WatchRequest 2063: 1, scene 30002, fighter 0; W2C_WatchResult 2064 gives its verify code for
+            // WatchVerifyRequest 1029, and InitSceneData 1031 (watch 1) loads the table.
+            Assert.Equal("0100000032750000000000000000", Convert.ToHexString(RunUntilSent(2063).Body));
+            byte[] verify = RunUntilSent(1029).Body;
+            Assert.Equal(30002UL, BitConverter.ToUInt64(verify, 31));
+            Assert.Equal("watch-code", Encoding.UTF8.GetString(verify, 43, 10));
+            Assert.True(RunUntilActive(Table + "/TabelCanvasTop/Button_Option", 600));
+            Assert.NotNull(RunUntilSent(1102));
+
+            // A watcher's option menu leaves ("退出"): WatchExit 1119, and the hall reopens the watch list.
+            Click(Table + "/TabelCanvasTop/Button_Option");
+            Assert.True(RunUntilActive("sceneoption(Clone)/Panel_Option/Button_Giveup"));
+            Assert.Equal("退出", TextAt("sceneoption(Clone)/Panel_Option/Button_Giveup/Text"));
+            Click("sceneoption(Clone)/Panel_Option/Button_Giveup");
+            Assert.NotNull(RunUntilSent(1119));
+            Assert.Null(m_Server.WaitForPacket(1093, 0));
+            Assert.True(RunUntilActive(cell + "/player1/Button_Watch", 300));
+            Assert.Null(GameObject.Find(Table));
+        }
+
+        [Fact]
+        public void AReplayIsWatchedThroughItsOwnRequest()
+        {
+            EnterHall();
+            // The world's WeekLadderMatchReplays 2109, as the week ladder screen's Button_Replays gets it: one replay.
+            m_Server.Send(2109, (ushort)1, 22u, 40001UL, (ushort)1,
+                20001UL, "Tester", (ushort)1, (ushort)1, 20002UL, "Rival", (ushort)2, (ushort)8);
+            const string cell = "replaylist(Clone)/Root/Panel_Replays/Cell_Temp(Clone)";
+            Assert.True(RunUntilActive(cell + "/Panel_Player1/Button_Watch"));
+            Assert.Equal("Rival(胜)", TextAt(cell + "/Panel_Player2/Text_Name"));
+            Click(cell + "/Panel_Player1/Button_Watch");
+
+            // C2W_WatchReplayRequest 2078: replay 40001 from side 0; W2C_WatchReplayResult 2079 is read as a watch
+            // result, so the replay's scene is verified as a watched one (1029).
+            Assert.Equal("419C0000000000000000", Convert.ToHexString(RunUntilSent(2078).Body));
+            Assert.Equal(30002UL, BitConverter.ToUInt64(RunUntilSent(1029).Body, 31));
+        }
+
+        /// <summary>
+        /// tests/Scenarios/reconnect.json: player1's match is running. After the hall the world sends the match again
+        /// (2050, reconnect 1), the scene comes in state Action, and the client asks to reconnect instead of starting.
+        /// </summary>
+        [Fact]
+        public void ReconnectingIntoARunningMatchRestoresItsTable()
+        {
+            StartServer("reconnect.json");
+            StartProgram();
+            LogInAs("player1", "secret1");
+
+            Assert.Equal(1, BitConverter.ToUInt16(RunUntilSent(1025, 300).Body, 55));
+            // ReconnectRequest 1027: scene 30001, the player, seat 0, both verify codes.
+            byte[] reconnect = RunUntilSent(1027, 600).Body;
+            Assert.Equal(30001UL, BitConverter.ToUInt64(reconnect, 0));
+            Assert.Equal(20001UL, BitConverter.ToUInt64(reconnect, 8));
+            Assert.Equal(0, BitConverter.ToUInt16(reconnect, 16));
+            Assert.Contains("scene-code", Encoding.UTF8.GetString(reconnect));
+            // ReconnectResult 1028, then LoadSceneOK 1102 is answered with the match as it stands.
+            Assert.Null(m_Server.WaitForPacket(1036, 0));
+            Assert.True(RunUntilText(Table + "/TabelCanvas/Text_TurnCount", "第3回合", 300));
+            Assert.Equal("27", TextAt(Down + "/Line/Life/LifeNum"));
+            Assert.NotNull(GameObject.Find(Table + "/FighterDown/CZHand/Card17_0_Hand"));
+            Assert.NotNull(GameObject.Find(Table + "/FighterUp/CZBattle/Zone1/Card100000011_1_Battle"));
+        }
     }
 }

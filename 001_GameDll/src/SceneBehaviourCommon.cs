@@ -2250,7 +2250,7 @@ namespace GameDll
                 return;
             }
 
-            foreach (Card cardModel in refreshCardZoneBhvArg.m_Zone.m_CardModels)
+            foreach (Card cardModel in refreshCardZoneBhvArg.m_Zone.m_CardModels.ToArray())
             {
                 if (cardModel != null)
                 {
