@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -17,9 +16,9 @@ namespace Tests
         const string Down = Table + "/TabelCanvas/down";
 
         /// <summary>The world's W2C_MatchResult 2050 (WorldScene.OnPacket_MatchResult): OK, the scene's address, its verify code, its id, the player's seat, reconnect.</summary>
-        void MatchFound(ushort reconnect = 0)
+        void MatchFound()
         {
-            m_Server.Send(2050, 1u, 0u, "scene-code", 30001UL, (ushort)0, reconnect);
+            m_Server.Send(2050, 1u, 0u, "scene-code", 30001UL, (ushort)0, (ushort)0);
         }
 
         /// <summary>The hall, a match found, the table loaded and the opening hand dealt: the mulligan's ChooseTable waits.</summary>
