@@ -12,12 +12,12 @@ namespace GameDll
         public float m_StartX = 0f;             // 消息框的左边距
         public float m_MaxWidth = 0f;           // 内容区的宽度
         private float m_Space = 10f;            // 消息框之间的间距
-        private RectTransform m_Rect;
+        // Read when used: the code also adds this component to inactive objects (the person view), whose Awake waits for their activation.
+        private RectTransform m_Rect { get { return transform as RectTransform; } }
         private List<ChatLable> m_Lables = new List<ChatLable>();
 
         private void Awake()
         {
-            m_Rect = transform as RectTransform;
             m_MaxWidth = m_Rect.rect.width;
         }
 
