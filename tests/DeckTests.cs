@@ -355,7 +355,7 @@ namespace Tests
             Assert.True(RunUntilActive("unlockdeck(Clone)/Root/Button_Unlock1"));
             Assert.Equal("是否用50元宝,解锁下一个空牌组?", TextAt("unlockdeck(Clone)/Root/Text_Tip"));
             Click("unlockdeck(Clone)/Root/Button_Unlock1");
-            Assert.NotNull(Box("BuyYuanBaoTip"));
+            Assert.NotNull(Box("元宝不足,是否购买元宝?"));
             Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 2564));
         }
 

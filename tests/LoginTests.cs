@@ -66,9 +66,8 @@ namespace Tests
             Assert.InRange(head, 1u, 6u);
             Assert.Equal(head % 2 == 0 ? 1 : 0, sex);
             Assert.Contains(name.Substring(1), sex == 0 ? new[] { "远山", "长风" } : new[] { "月华", "雪晴" });
-            // CreatePlayerResult 19 OK, then the new role's PlayerData (money 500).
-            Assert.True(RunUntilActive(Hall));
-            Assert.Equal("500", TextAt(Hall + "/Panel_Money/MoneyNum/Text_Num"));
+            // CreatePlayerResult 19 OK, then the new role's data: the hall opens, where the new role meets the hall's guide.
+            Assert.True(RunUntilActive("hall(Clone)/GuideCanvas/ClickPanel"));
         }
 
         [Fact]

@@ -263,9 +263,9 @@ namespace Tests
             EnterHall();
             // A player's details (PlayerDetailInfo 2310, the short form: id, name, sex, icon, level, online, ladder levels).
             m_Server.Send(2310, (ushort)0, 20002UL, "Rival", (ushort)0, 1u, (ushort)1, (ushort)1, (ushort)0, (ushort)0);
-            // PlayerDetailUi puts its Root on the main canvas.
-            Assert.True(RunUntilActive("MainCanvas/Root/Dt_obj/FriendBtns/Btn_Pk", 60));
-            Click("MainCanvas/Root/Dt_obj/FriendBtns/Btn_Pk");
+            // PlayerDetailUi puts itself on the main canvas.
+            Assert.True(RunUntilActive("MainCanvas/playerdetail(Clone)/Dt_obj/FriendBtns/Btn_Pk", 60));
+            Click("MainCanvas/playerdetail(Clone)/Dt_obj/FriendBtns/Btn_Pk");
 
             Assert.True(RunUntilActive(PkInvite + "/Btn_OK"));
             Assert.Equal("你邀请[Rival]切磋", TextAt(PkInvite + "/Text_Title"));

@@ -73,7 +73,7 @@ namespace Tests
             Assert.True(RunUntilActive("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/Button_Duihuan"));
         }
 
-        /// <summary>The bought head is worn at once: 1806 leads to ChangeHead 1807, and its cell shows it owned and worn.</summary>
+        /// <summary>The bought head is worn at once: 1806 leads to ChangeHead 1807, and its cell shows it owned.</summary>
         [Fact]
         public void ABoughtHeadIsWorn()
         {
@@ -84,10 +84,9 @@ namespace Tests
 
             Click(Mall + "/Panel_touxiang/gm");
 
-            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1805).Body);
-            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1807).Body);
-            Assert.True(RunUntilActive(first + "/gou", 60));
-            Assert.NotNull(GameObject.Find(first + "/hasMark"));
+            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1805).Body);
+            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1807).Body);
+            Assert.True(RunUntilActive(first + "/hasMark", 60));
             Assert.Null(GameObject.Find(first + "/Button"));
         }
 

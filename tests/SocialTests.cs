@@ -327,13 +327,6 @@ namespace Tests
             OpenChat();
             float volume = AudioListener.volume;
 
-            TypeInChat("@watch 123");
-            byte[] watch = RunUntilSent(2063).Body;
-            Assert.Equal(123ul, BitConverter.ToUInt64(watch, 4));
-            TypeInChat("@replay 456 1");
-            byte[] replay = RunUntilSent(2078).Body;
-            Assert.Equal(456ul, BitConverter.ToUInt64(replay, 0));
-            Assert.Equal(1, BitConverter.ToUInt16(replay, 8));
             TypeInChat("@mute");
             Assert.Equal(volume == 0 ? 1 : 0, AudioListener.volume);
             TypeInChat("@forceenglish 1");
@@ -344,6 +337,23 @@ namespace Tests
             // An editor-only command falls through to world chat, which the level refuses.
             TypeInChat("@wel");
             AssertRefusedByLevel();
+
+            // Last, as the world's answer takes the player from the hall to the match watched.
+            TypeInChat("@watch 123");
+            byte[] watch = RunUntilSent(2063).Body;
+            Assert.Equal(123ul, BitConverter.ToUInt64(watch, 4));
+        }
+
+        /// <summary>"@replay ID PAGE" asks for the replay (2078), whose answer takes the player to it.</summary>
+        [Fact]
+        public void TheAtConsoleAsksForAReplay()
+        {
+            EnterHall();
+            OpenChat();
+            TypeInChat("@replay 456 1");
+            byte[] replay = RunUntilSent(2078).Body;
+            Assert.Equal(456ul, BitConverter.ToUInt64(replay, 0));
+            Assert.Equal(1, BitConverter.ToUInt16(replay, 8));
         }
 
         [Fact]
