@@ -407,6 +407,58 @@ namespace Tests
             Assert.Null(GameObject.Find(Deck));
         }
 
+        /// <summary>
+        /// Asking a friend for help: a friend's details (Rival's), Btn_DeckRequest, then deckassistselectdeck on the first
+        /// deck; its OK sends DeckAssistRequest 2580, which the world answers as sent (2581) and agreed (2582).
+        /// </summary>
+        [Fact]
+        public void AFriendIsAskedToHelpWithADeck()
+        {
+            EnterHall();
+            OpenAFriendsDetail();
+            Click(Detail + "/FriendBtns/Btn_DeckRequest");
+            const string Ask = "deckassistselectdeck(Clone)/Root";
+            Assert.True(RunUntilActive(Ask + "/Button_OK"));
+            Assert.Equal("请Rival协助你组牌", TextAt(Ask + "/Text_Tip"));
+            Assert.Equal("Gold", TextAt(Ask + "/StartPanel/DeckdBg/Button/DeckHead/Panel/Text"));
+            Click(Ask + "/Button_OK");
+
+            BinaryReader request = Body(RunUntilSent(2580));
+            Assert.Equal(30001UL, request.ReadUInt64());
+            Assert.Equal(0, request.ReadUInt16());
+            Assert.Equal("", ReadString(request));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("[Rival]同意协助你组牌"), 60));
+            Assert.Contains("已发出协助组牌请求,等待对方回应", Texts());
+            Assert.Null(GameObject.Find(Ask));
+        }
+
+        /// <summary>
+        /// The 8-player room (login.json's desk swaps reserve cards) offers Button_Reserve instead of the deck editing; it
+        /// opens exchangereserve on the sealed deck, whose Button_Save with nothing moved closes it without ExchangeReserve 2574.
+        /// </summary>
+        [Fact]
+        public void TheSealedRoomOpensTheReserveExchange()
+        {
+            EnterHall();
+            Click(Hall + "/SealedDeck");
+            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
+            Click("sealeddeck(Clone)/Root/Button_Apply");
+            const string Room = "matchinglist(Clone)/Root";
+            Assert.True(RunUntilActive(Room + "/Button_Reserve", 60));
+            Assert.Null(GameObject.Find(Room + "/Button_EditDeck"));
+            Click(Room + "/Button_Reserve");
+
+            const string Exchange = "exchangereserve(Clone)/Root";
+            Assert.True(RunUntilActive(Exchange + "/Button_Save"));
+            Assert.Equal("40", TextAt(Exchange + "/Text_MainNum"));
+            Assert.Equal("(40-80)", TextAt(Exchange + "/Text_MainLimit"));
+            Assert.Equal("2", TextAt(Exchange + "/Text_ReserveNum"));
+            Assert.Equal("铁甲卫士", TextAt(Exchange + "/Scroll_Reserve/Viewport/Content/Cell_TempCard_Reserve(Clone)/Text_Name"));
+            Click(Exchange + "/Button_Save");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Exchange) == null, 30));
+            Assert.Null(m_Server.ReceivedPackets().Find(p => p.Command == 2574));
+        }
+
         /// <summary>Button_Stat's panel: Button_DeckInfor shows the deck's statistics (DeckInforUI); the sort toggles order the deck's cards.</summary>
         [Fact]
         public void TheStatPanelShowsDeckInfoAndSortsTheDeck()

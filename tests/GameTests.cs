@@ -22,6 +22,7 @@ namespace Tests
     {
         protected const string LoginPanel = "logincanvas(Clone)/LoginUi/Login";
         protected const string Hall = "hall(Clone)/MainUiCanvas";
+        protected const string Detail = "MainCanvas/playerdetail(Clone)/Dt_obj";
         protected readonly EngineHost m_Host = new EngineHost("BundleDB");
         protected Server m_Server;
 
@@ -79,6 +80,25 @@ namespace Tests
             StartProgram();
             LogInAs("player1", "secret1");
             Assert.True(RunUntilActive(Hall));
+        }
+
+        /// <summary>
+        /// A friend's details, as the friends screen opens them: Rival's request (login.json) accepted, then his cell's
+        /// lookbtn in the friends list (PlayerDetailInfo 2310, which the world answers with Rival's details).
+        /// </summary>
+        protected void OpenAFriendsDetail()
+        {
+            const string Friends = "MainCanvas/socialpanel(Clone)/FriendMain";
+            Assert.True(RunUntilActive("MainCanvas/socialpanel(Clone)/friendsBtn"));
+            Click("MainCanvas/socialpanel(Clone)/friendsBtn");
+            Assert.True(RunUntilActive(Friends + "/Tm_obj/ScView/content/30001/touch"));
+            Click(Friends + "/Tm_obj/ScView/content/30001/touch");
+            Assert.True(RunUntilActive(Detail + "/FriendBtns/addFriend/Btn_Yes"));
+            Click(Detail + "/FriendBtns/addFriend/Btn_Yes");
+            Click(Friends + "/Navigation_bar/Friendbtn");
+            Assert.True(RunUntilActive(Friends + "/Fm_obj/ScView/content/30001/lookbtn"));
+            Click(Friends + "/Fm_obj/ScView/content/30001/lookbtn");
+            Assert.True(RunUntilActive(Detail + "/FriendBtns/Btn_Pk"));
         }
 
         protected static bool RunUntilActive(string path, int frames = 300)

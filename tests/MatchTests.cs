@@ -8,6 +8,7 @@ namespace Tests
     /// <summary>
     /// A match, from the client's VerifyRequest 1025 on: the table, the mulligan, the moves, surrender and the result.
     /// Each test starts the match as the world pushes a match found (W2C_MatchResult 2050); login.json answers the rest.
+    /// The last pages the 8-player matches' records.
     /// </summary>
     public class MatchTests : GameTests
     {
@@ -231,6 +232,38 @@ namespace Tests
             Assert.Equal("27", TextAt(Down + "/Line/Life/LifeNum"));
             Assert.NotNull(GameObject.Find(Table + "/FighterDown/CZHand/Card17_0_Hand"));
             Assert.NotNull(GameObject.Find(Table + "/FighterUp/CZBattle/Zone1/Card100000011_1_Battle"));
+        }
+
+        /// <summary>
+        /// The 8-player records: today's match 500 (MatchRecordData 2097 after login) and the room's own 501, added on
+        /// signing up (AddMatchRecord 2098). The sealed event's Button_MacthRecord shows the last, the room as it is; the
+        /// page before asks for match 500 (RequestMatchData 2099), whose finished desk the world's 2100 fills in.
+        /// </summary>
+        [Fact]
+        public void TodaysEightPlayerMatchesArePagedInTheRecords()
+        {
+            const string Entry = "sealeddeck(Clone)/Root";
+            const string Room = "matchinglist(Clone)/Root";
+            const string Seat2 = Room + "/Panel/Player2/TempCell_Left(Clone)";
+            EnterHall();
+            Click(Hall + "/SealedDeck");
+            Assert.True(RunUntilActive(Entry + "/Button_MacthRecord"));
+            Click(Entry + "/Button_Apply");
+            Assert.True(RunUntilActive(Room + "/Button_Prepare", 60));
+            Click(Room + "/Button_Fanhui");
+            Assert.True(RunUntilActive(Entry + "/Button_MacthRecord"));
+            Click(Entry + "/Button_MacthRecord");
+
+            Assert.True(RunUntilActive(Room + "/Panel_Record/Text_PageInfo"));
+            Assert.Equal("2/2", TextAt(Room + "/Panel_Record/Text_PageInfo"));
+            Assert.Equal("Rival", TextAt(Seat2 + "/name"));
+            Assert.Null(GameObject.Find(Room + "/Button_Prepare"));
+            Click(Room + "/Panel_Record/Button_PrevPage");
+            Assert.Equal(500u, BitConverter.ToUInt32(RunUntilSent(2099).Body, 0));
+            Assert.True(RunUntilText(Seat2 + "/name", "Sage", 60));
+            Assert.Equal("2", TextAt(Seat2 + "/Text_Score"));
+            Assert.Equal("1", TextAt(Room + "/Panel/Player1/TempCell_Left(Clone)/Text_Score"));
+            Assert.Equal("1/2", TextAt(Room + "/Panel_Record/Text_PageInfo"));
         }
     }
 }

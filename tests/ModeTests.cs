@@ -257,21 +257,19 @@ namespace Tests
             Assert.Null(m_Server.WaitForPacket(2105, 0));
         }
 
+        /// <summary>The friends list, a friend's details (Rival, once his request is accepted), Btn_Pk, then pkinvite's Btn_OK: C2W_FriendMatchRequest 2059 with the first deck.</summary>
         [Fact]
         public void AFriendIsChallengedFromTheirDetails()
         {
             EnterHall();
-            // A player's details (PlayerDetailInfo 2310, the short form: id, name, sex, icon, level, online, ladder levels).
-            m_Server.Send(2310, (ushort)0, 20002UL, "Rival", (ushort)0, 1u, (ushort)1, (ushort)1, (ushort)0, (ushort)0);
-            // PlayerDetailUi puts itself on the main canvas.
-            Assert.True(RunUntilActive("MainCanvas/playerdetail(Clone)/Dt_obj/FriendBtns/Btn_Pk", 60));
-            Click("MainCanvas/playerdetail(Clone)/Dt_obj/FriendBtns/Btn_Pk");
+            OpenAFriendsDetail();
+            Click(Detail + "/FriendBtns/Btn_Pk");
 
             Assert.True(RunUntilActive(PkInvite + "/Btn_OK"));
             Assert.Equal("你邀请[Rival]切磋", TextAt(PkInvite + "/Text_Title"));
             Click(PkInvite + "/Btn_OK");
             ReceivedPacket request = RunUntilSent(2059);
-            Assert.Equal(20002UL, BitConverter.ToUInt64(request.Body, 0));
+            Assert.Equal(30001UL, BitConverter.ToUInt64(request.Body, 0));
             Assert.Equal(0, U16(request, 8));
             AssertMatchBegins();
         }

@@ -18,7 +18,6 @@ namespace Tests
     {
         const string Social = "MainCanvas/socialpanel(Clone)";
         const string Friends = Social + "/FriendMain";
-        const string Detail = "MainCanvas/playerdetail(Clone)/Dt_obj";
         const string ChatInput = Social + "/Chat/BigView/InputTable";
         const string ChatLines = Social + "/Chat/BigView/AllContents/Viewport/Content";
         const string Person = Social + "/PersonView";
