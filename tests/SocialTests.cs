@@ -23,6 +23,7 @@ namespace Tests
         const string ChatLines = Social + "/Chat/BigView/AllContents/Viewport/Content";
         const string Person = Social + "/PersonView";
         const string Teacher = "teacherui(Clone)/Root";
+        const string TeacherSelf = Teacher + "/Panels/Myself/Teacher";
         const string Quests = "quest(Clone)/Root/Panel_Daily";
 
         [Fact]
@@ -244,6 +245,149 @@ namespace Tests
             Assert.True(RunUntilActive(Teacher + "/Panel_Tabs/RecommendTeacher"));
         }
 
+        /// <summary>A student at the graduation level with 100 wins (graduate.json) graduates and becomes a teacher.</summary>
+        [Fact]
+        public void AStudentGraduatesAndBecomesATeacher()
+        {
+            EnterHallAs("graduate.json", "player7", "secret7");
+            Click(Hall + "/Down/Btn_Teacher");
+            Assert.True(RunUntilActive(Teacher + "/Panels/Myself/GraduateTip"));
+            Assert.Equal("(100/100)", TextAt(Teacher + "/Panels/Myself/Student/status/ct1"));
+            Click(Teacher + "/Panels/Myself/GraduateTip");
+
+            Assert.Empty(RunUntilSent(2340).Body);
+            Assert.True(RunUntilActive(Teacher + "/Panels/Myself/Teacher/status/ct1"));
+            Assert.Equal("0/10", TextAt(Teacher + "/Panels/Myself/Teacher/status/ct1"));
+            Assert.NotNull(GameObject.Find(Teacher + "/Panel_Tabs/RecommendStudent"));
+            Assert.Null(GameObject.Find(Teacher + "/Panels/Myself/Student"));
+        }
+
+        [Fact]
+        public void ATeacherTakesARecommendedStudent()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            ClockAtLeast(10);
+            Click(Hall + "/Down/Btn_Teacher");
+            Assert.True(RunUntilActive(TeacherSelf + "/status/ct1"));
+            Assert.Equal("1/10", TextAt(TeacherSelf + "/status/ct1"));
+            Assert.Equal("3", TextAt(TeacherSelf + "/status/ct2"));
+
+            Click(Teacher + "/Panel_Tabs/RecommendStudent");
+            Assert.Equal(new byte[] { 0, 0 }, RunUntilSent(2359).Body);
+            string cell = Teacher + "/Panels/RecommendList/Players/Viewport/CellStudent(Clone)";
+            Assert.True(RunUntilActive(cell + "/Button"));
+            Assert.Equal("Novice", TextAt(cell + "/Text_Name"));
+            Assert.Equal("8场", TextAt(cell + "/Text_Desc"));
+            Click(cell + "/Button");
+            ClickDialog("Button_OK");
+            Assert.Equal(30015ul, BitConverter.ToUInt64(RunUntilSent(2354).Body, 0));
+
+            // Novice agrees (2355): off the list, and the student count grows.
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(cell) == null, 100));
+            Click(Teacher + "/Btn_Close");
+            Click(Hall + "/Down/Btn_Teacher");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(TeacherSelf + "/status/ct1") != null && TextAt(TeacherSelf + "/status/ct1") == "2/10", 100));
+        }
+
+        /// <summary>
+        /// A student's request (2329 after login) waits in the friends' recent list; the teacher's yes answers it with
+        /// ApprenticeResponse 2330 and the request leaves the list, the world's AddStudent (2339) makes Seeker a student.
+        /// </summary>
+        [Fact]
+        public void ATeacherAcceptsAStudentsRequest()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            OpenFriends();
+            Click(Friends + "/Navigation_bar/Tembtn");
+            string request = Friends + "/Tm_obj/ScView/content/30014";
+            Assert.True(RunUntilActive(request + "/touch"));
+            Assert.Equal("请求收徒", TextAt(request + "/state"));
+            Click(request + "/touch");
+            Assert.True(RunUntilActive(Detail + "/TeachBtns/Request/Btn_Yes"));
+            Assert.Equal("请求拜你为师", TextAt(Detail + "/TeachBtns/Request/Title"));
+            Click(Detail + "/TeachBtns/Request/Btn_Yes");
+
+            byte[] answer = RunUntilSent(2330).Body;
+            Assert.Equal(30014ul, BitConverter.ToUInt64(answer, 0));
+            Assert.Equal(1, BitConverter.ToUInt16(answer, 8));
+            Assert.Null(m_Server.ReceivedPackets().Find(p => p.Command == 2355));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(request) == null, 100));
+            Click(Friends + "/Navigation_bar/Teacherbtn");
+            Assert.True(RunUntilActive(Friends + "/Teacher_obj/ScView/content/30014/teacher/student_img2"));
+        }
+
+        /// <summary>The teacher kicks his only student (fee 2000); without a student, the day's teaching reward is refused.</summary>
+        [Fact]
+        public void AKickedStudentLeavesTheTeacherWithoutTheDaysReward()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            OpenFriends();
+            Click(Friends + "/Navigation_bar/Teacherbtn");
+            string student = Friends + "/Teacher_obj/ScView/content/30010";
+            Assert.True(RunUntilActive(student + "/lookbtn"));
+            Click(student + "/lookbtn");
+            Assert.True(RunUntilActive(Detail + "/TeachBtns/Options/Kick"));
+            Assert.Equal("(12/100)", TextAt(Detail + "/TeachBtns/Options/Kick/wincount"));
+            Click(Detail + "/TeachBtns/Options/Kick");
+
+            byte[] select = RunUntilSent(2358).Body;
+            Assert.Equal(30010ul, BitConverter.ToUInt64(select, 0));
+            Assert.Equal("Pupil", Encoding.UTF8.GetString(select, 12, 5));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("确定将[Pupil]逐出师门吗？手续费：需要支付2000仙币"), 100));
+            ClickDialog("Button_OK");
+            Assert.Equal(30010ul, BitConverter.ToUInt64(RunUntilSent(2346).Body, 0));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(student) == null, 100));
+
+            Click(Hall + "/Down/Btn_Teacher");
+            Assert.True(RunUntilActive(TeacherSelf + "/today/get"));
+            Assert.Equal("0/10", TextAt(TeacherSelf + "/status/ct1"));
+            Click(TeacherSelf + "/today/get");
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("收徒后才能领取教学奖励"), 30));
+            Assert.Null(m_Server.ReceivedPackets().Find(p => p.Command == 794));
+        }
+
+        [Fact]
+        public void TheTeacherEditsHisDeclaration()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            Click(Hall + "/Down/Btn_Teacher");
+            string notice = TeacherSelf + "/Notice/InputField";
+            Assert.True(RunUntilActive(notice));
+            Assert.Equal("Ladder lessons on weekends.", GameObject.Find(notice).GetComponent<InputField>().text);
+            Click(TeacherSelf + "/Notice/Edit");
+            HostPointer.Type(GameObject.Find(notice), "Puzzles on Sundays.");
+
+            // Both lines go out together: the declaration, then the online time.
+            byte[] declare = RunUntilSent(2352).Body;
+            Assert.Equal("Puzzles on Sundays.", Encoding.UTF8.GetString(declare, 4, 19));
+            Assert.Equal("Weekends 10:00-12:00", Encoding.UTF8.GetString(declare, 27, 20));
+        }
+
+        /// <summary>
+        /// Three graduated students and two packs given (795 after login) leave a pack and the keepsake to take; the world
+        /// answers a claim as all taken (780, 795).
+        /// </summary>
+        [Fact]
+        public void TheTeacherTakesTheAwardPack()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            Click(Hall + "/Down/Btn_Teacher");
+            Assert.True(RunUntilActive(TeacherSelf + "/award/point"));
+            Click(TeacherSelf + "/award");
+            string award = TeacherSelf + "/PanelAward";
+            Assert.True(RunUntilActive(award + "/Reward/CanGet"));
+            Assert.Equal("X1", TextAt(award + "/count"));
+            Assert.Equal("(3/3)", TextAt(award + "/awdprogress"));
+            Assert.Equal("(0/3)", TextAt(award + "/jinianprogress"));
+            Click(award + "/lingqu");
+
+            Assert.Equal(2u, BitConverter.ToUInt32(RunUntilSent(794).Body, 0));
+            Assert.True(EngineHost.RunUntil(() => TextAt(award + "/count") == "X0", 100));
+            Assert.Equal("(1/3)", TextAt(award + "/jinianprogress"));
+            Assert.Null(GameObject.Find(award + "/Reward/CanGet"));
+            Assert.NotNull(GameObject.Find(TeacherSelf + "/today/hasget"));
+        }
+
         [Fact]
         public void HelpShowsTheTopicsOfHelpJson()
         {
@@ -375,6 +519,15 @@ namespace Tests
             Assert.Equal("Gold Rush", Encoding.UTF8.GetString(save, 6, 9));
             Assert.Equal(1, BitConverter.ToUInt16(save, 15));
             Assert.Equal(4, BitConverter.ToUInt16(save, 17));
+        }
+
+        /// <summary>The server of a scenario of tests/Scenarios, the program started and its account logged in: the hall is open.</summary>
+        void EnterHallAs(string scenario, string account, string password)
+        {
+            StartServer(scenario);
+            StartProgram();
+            LogInAs(account, password);
+            Assert.True(RunUntilActive(Hall));
         }
 
         void OpenFriends()

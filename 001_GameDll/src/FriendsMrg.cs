@@ -631,6 +631,8 @@ public class FriendsMrg
         {
             Friend fe = (Friend)de.Value;
             if (fe.HasState((int)EFriendState.EFriendState_BeInvited) ||
+                fe.HasState((int)EFriendState.EFriendState_StudentReq) ||
+                fe.HasState((int)EFriendState.EFriendState_TeacherReq) ||
                 fe.HasState((int)EFriendState.FightingApply) ||
                 fe.HasState((int)EFriendState.WatchingApply))
             {

@@ -297,21 +297,21 @@ namespace GameDll
             tran_options.gameObject.SetActive(false);
             btn_request.gameObject.SetActive(false);
 
-            // State 4096 on the friend record shows the accept/decline bar for a pending request
-            // with one response call, 8192 the same with the other response call; both close the
-            // popup after answering.
+            // State 4096 on the friend record (a teacher's invitation, 2354) shows the accept/decline
+            // bar answered with 2355, 8192 (a student's request, 2329) the same answered with 2330;
+            // both close the popup after answering.
             if (localFriend != null && localFriend.HasState(4096))
             {
                 btn_request.gameObject.SetActive(true);
                 UiUtil.SetText(btn_request, "Title", Util.GetString("TeacherAddTeacherReuest"));
                 UiUtil.BtnAddOnClickListener(btn_request, "Btn_Yes", () =>
                 {
-                    Teacher.SendApprenticeResponse(m_PlayerDetail.m_Id, 1);
+                    Teacher.SendApprenticeStuendtResponse(m_PlayerDetail.m_Id, 1);
                     OnClose();
                 });
                 UiUtil.BtnAddOnClickListener(btn_request, "Btn_No", () =>
                 {
-                    Teacher.SendApprenticeResponse(m_PlayerDetail.m_Id, 0);
+                    Teacher.SendApprenticeStuendtResponse(m_PlayerDetail.m_Id, 0);
                     OnClose();
                 });
             }
@@ -321,12 +321,12 @@ namespace GameDll
                 UiUtil.SetText(btn_request, "Title", Util.GetString("TeacherAddStudentReuest"));
                 UiUtil.BtnAddOnClickListener(btn_request, "Btn_Yes", () =>
                 {
-                    Teacher.SendApprenticeStuendtResponse(m_PlayerDetail.m_Id, 1);
+                    Teacher.SendApprenticeResponse(m_PlayerDetail.m_Id, 1);
                     OnClose();
                 });
                 UiUtil.BtnAddOnClickListener(btn_request, "Btn_No", () =>
                 {
-                    Teacher.SendApprenticeStuendtResponse(m_PlayerDetail.m_Id, 0);
+                    Teacher.SendApprenticeResponse(m_PlayerDetail.m_Id, 0);
                     OnClose();
                 });
             }
