@@ -14,6 +14,7 @@ namespace Tests
         const string Table = "gameTabel(Clone)";
         const string Mulligan = Table + "/ChooseTable/root";
         const string Down = Table + "/TabelCanvas/down";
+        const string Ladder = "laddermatchui(Clone)/RectMask/Root";
 
         /// <summary>The world's W2C_MatchResult 2050 (WorldScene.OnPacket_MatchResult): OK, the scene's address, its verify code, its id, the player's seat, reconnect.</summary>
         void MatchFound()
@@ -113,7 +114,11 @@ namespace Tests
         [Fact]
         public void GivingUpShowsTheResultAndContinueGoesBackToTheHall()
         {
-            StartMatch();
+            // The ladder's queue (2053): the world puts the player in the queue (2309) and finds the match.
+            EnterHall();
+            ModeTests.OpenScroll("juanzhou_TianTi", Ladder);
+            Click(Ladder + "/Btn_Start");
+            Assert.True(RunUntilActive(Mulligan + "/rightPanel/TableChooseEnd", 600));
             SwapCard13();
 
             // TabelCanvasTop/Button_Option opens ui/sceneoption; its Button_Giveup sends Giveup 1093 (0: give up).
@@ -129,8 +134,11 @@ namespace Tests
             Assert.Equal("+10", TextAt("result(Clone)/Center/Result/AddExp"));
 
             Click("result(Clone)/Center/Result/btns/Continue");
-            // No pop-up waits, so the scene goes back to the hall, which reopens the ladder's screen (LadderMatch).
-            Assert.True(RunUntilActive("hall(Clone)", 300));
+            // No pop-up waits, so the scene goes back to the hall, which reopens the ladder's screen (LadderMatch); the
+            // status 2309 after the result has taken the player out of the queue, so it offers Btn_Start again.
+            Assert.True(RunUntilActive(Ladder + "/Btn_Start", 300));
+            Assert.Null(GameObject.Find(Ladder + "/Btn_Cancel"));
+            Assert.NotNull(GameObject.Find("hall(Clone)"));
             Assert.Null(GameObject.Find(Table));
             Assert.Null(GameObject.Find("result(Clone)"));
         }

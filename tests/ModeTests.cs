@@ -19,7 +19,7 @@ namespace Tests
         const string PkInvite = "pkinvite(Clone)/Root";
 
         /// <summary>Taps the hall's scroll until its screen opens: one in slot 2 or 4 first turns to the front.</summary>
-        static void OpenScroll(string scroll, string screen)
+        internal static void OpenScroll(string scroll, string screen)
         {
             for (int i = 0; i < 3 && GameObject.Find(screen) == null; i++)
             {
