@@ -1,6 +1,8 @@
 using System;
 using GameServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -14,6 +16,7 @@ namespace Tests
         const string Scene = "hall(Clone)/scene/";
         const string Pve = "pve(Clone)/RectMask/Root";
         const string Ladder = "laddermatchui(Clone)/RectMask/Root";
+        const string Arena = "nowmatchui(Clone)/RectMask/Root";
         const string Room = "matchinglist(Clone)/Root";
         const string BanPick = "banpick(Clone)/Root";
         const string PkInvite = "pkinvite(Clone)/Root";
@@ -28,6 +31,23 @@ namespace Tests
                 RunUntilActive(screen, 25);
             }
             Assert.True(RunUntilActive(screen));
+        }
+
+        /// <summary>The arena's scroll starts in slot 3, which a tap does not turn; the one in slot 2 turns the carousel a step.</summary>
+        static void OpenArena()
+        {
+            Click(Scene + "TouchObj", Scene + "juanzhou_Next");
+            Engine.Run(20);
+            OpenScroll("juanzhou_XianMoZhanChang", Arena);
+            // The sign-up shows once the scroll has opened.
+            Assert.True(RunUntilActive(Arena + "/EntryNode/Btn_Entry"));
+        }
+
+        static void ApplyForTheSealedEvent()
+        {
+            Click(Hall + "/SealedDeck");
+            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
+            Click("sealeddeck(Clone)/Root/Button_Apply");
         }
 
         void AssertMatchBegins()
@@ -49,6 +69,19 @@ namespace Tests
         static ushort U16(ReceivedPacket packet, int offset)
         {
             return BitConverter.ToUInt16(packet.Body, offset);
+        }
+
+        /// <summary>Clicks OK in the message box that shows the text.</summary>
+        static void ConfirmBox(string text)
+        {
+            Text shown = null;
+            Assert.True(EngineHost.RunUntil(() => (shown = Array.Find(GameObject.Find("AllTipsCanvas").GetComponentsInChildren<Text>(), t => t.text == text)) != null, 30));
+            Assert.True(HostPointer.Click(shown.transform.parent.Find("Button_OK").gameObject));
+        }
+
+        static bool RunUntilText(string text)
+        {
+            return EngineHost.RunUntil(() => Texts().Contains(text), 30);
         }
 
         [Fact]
@@ -98,6 +131,37 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWeeksTrialBuysItsAttemptsAgainAndShowsItsEnd()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_RenJiDuiZhan", Pve);
+            Click(Pve + "/BtnGroup/Btn_Toggle4");
+            Assert.True(RunUntilText("剩余次数:3"));
+
+            // S2C_YuXuInfo 1289 once the three attempts are used (no rules or heroes: DupScene adds them to its lists).
+            m_Server.Send(1289, (ushort)3, (ushort)0, 86400u, (ushort)0, (ushort)0, (ushort)0, (ushort)0);
+            Assert.True(RunUntilText("剩余次数:0"));
+            Assert.Equal("20", TextAt(Pve + "/YuXuGongPanel/buy_count/Btn_Buy/Text"));
+            // Without the 20 yuanbao the screen offers to buy yuanbao and sends nothing.
+            Click(Pve + "/YuXuGongPanel/buy_count/Btn_Buy");
+            Assert.True(RunUntilText("元宝不足,是否购买元宝?"));
+            Assert.Null(m_Server.WaitForPacket(1290, 0));
+
+            // MoneyUpdate 1810: 100 yuanbao, as a payment would bring them. The purchase (1290) gives three attempts.
+            m_Server.Send(1810, (ushort)2, 100u);
+            Engine.Run(10);
+            Click(Pve + "/YuXuGongPanel/buy_count/Btn_Buy");
+            Assert.Empty(RunUntilSent(1290).Body);
+            Assert.True(RunUntilText("剩余次数:3"));
+            Assert.Null(GameObject.Find(Pve + "/YuXuGongPanel/buy_count"));
+
+            // W2C_YuxuComplete 1291: the week's trial finished, its popup (ui/twelvehonor) counts the weeks.
+            m_Server.Send(1291, (ushort)2);
+            Assert.True(RunUntilActive("twelvehonor(Clone)/Root/Panel_YuXuGong/Panel_FallCount/Text", 60));
+            Assert.Equal("本周试炼已通过2次", TextAt("twelvehonor(Clone)/Root/Panel_YuXuGong/Panel_FallCount/Text"));
+        }
+
+        [Fact]
         public void APuzzleStartsItsFirstLevel()
         {
             EnterHall();
@@ -142,17 +206,32 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLadderLeavesItsQueueAndShowsAStarGained()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_TianTi", Ladder);
+
+            // The queue the start (2053) puts the player in, as the screen finds it after a match (W2C_UpdatePlayerStatus 2309).
+            m_Server.Send(2309, 16777216UL, (ushort)1, 16777216UL);
+            Assert.True(RunUntilActive(Ladder + "/Btn_Cancel", 30));
+            Click(Ladder + "/Btn_Cancel");
+            Assert.Empty(RunUntilSent(2054).Body);
+            // W2C_MatchCancelResult 2056's tip; the status without the queue gives the start back.
+            Assert.True(RunUntilText("停止匹配"));
+            Assert.True(RunUntilActive(Ladder + "/Btn_Start", 30));
+
+            // W2C_LadderLvlInfo 2077 after a won match: level 0 goes from the world's one star to two, which the
+            // LadderChange popup (ui/upgrade) lights; level 0's first tier has two stars.
+            m_Server.Send(2077, (ushort)0, (ushort)1, (ushort)0, (ushort)2, (ushort)0, (ushort)0, (ushort)65535);
+            Assert.True(RunUntilActive("upgrade(Clone)/Center/Stars/2/light", 30));
+            Assert.Null(GameObject.Find("upgrade(Clone)/Center/Stars/3"));
+        }
+
+        [Fact]
         public void TheArenaSignsUpThenFindsAMatch()
         {
             EnterHall();
-            const string Arena = "nowmatchui(Clone)/RectMask/Root";
-            // The arena's scroll starts in slot 3, which a tap does not turn; the one in slot 2 turns the carousel a step.
-            Click(Scene + "TouchObj", Scene + "juanzhou_Next");
-            Engine.Run(20);
-            OpenScroll("juanzhou_XianMoZhanChang", Arena);
-
-            // The sign-up shows once the scroll has opened.
-            Assert.True(RunUntilActive(Arena + "/EntryNode/Btn_Entry"));
+            OpenArena();
             Assert.Null(GameObject.Find(Arena + "/PlayCount"));
             Click(Arena + "/EntryNode/Btn_Entry");
             Assert.NotNull(RunUntilSent(2130));
@@ -165,12 +244,48 @@ namespace Tests
         }
 
         [Fact]
+        public void TheArenaLeavesItsQueueClaimsItsChestAndGivesUp()
+        {
+            EnterHall();
+            OpenArena();
+            Click(Arena + "/EntryNode/Btn_Entry");
+            Assert.True(RunUntilActive(Arena + "/PlayCount/Count3", 60));
+
+            // Queued: W2C_MatchRequestResult 2055 as the start (2069) answers before its match is found.
+            m_Server.Send(2055, 1, 11u, "", 0u);
+            Assert.True(RunUntilActive(Arena + "/Btn_Cancel", 30));
+            Click(Arena + "/Btn_Cancel");
+            Assert.NotNull(RunUntilSent(2070));
+            Assert.True(RunUntilText("停止匹配"));
+            Assert.NotNull(GameObject.Find(Arena + "/Btn_Start"));
+
+            // W2C_NowMatchWinLoseCount 2076 after the run's matches: two wins, one of the three losses.
+            m_Server.Send(2076, (ushort)2, (ushort)1, (ushort)0);
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Arena + "/PlayCount/Count3") == null, 30));
+            Assert.NotNull(GameObject.Find(Arena + "/PlayCount/Count2"));
+            Assert.Equal("2", TextAt(Arena + "/Image_CurReward/Text"));
+            // A tap on the chest claims it (2074): two wins' 200 money.
+            Click(Arena + "/Image_CurReward/Bg_baoxiang");
+            Assert.NotNull(RunUntilSent(2074));
+            Assert.True(RunUntilActive("commonrewards(Clone)/Root/AwardNode/Icon/Text", 30));
+            Assert.Equal("x200", TextAt("commonrewards(Clone)/Root/AwardNode/Icon/Text"));
+            // Closed, the reward gives the run's counts back: the three losses again.
+            Click("commonrewards(Clone)/Root/Bg");
+            Assert.True(RunUntilActive(Arena + "/PlayCount/Count3", 30));
+            Assert.Equal("0", TextAt(Arena + "/Image_CurReward/Text"));
+
+            // Giving up the run (2131) takes the pool back: the sign-up shows again.
+            Click(Arena + "/Btn_Giveup");
+            ConfirmBox("是否放弃剩余机会?");
+            Assert.NotNull(RunUntilSent(2131));
+            Assert.True(RunUntilActive(Arena + "/EntryNode/Btn_Entry", 30));
+        }
+
+        [Fact]
         public void TheSealedEventSeatsThePlayerAndStartsWhenReady()
         {
             EnterHall();
-            Click(Hall + "/SealedDeck");
-            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
-            Click("sealeddeck(Clone)/Root/Button_Apply");
+            ApplyForTheSealedEvent();
             Assert.NotNull(RunUntilSent(2083));
 
             // MatchRoomStart 2089 opens the room: the player and the opponent at the first desk.
@@ -180,6 +295,53 @@ namespace Tests
             Click(Room + "/Button_Prepare");
             Assert.NotNull(RunUntilSent(2087));
             AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheSealedSignUpIsCancelledFromTheEntry()
+        {
+            EnterHall();
+            ApplyForTheSealedEvent();
+            Assert.True(RunUntilActive(Room + "/Button_Fanhui", 60));
+
+            // Back from the room the entry shows the player signed up (Now8Queue) and seated (Now8Matching).
+            Click(Room + "/Button_Fanhui");
+            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_BackToMatch", 30));
+            Click("sealeddeck(Clone)/Root/Button_Cancel");
+            ConfirmBox("是否取消本次报名?");
+            Assert.Empty(RunUntilSent(2085).Body);
+            // The screen turns back itself; opened again, it shows the status 2309 without either: the sign-up.
+            Click("sealeddeck(Clone)/Root/Button_Fanhui");
+            Assert.True(RunUntilActive(Hall + "/SealedDeck", 60));
+            Click(Hall + "/SealedDeck");
+            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
+            Assert.Null(GameObject.Find("sealeddeck(Clone)/Root/Button_Cancel"));
+            Assert.Null(GameObject.Find("sealeddeck(Clone)/Root/Button_BackToMatch"));
+        }
+
+        [Fact]
+        public void TheSealedRoomTakesTheReadyBackAndIsGivenUp()
+        {
+            EnterHall();
+            ApplyForTheSealedEvent();
+            Assert.True(RunUntilActive(Room + "/Button_Prepare", 60));
+
+            // MatchDeckReady 2087: the player's seat ready, as the world sends it before the match it finds.
+            m_Server.Send(2087, 501u, (ushort)0, (ushort)0, 2u);
+            Assert.True(RunUntilActive(Room + "/Button_Cancel", 30));
+            Assert.Equal("准备完毕", TextAt(Room + "/Panel/Player1/TempCell_Left(Clone)/status"));
+            Click(Room + "/Button_Cancel");
+            Assert.Empty(RunUntilSent(2088).Body);
+            Assert.True(RunUntilActive(Room + "/Button_Prepare", 30));
+            Assert.Equal("准备中", TextAt(Room + "/Panel/Player1/TempCell_Left(Clone)/status"));
+
+            // Giving up (2090): MatchRoomDeskData 2092 decides the desk against the player.
+            Click(Room + "/Button_GiveUp");
+            ConfirmBox("是否放弃剩余比赛?");
+            Assert.Empty(RunUntilSent(2090).Body);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Room + "/Panel/Player1/TempCell_Left(Clone)/status") == "弃权", 30));
+            Assert.Null(GameObject.Find(Room + "/Button_GiveUp"));
+            Assert.Null(GameObject.Find(Room + "/Button_Prepare"));
         }
 
         [Fact]
@@ -197,6 +359,32 @@ namespace Tests
             Click(Room + "/Button_Prepare");
             Assert.NotNull(RunUntilSent(2087));
             AssertMatchBegins();
+        }
+
+        [Fact]
+        public void TheBeginnerLaddersFifthTitleClaimsItsReward()
+        {
+            EnterHall();
+            // As an event ends with the player on top: W2C_MatchInfo 2075 of the beginner ladder (type 9, the fifth title
+            // in its second extra score) and NewPlayerMatchChampion 2120, whose popup (ui/twelvehonor) counts the titles.
+            m_Server.Send(2075, (ushort)9, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 5u, 0u, 0u, 0u);
+            m_Server.Send(2120);
+            Assert.True(RunUntilActive("twelvehonor(Clone)/Root/Panel_TotalCount/Text", 60));
+            Assert.Equal("新手赛夺冠5次", TextAt("twelvehonor(Clone)/Root/Panel_TotalCount/Text"));
+            Click("twelvehonor(Clone)/Root/bg");
+
+            // Five titles are valueconfig.xml's ChampionCount: the screen asks for the reward by itself (2121).
+            Click(Hall + "/NewPlayerLadderMatch");
+            Assert.True(RunUntilActive("newplayerladdermatch(Clone)/Root/Button_Entry"));
+            Assert.Equal("夺冠总次数:5", TextAt("newplayerladdermatch(Clone)/Root/Text_EntryCount"));
+            Assert.Empty(RunUntilSent(2121).Body);
+            // The reward (CommonRewardTip 779) and the flag taken (780), which hides the hall's entry.
+            Assert.True(RunUntilActive("commonrewards(Clone)/Root/AwardNode/Icon/Text", 60));
+            Assert.Equal("x500", TextAt("commonrewards(Clone)/Root/AwardNode/Icon/Text"));
+            Click("commonrewards(Clone)/Root/Bg");
+            Click("newplayerladdermatch(Clone)/Root/Button_Close");
+            Assert.True(RunUntilActive(Hall + "/SealedDeck"));
+            Assert.Null(GameObject.Find(Hall + "/NewPlayerLadderMatch"));
         }
 
         [Fact]
