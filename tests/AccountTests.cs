@@ -448,13 +448,5 @@ namespace Tests
         {
             Assert.True(HostPointer.Type(GameObject.Find(path), text), "no input field at " + path);
         }
-
-        /// <summary>Clicks OK on the message box that shows the text.</summary>
-        static void ConfirmBox(string text)
-        {
-            Text shown = null;
-            Assert.True(EngineHost.RunUntil(() => (shown = Array.Find(GameObject.Find("AllTipsCanvas").GetComponentsInChildren<Text>(), t => t.text == text)) != null, 30));
-            Assert.True(HostPointer.Click(shown.transform.parent.Find("Button_OK").gameObject));
-        }
     }
 }

@@ -440,9 +440,7 @@ namespace Tests
         public void TheSealedRoomOpensTheReserveExchange()
         {
             EnterHall();
-            Click(Hall + "/SealedDeck");
-            Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
-            Click("sealeddeck(Clone)/Root/Button_Apply");
+            ModeTests.ApplyForTheSealedEvent();
             const string Room = "matchinglist(Clone)/Root";
             Assert.True(RunUntilActive(Room + "/Button_Reserve", 60));
             Assert.Null(GameObject.Find(Room + "/Button_EditDeck"));

@@ -120,6 +120,14 @@ namespace Tests
             Assert.True(HostPointer.Click(GameObject.Find(path), under == null ? null : GameObject.Find(under)), "no active object at " + path);
         }
 
+        /// <summary>Clicks OK in the message box that shows the text.</summary>
+        protected static void ConfirmBox(string text)
+        {
+            Text shown = null;
+            Assert.True(EngineHost.RunUntil(() => (shown = Array.Find(GameObject.Find("AllTipsCanvas").GetComponentsInChildren<Text>(), t => t.text == text)) != null, 30));
+            Assert.True(HostPointer.Click(shown.transform.parent.Find("Button_OK").gameObject));
+        }
+
         protected static string TextAt(string path)
         {
             return GameObject.Find(path).GetComponent<Text>().text;

@@ -43,7 +43,7 @@ namespace Tests
             Assert.True(RunUntilActive(Arena + "/EntryNode/Btn_Entry"));
         }
 
-        static void ApplyForTheSealedEvent()
+        internal static void ApplyForTheSealedEvent()
         {
             Click(Hall + "/SealedDeck");
             Assert.True(RunUntilActive("sealeddeck(Clone)/Root/Button_Apply"));
@@ -69,14 +69,6 @@ namespace Tests
         static ushort U16(ReceivedPacket packet, int offset)
         {
             return BitConverter.ToUInt16(packet.Body, offset);
-        }
-
-        /// <summary>Clicks OK in the message box that shows the text.</summary>
-        static void ConfirmBox(string text)
-        {
-            Text shown = null;
-            Assert.True(EngineHost.RunUntil(() => (shown = Array.Find(GameObject.Find("AllTipsCanvas").GetComponentsInChildren<Text>(), t => t.text == text)) != null, 30));
-            Assert.True(HostPointer.Click(shown.transform.parent.Find("Button_OK").gameObject));
         }
 
         static bool RunUntilText(string text)
