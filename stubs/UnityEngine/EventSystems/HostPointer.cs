@@ -14,17 +14,21 @@ namespace UnityEngine.EventSystems
         /// <summary>The object under the pointer: Physics.Raycast hits it, from any camera and whatever the layer mask.</summary>
         public static GameObject Under { get; private set; }
 
+        /// <summary>The UI object the pointer is over (the one clicked, or dragged from and then to): GraphicRaycaster hits it.</summary>
+        public static GameObject Over { get; private set; }
+
         /// <summary>
         /// Clicks an active object over two frames, in Unity's order. The press: OnPointerDown of its enabled handlers and
         /// OnMouseDown, then a frame in which Input.GetMouseButtonDown(0) is true. The release: OnPointerUp, then the
         /// click (a Button's onClick, a Toggle's flip, OnPointerClick), OnMouseUpAsButton and OnMouseUp, then a frame in
-        /// which GetMouseButtonUp(0) is true. Meanwhile the 3D object under the pointer is `under` (the target itself
-        /// when null). False if the object is not active.
+        /// which GetMouseButtonUp(0) is true. Meanwhile the pointer is over the target and the 3D object under it is
+        /// `under` (the target itself when null). False if the object is not active.
         /// </summary>
         public static bool Click(GameObject target, GameObject under = null)
         {
             if (target == null || !target.activeInHierarchy) return false;
             Under = under ?? target;
+            Over = target;
             var data = Press(target);
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             if (target.activeInHierarchy)
@@ -50,14 +54,14 @@ namespace UnityEngine.EventSystems
             if (from == null || !from.activeInHierarchy || to == null || !to.activeInHierarchy) return false;
             Vector3 start = ScreenPoint(from), end = ScreenPoint(to);
             Input.mousePosition = start;
-            Under = from;
+            Under = Over = from;
             var data = Press(from);
             Send<IBeginDragHandler>(from, h => h.OnBeginDrag(data));
             for (int i = 1; i <= DragFrames; i++)
             {
                 Input.mousePosition = start + (end - start) * ((float)i / DragFrames);
                 data.position = Input.mousePosition;
-                if (i * 2 >= DragFrames) Under = to;
+                if (i * 2 >= DragFrames) Under = Over = to;
                 Send<IDragHandler>(from, h => h.OnDrag(data));
                 Engine.SendMessage(from, "OnMouseDrag", null, false);
                 Engine.Step();
@@ -83,7 +87,7 @@ namespace UnityEngine.EventSystems
         {
             Input.HoldMouse(0, false);
             Engine.Step();
-            Under = null;
+            Under = Over = null;
         }
 
         /// <summary>Where the main camera sees the object on the screen (the pointer's position over it).</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's canvas types (Canvas, CanvasGroup, CanvasScaler, GraphicRaycaster): they keep their
-// settings; nothing is drawn, so the raycaster hits nothing.
+// settings; nothing is drawn, so the raycaster hits the graphics the host's pointer is over.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -35,7 +35,23 @@ namespace UnityEngine.UI
 
     public partial class GraphicRaycaster : BaseRaycaster
     {
-        /// <summary>Nothing is drawn, so the pointer is over no graphic.</summary>
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+        /// <summary>
+        /// Nothing is drawn: the hits are the graphics (objects with a Graphic component, as in Unity) among the UI object
+        /// the host's pointer is over (HostPointer.Over) and its parents up to this raycaster's object, topmost first, when
+        /// that object lies below this one; else none.
+        /// </summary>
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var hits = new List<RaycastResult>();
+            for (Transform t = HostPointer.Over == null ? null : HostPointer.Over.transform; t != null; t = t.parent)
+            {
+                if (t.gameObject.FindComponent(typeof(Graphic)) != null) hits.Add(new RaycastResult { gameObject = t.gameObject });
+                if (t == transform)
+                {
+                    resultAppendList.AddRange(hits);
+                    return;
+                }
+            }
+        }
     }
 }
