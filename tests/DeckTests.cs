@@ -78,6 +78,29 @@ namespace Tests
         }
 
         /// <summary>
+        /// A card of the deck's own list, clicked inside its scroll, shows Panel_AddRemoveInDeck; its Button_Remove takes
+        /// the only 火狐 out, and the saved deck (SaveDeck 2562) lacks it.
+        /// </summary>
+        [Fact]
+        public void ARemovedCardIsLeftOutOfTheSavedDeck()
+        {
+            OpenCollection();
+            OpenDeck(0);
+            AddCard("金甲");
+            Transform list = GameObject.Find(DeckCardList).transform;
+            Assert.True(HostPointer.Click(list.GetChild(DeckCards().IndexOf("火狐")).gameObject));
+            Assert.True(RunUntilActive(Deck + "/Panel_Deck/Panel_AddRemoveInDeck/Button_Remove", 30));
+            Click(Deck + "/Panel_Deck/Panel_AddRemoveInDeck/Button_Remove");
+            Assert.True(EngineHost.RunUntil(() => !DeckCards().Contains("火狐"), 30));
+            Assert.Equal("10", TextAt(Deck + "/Panel_Deck/Button_Stat/Text"));
+            Click(Deck + "/Panel_Deck/Button_Save");
+
+            SavedDeck saved = ReadDeck(Body(RunUntilSent(2562)));
+            Assert.Equal(new Dictionary<int, int> { { 1001, 3 }, { 1002, 3 }, { 1003, 3 }, { 1004, 1 } }, saved.m_Cards);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("牌组已保存"), 60));
+        }
+
+        /// <summary>
         /// The hero screen (Button_Hero): hero 3 is not bought, heroopen.xml opens it at level 1 for 500 money, so its
         /// cell offers the unlock (EHeroOpen_Unlock 2818); the world's UnlockSucess 2819 lands while the screen is
         /// open and the cell can then be chosen. OK takes the hero and the name typed for the deck.
@@ -434,10 +457,12 @@ namespace Tests
 
         /// <summary>
         /// The 8-player room (login.json's desk swaps reserve cards) offers Button_Reserve instead of the deck editing; it
-        /// opens exchangereserve on the sealed deck, whose Button_Save with nothing moved closes it without ExchangeReserve 2574.
+        /// opens exchangereserve on the sealed deck. A reserve card clicked inside its scroll shows Button_ToMain, which
+        /// moves a copy into the main deck; Button_Save sends ExchangeReserve 2574, and the world's answer closes the screen,
+        /// which then opens on the exchanged decks (a Save with nothing moved just closes it).
         /// </summary>
         [Fact]
-        public void TheSealedRoomOpensTheReserveExchange()
+        public void AReserveCardIsExchangedIntoTheSealedMainDeck()
         {
             EnterHall();
             ModeTests.ApplyForTheSealedEvent();
@@ -447,14 +472,31 @@ namespace Tests
             Click(Room + "/Button_Reserve");
 
             const string Exchange = "exchangereserve(Clone)/Root";
+            const string Reserve = Exchange + "/Scroll_Reserve/Viewport/Content/Cell_TempCard_Reserve(Clone)";
             Assert.True(RunUntilActive(Exchange + "/Button_Save"));
             Assert.Equal("40", TextAt(Exchange + "/Text_MainNum"));
             Assert.Equal("(40-80)", TextAt(Exchange + "/Text_MainLimit"));
             Assert.Equal("2", TextAt(Exchange + "/Text_ReserveNum"));
-            Assert.Equal("铁甲卫士", TextAt(Exchange + "/Scroll_Reserve/Viewport/Content/Cell_TempCard_Reserve(Clone)/Text_Name"));
+            Assert.Equal("铁甲卫士", TextAt(Reserve + "/Text_Name"));
+            Click(Reserve);
+            Assert.True(RunUntilActive(Reserve + "/Button_ToMain", 30));
+            Click(Reserve + "/Button_ToMain");
+            Assert.Equal("41", TextAt(Exchange + "/Text_MainNum"));
+            Assert.Equal("1", TextAt(Exchange + "/Text_ReserveNum"));
+            Click(Exchange + "/Button_Save");
+
+            // Scene type 12 (Now8Match), none left the main deck, one 1001 (0x3E9) left the reserve.
+            Assert.Equal(new byte[] { 12, 0, 0, 0, 0, 0, 1, 0, 0xE9, 3, 1, 0 }, RunUntilSent(2574).Body);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("更换备牌成功"), 60));
+            Assert.Null(GameObject.Find(Exchange));
+            Click(Room + "/Button_Reserve");
+            Assert.True(RunUntilActive(Exchange + "/Button_Save"));
+            Assert.Equal("41", TextAt(Exchange + "/Text_MainNum"));
+            Assert.Equal("1", TextAt(Reserve + "/Text_Num"));
+            Assert.Equal("1", TextAt(Exchange + "/Scroll_Main/Viewport/Content/Cell_TempCard_Main(Clone)/Text_Num"));
             Click(Exchange + "/Button_Save");
             Assert.True(EngineHost.RunUntil(() => GameObject.Find(Exchange) == null, 30));
-            Assert.Null(m_Server.ReceivedPackets().Find(p => p.Command == 2574));
+            Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 2574));
         }
 
         /// <summary>Button_Stat's panel: Button_DeckInfor shows the deck's statistics (DeckInforUI); the sort toggles order the deck's cards.</summary>
