@@ -219,13 +219,7 @@ namespace Tests
             Click(Hall + "/Down/Btn_Teacher");
             // No teacher yet (TeacherData 2335): the screen asks for recommended teachers.
             Assert.Equal(new byte[] { 0, 0 }, RunUntilSent(2328).Body);
-            string cell = Teacher + "/Panels/RecommendList/Players/Viewport/CellTeacher(Clone)";
-            Assert.True(RunUntilActive(cell + "/Button"));
-            Assert.Equal("Mentor", TextAt(cell + "/Text_Name"));
-            Assert.Equal("Ladder lessons every evening.", TextAt(cell + "/Text_Desc"));
-            Click(cell + "/Button");
-            ClickDialog("Button_OK");
-            Assert.Equal(30002ul, BitConverter.ToUInt64(RunUntilSent(2329).Body, 0));
+            ChooseRecommended("CellTeacher(Clone)", "Mentor", "Ladder lessons every evening.", 2329, 30002ul);
 
             string student = Teacher + "/Panels/Myself/Student";
             Assert.True(RunUntilActive(student + "/master/CellTeacher(Clone)/Text_Name"));
@@ -273,16 +267,10 @@ namespace Tests
 
             Click(Teacher + "/Panel_Tabs/RecommendStudent");
             Assert.Equal(new byte[] { 0, 0 }, RunUntilSent(2359).Body);
-            string cell = Teacher + "/Panels/RecommendList/Players/Viewport/CellStudent(Clone)";
-            Assert.True(RunUntilActive(cell + "/Button"));
-            Assert.Equal("Novice", TextAt(cell + "/Text_Name"));
-            Assert.Equal("8场", TextAt(cell + "/Text_Desc"));
-            Click(cell + "/Button");
-            ClickDialog("Button_OK");
-            Assert.Equal(30015ul, BitConverter.ToUInt64(RunUntilSent(2354).Body, 0));
+            ChooseRecommended("CellStudent(Clone)", "Novice", "8场", 2354, 30015ul);
 
             // Novice agrees (2355): off the list, and the student count grows.
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find(cell) == null, 100));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Teacher + "/Panels/RecommendList/Players/Viewport/CellStudent(Clone)") == null, 100));
             Click(Teacher + "/Btn_Close");
             Click(Hall + "/Down/Btn_Teacher");
             Assert.True(EngineHost.RunUntil(() => GameObject.Find(TeacherSelf + "/status/ct1") != null && TextAt(TeacherSelf + "/status/ct1") == "2/10", 100));
@@ -549,6 +537,18 @@ namespace Tests
         /// after the login screen's many seconds, the tests within five, and the chat's send pause (5 s) and the teacher
         /// list's request pause (10 s) count from the game's start. The connection's timeout (30 s) is far.
         /// </summary>
+        /// <summary>Picks the recommended player's cell (name and words shown), confirms, and checks the request sent for that player's id.</summary>
+        void ChooseRecommended(string cellName, string name, string desc, int request, ulong id)
+        {
+            string cell = Teacher + "/Panels/RecommendList/Players/Viewport/" + cellName;
+            Assert.True(RunUntilActive(cell + "/Button"));
+            Assert.Equal(name, TextAt(cell + "/Text_Name"));
+            Assert.Equal(desc, TextAt(cell + "/Text_Desc"));
+            Click(cell + "/Button");
+            ClickDialog("Button_OK");
+            Assert.Equal(id, BitConverter.ToUInt64(RunUntilSent(request).Body, 0));
+        }
+
         static void ClockAtLeast(float seconds)
         {
             Engine.RealTime = false;
