@@ -5,8 +5,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -123,7 +125,7 @@ namespace Start
                         // PATH may hold spaces ("Main Camera/…"): it is the longest start of the line that
                         // names an active object; the rest is the text.
                         string path = rest, text = string.Empty;
-                        while (GameObject.Find(path) == null && path.LastIndexOf(' ') > 0)
+                        while (Find(path) == null && path.LastIndexOf(' ') > 0)
                         {
                             int cut = path.LastIndexOf(' ');
                             text = rest.Substring(cut + 1);
@@ -165,9 +167,9 @@ namespace Start
         /// </summary>
         static string[] SplitPaths(string line, bool secondNeeded)
         {
-            if (!secondNeeded && GameObject.Find(line) != null) return new[] { line, string.Empty };
+            if (!secondNeeded && Find(line) != null) return new[] { line, string.Empty };
             for (int cut = line.IndexOf(' '); cut > 0; cut = line.IndexOf(' ', cut + 1))
-                if (GameObject.Find(line.Substring(0, cut)) != null && GameObject.Find(line.Substring(cut + 1)) != null)
+                if (Find(line.Substring(0, cut)) != null && Find(line.Substring(cut + 1)) != null)
                     return new[] { line.Substring(0, cut), line.Substring(cut + 1) };
             int last = line.LastIndexOf(' ');
             return !secondNeeded || last < 0 ? new[] { line, string.Empty } : new[] { line.Substring(0, last), line.Substring(last + 1) };
@@ -175,9 +177,35 @@ namespace Start
 
         static GameObject FindTarget(string path)
         {
-            GameObject go = GameObject.Find(path);
+            GameObject go = Find(path);
             if (go == null) Console.WriteLine("no active object at " + path);
             return go;
+        }
+
+        /// <summary>
+        /// The active object at a host path, as GameObject.Find takes it, except that a segment NAME[N] is the N-th (from 0)
+        /// active child of that name (of the roots, for the first segment), for list cells made from one template.
+        /// </summary>
+        static GameObject Find(string path)
+        {
+            if (!Regex.IsMatch(path, @"\[\d+\](/|$)")) return GameObject.Find(path);
+            return Walk(Engine.RootObjects().Select(g => g.transform), path.TrimStart('/').Split('/'), 0);
+        }
+
+        static GameObject Walk(IEnumerable<Transform> level, string[] segments, int k)
+        {
+            Match indexed = Regex.Match(segments[k], @"^(.*)\[(\d+)\]$");
+            string name = indexed.Success ? indexed.Groups[1].Value : segments[k];
+            List<Transform> named = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).ToList();
+            if (indexed.Success)
+                named = named.Skip(int.Parse(indexed.Groups[2].Value)).Take(1).ToList();
+            foreach (Transform t in named)
+            {
+                GameObject found = k == segments.Length - 1 ? t.gameObject
+                    : Walk(Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i)), segments, k + 1);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         /// <summary>One line per active object, indented by depth, with the contents of its Text components.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the scenario, a JSON list of rules "when the client sends command C (or on connect), send these packets".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using GameDll;
@@ -18,6 +19,15 @@ namespace GameServer
     /// u8 u16 u32 u64 i32 f32, str (a u32 byte count and the UTF-8 bytes, as Packet.ReadString reads it)
     /// and hex (raw bytes, no count). Every rule whose "when" matches fires, in file order. "note" keys are
     /// ignored; they say what a rule or packet is for.
+    /// A rule may read the request: "request" lists its fields' types in order, as the client writes them (hex takes
+    /// the rest of the body); "if" gives a value for each field from the first, null for any, and the rule fires only
+    /// when each given value equals the field's; a rule with "else": true fires only when no rule of its command
+    /// before it fired. A packet field's value may be { "request": K }: the request's field K in the packet field's
+    /// type, or, for hex, the request's body from field K on. Such a packet is built anew for each request; the
+    /// others are built once.
+    /// <code>
+    /// { "when": 2310, "request": ["u64"], "if": [30002], "send": [ { "cmd": 2310, "fields": [ ["u64", { "request": 0 }] ] } ] }
+    /// </code>
     /// </summary>
     public class Scenario
     {
@@ -41,6 +51,13 @@ namespace GameServer
                         rule.OnConnect = true;
                     else
                         rule.Command = when.GetInt32();
+                    JsonElement request, condition, otherwise;
+                    if (ruleElement.TryGetProperty("request", out request))
+                        foreach (JsonElement type in request.EnumerateArray())
+                            rule.Request.Add(type.GetString());
+                    if (ruleElement.TryGetProperty("if", out condition))
+                        rule.If = condition.Clone();
+                    rule.Else = ruleElement.TryGetProperty("else", out otherwise) && otherwise.GetBoolean();
                     foreach (JsonElement packetElement in ruleElement.GetProperty("send").EnumerateArray())
                         rule.Send.Add(ScenarioPacket.Parse(packetElement));
                     scenario.m_Rules.Add(rule);
@@ -59,13 +76,22 @@ namespace GameServer
             return packets;
         }
 
-        /// <summary>The packets to send when the client sends the given command.</summary>
-        internal List<ScenarioPacket> ReplyTo(int command)
+        /// <summary>The packets to send when the client sends the given command with the given body.</summary>
+        internal List<ScenarioPacket> ReplyTo(int command, byte[] body)
         {
             List<ScenarioPacket> packets = new List<ScenarioPacket>();
+            bool fired = false;
             foreach (ScenarioRule rule in m_Rules)
-                if (!rule.OnConnect && rule.Command == command)
-                    packets.AddRange(rule.Send);
+            {
+                if (rule.OnConnect || rule.Command != command || (rule.Else && fired))
+                    continue;
+                RequestFields request = new RequestFields(rule.Request, body);
+                if (!request.Match(rule.If))
+                    continue;
+                fired = true;
+                foreach (ScenarioPacket packet in rule.Send)
+                    packets.Add(packet.Body != null ? packet : ScenarioPacket.Parse(packet.Template, request));
+            }
             return packets;
         }
     }
@@ -74,7 +100,70 @@ namespace GameServer
     {
         public bool OnConnect;
         public int Command;
+        public List<string> Request = new List<string>();
+        public JsonElement If;
+        public bool Else;
         public List<ScenarioPacket> Send = new List<ScenarioPacket>();
+    }
+
+    /// <summary>A request's fields, read with the client's own Packet in the types a rule lists, and where each starts.</summary>
+    class RequestFields
+    {
+        readonly byte[] m_Body;
+        readonly List<object> m_Values = new List<object>();
+        readonly List<int> m_Starts = new List<int>();
+
+        public RequestFields(List<string> types, byte[] body)
+        {
+            m_Body = body;
+            byte[] data = new byte[Packet.PacketHeaderSize + body.Length];
+            body.CopyTo(data, Packet.PacketHeaderSize);
+            Packet packet = new Packet(data, data.Length);
+            foreach (string type in types)
+            {
+                m_Starts.Add(packet.m_Offset - Packet.PacketHeaderSize);
+                switch (type)
+                {
+                    case "u8": byte[] one = new byte[1]; packet.ReadByteArray(one, 1); m_Values.Add(one[0]); break;
+                    case "u16": m_Values.Add(packet.ReadUInt16()); break;
+                    case "u32": m_Values.Add(packet.ReadUint()); break;
+                    case "u64": m_Values.Add(packet.ReadUint64()); break;
+                    case "i32": m_Values.Add(packet.ReadInt()); break;
+                    case "f32": m_Values.Add(packet.ReadFloat()); break;
+                    case "str": m_Values.Add(packet.ReadString()); break;
+                    case "hex": m_Values.Add(Rest(m_Starts[m_Starts.Count - 1])); packet.m_Offset = data.Length; break;
+                    default: throw new FormatException("unknown request field type '" + type + "'");
+                }
+            }
+            m_Starts.Add(packet.m_Offset - Packet.PacketHeaderSize);
+        }
+
+        /// <summary>Whether each value the condition gives (null: any) equals the field's.</summary>
+        public bool Match(JsonElement condition)
+        {
+            if (condition.ValueKind != JsonValueKind.Array)
+                return true;
+            int k = 0;
+            foreach (JsonElement value in condition.EnumerateArray())
+            {
+                if (value.ValueKind != JsonValueKind.Null && Text(k) != (value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText()))
+                    return false;
+                k++;
+            }
+            return true;
+        }
+
+        public string Text(int k)
+        {
+            object value = m_Values[k];
+            return value is byte[] bytes ? Convert.ToHexString(bytes) : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The body from field K on (K past the listed fields: from the end of the last).</summary>
+        public byte[] Rest(int k)
+        {
+            return m_Body.AsSpan(Math.Min(m_Starts[Math.Min(k, m_Starts.Count - 1)], m_Body.Length)).ToArray();
+        }
     }
 
     /// <summary>A packet to send: its command and its body, the fields already laid out as the client reads them.</summary>
@@ -82,6 +171,8 @@ namespace GameServer
     {
         public int Command;
         public byte[] Body;
+        /// <summary>A packet that carries fields of the request: built anew for each one (Body is null).</summary>
+        public JsonElement Template;
 
         public ScenarioPacket(int command, byte[] body)
         {
@@ -114,7 +205,8 @@ namespace GameServer
             return FromPacket(packet);
         }
 
-        internal static ScenarioPacket Parse(JsonElement packetElement)
+        /// <summary>The packet of a scenario's element; one that names a request field waits for the request (null).</summary>
+        internal static ScenarioPacket Parse(JsonElement packetElement, RequestFields request = null)
         {
             int command = packetElement.GetProperty("cmd").GetInt32();
             Packet packet = NewPacket(command);
@@ -125,6 +217,14 @@ namespace GameServer
                 {
                     string type = field[0].GetString();
                     JsonElement value = field[1];
+                    if (value.ValueKind == JsonValueKind.Object)
+                    {
+                        if (request == null)
+                            return new ScenarioPacket(command, null) { Template = packetElement.Clone() };
+                        int k = value.GetProperty("request").GetInt32();
+                        string text = type == "hex" ? Convert.ToHexString(request.Rest(k)) : request.Text(k);
+                        value = JsonDocument.Parse(type == "str" || type == "hex" ? JsonSerializer.Serialize(text) : text).RootElement;
+                    }
                     switch (type)
                     {
                         case "u8": WriteRaw(packet, new byte[] { value.GetByte() }); break;

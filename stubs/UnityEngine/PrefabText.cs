@@ -1,6 +1,7 @@
 // Not a Unity type: the Unity stand-in's reader of a prefab text (DESIGN.md, "Missing art"). A prefab that a job
 // needs more of than a blank lists, one line per object in order, its path under the root ("." for the root) and
-// optionally " | " and comma-separated items: a component type, "inactive", "on", "fixed" or "WxH".
+// optionally " | " and comma-separated items: a component type, "inactive", "on", "fixed" or "WxH". The Toggles below an
+// object that lists ToggleGroup belong to that group (Toggle.OnEnable).
 using System;
 using System.Linq;
 using UnityEngine.UI;
@@ -40,7 +41,8 @@ namespace UnityEngine
                 Type type = FindComponentType(item);
                 if (type == null) { Debug.LogError("Prefab " + prefab + ": no component type " + item); return; }
                 go.m_ListedComponents = true;
-                if (go.FindComponent(type) == null) go.AddComponent(type);
+                Component component = go.FindComponent(type) ?? go.AddComponent(type);
+                if (component is ToggleGroup group) group.m_Listed = true;
             }
         }
 

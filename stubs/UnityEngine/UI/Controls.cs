@@ -66,7 +66,13 @@ namespace UnityEngine.UI
             }
         }
 
-        void OnEnable() { SetToggleGroup(m_Group, false); }
+        void OnEnable()
+        {
+            // A toggle below an object whose prefab text lists ToggleGroup belongs to that group, as the art links a tab row.
+            for (Transform t = transform.parent; m_Group == null && t != null; t = t.parent)
+                if (t.gameObject.FindComponent(typeof(ToggleGroup)) is ToggleGroup group && group.m_Listed) m_Group = group;
+            SetToggleGroup(m_Group, false);
+        }
         void OnDisable() { SetToggleGroup(null, false); }
 
         void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
@@ -96,6 +102,8 @@ namespace UnityEngine.UI
         readonly ToggleList m_Toggles = new ToggleList();
 
         internal bool m_AllowSwitchOff;
+        /// <summary>Listed by a prefab text: the toggles below it belong to it.</summary>
+        internal bool m_Listed;
 
         internal void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         internal void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
