@@ -26,7 +26,8 @@ namespace GameServer
     /// type, or, for hex, the request's body from field K on. Such a packet is built anew for each request; the
     /// others are built once.
     /// <code>
-    /// { "when": 2310, "request": ["u64"], "if": [30002], "send": [ { "cmd": 2310, "fields": [ ["u64", { "request": 0 }] ] } ] }
+    /// { "when": 2310, "request": ["u16", "u64"], "if": [null, 30002],
+    ///   "send": [ { "cmd": 2310, "fields": [ ["u16", 1], ["u64", { "request": 1 }], ... ] } ] }
     /// </code>
     /// </summary>
     public class Scenario
@@ -131,7 +132,7 @@ namespace GameServer
                     case "i32": m_Values.Add(packet.ReadInt()); break;
                     case "f32": m_Values.Add(packet.ReadFloat()); break;
                     case "str": m_Values.Add(packet.ReadString()); break;
-                    case "hex": m_Values.Add(Rest(m_Starts[m_Starts.Count - 1])); packet.m_Offset = data.Length; break;
+                    case "hex": m_Values.Add(Rest(m_Starts.Count - 1)); packet.m_Offset = data.Length; break;
                     default: throw new FormatException("unknown request field type '" + type + "'");
                 }
             }
