@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -77,19 +78,20 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => Engine.QuitRequested, 100));
         }
 
-        /// <summary>Register (NewReg): RegRequest 259 with the account and its password md5; RegResult 260 saves it and the saved account logs in (257).</summary>
+        /// <summary>Register (NewReg): RegRequest 259 with the account and its password md5; RegResult 260 names it, so it is saved, and the saved account logs in (257) and stays saved.</summary>
         [Fact]
         public void ARegisteredAccountIsSavedAndLogsIn()
         {
             ClickOnTheLoginScreen("newRegBtn");
-            Type(LoginUi + "/NewReg/zhanghao", "newbie1");
-            Type(LoginUi + "/NewReg/mima", "newpass1");
+            Type(LoginUi + "/NewReg/zhanghao", "tester77");
+            Type(LoginUi + "/NewReg/mima", "pass7788");
             Click(LoginUi + "/NewReg/registBtn");
 
-            // md5 of "newbie1_newpass1"
-            AssertSent(259, "newbie1", "42098c6e8cca6ce25fc41db5a91a6c9e");
-            AssertSent(257, "newbie1", "42098c6e8cca6ce25fc41db5a91a6c9e");
+            // md5 of "tester77_pass7788"
+            AssertSent(259, "tester77", "d65ae720db5e240fcc9692f2c54d9a2d");
+            AssertSent(257, "tester77", "d65ae720db5e240fcc9692f2c54d9a2d");
             Assert.True(RunUntilActive(Hall));
+            Assert.Contains("\"ACC_NAME\":\"tester77\"", SavedAccount());
         }
 
         /// <summary>Guest (Btn_Guest): GuestRegRequest 261; the guest account of GuestRegResult 262 logs in (257) and the hall opens.</summary>
@@ -111,25 +113,26 @@ namespace Tests
         public void AnAccountRecoveredBySmsLogsInWithTheNewPassword()
         {
             ClickOnTheLoginScreen("Btn_FindAccount");
-            Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "13800000000");
+            Type(LoginUi + "/Panel_FindAccount/Input_Mobile", "13912345678");
             Click(LoginUi + "/Panel_FindAccount/Btn_OK");
-            AssertSent(264, "13800000000");
+            AssertSent(264, "13912345678");
 
             Assert.True(RunUntilActive(LoginUi + "/Panel_VerifySms/Btn_OK"));
-            Type(LoginUi + "/Panel_VerifySms/Input_Sms", "123456");
+            Type(LoginUi + "/Panel_VerifySms/Input_Sms", "654321");
             Click(LoginUi + "/Panel_VerifySms/Btn_OK");
             byte[] verify = RunUntilSent(266).Body;
             Assert.Equal(10001UL, BitConverter.ToUInt64(verify, 0));
-            Assert.Contains("123456", Encoding.UTF8.GetString(verify));
+            Assert.Contains("654321", Encoding.UTF8.GetString(verify));
 
             Assert.True(RunUntilActive(LoginUi + "/Panel_ResetPwd/Btn_OK"));
             Assert.Equal("player1", TextAt(LoginUi + "/Panel_ResetPwd/Text_UserName"));
-            Type(LoginUi + "/Panel_ResetPwd/Input_NewPwd", "newpass1");
+            Type(LoginUi + "/Panel_ResetPwd/Input_NewPwd", "reset55");
             Click(LoginUi + "/Panel_ResetPwd/Btn_OK");
-            // md5 of "player1_newpass1"
-            AssertSent(267, "standin-sms-verify", "8ae0c0ce87e434d9b5818d173768fce9");
-            AssertSent(257, "8ae0c0ce87e434d9b5818d173768fce9");
+            // md5 of "player1_reset55"
+            AssertSent(267, "standin-sms-verify", "474fe3a4dc241783e1e95bd7fcd6f14d");
+            AssertSent(257, "474fe3a4dc241783e1e95bd7fcd6f14d");
             Assert.True(RunUntilActive(Hall));
+            Assert.Contains("\"ACC_PWD\":\"474fe3a4dc241783e1e95bd7fcd6f14d\"", SavedAccount());
         }
 
         /// <summary>The login screen's own checks refuse an all-digit or youke account name, an ID card whose check digit is wrong and a mobile that is not 11 digits; nothing is sent.</summary>
@@ -207,7 +210,7 @@ namespace Tests
             }
         }
 
-        /// <summary>Rename (Panel_Personage/Btn_Rename, free the first time): C2W_ChangeName 801 with the typed name; 802's name is shown.</summary>
+        /// <summary>Rename (Panel_Personage/Btn_Rename, free the first time): C2W_ChangeName 801 with the typed name; 802 carries it back and it is shown.</summary>
         [Fact]
         public void RenamingTheRoleShowsTheNewName()
         {
@@ -215,12 +218,12 @@ namespace Tests
             OpenProfile();
             Click(Profile + "/Panel_Personage/Btn_Rename");
             Assert.Equal("0", TextAt(Profile + "/Panel_Personage/Rename_Tips/Tips2"));
-            Type(Profile + "/Panel_Personage/Rename_Tips/InputField", "飞云");
+            Type(Profile + "/Panel_Personage/Rename_Tips/InputField", "晨星");
             Click(Profile + "/Panel_Personage/Rename_Tips/Btn_Sure");
 
-            AssertSent(801, "飞云");
-            WaitForText(Profile + "/Panel_Personage/Name", "飞云");
-            Assert.Contains("改名成功,你的新名字是飞云", Texts());
+            AssertSent(801, "晨星");
+            WaitForText(Profile + "/Panel_Personage/Name", "晨星");
+            Assert.Contains("改名成功,你的新名字是晨星", Texts());
         }
 
         /// <summary>The second rename costs valueconfig's base plus one step (0 + 50 yuanbao), which the role lacks: the buy tip, no request.</summary>
@@ -242,7 +245,7 @@ namespace Tests
             Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 801));
         }
 
-        /// <summary>Avatar (playerIcon/headbg → ChangeHead): the heads of EItem_Init 1793, the worn one ticked; Button_gh wears the selected one (1807 → 1808).</summary>
+        /// <summary>Avatar (playerIcon/headbg → ChangeHead): the heads of EItem_Init 1793, the worn one ticked; Button_gh wears the selected one (1807 → 1808), the first head and then the second.</summary>
         [Fact]
         public void ChangingTheAvatarWearsTheSelectedHead()
         {
@@ -261,6 +264,12 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => page.GetChild(0).Find("gou").gameObject.activeSelf, 30));
             Assert.False(page.GetChild(1).Find("gou").gameObject.activeSelf);
             Assert.Contains("头像已更换", Texts());
+
+            Assert.True(HostPointer.Click(page.GetChild(1).Find("headbg").gameObject));
+            Click(Profile + "/ChangeHead/Button_gh");
+            Assert.True(EngineHost.RunUntil(() => page.GetChild(1).Find("gou").gameObject.activeSelf, 30));
+            Assert.Equal((ushort)1, BitConverter.ToUInt16(RunUntilSent(1807).Body, 0));
+            Assert.False(page.GetChild(0).Find("gou").gameObject.activeSelf);
         }
 
         /// <summary>Card backs (Toggle_cardback): cardbacks.xml's backs, only the owned one (2589 at login) with a use button; using it (2590 → 2591) marks it in use.</summary>
@@ -328,15 +337,15 @@ namespace Tests
             OpenSettingsTab("AccountSafe");
             Assert.Equal("未绑定", TextAt(Settings + "/PlAccountSafe/Txt_BindMobileStatus"));
             OpenAccountDialog("Btn_BindMobile");
-            Type(Dialog + "/Input_UserName", "13800000000");
+            Type(Dialog + "/Input_UserName", "13912345678");
             Click(Dialog + "/Btn_RequestVerifyCode");
-            AssertSent(783, "13800000000");
+            AssertSent(783, "13912345678");
             Type(Dialog + "/Input_Pwd", "123456");
             Click(Dialog + "/Btn_OK");
 
-            AssertSent(784, "13800000000", "123456");
+            AssertSent(784, "13912345678", "123456");
             WaitForText(Settings + "/PlAccountSafe/Txt_BindMobileStatus", "已绑定");
-            Assert.Contains("已绑定手机13800000000", Texts());
+            Assert.Contains("已绑定手机13912345678", Texts());
             // Its reward is still to claim (flag 512): the button claims (788), then unbinds.
             Assert.Equal("领取", TextAt(Settings + "/PlAccountSafe/Btn_BindMobile/Text"));
             Click(Settings + "/PlAccountSafe/Btn_BindMobile");
@@ -344,7 +353,7 @@ namespace Tests
 
             OpenAccountDialog("Btn_BindMobile");
             Click(Dialog + "/Btn_RequestVerifyCode");
-            AssertSent(785, "13800000000");
+            AssertSent(785, "13912345678");
             Type(Dialog + "/Input_Pwd", "654321");
             Click(Dialog + "/Btn_OK");
             AssertSent(786, "654321");
@@ -402,6 +411,12 @@ namespace Tests
             StartProgram();
             Assert.True(RunUntilActive(LoginPanel + "/" + button));
             Click(LoginPanel + "/" + button);
+        }
+
+        /// <summary>The account saved in the host folder (BundleDB/SaveData/Common), as the client writes it.</summary>
+        string SavedAccount()
+        {
+            return File.ReadAllText(Path.Combine(m_Host.Folder, "BundleDB", "SaveData", "Common"));
         }
 
         /// <summary>The hall's settings opened on the tab (Titles/…).</summary>

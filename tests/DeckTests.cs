@@ -56,11 +56,12 @@ namespace Tests
             Assert.Equal("冰灵", PageCards(0)[0]);
         }
 
+        /// <summary>A card added to deck 1 and the deck saved (SaveDeck 2562); the world answers with the deck as saved, which the deck opened again shows.</summary>
         [Fact]
         public void AnAddedCardIsSavedAndTheWorldKeepsIt()
         {
             OpenCollection();
-            OpenDeck(0);
+            OpenDeck(1);
             Assert.Equal("10", TextAt(Deck + "/Panel_Deck/Button_Stat/Text"));
 
             AddCard("金甲");
@@ -69,12 +70,16 @@ namespace Tests
             Click(Deck + "/Panel_Deck/Button_Save");
 
             SavedDeck saved = ReadDeck(Body(RunUntilSent(2562)));
-            Assert.Equal(0, saved.m_Index);
-            Assert.Equal("Gold", saved.m_Name);
-            Assert.Equal(1, saved.m_Hero);
+            Assert.Equal(1, saved.m_Index);
+            Assert.Equal("Fire", saved.m_Name);
+            Assert.Equal(2, saved.m_Hero);
             Assert.Equal(1, saved.m_Cards[1004]);
-            Assert.Equal(3, saved.m_Cards[1001]);
+            Assert.Equal(3, saved.m_Cards[2001]);
             Assert.True(EngineHost.RunUntil(() => Texts().Contains("牌组已保存"), 60));
+            Click(Deck + "/Button_Back");
+            Assert.True(EngineHost.RunUntil(() => DeckCell(1) != null, 30));
+            OpenDeck(1);
+            Assert.Contains("金甲战戟", DeckCards());
         }
 
         /// <summary>

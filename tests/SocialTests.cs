@@ -36,18 +36,19 @@ namespace Tests
             Assert.Equal(0, BitConverter.ToUInt16(page, 0));
             Assert.Equal(202405u, BitConverter.ToUInt32(page, 2));
             Assert.Equal(0, BitConverter.ToUInt16(page, 6));
-            string row = "ranklist(Clone)/Root/Panel_RankList/CellInfo(Clone)";
-            Assert.True(RunUntilActive(row + "/Text_Name"));
-            Assert.Equal("Rival", TextAt(row + "/Text_Name"));
+            string rows = "ranklist(Clone)/Root/Panel_RankList";
+            Assert.True(RunUntilActive(rows + "/CellInfo(Clone)/Text_Name"));
+            Assert.Equal("Rival", TextAt(rows + "/CellInfo(Clone)/Text_Name"));
             Assert.Equal("我的排名:第12名", TextAt("ranklist(Clone)/Root/Text_SelfRankNo"));
 
-            Click(row + "/Button_Bg");
+            // The second row, Mentor's: the detail is his own.
+            Assert.True(HostPointer.Click(GameObject.Find(rows).transform.GetChild(1).Find("Button_Bg").gameObject));
             byte[] request = RunUntilSent(2310).Body;
             Assert.Equal(1, BitConverter.ToUInt16(request, 0));
-            Assert.Equal(30001ul, BitConverter.ToUInt64(request, 2));
+            Assert.Equal(30002ul, BitConverter.ToUInt64(request, 2));
             Assert.True(RunUntilActive(Detail + "/Text_Name"));
-            Assert.Equal("Rival", TextAt(Detail + "/Text_Name"));
-            Assert.Equal("23", TextAt(Detail + "/Text_Lvl"));
+            Assert.Equal("Mentor", TextAt(Detail + "/Text_Name"));
+            Assert.Equal("40", TextAt(Detail + "/Text_Lvl"));
         }
 
         /// <summary>The second tab shows the real-time ranking the world sent with the first page, under its own heading.</summary>
@@ -104,10 +105,14 @@ namespace Tests
         {
             EnterHall();
             OpenFriends();
+            // A name the world does not know: no answer, no detail.
+            HostPointer.Type(GameObject.Find(Friends + "/Input_search"), "Nobody");
+            Assert.Contains("Nobody", BodyText(RunUntilSent(2325)));
+            Assert.False(RunUntilActive(Detail, 30));
             HostPointer.Type(GameObject.Find(Friends + "/Input_search"), "Wanderer");
 
-            Assert.Contains("Wanderer", BodyText(RunUntilSent(2325)));
             Assert.True(RunUntilActive(Detail + "/FriendBtns/Btn_Add"));
+            Assert.Contains("Wanderer", BodyText(RunUntilSent(2325)));
             Assert.Equal("Wanderer", TextAt(Detail + "/Text_Name"));
             Click(Detail + "/FriendBtns/Btn_Add");
             Assert.Equal(30006ul, BitConverter.ToUInt64(RunUntilSent(2326).Body, 0));
