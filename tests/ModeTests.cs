@@ -173,11 +173,13 @@ namespace Tests
             EnterHall();
             OpenScroll("juanzhou_TianTi", Ladder);
 
+            // The second tab (unranked) turns the first off, as the art's ToggleGroup does.
+            Click(Ladder + "/Panel_Tabs/Toggle2");
             Click(Ladder + "/Btn_Start");
             ReceivedPacket request = RunUntilSent(2053);
             Assert.Equal(0, U16(request, 0));
-            Assert.Equal(0, U16(request, 2));
-            // The status 2309 puts the player in the queue: the cancel button replaces the start button.
+            Assert.Equal(1, U16(request, 2));
+            // The status 2309 puts the player in that queue: the cancel button replaces the start button.
             Assert.True(RunUntilActive(Ladder + "/Btn_Cancel", 30));
             Assert.Null(GameObject.Find(Ladder + "/Btn_Start"));
             AssertMatchBegins();
