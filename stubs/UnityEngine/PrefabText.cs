@@ -1,7 +1,7 @@
 // Not a Unity type: the Unity stand-in's reader of a prefab text (DESIGN.md, "Missing art"). A prefab that a job
 // needs more of than a blank lists, one line per object in order, its path under the root ("." for the root) and
-// optionally " | " and comma-separated items: a component type, "inactive", "on", "fixed" or "WxH". The Toggles below an
-// object that lists ToggleGroup belong to that group (Toggle.OnEnable).
+// optionally " | " and comma-separated items: a component type, "inactive", "on", "fixed", "WxH" or "at X Y Z" (its local
+// position). The Toggles below an object that lists ToggleGroup belong to that group (Toggle.OnEnable).
 using System;
 using System.Linq;
 using UnityEngine.UI;
@@ -30,12 +30,14 @@ namespace UnityEngine
 
         static void Apply(GameObject go, string item, string prefab)
         {
-            string[] size = item.Split('x');
+            string[] size = item.Split('x'), at = item.Split(' ');
             if (item == "inactive") go.m_ActiveSelf = false;
             else if (item == "fixed") go.m_Fixed = true;
             else if (item == "on") (go.FindComponent(typeof(Toggle)) as Toggle ?? go.AddComponent<Toggle>()).isOn = true;
             else if (size.Length == 2 && float.TryParse(size[0], out float w) && float.TryParse(size[1], out float h))
                 ((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
+            else if (at.Length == 4 && at[0] == "at")
+                go.transform.localPosition = new Vector3(float.Parse(at[1]), float.Parse(at[2]), float.Parse(at[3]));
             else
             {
                 Type type = FindComponentType(item);
