@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -15,6 +16,7 @@ namespace Tests
         const string Table = "gameTabel(Clone)";
         const string Mulligan = Table + "/ChooseTable/root";
         const string Down = Table + "/TabelCanvas/down";
+        const string Hand = Table + "/FighterDown/CZHand";
         const string Ladder = "laddermatchui(Clone)/RectMask/Root";
 
         /// <summary>The world's W2C_MatchResult 2050 (WorldScene.OnPacket_MatchResult): OK, the scene's address, its verify code, its id, the player's seat, reconnect.</summary>
@@ -37,6 +39,12 @@ namespace Tests
             Click(Mulligan + "/CardMaskLayer/PageCtDealHandCards_0/mask/Grid/Panel2/Card13");
             Click(Mulligan + "/rightPanel/TableChooseEnd");
             Assert.True(RunUntilActive(Table + "/FighterDown/CZHand/Card15_0_Hand", 300));
+        }
+
+        /// <summary>The host's drag of a hand card onto a table object (a zone or a slot), as a player plays it.</summary>
+        static void Drag(string card, string onto)
+        {
+            Assert.True(HostPointer.Drag(GameObject.Find(Hand + "/" + card), GameObject.Find(Table + "/" + onto)));
         }
 
         static bool RunUntilText(string path, string text, int frames = 300)
@@ -110,6 +118,45 @@ namespace Tests
             Click(Down + "/Line/HeroSkillBtn");
             Engine.Run(30);
             Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 1049));
+        }
+
+        /// <summary>
+        /// Hand cards dragged across the table: card 14 onto the mana zone (PutHandCardToManaZone 1045) raises the mana
+        /// (the first number of MoveNum) to 2; creature 12 onto the free slot Zone2 (UseHandCard 1047: its serial, slot
+        /// 0 * 10 + 1) spends it and the world moves it into that slot. The turn's end (1041) has it hit Rival's hero.
+        /// </summary>
+        [Fact]
+        public void APlayedCreatureTakesTheChosenSlotAndAttacksAtTheTurnsEnd()
+        {
+            StartMatch();
+            SwapCard13();
+            Drag("Card14_0_Hand", "FighterDown/CZMana");
+            Assert.Equal("0E000000", Convert.ToHexString(RunUntilSent(1045).Body));
+            Assert.True(RunUntilText(Down + "/Line/MoveNum", "2/1"));
+
+            Drag("Card12_0_Hand", "FighterDown/CZBattle/Zone2");
+            Assert.Equal("0C00000001000000", Convert.ToHexString(RunUntilSent(1047).Body));
+            Assert.True(RunUntilActive(Table + "/FighterDown/CZBattle/Zone2/Card12_0_Battle"));
+            Assert.True(RunUntilText(Down + "/Line/MoveNum", "0/1"));
+
+            Click(Table + "/GameTabel/turn");
+            Assert.True(RunUntilText(Table + "/TabelCanvas/up/Line/Life/LifeNum", "27", 600));
+        }
+
+        /// <summary>
+        /// Creature 12 costs 2 and turn 1 gives 1 mana: dragged onto a free slot it is not used (FightUtil.CanUseHandCard;
+        /// only the mana zone takes it), nothing is sent and it goes back to the hand.
+        /// </summary>
+        [Fact]
+        public void ACardThePlayerCannotPayForIsNotUsed()
+        {
+            StartMatch();
+            SwapCard13();
+            Drag("Card12_0_Hand", "FighterDown/CZBattle/Zone2");
+            Engine.Run(30);
+            Assert.Null(m_Server.WaitForPacket(1047, 0));
+            Assert.NotNull(GameObject.Find(Hand + "/Card12_0_Hand"));
+            Assert.Null(GameObject.Find(Table + "/FighterDown/CZBattle/Zone2/Card12_0_Battle"));
         }
 
         [Fact]
