@@ -24,7 +24,8 @@ namespace GameServer
     /// when each given value equals the field's; a rule with "else": true fires only when no rule of its command
     /// before it fired. A packet field's value may be { "request": K }: the request's field K in the packet field's
     /// type, or, for hex, the request's body from field K on. Such a packet is built anew for each request; the
-    /// others are built once.
+    /// others are built once. A rule may have an "id"; a rule with "after": ID fires only once a rule of that id has
+    /// fired on the client's connection (what the player did earlier in it: a creature played before the turn ends).
     /// <code>
     /// { "when": 2310, "request": ["u16", "u64"], "if": [null, 30002],
     ///   "send": [ { "cmd": 2310, "fields": [ ["u16", 1], ["u64", { "request": 1 }], ... ] } ] }
@@ -59,6 +60,11 @@ namespace GameServer
                     if (ruleElement.TryGetProperty("if", out condition))
                         rule.If = condition.Clone();
                     rule.Else = ruleElement.TryGetProperty("else", out otherwise) && otherwise.GetBoolean();
+                    JsonElement id, after;
+                    if (ruleElement.TryGetProperty("id", out id))
+                        rule.Id = id.GetString();
+                    if (ruleElement.TryGetProperty("after", out after))
+                        rule.After = after.GetString();
                     foreach (JsonElement packetElement in ruleElement.GetProperty("send").EnumerateArray())
                         rule.Send.Add(ScenarioPacket.Parse(packetElement));
                     scenario.m_Rules.Add(rule);
@@ -78,18 +84,20 @@ namespace GameServer
         }
 
         /// <summary>The packets to send when the client sends the given command with the given body.</summary>
-        internal List<ScenarioPacket> ReplyTo(int command, byte[] body)
+        internal List<ScenarioPacket> ReplyTo(int command, byte[] body, HashSet<string> firedIds)
         {
             List<ScenarioPacket> packets = new List<ScenarioPacket>();
             bool fired = false;
             foreach (ScenarioRule rule in m_Rules)
             {
-                if (rule.OnConnect || rule.Command != command || (rule.Else && fired))
+                if (rule.OnConnect || rule.Command != command || (rule.Else && fired) || (rule.After != null && !firedIds.Contains(rule.After)))
                     continue;
                 RequestFields request = new RequestFields(rule.Request, body);
                 if (!request.Match(rule.If))
                     continue;
                 fired = true;
+                if (rule.Id != null)
+                    firedIds.Add(rule.Id);
                 foreach (ScenarioPacket packet in rule.Send)
                     packets.Add(packet.Body != null ? packet : ScenarioPacket.Parse(packet.Template, request));
             }
@@ -104,6 +112,8 @@ namespace GameServer
         public List<string> Request = new List<string>();
         public JsonElement If;
         public bool Else;
+        public string Id;
+        public string After;
         public List<ScenarioPacket> Send = new List<ScenarioPacket>();
     }
 
