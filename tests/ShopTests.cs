@@ -65,7 +65,7 @@ namespace Tests
             Assert.True(RunUntilActive("AllTipsCanvas/root/BuyYuanBaoTip"));
             Click(Mall + "/BtnGroup/Toggle_longzhushop");
             Click(Mall + "/Panel_longzhushop/headObj/head1/Button_Buy");    // 30 longzhu, the player has none
-            Assert.True(EngineHost.RunUntil(() => Texts().Contains("NotEnoughLongzhu"), 30));
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("龙珠不足"), 30));
 
             Assert.Null(m_Server.WaitForPacket(1801, 0));
             // The money tip's OK opens the soft-currency purchase.
