@@ -100,6 +100,8 @@ namespace Tests
             Assert.NotNull(GameObject.Find(Table + "/FighterUp/CZBattle/Zone1/Card100000011_1_Battle"));
             Assert.Equal("27", TextAt(Down + "/Line/Life/LifeNum"));
             Assert.True(RunUntilActive(Table + "/FighterDown/CZHand/Card17_0_Hand"));
+            // No creature was played, so no attack step hit Rival's hero.
+            Assert.Equal("30", TextAt(Table + "/TabelCanvas/up/Line/Life/LifeNum"));
         }
 
         /// <summary>
@@ -124,6 +126,7 @@ namespace Tests
         /// Hand cards dragged across the table: card 14 onto the mana zone (PutHandCardToManaZone 1045) raises the mana
         /// (the first number of MoveNum) to 2; creature 12 onto the free slot Zone2 (UseHandCard 1047: its serial, slot
         /// 0 * 10 + 1) spends it and the world moves it into that slot. The turn's end (1041) has it hit Rival's hero.
+        /// On turn 3 spell 15 dragged onto Rival's Flame Knight (UseHandCard: serial, skill 0, the target) deals it 2.
         /// </summary>
         [Fact]
         public void APlayedCreatureTakesTheChosenSlotAndAttacksAtTheTurnsEnd()
@@ -141,6 +144,12 @@ namespace Tests
 
             Click(Table + "/GameTabel/turn");
             Assert.True(RunUntilText(Table + "/TabelCanvas/up/Line/Life/LifeNum", "27", 600));
+
+            const string Knight = "FighterUp/CZBattle/Zone1/Card100000011_1_Battle";
+            Assert.True(RunUntilText(Table + "/TabelCanvas/Text_TurnCount", "第3回合", 600));
+            Drag("Card15_0_Hand", Knight);
+            Assert.True(RunUntilText(Table + "/" + Knight + "/cardCanvas/life/life_Num", "1"));
+            Assert.Equal("0F00000000000BE1F505", Convert.ToHexString(RunUntilSent(1047).Body));
         }
 
         /// <summary>
