@@ -292,6 +292,11 @@ namespace Tests
             WaitForShown("卡背已更换");
             backs = GameObject.Find(Profile + "/Panel_cardBcak/ScrollPanel/content").transform;
             Assert.True(EngineHost.RunUntil(() => backs.GetChild(0).Find("useImage") != null && backs.GetChild(0).Find("useImage").gameObject.activeSelf, 30));
+
+            // The tab row is one group: a click on the personal tab turns the card backs' off and opens its panel.
+            Click(Profile + "/Toggle_Group/Toggle_geren");
+            Assert.True(RunUntilActive(Profile + "/Panel_Personage/Btn_Rename", 30));
+            Assert.False(GameObject.Find(Profile + "/Toggle_Group/Toggle_cardback").GetComponent<Toggle>().isOn);
         }
 
         /// <summary>

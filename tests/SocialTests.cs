@@ -507,10 +507,16 @@ namespace Tests
 
             TypeInChat("@importdeck 2 " + file);
             byte[] save = RunUntilSent(2562).Body;
+            // Deck index and modify count, then the name, hero and main-card count, as DeckUI.SendSaveDeck writes them.
             Assert.Equal(1, BitConverter.ToUInt16(save, 0));
-            Assert.Equal("Gold Rush", Encoding.UTF8.GetString(save, 6, 9));
-            Assert.Equal(1, BitConverter.ToUInt16(save, 15));
-            Assert.Equal(4, BitConverter.ToUInt16(save, 17));
+            Assert.Equal("Gold Rush", Encoding.UTF8.GetString(save, 8, 9));
+            Assert.Equal(1, BitConverter.ToUInt16(save, 17));
+            Assert.Equal(4, BitConverter.ToUInt16(save, 19));
+            // The world's answer is read back as the deck: the tip, and the chat's deck list shows it in slot 2.
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("牌组已保存"), 60));
+            Click(ChatInput + "/DeckBtn");
+            Assert.True(RunUntilActive(Social + "/Root/deckSelect/Btn_Send"));
+            Assert.Equal("Gold Rush", TextAt(Social + "/Root/deckSelect/Panel_0/1/Panel/Text"));
         }
 
         /// <summary>The server of a scenario of tests/Scenarios, the program started and its account logged in: the hall is open.</summary>

@@ -778,9 +778,10 @@ namespace GameDll
 
             ClientConnection connection = NetFramework.GetInstance().GetClientConnection();
             Packet packet = (Packet)connection.BeginWritePacket((ushort)EDeckPacket.SaveDeck);
-            // Layout: deck index, name, hero id, main-card count, a second count always 0, then
-            // id/count pairs.
+            // Layout: deck index, modify count, name, hero id, main-card count, a second count
+            // always 0, then id/count pairs.
             packet.Write(deck.m_DeckIndex);
+            packet.Write(deck.m_ModifyCount);
             packet.Write(string.IsNullOrEmpty(name) ? "" : name);
             packet.Write(heroId);
             packet.Write((UInt16)mainCards.Count);
