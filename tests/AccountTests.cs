@@ -394,14 +394,16 @@ namespace Tests
             OpenSettingsTab("AccountSafe");
             Assert.Equal("未绑定", TextAt(Settings + "/PlAccountSafe/Txt_GuestToRegStatus"));
             OpenAccountDialog("Btn_GuestToReg");
-            Type(Dialog + "/Input_UserName", "newbie2");
-            Type(Dialog + "/Input_Pwd", "newpass2");
+            Type(Dialog + "/Input_UserName", "roamer7");
+            Type(Dialog + "/Input_Pwd", "newpass7");
             Click(Dialog + "/Btn_OK");
 
-            // md5 of "newbie2_newpass2"
-            AssertSent(782, "newbie2", "af531702a23e0488776e87180cd34ab2");
+            // md5 of "roamer7_newpass7"
+            AssertSent(782, "roamer7", "7f75d4be242d7a2deaf5e68359bec38d");
             WaitForText(Settings + "/PlAccountSafe/Txt_GuestToRegStatus", "已绑定");
-            Assert.Contains("已升级为正式账号newbie2", Texts());
+            Assert.Contains("已升级为正式账号roamer7", Texts());
+            Assert.Contains("\"ACC_NAME\":\"roamer7\"", SavedAccount());
+            Assert.Contains("\"ACC_PWD\":\"7f75d4be242d7a2deaf5e68359bec38d\"", SavedAccount());
         }
 
         /// <summary>The server of login.json, the program started, and a click on the login panel's button.</summary>

@@ -219,6 +219,12 @@ namespace Tests
             Assert.Equal("244E0000000000000100", Convert.ToHexString(RunUntilSent(1116).Body));
             Assert.True(RunUntilActive(cell + "/Button_CloseHand"));
             Assert.Null(GameObject.Find(cell + "/Button_OpenHand"));
+
+            // Fan's icon asks for his details (2310: 1 and his id); the world's answer opens them.
+            Click(cell + "/playerIcon");
+            Assert.Equal("0100244E000000000000", Convert.ToHexString(RunUntilSent(2310).Body));
+            Assert.True(RunUntilActive(Detail + "/Text_Name"));
+            Assert.Equal("Fan", TextAt(Detail + "/Text_Name"));
         }
 
         [Fact]

@@ -66,6 +66,12 @@ namespace Tests
             AssertMatchBegins();
         }
 
+        /// <summary>The ban/pick screen's deck cell of one side ("Self", "Opponent"), in the order of the decks.</summary>
+        static Transform Deck(string side, int index)
+        {
+            return GameObject.Find(BanPick + "/Panel_Decks_" + side).transform.GetChild(index);
+        }
+
         static ushort U16(ReceivedPacket packet, int offset)
         {
             return BitConverter.ToUInt16(packet.Body, offset);
@@ -402,17 +408,22 @@ namespace Tests
 
             Assert.True(RunUntilActive(BanPick + "/Panel_Decks_Opponent/CellTemp(Clone)/Button_Select", 60));
             Assert.Equal("Rival", TextAt(BanPick + "/Panel_Opponent/Text_PlayerName"));
-            Click(BanPick + "/Panel_Decks_Opponent/CellTemp(Clone)/Button_Select");
+            // The ban takes the opponent's third deck; the world's answer names it.
+            Assert.True(HostPointer.Click(Deck("Opponent", 2).Find("Button_Select").gameObject));
             Click(BanPick + "/Button_Select");
             ReceivedPacket ban = RunUntilSent(2111);
             Assert.Equal(601u, BitConverter.ToUInt32(ban.Body, 0));
-            Assert.Equal(0, U16(ban, 4));
+            Assert.Equal(2, U16(ban, 4));
 
-            // The opponent banned the player's second deck; the pick takes the first.
-            Assert.True(EngineHost.RunUntil(() => Texts().Contains("<已封印>") && Texts().Contains("选择"), 30));
-            Click(BanPick + "/Panel_Decks_Self/CellTemp(Clone)/Button_Select");
+            // The opponent banned the player's second deck; the pick takes the third.
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("选择"), 30));
+            Assert.Equal("<已封印>", Deck("Opponent", 2).Find("Text_Selected").GetComponent<Text>().text);
+            Assert.False(Deck("Opponent", 0).Find("Text_Selected").gameObject.activeSelf);
+            Assert.Equal("<已封印>", Deck("Self", 1).Find("Text_Selected").GetComponent<Text>().text);
+            Assert.True(HostPointer.Click(Deck("Self", 2).Find("Button_Select").gameObject));
+            Assert.Equal("<已选择>", Deck("Self", 2).Find("Text_Selected").GetComponent<Text>().text);
             Click(BanPick + "/Button_Select");
-            Assert.Equal(0, U16(RunUntilSent(2112), 4));
+            Assert.Equal(2, U16(RunUntilSent(2112), 4));
             AssertMatchBegins();
             // BanPickFinish 2114 closed the screen.
             Assert.Null(GameObject.Find(BanPick));

@@ -69,14 +69,7 @@ namespace Tests
         [Fact]
         public void AFriendRequestIsAcceptedAndTheFriendRemoved()
         {
-            EnterHall();
-            OpenFriends();
-            // Rival's request (2313 after login) opens the list on its recent tab.
-            string request = Friends + "/Tm_obj/ScView/content/30001";
-            Assert.True(RunUntilActive(request + "/touch"));
-            Assert.Equal("请求加你为好友", TextAt(request + "/state"));
-            Click(request + "/touch");
-            Assert.True(RunUntilActive(Detail + "/FriendBtns/addFriend/Btn_Yes"));
+            OpenRivalsRequest();
             Click(Detail + "/FriendBtns/addFriend/Btn_Yes");
 
             byte[] answer = RunUntilSent(2321).Body;
@@ -109,17 +102,36 @@ namespace Tests
             HostPointer.Type(GameObject.Find(Friends + "/Input_search"), "Nobody");
             Assert.Contains("Nobody", BodyText(RunUntilSent(2325)));
             Assert.False(RunUntilActive(Detail, 30));
-            HostPointer.Type(GameObject.Find(Friends + "/Input_search"), "Wanderer");
+            HostPointer.Type(GameObject.Find(Friends + "/Input_search"), "Mentor");
 
             Assert.True(RunUntilActive(Detail + "/FriendBtns/Btn_Add"));
-            Assert.Contains("Wanderer", BodyText(RunUntilSent(2325)));
-            Assert.Equal("Wanderer", TextAt(Detail + "/Text_Name"));
+            Assert.Contains("Mentor", BodyText(RunUntilSent(2325)));
+            Assert.Equal("Mentor", TextAt(Detail + "/Text_Name"));
             Click(Detail + "/FriendBtns/Btn_Add");
-            Assert.Equal(30006ul, BitConverter.ToUInt64(RunUntilSent(2326).Body, 0));
+            Assert.Equal(30002ul, BitConverter.ToUInt64(RunUntilSent(2326).Body, 0));
             Assert.True(RunUntilActive("AllTipsCanvas/root/__MessageBoxNormalTip__"));
-            Assert.Equal("[Wanderer]已成为你的好友", TextAt("AllTipsCanvas/root/__MessageBoxNormalTip__/text"));
+            Assert.Equal("[Mentor]已成为你的好友", TextAt("AllTipsCanvas/root/__MessageBoxNormalTip__/text"));
             Click(Friends + "/Navigation_bar/Friendbtn");
-            Assert.True(RunUntilActive(Friends + "/Fm_obj/ScView/content/30006"));
+            Assert.True(RunUntilActive(Friends + "/Fm_obj/ScView/content/30002"));
+            Assert.Null(GameObject.Find(Friends + "/Fm_obj/ScView/content/30006"));
+        }
+
+        /// <summary>Rival's request refused (2321 with 0): it leaves the recent list and nobody is added.</summary>
+        [Fact]
+        public void ARefusedFriendRequestAddsNoFriend()
+        {
+            string request = OpenRivalsRequest();
+            Click(Detail + "/FriendBtns/addFriend/Btn_No");
+
+            byte[] answer = RunUntilSent(2321).Body;
+            Assert.Equal(0, BitConverter.ToUInt16(answer, 0));
+            Assert.Equal(30001ul, BitConverter.ToUInt64(answer, 11));
+            Assert.False(RunUntilActive("AllTipsCanvas/root/__MessageBoxNormalTip__", 60));
+            Assert.Null(GameObject.Find(request));
+            Click(Friends + "/Navigation_bar/Friendbtn");
+            Assert.True(RunUntilActive(Friends + "/Fm_obj/ScView/content/30004"));
+            Assert.Null(GameObject.Find(Friends + "/Fm_obj/ScView/content/30001"));
+            Assert.Equal("好友: 1/2", TextAt(Friends + "/Fm_obj/title"));
         }
 
         /// <summary>
@@ -520,6 +532,19 @@ namespace Tests
             StartProgram();
             LogInAs(account, password);
             Assert.True(RunUntilActive(Hall));
+        }
+
+        /// <summary>The hall, the friends screen and Rival's request (2313 after login, on the recent tab) opened in his detail; the request's cell.</summary>
+        string OpenRivalsRequest()
+        {
+            EnterHall();
+            OpenFriends();
+            string request = Friends + "/Tm_obj/ScView/content/30001";
+            Assert.True(RunUntilActive(request + "/touch"));
+            Assert.Equal("请求加你为好友", TextAt(request + "/state"));
+            Click(request + "/touch");
+            Assert.True(RunUntilActive(Detail + "/FriendBtns/addFriend/Btn_No"));
+            return request;
         }
 
         void OpenFriends()
