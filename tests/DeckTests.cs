@@ -295,19 +295,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// A card's preview (Panel_Build): the fourth 1004 is disenchanted for 100 lingshi (Break Set1 Tian), which
-        /// pays for crafting a 2004 (Build Set2 Tian); the counts and the lingshi shown follow the world's answers.
+        /// A card's preview (Panel_Build): the fourth 1004 is disenchanted for 100 lingshi (Break Set1 Tian), which pays for
+        /// crafting it again (Build Set1 Tian); then one 3002 of 33 gives 5 (Break Set3 Di). The counts and the lingshi
+        /// shown follow the world's answers, each naming the card chosen.
         /// </summary>
         [Fact]
         public void DisenchantingACardPaysForCraftingAnother()
         {
             OpenCollection();
-            Search("金甲");
-            ClickFirstCard();
-            Assert.True(RunUntilActive(Build + "/createNormalCard/break/Button_BreakNormal"));
-            Assert.Equal("4张", TextAt(Build + "/createNormalCard/Text_AllNum"));
-            Assert.Equal("+100", TextAt(Build + "/createNormalCard/break/Text_NormalBreakFee"));
-            Click(Build + "/createNormalCard/break/Button_BreakNormal");
+            BreakOneFromPreview("金甲", "4张", "+100");
             Assert.Equal(new byte[] { 0xEC, 3, 0, 0, 4, 0, 1, 0 }, RunUntilSent(2577).Body);
             Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/LingshiNum/Text_Num") == "100", 150));
             Assert.Equal("3张", TextAt(Build + "/createNormalCard/Text_AllNum"));
@@ -315,16 +311,31 @@ namespace Tests
             // The preview takes no clicks until its disenchant animation has shown the card again.
             Assert.True(RunUntilActive(Deck + "/Panel_Preview/card/AllCard", 60));
 
-            Click(Deck + "/Panel_Preview/Button_Close");
-            Search("炎龙");
-            ClickFirstCard();
-            Assert.True(RunUntilActive(Build + "/createNormalCard/Button_BuildNormal"));
-            Assert.Equal("0张", TextAt(Build + "/createNormalCard/Text_AllNum"));
             Click(Build + "/createNormalCard/Button_BuildNormal");
-            Assert.Equal(new byte[] { 0xD4, 7, 0, 0, 0, 0 }, RunUntilSent(2576).Body);
-            Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/createNormalCard/Text_AllNum") == "1张", 60));
+            Assert.Equal(new byte[] { 0xEC, 3, 0, 0, 0, 0 }, RunUntilSent(2576).Body);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/createNormalCard/Text_AllNum") == "4张", 60));
             Assert.Equal("0", TextAt(Build + "/LingshiNum/Text_Num"));
-            Assert.Equal("1", TextAt(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Image_Total2/Text_Total"));
+            Assert.Equal("4", TextAt(Book + "/BigCardScrollViewCt/Viewport/Content/0/cell_tempcard(Clone)/Image_Total2/Text_Total"));
+            // Likewise after the crafting animation.
+            Assert.True(RunUntilActive(Deck + "/Panel_Preview/card/AllCard", 90));
+
+            Click(Deck + "/Panel_Preview/Button_Close");
+            BreakOneFromPreview("藤蔓", "33张", "+5");
+            Assert.True(EngineHost.RunUntil(() => m_Server.ReceivedPackets().FindAll(p => p.Command == 2577).Count == 2, 150));
+            Assert.Equal(new byte[] { 0xBA, 0x0B, 0, 0, 33, 0, 1, 0 }, RunUntilSent(2577).Body);
+            Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/LingshiNum/Text_Num") == "5", 150));
+            Assert.Equal("32张", TextAt(Build + "/createNormalCard/Text_AllNum"));
+        }
+
+        /// <summary>Searches a card, opens its preview, checks the count owned and the lingshi a copy gives, and disenchants one.</summary>
+        static void BreakOneFromPreview(string search, string count, string fee)
+        {
+            Search(search);
+            ClickFirstCard();
+            Assert.True(RunUntilActive(Build + "/createNormalCard/break/Button_BreakNormal"));
+            Assert.Equal(count, TextAt(Build + "/createNormalCard/Text_AllNum"));
+            Assert.Equal(fee, TextAt(Build + "/createNormalCard/break/Text_NormalBreakFee"));
+            Click(Build + "/createNormalCard/break/Button_BreakNormal");
         }
 
         [Fact]

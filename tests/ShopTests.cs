@@ -32,6 +32,17 @@ namespace Tests
             Assert.True(RunUntilActive(Bag + "/ItemDetail/Btn_Use"));
         }
 
+        /// <summary>Clicks each card of an opened pack face up.</summary>
+        static void FlipTheFiveCards()
+        {
+            for (int i = 1; i <= 5; i++)
+            {
+                // A card takes clicks once it has flown to its place (its collider on: ShowIdleMove).
+                Assert.True(RunUntilActive(OpenDeck + "/CardPos/pos" + i + "/node/card/rigidcoll", 60));
+                Click(OpenDeck + "/CardPos/pos" + i + "/node/card");
+            }
+        }
+
         static bool ShowsText(string path, string text)
         {
             GameObject go = GameObject.Find(path);
@@ -39,18 +50,18 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingTwoPacksSendsTheShopIdAndShowsTheNewCountAndMoney()
+        public void BuyingFivePacksSendsTheShopIdAndShowsTheNewCountAndMoney()
         {
             OpenShop();
             Assert.Equal("30", TextAt(Mall + "/packInfo/PackCount/Count"));
-            Assert.Equal("200", TextAt(Mall + "/Panel_pack/Button_BuyBag2/Text"));
+            Assert.Equal("450", TextAt(Mall + "/Panel_pack/Button_BuyBag3/Text"));
 
-            Click(Mall + "/Panel_pack/Button_BuyBag2");
+            Click(Mall + "/Panel_pack/Button_BuyBag3");
 
-            // EItem_ShopBuy 1801: the shop id as u16.
-            Assert.Equal(new byte[] { 2, 0 }, RunUntilSent(1801).Body);
-            Assert.True(EngineHost.RunUntil(() => ShowsText(Mall + "/packInfo/PackCount/Count", "32"), 120));
-            Assert.Equal("800", TextAt(Mall + "/Panel_Money/MoneyNum/Text_Num"));
+            // EItem_ShopBuy 1801: the shop id as u16 (shop 3: five packs for 450 money).
+            Assert.Equal(new byte[] { 3, 0 }, RunUntilSent(1801).Body);
+            Assert.True(EngineHost.RunUntil(() => ShowsText(Mall + "/packInfo/PackCount/Count", "35"), 120));
+            Assert.Equal("550", TextAt(Mall + "/Panel_Money/MoneyNum/Text_Num"));
         }
 
         /// <summary>The price checks the shop makes itself: nothing goes out, a tip offers the purchase instead.</summary>
@@ -73,21 +84,26 @@ namespace Tests
             Assert.True(RunUntilActive("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/Button_Duihuan"));
         }
 
-        /// <summary>The bought head is worn at once: 1806 leads to ChangeHead 1807, and its cell shows it owned.</summary>
+        /// <summary>The head chosen (the second cell, 101) is bought and worn at once: 1806 names it, ChangeHead 1807 follows, and its cell shows it worn.</summary>
         [Fact]
         public void ABoughtHeadIsWorn()
         {
             OpenShop();
             Click(Mall + "/BtnGroup/Toggle_touxiang");
             string first = Mall + "/Panel_touxiang/ScrollPanel/GridContent/tempPage(Clone)/0";
+            string second = Mall + "/Panel_touxiang/ScrollPanel/GridContent/tempPage(Clone)/1";
             Assert.True(RunUntilActive(first + "/isnew"));
+            Click(second + "/kuang");
+            Assert.True(RunUntilActive(second + "/xz_kuang"));
+            Assert.Null(GameObject.Find(second + "/gou"));
 
             Click(Mall + "/Panel_touxiang/gm");
 
-            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1805).Body);
-            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1807).Body);
-            Assert.True(RunUntilActive(first + "/hasMark", 60));
-            Assert.Null(GameObject.Find(first + "/Button"));
+            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1805).Body);
+            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1807).Body);
+            Assert.True(RunUntilActive(second + "/gou", 60));
+            Assert.Null(GameObject.Find(first + "/gou"));
+            Assert.True(RunUntilActive(first + "/Button"));
         }
 
         [Fact]
@@ -96,15 +112,18 @@ namespace Tests
             OpenShop();
             Click(Mall + "/Panel_pack/Button_Buy");
             Assert.True(RunUntilActive("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/Button_Duihuan"));
-            Assert.Equal("10", TextAt("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/yuanbao"));
+            // The second amount cell: 50 yuanbao for 5500 money.
+            Transform second = GameObject.Find("buymoney(Clone)/Root/scroll/GridContent").transform.GetChild(1);
+            Assert.Equal("50", second.Find("yuanbao").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("5500", second.Find("money").GetComponent<UnityEngine.UI.Text>().text);
 
-            Click("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/Button_Duihuan");
+            Assert.True(UnityEngine.EventSystems.HostPointer.Click(second.Find("Button_Duihuan").gameObject));
 
-            // EItem_BuyMoney 1804: the yuanbao to spend as u32.
-            Assert.Equal(10u, BitConverter.ToUInt32(RunUntilSent(1804).Body, 0));
-            Assert.True(EngineHost.RunUntil(() => ShowsText("buymoney(Clone)/Root/Panel_Money/MoneyNum/Text_Num", "2000"), 60));
+            // EItem_BuyMoney 1804: the yuanbao to spend as u32; the login's 1000 and the cell's 5500.
+            Assert.Equal(50u, BitConverter.ToUInt32(RunUntilSent(1804).Body, 0));
+            Assert.True(EngineHost.RunUntil(() => ShowsText("buymoney(Clone)/Root/Panel_Money/MoneyNum/Text_Num", "6500"), 60));
             Click("buymoney(Clone)/Root/close");
-            Assert.True(EngineHost.RunUntil(() => ShowsText(Mall + "/Panel_Money/MoneyNum/Text_Num", "2000"), 30));
+            Assert.True(EngineHost.RunUntil(() => ShowsText(Mall + "/Panel_Money/MoneyNum/Text_Num", "6500"), 30));
         }
 
         [Fact]
@@ -123,12 +142,7 @@ namespace Tests
             Assert.Equal(new[] { 0, 1 }, new[] { BitConverter.ToInt32(body, 4), BitConverter.ToInt32(body, 8) });
             Assert.True(RunUntilActive(OpenDeck + "/CardPos/pos1/node/card", 120));
             Assert.Null(GameObject.Find(OpenDeck + "/Btn_OK"));
-            for (int i = 1; i <= 5; i++)
-            {
-                // A card takes clicks once it has flown to its place (its collider on: ShowIdleMove).
-                Assert.True(RunUntilActive(OpenDeck + "/CardPos/pos" + i + "/node/card/rigidcoll", 60));
-                Click(OpenDeck + "/CardPos/pos" + i + "/node/card");
-            }
+            FlipTheFiveCards();
             // Every card is face up: OK returns to the open buttons, Back to the shop.
             Assert.True(RunUntilActive(OpenDeck + "/Btn_OK", 60));
             // The screen takes input again once OK's punch has played (0.5 s delay, 0.4 s).
@@ -181,7 +195,7 @@ namespace Tests
             Assert.Equal("100", TextAt(Bag + "/Panel_Money/LingshiNum/Text_Num"));
         }
 
-        /// <summary>Use on a pack opens the pack screen of its kind: the single-colour packs count apart and open as 10003.</summary>
+        /// <summary>Use on a pack opens the pack screen of its kind: the single-colour packs count apart and open as 10003, wood cards.</summary>
         [Fact]
         public void PacksInTheBagOpenThePackScreenOfTheirKind()
         {
@@ -199,6 +213,16 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => ShowsText(OpenDeck + "/Text_LeftNum", "持有:2包"), 60));
             Click(OpenDeck + "/Btn_OpenOne");
             Assert.Equal(10003, BitConverter.ToUInt16(RunUntilSent(1797).Body, 0));
+            // The world opens that wood pack: one left, five cards of its colour laid out.
+            Assert.True(EngineHost.RunUntil(() => ShowsText(OpenDeck + "/Text_LeftNum", "持有:1包"), 120));
+            FlipTheFiveCards();
+            Assert.True(RunUntilActive(OpenDeck + "/Btn_OK", 60));
+            List<string> names = new List<string>();
+            foreach (UnityEngine.UI.Text text in GameObject.Find(OpenDeck + "/CardPos").GetComponentsInChildren<UnityEngine.UI.Text>())
+                if (text.name == "name_Text")
+                    names.Add(text.text);
+            Assert.Equal(5, names.Count);
+            Assert.All(names, name => Assert.Contains(name, new[] { "青木树精", "藤蔓守卫" }));
         }
 
         /// <summary>W2C_BuyNewPlayerBag 800 comes after a payment, which no request of the client's makes: the test sends it.</summary>
