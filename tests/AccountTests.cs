@@ -388,7 +388,7 @@ namespace Tests
             Assert.Null(GameObject.Find(Settings + "/PlAccountSafe/Panel_RealName/Btn_Bind"));
         }
 
-        /// <summary>A guest account (youke…) registers from Settings: GuestToReg 782 with the account and its md5; 782's answer saves it and shows it bound.</summary>
+        /// <summary>A guest account (youke…) registers from Settings: GuestToReg 782 with the account and its md5; 782's answer saves it and shows it bound, also after the next start.</summary>
         [Fact]
         public void AGuestAccountBecomesARegisteredOne()
         {
@@ -409,6 +409,14 @@ namespace Tests
             Assert.Contains("已升级为正式账号roamer7", Texts());
             Assert.Contains("\"ACC_NAME\":\"roamer7\"", SavedAccount());
             Assert.Contains("\"ACC_PWD\":\"7f75d4be242d7a2deaf5e68359bec38d\"", SavedAccount());
+
+            // The next start logs in as roamer7, and the world keeps it: still bound.
+            m_Server.DropClients();
+            StartProgram();
+            Assert.True(RunUntilActive(Hall));
+            Assert.Contains("\"ACC_NAME\":\"roamer7\"", SavedAccount());
+            OpenSettingsTab("AccountSafe");
+            WaitForText(Settings + "/PlAccountSafe/Txt_GuestToRegStatus", "已绑定");
         }
 
         /// <summary>The server of login.json, the program started, and a click on the login panel's button.</summary>

@@ -84,7 +84,7 @@ namespace Tests
             Assert.True(RunUntilActive("buymoney(Clone)/Root/scroll/GridContent/cell(Clone)/Button_Duihuan"));
         }
 
-        /// <summary>The head chosen (the second cell, 101) is bought and worn at once: 1806 names it, ChangeHead 1807 follows, and its cell shows it worn.</summary>
+        /// <summary>The head chosen (the first cell, 102, which the login doesn't own) is bought and worn at once: 1806 names it, ChangeHead 1807 follows, and its cell shows it worn and owned.</summary>
         [Fact]
         public void ABoughtHeadIsWorn()
         {
@@ -93,17 +93,17 @@ namespace Tests
             string first = Mall + "/Panel_touxiang/ScrollPanel/GridContent/tempPage(Clone)/0";
             string second = Mall + "/Panel_touxiang/ScrollPanel/GridContent/tempPage(Clone)/1";
             Assert.True(RunUntilActive(first + "/isnew"));
-            Click(second + "/kuang");
-            Assert.True(RunUntilActive(second + "/xz_kuang"));
-            Assert.Null(GameObject.Find(second + "/gou"));
+            Click(first + "/kuang");
+            Assert.True(RunUntilActive(first + "/xz_kuang"));
+            Assert.Null(GameObject.Find(first + "/gou"));
 
             Click(Mall + "/Panel_touxiang/gm");
 
-            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1805).Body);
-            Assert.Equal(new byte[] { 101, 0 }, RunUntilSent(1807).Body);
-            Assert.True(RunUntilActive(second + "/gou", 60));
-            Assert.Null(GameObject.Find(first + "/gou"));
-            Assert.True(RunUntilActive(first + "/Button"));
+            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1805).Body);
+            Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1807).Body);
+            Assert.True(RunUntilActive(first + "/gou", 60));
+            Assert.True(RunUntilActive(first + "/hasMark"));
+            Assert.Null(GameObject.Find(second + "/gou"));
         }
 
         [Fact]
