@@ -82,6 +82,15 @@ namespace Tests
             Assert.True(RunUntilActive(Hall));
         }
 
+        /// <summary>The server of a scenario of tests/Scenarios, the program started and its account logged in: the hall is open.</summary>
+        protected void EnterHallAs(string scenario, string account, string password)
+        {
+            StartServer(scenario);
+            StartProgram();
+            LogInAs(account, password);
+            Assert.True(RunUntilActive(Hall));
+        }
+
         /// <summary>
         /// A friend's details, as the friends screen opens them: Rival's request (login.json) accepted, then his cell's
         /// lookbtn in the friends list (PlayerDetailInfo 2310, which the world answers with Rival's details).

@@ -118,6 +118,7 @@ namespace Tests
             Assert.True(RunUntilActive(Down + "/Line/HeroSkillBtn/skillgray"));
 
             Click(Down + "/Line/HeroSkillBtn");
+            // The drawn card's move into the hand plays out (half a second would do).
             Engine.Run(30);
             Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 1049));
         }
@@ -162,6 +163,7 @@ namespace Tests
             StartMatch();
             SwapCard13();
             Drag("Card12_0_Hand", "FighterDown/CZBattle/Zone2");
+            // The drawn card's move into the hand plays out (half a second would do).
             Engine.Run(30);
             Assert.Null(m_Server.WaitForPacket(1047, 0));
             Assert.NotNull(GameObject.Find(Hand + "/Card12_0_Hand"));
@@ -198,6 +200,89 @@ namespace Tests
             Assert.NotNull(GameObject.Find("hall(Clone)"));
             Assert.Null(GameObject.Find(Table));
             Assert.Null(GameObject.Find("result(Clone)"));
+        }
+
+        /// <summary>
+        /// tests/Scenarios/win.json: Rival's hero starts at 3 life. The mulligan kept, Golden Blade (12, haste, 3 power)
+        /// played into Zone2 with the turn's 2 mana and the turn ended: its attack takes Rival's life, Result 1037 names
+        /// the player the winner and the result shows it with FightResult 2096's experience; Continue, then the level's
+        /// popup (W2C_PlayerLvlUpdate 769, level 2), which takes clicks after 1.5 s.
+        /// </summary>
+        void WinTheMatchAndCloseTheLevelUp()
+        {
+            Assert.True(RunUntilActive(Mulligan + "/rightPanel/TableChooseEnd", 600));
+            Click(Mulligan + "/rightPanel/TableChooseEnd");
+            // Turn 1 draws Golden Halberd (13) and gives 2 mana.
+            Assert.True(RunUntilActive(Hand + "/Card13_0_Hand", 300));
+            Assert.True(RunUntilText(Down + "/Line/MoveNum", "2/0"));
+            // The drawn card's move into the hand plays out (half a second would do).
+            Engine.Run(30);
+            Drag("Card12_0_Hand", "FighterDown/CZBattle/Zone2");
+            Assert.True(RunUntilActive(Table + "/FighterDown/CZBattle/Zone2/Card12_0_Battle"));
+            Click(Table + "/GameTabel/turn");
+            Assert.True(RunUntilActive("result(Clone)/Center/Result/btns/Continue", 600));
+            Assert.NotNull(GameObject.Find("result(Clone)/Center/Result/Image_Win"));
+            Assert.Equal("+20", TextAt("result(Clone)/Center/Result/AddExp"));
+
+            Click("result(Clone)/Center/Result/btns/Continue");
+            Assert.True(RunUntilActive("levelup(Clone)/Center/Level_Text"));
+            Assert.Equal("2", TextAt("levelup(Clone)/Center/Level_Text"));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("levelup(Clone)/bg").GetComponent<UnityEngine.UI.Image>().raycastTarget, 60));
+            Click("levelup(Clone)/bg");
+        }
+
+        /// <summary>
+        /// A ladder win: after the result and the level, the star gained (2077, ui/upgrade) and this season's best raised
+        /// to level 1 (ui/maxladderlevel, view only: its Button_View shows the season's rewards with the player on level
+        /// 1's row); its close goes back to the hall and the ladder's screen, out of the queue.
+        /// </summary>
+        [Fact]
+        public void ALadderWinShowsTheResultTheLevelTheStarAndTheSeasonsBest()
+        {
+            EnterHallAs("win.json", "player8", "secret8");
+            ModeTests.OpenScroll("juanzhou_TianTi", Ladder);
+            Click(Ladder + "/Btn_Start");
+            WinTheMatchAndCloseTheLevelUp();
+
+            Assert.True(RunUntilActive("upgrade(Clone)/bg"));
+            Assert.Null(GameObject.Find("levelup(Clone)"));
+            Click("upgrade(Clone)/bg");
+            Assert.True(RunUntilActive("maxladderlevel(Clone)/Center/Text_LadderLevel"));
+            Assert.Equal("炼气", TextAt("maxladderlevel(Clone)/Center/Text_LadderLevel"));
+            Click("maxladderlevel(Clone)/Center/Button_View");
+            const string rows = "seasonrewardview(Clone)/Root/Scroll_Rewards/GridContent";
+            Assert.True(RunUntilActive(rows + "/TempRow(Clone)"));
+            Assert.True(GameObject.Find(rows).transform.GetChild(9).Find("PlayerIcon").gameObject.activeSelf);
+            Assert.False(GameObject.Find(rows).transform.GetChild(10).Find("PlayerIcon").gameObject.activeSelf);
+            Click("seasonrewardview(Clone)/Root/close");
+            Click("maxladderlevel(Clone)/Center/Button_Close");
+            Assert.True(RunUntilActive(Ladder + "/Btn_Start", 300));
+            Assert.Null(GameObject.Find(Table));
+        }
+
+        /// <summary>
+        /// The campaign's level 10201 won the same way: after the result and the level, its card award (DupAward 1284,
+        /// ui/dupaward) shows Golden Blade; its close goes back to the hall.
+        /// </summary>
+        [Fact]
+        public void AWonCampaignLevelShowsItsCardAward()
+        {
+            EnterHallAs("win.json", "player8", "secret8");
+            ModeTests.OpenScroll("juanzhou_RenJiDuiZhan", "pve(Clone)/RectMask/Root");
+            Click("pve(Clone)/RectMask/Root/StartPanel/Btn_Start");
+            Assert.Equal(10201, BitConverter.ToUInt16(RunUntilSent(1283).Body, 0));
+            // A first mulligan in the campaign: the guide's talk suggests a swap and takes a tap after a second.
+            Assert.True(RunUntilActive("GuideCanvas/GuideTalk2/box/Talk", 600));
+            Engine.Run(30);
+            Click("GuideCanvas/GuideTalk2/tempBtn");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("GuideCanvas/GuideTalk2") == null, 30));
+            WinTheMatchAndCloseTheLevelUp();
+
+            Assert.True(RunUntilActive("dupaward(Clone)/Center/temp/card"));
+            Assert.Equal("x1", TextAt("dupaward(Clone)/Center/Count"));
+            Assert.Contains("金刃剑客", Texts());
+            Click("dupaward(Clone)/bg");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find(Table) == null, 300));
         }
 
         [Fact]

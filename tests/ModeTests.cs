@@ -191,6 +191,47 @@ namespace Tests
             AssertMatchBegins();
         }
 
+        /// <summary>
+        /// The ladder screen's Btn_ViewReward shows the season's rewards (valueconfig.xml's SeasonLadderLevelRewards): a
+        /// row for each level from 10 at the top down to 0, and the player's icon on the row of this season's best (0).
+        /// </summary>
+        [Fact]
+        public void TheLadderScreenShowsTheSeasonsRewards()
+        {
+            EnterHall();
+            OpenScroll("juanzhou_TianTi", Ladder);
+            Click(Ladder + "/Btn_ViewReward");
+            const string rows = "seasonrewardview(Clone)/Root/Scroll_Rewards/GridContent";
+            Assert.True(RunUntilActive(rows + "/TempRow(Clone)"));
+            Transform content = GameObject.Find(rows).transform;
+            Assert.Equal(11, content.childCount);
+            Assert.Equal("x2000", content.GetChild(0).Find("Panel_Items/TempCell(Clone)/Image/ItemCount").GetComponent<Text>().text);
+            Assert.Equal("x100", content.GetChild(10).Find("Panel_Items/TempCell(Clone)/Image/ItemCount").GetComponent<Text>().text);
+            Assert.True(content.GetChild(10).Find("PlayerIcon").gameObject.activeSelf);
+            Assert.False(content.GetChild(9).Find("PlayerIcon").gameObject.activeSelf);
+            Click("seasonrewardview(Clone)/Root/close");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("seasonrewardview(Clone)") == null, 30));
+        }
+
+        /// <summary>
+        /// tests/Scenarios/teacher.json: last season's best (7) pops up on the ladder screen with Button_View to claim it:
+        /// SeasonLadderLevelReward 776, whose answer shows the reward.
+        /// </summary>
+        [Fact]
+        public void LastSeasonsBestIsClaimedFromTheLadderScreen()
+        {
+            EnterHallAs("teacher.json", "player6", "secret6");
+            OpenScroll("juanzhou_TianTi", Ladder);
+            Assert.True(RunUntilActive("maxladderlevel(Clone)/Center/Button_View"));
+            Assert.Equal("合体", TextAt("maxladderlevel(Clone)/Center/Text_LadderLevel"));
+            Assert.Equal("领取奖励", TextAt("maxladderlevel(Clone)/Center/Button_View/Text"));
+            Click("maxladderlevel(Clone)/Center/Button_View");
+            Assert.Empty(RunUntilSent(776).Body);
+            Assert.True(RunUntilActive("commonrewards(Clone)/Root/AwardNode"));
+            Assert.Contains("x1000", Texts());
+            Assert.Null(GameObject.Find("maxladderlevel(Clone)"));
+        }
+
         [Fact]
         public void TheLadderRefusesAnInvalidDeckItself()
         {

@@ -531,15 +531,6 @@ namespace Tests
             Assert.Equal("Gold Rush", TextAt(Social + "/Root/deckSelect/Panel_0/1/Panel/Text"));
         }
 
-        /// <summary>The server of a scenario of tests/Scenarios, the program started and its account logged in: the hall is open.</summary>
-        void EnterHallAs(string scenario, string account, string password)
-        {
-            StartServer(scenario);
-            StartProgram();
-            LogInAs(account, password);
-            Assert.True(RunUntilActive(Hall));
-        }
-
         /// <summary>The hall, the friends screen and Rival's request (2313 after login, on the recent tab) opened in his detail; the request's cell.</summary>
         string OpenRivalsRequest()
         {

@@ -394,6 +394,7 @@ namespace GameDll
 			framework.RegisterPacket((int)EDeckPacket.ExchangeReserveReset, OnPacket_ExchangeReserveReset);
 			framework.RegisterPacket((int)EMatchPacket.MatchRoomStart, OnPacket_MatchRoomStart);
 			framework.RegisterPacket((int)EDataSyncPacket.W2C_PlayerLvlUpdate, OnPacket_UpdateLvl);
+			framework.RegisterPacket((int)EDataSyncPacket.SeasonLadderLevelReward, OnPacket_SeasonLadderLevelReward);
 			framework.RegisterPacket((int)EMatchPacket.W2C_FightResult, OnPacket_FightResult);
 			framework.RegisterPacket((int)EMatchPacket.QueuePlayerInfos, OnPacket_QueuePlayerInfos);
 			framework.RegisterPacket((int)EMatchPacket.MatchDeckReady, OnPacket_MatchDeckReady);

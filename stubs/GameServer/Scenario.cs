@@ -25,7 +25,8 @@ namespace GameServer
     /// before it fired. A packet field's value may be { "request": K }: the request's field K in the packet field's
     /// type, or, for hex, the request's body from field K on. Such a packet is built anew for each request; the
     /// others are built once. A rule may have an "id"; a rule with "after": ID fires only once a rule of that id has
-    /// fired on the client's connection (what the player did earlier in it: a creature played before the turn ends).
+    /// fired on the client's connection (what the player did earlier in it: a creature played before the turn ends);
+    /// a rule with "reset": true forgets, when it fires, the ids fired before it (a new match begins).
     /// <code>
     /// { "when": 2310, "request": ["u16", "u64"], "if": [null, 30002],
     ///   "send": [ { "cmd": 2310, "fields": [ ["u16", 1], ["u64", { "request": 1 }], ... ] } ] }
@@ -60,11 +61,12 @@ namespace GameServer
                     if (ruleElement.TryGetProperty("if", out condition))
                         rule.If = condition.Clone();
                     rule.Else = ruleElement.TryGetProperty("else", out otherwise) && otherwise.GetBoolean();
-                    JsonElement id, after;
+                    JsonElement id, after, reset;
                     if (ruleElement.TryGetProperty("id", out id))
                         rule.Id = id.GetString();
                     if (ruleElement.TryGetProperty("after", out after))
                         rule.After = after.GetString();
+                    rule.Reset = ruleElement.TryGetProperty("reset", out reset) && reset.GetBoolean();
                     foreach (JsonElement packetElement in ruleElement.GetProperty("send").EnumerateArray())
                         rule.Send.Add(ScenarioPacket.Parse(packetElement));
                     scenario.m_Rules.Add(rule);
@@ -96,6 +98,8 @@ namespace GameServer
                 if (!request.Match(rule.If))
                     continue;
                 fired = true;
+                if (rule.Reset)
+                    firedIds.Clear();
                 if (rule.Id != null)
                     firedIds.Add(rule.Id);
                 foreach (ScenarioPacket packet in rule.Send)
@@ -114,6 +118,7 @@ namespace GameServer
         public bool Else;
         public string Id;
         public string After;
+        public bool Reset;
         public List<ScenarioPacket> Send = new List<ScenarioPacket>();
     }
 
