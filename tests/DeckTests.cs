@@ -304,6 +304,9 @@ namespace Tests
         {
             OpenCollection();
             BreakOneFromPreview("金甲", "4张", "+100");
+            // The source line: the set, colour and quality of card 1004, and where set 1 comes from.
+            Assert.Equal("降龙系列·金系·史诗", TextAt(Build + "/CardFromTips/Name"));
+            Assert.Equal("开启卡包获得,也可用灵石合成", TextAt(Build + "/CardFromTips/Text"));
             Assert.Equal(new byte[] { 0xEC, 3, 0, 0, 4, 0, 1, 0 }, RunUntilSent(2577).Body);
             Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/LingshiNum/Text_Num") == "100", 150));
             Assert.Equal("3张", TextAt(Build + "/createNormalCard/Text_AllNum"));
@@ -321,6 +324,8 @@ namespace Tests
 
             Click(Deck + "/Panel_Preview/Button_Close");
             BreakOneFromPreview("藤蔓", "33张", "+5");
+            Assert.Equal("残征系列·木系·精良", TextAt(Build + "/CardFromTips/Name"));
+            Assert.Equal("集齐该卡牌的碎片合成", TextAt(Build + "/CardFromTips/Text"));
             Assert.True(EngineHost.RunUntil(() => m_Server.ReceivedPackets().FindAll(p => p.Command == 2577).Count == 2, 150));
             Assert.Equal(new byte[] { 0xBA, 0x0B, 0, 0, 33, 0, 1, 0 }, RunUntilSent(2577).Body);
             Assert.True(EngineHost.RunUntil(() => TextAt(Build + "/LingshiNum/Text_Num") == "5", 150));

@@ -67,6 +67,9 @@ namespace Tests
             // InitSceneData 1031 loads scene/gametabel1; its LoadSceneOK 1102 brings both heroes and the opening hand.
             Assert.True(RunUntilActive(Mulligan + "/rightPanel/TableChooseEnd", 600));
             Assert.Equal("Rival", TextAt(Table + "/TabelCanvas/up/PlayerName"));
+            // The hero tip: the hero's level (2) gives the colours allowed, its life the starting life.
+            Assert.Equal("可用五行:两种", TextAt(Down + "/HeroTip/Text_wuxing"));
+            Assert.Equal("初始寿命:30", TextAt(Down + "/HeroTip/Text_life"));
             Assert.Equal("金光术", TextAt(Mulligan + "/CardMaskLayer/PageCtDealHandCards_0/mask/Grid/Panel2/Card13/cardCanvas/name/name_Text"));
 
             Click(Mulligan + "/CardMaskLayer/PageCtDealHandCards_0/mask/Grid/Panel2/Card13");
@@ -238,6 +241,8 @@ namespace Tests
             Assert.True(RunUntilActive(cell + "/player1/Button_Watch"));
             Assert.Equal("Rival", TextAt(cell + "/player1/NameTxt"));
             Assert.Equal("Ace", TextAt(cell + "/player2/NameTxt"));
+            // 95 seconds since it began, counting up while the list is open.
+            Assert.Matches("^已进行1分[0-9]+秒$", TextAt(cell + "/timeTxt"));
             Click(cell + "/player1/Button_Watch");
 
             // C2W_WatchRequest 2063: 1, scene 30002, fighter 0; W2C_WatchResult 2064 gives its verify code for

@@ -100,6 +100,7 @@ namespace Tests
             Click(Mall + "/Panel_touxiang/gm");
 
             Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1805).Body);
+            Assert.True(EngineHost.RunUntil(() => Texts().Contains("购买成功"), 30));
             Assert.Equal(new byte[] { 102, 0 }, RunUntilSent(1807).Body);
             Assert.True(RunUntilActive(first + "/gou", 60));
             Assert.True(RunUntilActive(first + "/hasMark"));
