@@ -276,6 +276,7 @@ namespace Tests
             Assert.Equal(10201, BitConverter.ToUInt16(RunUntilSent(1283).Body, 0));
             // A first mulligan in the campaign: the guide's talk suggests a swap and takes a tap after a second.
             Assert.True(RunUntilActive("GuideCanvas/GuideTalk2/box/Talk", 600));
+            Assert.Equal("不满意的手牌可以点选更换", TextAt("GuideCanvas/GuideTalk2/box/Talk"));
             Engine.Run(30);
             Click("GuideCanvas/GuideTalk2/tempBtn");
             Assert.True(EngineHost.RunUntil(() => GameObject.Find("GuideCanvas/GuideTalk2") == null, 30));
