@@ -121,7 +121,6 @@ namespace Tests
             Assert.True(RunUntilActive(Down + "/Line/HeroSkillBtn/skillgray"));
 
             Click(Down + "/Line/HeroSkillBtn");
-            // The drawn card's move into the hand plays out (half a second would do).
             Engine.Run(30);
             Assert.Single(m_Server.ReceivedPackets().FindAll(p => p.Command == 1049));
         }
@@ -166,7 +165,6 @@ namespace Tests
             StartMatch();
             SwapCard13();
             Drag("Card12_0_Hand", "FighterDown/CZBattle/Zone2");
-            // The drawn card's move into the hand plays out (half a second would do).
             Engine.Run(30);
             Assert.Null(m_Server.WaitForPacket(1047, 0));
             Assert.NotNull(GameObject.Find(Hand + "/Card12_0_Hand"));
