@@ -24,9 +24,10 @@ namespace GameServer
     /// when each given value equals the field's; a rule with "else": true fires only when no rule of its command
     /// before it fired. A packet field's value may be { "request": K }: the request's field K in the packet field's
     /// type, or, for hex, the request's body from field K on. Such a packet is built anew for each request; the
-    /// others are built once. A rule may have an "id"; a rule with "after": ID fires only once a rule of that id has
-    /// fired on the client's connection (what the player did earlier in it: a creature played before the turn ends);
-    /// a rule with "reset": true forgets, when it fires, the ids fired before it (a new match begins).
+    /// others are built once. A rule may have an "id"; a rule with "after": ID (or a list of ids) fires only once a
+    /// rule of each id has fired on the client's connection (what the player did earlier in it: a creature played
+    /// before the turn ends); a rule with "reset": true forgets, when it fires, the ids fired before it (a new match
+    /// begins).
     /// <code>
     /// { "when": 2310, "request": ["u16", "u64"], "if": [null, 30002],
     ///   "send": [ { "cmd": 2310, "fields": [ ["u16", 1], ["u64", { "request": 1 }], ... ] } ] }
@@ -65,7 +66,11 @@ namespace GameServer
                     if (ruleElement.TryGetProperty("id", out id))
                         rule.Id = id.GetString();
                     if (ruleElement.TryGetProperty("after", out after))
-                        rule.After = after.GetString();
+                        if (after.ValueKind == JsonValueKind.Array)
+                            foreach (JsonElement one in after.EnumerateArray())
+                                rule.After.Add(one.GetString());
+                        else
+                            rule.After.Add(after.GetString());
                     rule.Reset = ruleElement.TryGetProperty("reset", out reset) && reset.GetBoolean();
                     foreach (JsonElement packetElement in ruleElement.GetProperty("send").EnumerateArray())
                         rule.Send.Add(ScenarioPacket.Parse(packetElement));
@@ -92,7 +97,7 @@ namespace GameServer
             bool fired = false;
             foreach (ScenarioRule rule in m_Rules)
             {
-                if (rule.OnConnect || rule.Command != command || (rule.Else && fired) || (rule.After != null && !firedIds.Contains(rule.After)))
+                if (rule.OnConnect || rule.Command != command || (rule.Else && fired) || !rule.After.TrueForAll(firedIds.Contains))
                     continue;
                 RequestFields request = new RequestFields(rule.Request, body);
                 if (!request.Match(rule.If))
@@ -117,7 +122,7 @@ namespace GameServer
         public JsonElement If;
         public bool Else;
         public string Id;
-        public string After;
+        public List<string> After = new List<string>();
         public bool Reset;
         public List<ScenarioPacket> Send = new List<ScenarioPacket>();
     }
