@@ -117,6 +117,10 @@ namespace GameDll
 
         private void update()
         {
+            if (m_Cube == null || m_Arrow == null)
+            {
+                return;
+            }
             // Skips the work when neither end has moved since the last update.
             if (m_oldStartPoint == m_startPos && m_oldEndPoint == m_endPos)
             {
@@ -210,6 +214,8 @@ namespace GameDll
             {
                 GameObject.Destroy(m_Obj);
                 m_Obj = null;
+                m_Cube = null;
+                m_Arrow = null;
             }
         }
     }
