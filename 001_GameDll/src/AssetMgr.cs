@@ -147,9 +147,9 @@ namespace GameDll{
                     {
                         m_Objs = goRequest.allAssets;
                         if (m_CacheType == EAssetCacheType.None)
-                            ab.Unload(true);
+                            ab.Unload(false);
                         m_HasLoaded = true;
-                        m_Bundle = ab;
+                        m_Bundle = m_CacheType == EAssetCacheType.None ? null : ab;
                         CallCallBackFun(this);
                     }
                     else
