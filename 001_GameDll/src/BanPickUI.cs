@@ -24,8 +24,8 @@ namespace GameDll
 
         /// <summary>
         /// Local choices made by clicking a deck but not yet confirmed. -1 means nothing chosen.
-        /// They start from the room's slot 0 values, so a refresh keeps a choice the server already
-        /// accepted.
+        /// They start from the room's values for this client's choices, so a refresh keeps a choice
+        /// the server already accepted.
         /// </summary>
         public short m_BanIndex = -1;
         public short m_PickIndex = -1;
@@ -58,9 +58,9 @@ namespace GameDll
         {
             m_BanPickRoom = data;
 
-            // Both indices are read from slot 0, including the ban index, which later marks decks
+            // The ban index is this client's own ban, read from slot 1, and later marks decks
             // on the opponent's side.
-            m_BanIndex = m_BanPickRoom.m_Datas[0].m_BanIndex;
+            m_BanIndex = m_BanPickRoom.m_Datas[1].m_BanIndex;
             m_PickIndex = m_BanPickRoom.m_Datas[0].m_PickIndex;
         }
 
@@ -296,13 +296,12 @@ namespace GameDll
 
             }
 
-            // A listener is added each time the cell is refreshed while its button is visible.
-            // Repeated refreshes may attach it more than once, so OnDeckSelect must give the same
-            // result when it runs twice.
+            // A listener is added once, when the cell is created. Refreshes of an existing cell
+            // reuse it.
             if (m_BanPickRoom.m_State == EBanPickState.Ban || m_BanPickRoom.m_State == EBanPickState.Pick )
             {
                 Button button_Select = cell.FindChild("Button_Select").GetComponent<Button>();
-                if (button_Select.gameObject.activeInHierarchy)
+                if (isCreate)
                 {
                     // Copied into a local so each lambda captures its own index rather than the
                     // loop variable.
