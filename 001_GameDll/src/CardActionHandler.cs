@@ -101,6 +101,7 @@ namespace GameDll
             if (isRight)
             {
                 m_Actions.Clear();
+                m_CurAct = null;
                 return;
             }
 
