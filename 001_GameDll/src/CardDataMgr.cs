@@ -307,10 +307,15 @@ namespace GameDll
 			dom.XmlResolver = null;
 			dom.LoadXml(contex);
 
-			// Every child of the root is cast to XmlElement, so a comment or text node directly
-			// under the root throws an InvalidCastException that nothing in this method catches.
-			foreach (System.Xml.XmlElement node in dom.DocumentElement)
+			// Only element children of the root are read; a comment or text node directly under
+			// the root is skipped.
+			foreach (System.Xml.XmlNode childNode in dom.DocumentElement)
 			{
+				System.Xml.XmlElement node = childNode as System.Xml.XmlElement;
+				if (node == null)
+				{
+					continue;
+				}
 				// Skipping a card on failure keeps later cards loading, so one bad entry does not
 				// abort the file; the method still returns true.
 				if (node.Name == "Card")
