@@ -43,6 +43,7 @@ namespace GameDll
 		/// id equals this value, and the value is only written once the new back has loaded.
 		/// </summary>
 		private ushort m_CardBackId;
+		private float? m_InfoTextBaseY;
 
 		public static CardRender Create(Card card, GameObject go)
 		{
@@ -919,9 +920,11 @@ namespace GameDll
             rect_bg.sizeDelta = new Vector2(rect_bg.sizeDelta.x, height);
 
             
-            // A zero-length tween moves the text down by 90 on each call, so calling this twice
-            // moves the text twice.
-            texttrans.DOLocalMoveY(texttrans.localPosition.y - 90, 0);
+            // A zero-length tween places the text 90 below the position it had on the first
+            // call, so calling this again does not move it further.
+            if (!m_InfoTextBaseY.HasValue)
+                m_InfoTextBaseY = texttrans.localPosition.y;
+            texttrans.DOLocalMoveY(m_InfoTextBaseY.Value - 90, 0);
 		}
 
 		//设置卡牌名字
@@ -2627,7 +2630,7 @@ namespace GameDll
 			{
 				m_SpecialAbilityEffectDic.Add(effectname, refAdd > 0 ? 1 : 0);
 			}
-			return m_SpecialAbilityEffectDic[effectname] > 1;
+			return refAdd > 0 ? m_SpecialAbilityEffectDic[effectname] > 1 : m_SpecialAbilityEffectDic[effectname] > 0;
 		}
 		public void ShowSpecialAbilityEffect(SpecialAbilityValue value, bool show)
 		{
