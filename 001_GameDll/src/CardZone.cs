@@ -472,9 +472,9 @@ namespace GameDll {
 
         // Token: 0x0600A997 RID: 43415 RVA: 0x002DB21C File Offset: 0x002D941C
         public Card GetCardModel(uint sid) {
-            // A positive serial id is only looked up in hidden zones; in a visible zone the call
+            // A positive serial id is only looked up in visible zones; in a hidden zone the call
             // logs an error and returns null.
-            if (sid > 0u && m_IsLocalFighterCanSee) {
+            if (sid > 0u && !m_IsLocalFighterCanSee) {
                 LogUtil.LogError("从暗卡区 取明牌");
                 return null;
             }
@@ -545,7 +545,7 @@ namespace GameDll {
         public void DumpCardInfor() {
             string text = " ZZZZZZone " + GetCardZoneType() + "  ModelS ";
             foreach (Card card in this.m_CardModels) {
-                text = text + "  " + card.m_LocalSid;
+                text = text + "  " + (card != null ? (object)card.m_LocalSid : "null");
             }
             LogUtil.Log(text);
             string text2 = " ZZZZZZone " + GetCardZoneType() + "  Entered ModelS ";
