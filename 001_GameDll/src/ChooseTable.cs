@@ -275,7 +275,7 @@ namespace GameDll
 
             
 
-            if(!withAct)
+            if(!withAct || cd.GetCardZone() == null)
             {
                 return;
             }
