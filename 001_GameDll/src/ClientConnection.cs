@@ -361,6 +361,7 @@ namespace GameDll
 
 			m_LastRecvPacketTime = 0.0f;
 			m_CurSendingBufferSize = 0;
+			m_SendPacketBuffer.MoveReadOffset(m_SendPacketBuffer.GetUnReadSize());
 
 			lock(m_PacketQueue.SyncRoot)
 			{
@@ -520,9 +521,10 @@ namespace GameDll
 		protected void OnSendPacket(IAsyncResult result)
 		{
 			TcpClient tcpClient = (TcpClient)result.AsyncState;
-			NetworkStream networkstream = tcpClient.GetStream();
+			NetworkStream networkstream = null;
 			try
 			{				
+				networkstream = tcpClient.GetStream();
                 if (m_TcpClient == null || tcpClient != m_TcpClient)
                 {
                     LogUtil.LogError("NetError:" + GetServerName() + " OnSendPacket Error m_TcpClient == null || tcpClient != m_TcpClient");
@@ -604,11 +606,12 @@ namespace GameDll
 		protected void OnRecvPacketHeader(IAsyncResult result)
 		{
 			TcpClient tcpClient = (TcpClient)result.AsyncState;
-			NetworkStream networkstream = tcpClient.GetStream();
+			NetworkStream networkstream = null;
 			
 			int recvLength = 0;
 			try
 			{
+				networkstream = tcpClient.GetStream();
                 if (m_TcpClient == null || networkstream != m_TcpClient.GetStream())
                 {
                     LogUtil.LogError("NetError:" + GetServerName() + " OnRecvPacketHeader Error m_TcpClient == null || networkstream != m_TcpClient.GetStream()");
@@ -1091,7 +1094,7 @@ namespace GameDll
 	
 					m_ReconnectStartTime=0;
 					m_ReconnectCount=0;
-                    m_ReconnectState = EReconnectState.None;
+                    m_ReconnectState = EReconnectState.No;
 					m_DelayReconnectTime=0;
 
                     if (m_OnReconnectOKEventHandler != null)
