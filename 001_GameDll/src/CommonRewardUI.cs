@@ -370,7 +370,8 @@ namespace GameDll
                             // The delay is tied to the panel object, not to the card render.
                             Util.DelayCall(0.5f, GetObject(), () =>
                             {
-                                copyEffect.gameObject.SetActive(true);
+                                if (copyEffect != null)
+                                    copyEffect.gameObject.SetActive(true);
                             });
                         }
                     }
