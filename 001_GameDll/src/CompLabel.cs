@@ -134,6 +134,10 @@ namespace GameDll
 
 			m_X = 0;
 			m_Y = 0;
+			m_Height = S_MINLIMITHEIGHT;
+			m_MaxWidth = 0;
+			m_TransMap = new Hashtable ();
+			m_LastLineTrans.Clear ();
 			int count = rlbs.Count;
 			for (int i = 0; i <count; i++)
 			{
@@ -143,6 +147,7 @@ namespace GameDll
 				lb ["ID"] = i;
 				AppendLayout (lb);
 			}
+			m_Sid = Mathf.Max (m_Sid, count - 1);
 		}
 
 		/// <summary>
@@ -524,7 +529,7 @@ namespace GameDll
                 int sid = GetResKeyAsInt(prop);
                 if (sid != 0)
                 {
-                    if (this.m_TextSamples[sid] != null)
+                    if (this.m_TextSamples != null && this.m_TextSamples[sid] != null)
                     {
                         Transform sample = m_TextSamples[sid] as Transform;
                         if (sample != null)
@@ -563,7 +568,7 @@ namespace GameDll
 
             // WrapNum is stored in the item's JSON and goes up by one for each label piece. The
             // first piece is named after the ID, and later pieces are named ID_1, ID_2 and so on.
-            // Rebuilding from the same JSON keeps counting upward from the saved value.
+            // AppendLayout resets the saved value to zero before the item is laid out again.
             int wrapSid = GetWrapNum(prop);
             wrapSid++;
             prop["WrapNum"] = wrapSid;
@@ -802,10 +807,11 @@ namespace GameDll
             rect.localPosition = new Vector3(this.m_X, this.m_Y, 0);
 
             // The line breaks before the image when it would come within 5 units of the limit. The
-            // image's position was set before this check, so it stays at the old line's end.
+            // image is then placed again at the start of the new line.
             if (m_X + rect.sizeDelta.x + 5 > m_MaxLimitWidth)
             {
                 ChangeLine();
+                rect.localPosition = new Vector3(this.m_X, this.m_Y, 0);
             }
 
             m_Height = Mathf.Max(this.m_Height, h);
@@ -872,6 +878,8 @@ namespace GameDll
 		private void AppendLayout(JsonData lb)
 		{
             int tp=0;
+            if (lb.Keys.Contains("WrapNum"))
+                lb["WrapNum"] = 0;
             if (lb.Keys.Contains("TP")) {
 				int.TryParse("" + lb["TP"], out tp);
             }
@@ -879,7 +887,7 @@ namespace GameDll
 			{
                 // Scans the text for '/' followed by three characters that parse as a number above
                 // zero. Those four characters become a face icon and the text on each side goes to
-                // pAppendTextLab. Any other '/' is skipped over. The loop bound slen only caps the
+                // pAppendTextLab. Any other '/' is drawn as text. The loop bound slen only caps the
                 // number of passes; the loop ends through the breaks.
                 int strPos = 0;
                 string strText = "" + lb["T"];
@@ -898,9 +906,8 @@ namespace GameDll
                             strPos = topPos;
                         }
                         // A '/' needs three more characters after it to form a face code. With
-                        // fewer left it is stepped past, and the '/' itself is never drawn,
-                        // because strPos moves past it while text up to topPos has already been
-                        // sent.
+                        // fewer left, or with a code that is not a number above zero, the '/' is
+                        // drawn as text and stepped past.
                         if (topPos + 4 <= strText.Length)
                         {
                             string fID = strText.Substring(topPos + 1, 3);
@@ -912,11 +919,13 @@ namespace GameDll
                                 strPos = topPos + 4;
                             }
                             else {
+                                pAppendTextLab("/", lb);
                                 strPos = topPos + 1;
                             }
                             
                         }
                         else {
+                            pAppendTextLab("/", lb);
                             strPos = topPos + 1;
                         }
                         continue;
@@ -955,7 +964,10 @@ namespace GameDll
             else if (tp == (int)ECompLabelType.RichText)
             {
                 string func=""+lb["T"];
-                CreateLab(func, lb, 0, 0,true);
+                RectTransform richRect = CreateLab(func, lb, 0, 0,true);
+                float richH = richRect.GetComponent<Text>().preferredHeight;
+                richRect.sizeDelta = new Vector2(richRect.sizeDelta.x, richH);
+                m_Height = Mathf.Max(this.m_Height, richH);
             }
 			// Lines up the current, unfinished line after every item. The Y positions of earlier
 			// items on the line change once a taller item raises m_Height.
@@ -971,6 +983,9 @@ namespace GameDll
 			//清除历史数据
 			this.m_JsonData = null;
 			this.Init ();
+			this.m_X = 0;
+			this.m_MaxWidth = 0;
+			this.m_Height = S_MINLIMITHEIGHT;
 
             if (this.m_TextSamples != null)
                 this.m_TextSamples.Clear();
@@ -1071,6 +1086,7 @@ namespace GameDll
 		{
 			string color_str = "red";
 
+			InitDefineColors ();
 			foreach (DictionaryEntry de in s_DefineColors) {
 				if ((Color)de.Value == color) {
 					color_str = de.Key.ToString ();
@@ -1079,6 +1095,8 @@ namespace GameDll
 			}
 
 			color_str = color.r + "_" + color.g + "_" + color.b;
+			if (s_DefineColors.ContainsKey (color_str))
+				color_str += "_" + color.a;
 			s_DefineColors.Add (color_str, color);
 			return color_str;
 		}
@@ -1381,9 +1399,8 @@ namespace GameDll
 
         public static string CreateLabFormatString(string txt, Color color)
         {
-            // The text is inserted without escaping, so a quote inside txt breaks the JSON that is
-            // produced.
-            return string.Format("{{ 'T':'{0}','C':'{1}'}}", txt, GetColorKeyString(color));
+            // Apostrophes inside txt are escaped; other characters are inserted as they are.
+            return string.Format("{{ 'T':'{0}','C':'{1}'}}", txt.Replace("'", "\\'"), GetColorKeyString(color));
         }
 
     }

@@ -79,6 +79,22 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>One line of the font size per line of text; a wrapping text also breaks where a line outgrows its rect's width.</summary>
+        public float preferredHeight
+        {
+            get
+            {
+                float width = rectTransform.sizeDelta.x, lines = 0f;
+                foreach (string line in m_Text.Split('\n'))
+                {
+                    float lineWidth = 0f;
+                    foreach (char c in line) lineWidth += c < 0x80 ? fontSize * 0.5f : fontSize;
+                    lines += horizontalOverflow == HorizontalWrapMode.Wrap && width > 0f ? Mathf.Max(1f, Mathf.Ceil(lineWidth / width)) : 1f;
+                }
+                return lines * fontSize * lineSpacing;
+            }
+        }
+
         void IComponentSetup.OnAdded()
         {
             if (gameObject.m_Placeholder && font == null) font = (Font)Engine.MakeBlank(typeof(Font), "Arial");
