@@ -226,6 +226,10 @@ namespace GameDll
         {
             int start = m_DeckPanelInfos.m_PageIndex * m_DeckPanelInfos.m_PageSize;
             int end = start + m_DeckPanelInfos.m_PageSize;
+            if (end > m_DeckPanelInfos.m_MaxIndex)
+            {
+                end = m_DeckPanelInfos.m_MaxIndex;
+            }
             for (int index = start; index < end; ++index)
             {
                 Deck deck = GetDeck(index);
