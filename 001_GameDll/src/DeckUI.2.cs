@@ -79,6 +79,7 @@ namespace GameDll
                 m_Panel_Hero.gameObject.SetActive(false);
                 m_Panel_Deck.gameObject.SetActive(false);
                 m_Panel_OpenCardInfo.gameObject.SetActive(true);
+                m_Panel_PracticeInfo.gameObject.SetActive(false);
                 m_Panel_DupAwardInfo.gameObject.SetActive(false);
                 m_Panel_Build.gameObject.SetActive(false);
                 m_Panel_BatchBreak.gameObject.SetActive(false);
