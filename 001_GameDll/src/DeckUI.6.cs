@@ -131,9 +131,8 @@ namespace GameDll
                 // there are never changed.
                 if (ownNormalCount < 3 && m_SceneType != ESceneType.NowMatch && m_SceneType != ESceneType.Now8Match)
                 {
-                    // The loop bound comes from the current tab but the entries are read from tab
-                    // 0, so this assumes the current tab's list is no longer than tab 0's.
-                    for (int i = 0; i < m_CardWithNums[m_TabIndex].Count; ++i)
+                    // The loop bound and the entries both come from tab 0.
+                    for (int i = 0; i < m_CardWithNums[0].Count; ++i)
                     {
                         if (m_CardWithNums[0][i].m_CardData.GetId() == noFlashId)
                         {
@@ -325,11 +324,11 @@ namespace GameDll
                 int ownTotalNum = Player.GetLocalPlayer().m_OwnCards.GetCardCount(CardData.GetBaseCardId(removeCardId), EOwnCardType.All);
                 if (ownTotalNum < 3 && m_SceneType != ESceneType.NowMatch && m_SceneType != ESceneType.Now8Match)
                 {
-                    for (int i = 0; i < m_CardWithNums[m_TabIndex].Count; ++i)
+                    for (int i = 0; i < m_CardWithNums[0].Count; ++i)
                     {
-                        // Unlike the build path, the raw removeCardId is compared with the deck
-                        // entry, so only one copy is removed for each result.
-                        if (m_CardWithNums[0][i].m_CardData.GetId() == removeCardId)
+                        // As in the build path, the base id is compared with the deck entry;
+                        // only one copy is removed for each result.
+                        if (m_CardWithNums[0][i].m_CardData.GetId() == CardData.GetBaseCardId(removeCardId))
                         {
                             if (m_CardWithNums[0][i].m_Num <= ownTotalNum)
                             {
