@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace GameDll
@@ -263,7 +264,7 @@ namespace GameDll
                                     if (playCardNode.HasAttribute("msg"))
                                         cardTalkData.m_Msg = playCardNode.GetAttribute("msg");
                                     if (playCardNode.HasAttribute("delay"))
-                                        cardTalkData.m_DelayTime = Single.Parse(playCardNode.GetAttribute("delay"));
+                                        cardTalkData.m_DelayTime = Single.Parse(playCardNode.GetAttribute("delay"), CultureInfo.InvariantCulture);
                                     levelData.m_NpcCardTalkDatas.Add(cardTalkData);
                                 }
                                 else if (subNode.ChildNodes[j2].Name == "PlayerTalk")
@@ -274,7 +275,7 @@ namespace GameDll
                                     if (playCardNode.HasAttribute("msg"))
                                         cardTalkData.m_Msg = playCardNode.GetAttribute("msg");
                                     if (playCardNode.HasAttribute("delay"))
-                                        cardTalkData.m_DelayTime = Single.Parse(playCardNode.GetAttribute("delay"));
+                                        cardTalkData.m_DelayTime = Single.Parse(playCardNode.GetAttribute("delay"), CultureInfo.InvariantCulture);
                                     levelData.m_PlayerCardTalkDatas.Add(cardTalkData);
                                 }
                             }
