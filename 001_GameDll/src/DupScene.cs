@@ -138,14 +138,15 @@ namespace GameDll
             m_YuXuLeftTime = packet.ReadUint();
             ushort count = packet.ReadUInt16();
 
-            // These lists are appended to and never cleared here, so a second info packet adds to
-            // the old entries.
+            // These lists are emptied first, so a second info packet replaces the old entries.
+            m_CurWeekYuXuLimt.Clear();
             for (int i = 0; i < count; i++)
             {
                 m_CurWeekYuXuLimt.Add(packet.ReadUInt16());
             }
 
             count = packet.ReadUInt16();
+            m_CurWeekYuXuHeroList.Clear();
 
             for (int i = 0; i < count; i++)
             {
