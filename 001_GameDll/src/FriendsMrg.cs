@@ -392,8 +392,8 @@ public class FriendsMrg
 
             if (playerId != Player.GetLocalPlayer().m_EntityId)
             {
-                // m_FriendsScene is not null-checked here, unlike the line above.
-                if(isNew == true) m_FriendsScene.ShowTemTip(true);
+                // m_FriendsScene is null-checked here, like the line above.
+                if(isNew == true && m_FriendsScene != null) m_FriendsScene.ShowTemTip(true);
             }
             else
             {
@@ -448,13 +448,12 @@ public class FriendsMrg
         }
         else if (updatePlayerId == Player.GetLocalPlayer().m_EntityId)      // 移除全部被选中的玩家后，刷新背景界面
         {
-            // The two reload branches below do not null-check m_FriendsScene, unlike the line
-            // after them.
-            m_FriendsScene.ReloadUI();   // 重置界面状态
+            // The two reload branches below null-check m_FriendsScene, like the line after them.
+            if (m_FriendsScene != null) m_FriendsScene.ReloadUI();   // 重置界面状态
         }
         else            // 删除一个好友后刷新好友列表
         {
-            m_FriendsScene.ReloadAppointSview(EFriendUI.Friend);
+            if (m_FriendsScene != null) m_FriendsScene.ReloadAppointSview(EFriendUI.Friend);
         }
 
         if (m_FriendsScene != null)
