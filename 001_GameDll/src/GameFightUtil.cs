@@ -682,7 +682,9 @@ namespace GameDll
 								}
 							}
 						}
-						return true;
+						if (targetCards.Count == 0) {
+							return true;
+						}
                     }
                 }
             }
