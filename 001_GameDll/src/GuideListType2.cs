@@ -430,6 +430,12 @@ namespace GameDll
                 if (m_Type == EGuideType.MagicCard)
                 {
                     Card card = GuideMgr.GetHostHandCard("天山折梅");
+                    if (card != null)
+                    {
+                        m_UseCard = card;
+                        m_GuidTip = GuideMgr.GetInstance().ShowMsgTipOnTransPos(card.GetTransform(), "GuideDragCard", new Vector3(-3.0f, -0.5f, 0), "Guide_DragHandCard", -1);
+                        m_Step = 2;
+                    }
                 }
                 else if (m_Type == EGuideType.UseOneCard)
                 {
@@ -443,6 +449,11 @@ namespace GameDll
                     else if (Scene.Get().m_TurnCount == 3 && Player.GetLocalPlayer().m_DupScene.m_CurLevelId == 1503)
                     {
                         m_UseType = 4;
+                    }
+                    if (card != null)
+                    {
+                        m_UseCard = card;
+                        m_Step = 2;
                     }
                 }
             }
