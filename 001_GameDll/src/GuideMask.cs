@@ -63,7 +63,7 @@ namespace GameDll
             canvas = transform.parent.GetComponent<Canvas>();
 
             //初始化挖洞Texture
-            if (mask == null)
+            if (mask == null || mask.Length == 0)
             {
                 mask = new Texture[2];
 
