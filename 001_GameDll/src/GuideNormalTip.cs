@@ -1185,12 +1185,15 @@ namespace GameDll
                                 UnityEngine.Object.DestroyObject(shuxingObj);
                                 // cd is captured from the delayed call. If no hand card was found,
                                 // cd is null here as well.
-                                cd.GetTransform().position = cardpos.position;
-                                cd.GetGameObject().SetActive(true);
-                                // Re-lays out the card's zone so the card slides from the display
-                                // spot back into its hand slot. The guide ends 0.3 s later, after
-                                // that move begins.
-                                CardZoneLayout.RefreshCardZone(cd.GetCardZone(), cd, false);
+                                if (cd != null)
+                                {
+                                    cd.GetTransform().position = cardpos.position;
+                                    cd.GetGameObject().SetActive(true);
+                                    // Re-lays out the card's zone so the card slides from the display
+                                    // spot back into its hand slot. The guide ends 0.3 s later, after
+                                    // that move begins.
+                                    CardZoneLayout.RefreshCardZone(cd.GetCardZone(), cd, false);
+                                }
                                 Util.DelayCall(0.3f, GameScene.GetTableRoot(), delegate ()
                                 {
                                     m_SceneBhv.OnCompleted();
@@ -1233,6 +1236,7 @@ namespace GameDll
                         m_SceneBhv.OnCompleted();
                         GuideMgr.GetInstance().FinishGuide();
                     }, null, "Guide_StackGood");
+                    m_Step = 0;
                 }
                 else if (m_Type == EGuideType.AttackPlayer) //攻击玩家
                 {
