@@ -66,6 +66,7 @@ namespace GameDll
 			{
 				return;
 			}
+			float elapsed = Time.realtimeSinceStartup - m_markTime;
 			m_markTime = Time.realtimeSinceStartup;
 			// Only in the Action state, from turn 1 on, with no guide already running and no mana
 			// or skill click yet counted. Otherwise the hint would compete with the player's own
@@ -81,7 +82,7 @@ namespace GameDll
 			}
 			// Counts only after all the gates above pass, so time spent blocked does not shorten
 			// the 3 s wait.
-			m_DelayTime += Time.deltaTime;
+			m_DelayTime += Mathf.Min(elapsed, 0.1f + Time.deltaTime);
 			// On the opponent's turn the only possible hint is the counter spell.
 			if (Scene.Get().m_LocalFighterIndex != Scene.Get().m_ActiveFighterIndex)
 			{
@@ -230,7 +231,7 @@ namespace GameDll
 					int num2 = 0;
 					for (int l = 0; l < list2.Count; l++)
 					{
-						if (list2[l].GetCardData().m_XiulianLvl > num2)
+						if (card == null || list2[l].GetCardData().m_XiulianLvl > num2)
 						{
 							num2 = list2[l].GetCardData().m_XiulianLvl;
 							card = list2[l];
@@ -277,7 +278,7 @@ namespace GameDll
 						int num3 = 0;
 						for (int n = 0; n < list3.Count; n++)
 						{
-							if (list3[n].GetCardData().m_XiulianLvl > num3)
+							if (card == null || list3[n].GetCardData().m_XiulianLvl > num3)
 							{
 								num3 = list3[n].GetCardData().m_XiulianLvl;
 								card = list3[n];
