@@ -23,12 +23,12 @@ namespace GameDll
             m_GroupDec = "";
         }
         /// <summary>
-        /// Returns 1 when other has the larger m_Value and 0 otherwise, never negative, so a sort
-        /// by this is not a consistent ordering.
+        /// Orders by descending m_Value: returns a positive value when other has the larger
+        /// m_Value, a negative value when it has the smaller one, and 0 when they are equal.
         /// </summary>
         public int CompareTo(HeroOpenData other)
         {
-            return Convert.ToInt16(other.m_Value > m_Value);
+            return other.m_Value.CompareTo(m_Value);
         }
     }
     /// <summary>
@@ -86,8 +86,11 @@ namespace GameDll
             {
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.LoadXml(text);
-                foreach (XmlElement deck in xmldoc.DocumentElement.ChildNodes)
+                foreach (XmlNode node in xmldoc.DocumentElement.ChildNodes)
                 {
+                    XmlElement deck = node as XmlElement;
+                    if (deck == null)
+                        continue;
                     if (deck.Name == "Hero")
                     {
                         ushort id = ushort.Parse(deck.GetAttribute("Id"));
