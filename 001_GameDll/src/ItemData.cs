@@ -62,8 +62,11 @@ namespace GameDll
                 return false; 
             foreach (System.Xml.XmlNode itemNode in itemsNode.ChildNodes)
             {
+                System.Xml.XmlElement itemElement = itemNode as System.Xml.XmlElement;
+                if (itemElement == null || itemElement.Name != subNodeName)
+                    continue;
                 MultiItemData itemData = new MultiItemData();
-                itemData.LoadFromXml((System.Xml.XmlElement)itemNode);
+                itemData.LoadFromXml(itemElement);
                 itemList.Add(itemData);    
             }
             return true;
