@@ -200,6 +200,7 @@ namespace GameDll
                             // by pack name.
                             if (prevAst != null && prevAst.m_PackName.CompareTo("bgloading") == 0)
                             {
+                                GetObject().SetActive(true);
                                 m_Step = ELoadingStep.Free;
                             }
                             else
