@@ -52,8 +52,8 @@ namespace GameDll
             {
                 playerName = player.m_EntityName;
                 iconId = player.m_IconID;
-                // The sex value always comes from the local player, not from the player argument.
-                sex = Player.m_LocalPlayer.m_Sex;
+                // The sex value comes from the player argument.
+                sex = player.m_Sex;
                 blueLevel = player.m_BlueLevel;
             }
             HeadImageMgr.SetPlayerIcon(playerIcon, iconId, sex, true, true);
