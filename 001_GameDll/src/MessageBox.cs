@@ -292,7 +292,7 @@ namespace GameDll
 
         /// <summary>
         /// Shows a tip only when some condition of the achievement has exactly this value;
-        /// otherwise it returns null and the clone stays inactive.
+        /// otherwise it returns null and the clone is destroyed.
         /// </summary>
         public static Transform ShowAchievementTip(AchievementData data, uint value)
         {
@@ -336,6 +336,7 @@ namespace GameDll
                         return gameObjectTrans;
                     }
                 }
+                GameObject.Destroy(gameObjectTrans.gameObject);
             }
             return null;
         }
