@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 namespace GameDll
 {
@@ -25,15 +26,15 @@ namespace GameDll
             }
             if (node.HasAttribute("M"))
             {
-                m_Multiply = float.Parse(node.GetAttribute("M"));
+                m_Multiply = float.Parse(node.GetAttribute("M"), CultureInfo.InvariantCulture);
             }
             if (node.HasAttribute("A1"))
             {
-                m_Addition1 = float.Parse(node.GetAttribute("A1"));
+                m_Addition1 = float.Parse(node.GetAttribute("A1"), CultureInfo.InvariantCulture);
             }
             if (node.HasAttribute("A2"))
             {
-                m_Addition2 = float.Parse(node.GetAttribute("A2"));
+                m_Addition2 = float.Parse(node.GetAttribute("A2"), CultureInfo.InvariantCulture);
             }
             if (node.HasAttribute("R"))
             {
