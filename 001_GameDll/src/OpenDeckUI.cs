@@ -379,9 +379,12 @@ namespace GameDll
         public static void OnOpenCardPacketResult(ushort itemId, ushort itemCount, int packIndex, int totalPackCount, ushort[] cardIds, int[] lingshis)
         {
             OpenDeckUI openDeckUi = UiMgr.GetInstance().GetInitedUiByTag(EUiTag.OpenDeck) as OpenDeckUI;
-            // The handler assumes the open-deck screen exists; no null check is made before this
-            // call.
-            openDeckUi.SetLingshiNum(Player.GetLocalPlayer().m_Lingshi, false);
+            // The open-deck screen may already be closed, so the display is only updated when it
+            // exists.
+            if (openDeckUi != null)
+            {
+                openDeckUi.SetLingshiNum(Player.GetLocalPlayer().m_Lingshi, false);
+            }
 
             // 收集开包结果
             int len = cardIds.Length;
