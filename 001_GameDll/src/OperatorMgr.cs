@@ -607,13 +607,11 @@ namespace GameDll
 							CardOperationTip.SetCardTip(true, selCard, true);
 							
                
-                            // Ends the drag only when this argument completed the set. Otherwise
-                            // it returns false and the caller continues.
-                            if (CheckSetArgsStatus())
-                            {
-                                DragEnded(true);
-                                return true;
-                            }
+                            // Ends the drag once the argument is applied, whether or not it
+                            // completed the set; remaining args are awaited afterwards.
+                            CheckSetArgsStatus();
+                            DragEnded(true);
+                            return true;
                         }
                     }
                     else if(listCard.Count > 1 && !Scene.Get().m_IsWatchMode)
@@ -736,7 +734,10 @@ namespace GameDll
 
             // The hover tip is discarded before the drop is resolved, whatever the outcome.
             m_CurrTipsFromNode = null;
-            UiUtil.SafeDeleteObject(m_CurrTipsNode);
+            if (m_CurrTipsNode != null && cardM != null && cardM.GetCardRender().m_previewObj == m_CurrTipsNode.gameObject)
+                m_CurrTipsNode.gameObject.SetActive(false);
+            else
+                UiUtil.SafeDeleteObject(m_CurrTipsNode);
             Scene.Get().m_GameScene.ShowWumubiaofashuTeXiao(false);
             if (cardM != null)
             {
