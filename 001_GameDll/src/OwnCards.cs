@@ -153,7 +153,7 @@ namespace GameDll
                     Hashtable cards = m_Cards[i];
                     foreach (ushort id in cards.Keys)
                     {
-                        count += (ushort)(cards[id]);
+                        count += CappedCount((ushort)(cards[id]));
                     }
                 }
             }
@@ -162,14 +162,16 @@ namespace GameDll
                 Hashtable cards = m_Cards[(int)ownType];
                 foreach (ushort id in cards.Keys)
                 {
-                    count += (ushort)(cards[id]);
+                    count += CappedCount((ushort)(cards[id]));
                 }
             }
-            if (OpenDeckUI.m_ShowLishiBreak && count > 3)
-            {
-                count = 3;
-            }
             return count;
+        }
+
+        // While m_ShowLishiBreak is set, each card's count is capped at 3.
+        private static int CappedCount(ushort value)
+        {
+            return (OpenDeckUI.m_ShowLishiBreak && value > 3) ? 3 : value;
         }
         public int GetCardPiecesCount(ushort cardId)
         {
