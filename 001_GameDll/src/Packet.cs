@@ -142,10 +142,10 @@ namespace GameDll {
 		}
 
 		public void WriteString(string unicodeStr) {
-			byte[] strByte = Encoding.Default.GetBytes (unicodeStr);
+			byte[] strByte = Encoding.UTF8.GetBytes (unicodeStr);
 			// Strings are length-prefixed: a UInt32 byte count, then UTF-8 bytes with no
 			// terminator.
-			byte[] utf8Bytes = Encoding.Convert(Encoding.Default, Encoding.UTF8, strByte);
+			byte[] utf8Bytes = strByte;
 			Write ((UInt32)utf8Bytes.Length);
 			utf8Bytes.CopyTo (m_Data, m_PacketLength);
 			m_PacketLength += (uint)utf8Bytes.Length;
@@ -263,7 +263,7 @@ namespace GameDll {
 			}
 			string utf8Str = Encoding.UTF8.GetString (m_Data, m_Offset, (int)len);
 			m_Offset += (int)len;
-			return ConvertUtf8ToUnicode (utf8Str);
+			return utf8Str;
 		}
 
 		public object ReadVar() {
