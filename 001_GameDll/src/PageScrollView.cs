@@ -24,6 +24,7 @@ namespace GameDll
         private int m_CenterCellShowOffId = 1;
         public float m_ScaleEndLength = 1000f;
         private int m_PreGotoPage = -1;
+        private Tweener m_GotoTweener;
 
 
         public enum EShowType
@@ -156,6 +157,8 @@ namespace GameDll
 
         public void RunGotoPage(int page, float time = 0.3f)
         {
+            if (m_GotoTweener != null && m_GotoTweener.IsActive())
+                m_GotoTweener.Kill();
             Tweener mover;
             if (m_ScrollRect.horizontal)
             {
@@ -198,6 +201,7 @@ namespace GameDll
             }
             if (mover != null)
                 mover.SetEase(Ease.OutSine);
+            m_GotoTweener = mover;
             // Grey styles are applied only after RevertTurnPageBtn has reset both buttons; in the
             // other order the reset would clear them.
             mover.OnComplete(delegate
@@ -214,7 +218,7 @@ namespace GameDll
                         UiUtil.SetImageGrayStyle(m_BtnPre.gameObject, true);
                 }
                 UpdateTips(m_CurPage, m_TotalPages);
-                // Setting this stops LateUpdate from starting the same tween again every frame.
+                // This records the page the snap finished on.
                 m_PreGotoPage = page;
                 if (m_ScrollEndCallBack!=null)
                 {
@@ -305,6 +309,7 @@ namespace GameDll
             if (m_CurPage != m_PreGotoPage)
             {
                 Util.UpdateContentSize(transform, m_Content, m_ScrollRect.vertical);
+                m_PreGotoPage = m_CurPage;
                 RunGotoPage(m_CurPage);
             }
 
