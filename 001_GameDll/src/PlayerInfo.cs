@@ -102,6 +102,8 @@ namespace GameDll
             if (m_isShowAllInfo == 1)
             {
                 ParsePlayerInfo(packet);
+                if (m_Name == "")
+                    return;
                 m_TotalLadderWinCount = packet.ReadUint();
                 m_TotalNowWinCount = packet.ReadUint();
                 m_TotalNow8WinCount = packet.ReadUint();
