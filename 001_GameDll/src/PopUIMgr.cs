@@ -167,11 +167,12 @@ namespace GameDll
                 LogUtil.Log("ShowNextPopUI CloseUi m_UITag=" + m_CurrentPopUIArg.m_UITag.ToString());
                 // The callback runs after the window is closed and removed from the queue, so it
                 // may queue new popups without them being mistaken for the closing one.
-                if (m_CurrentPopUIArg.m_OnCloseCallback != null)
-                {
-                    m_CurrentPopUIArg.m_OnCloseCallback();
-                }
+                PopUIArg closedArg = m_CurrentPopUIArg;
                 m_CurrentPopUIArg = null;
+                if (closedArg.m_OnCloseCallback != null)
+                {
+                    closedArg.m_OnCloseCallback();
+                }
             }
         }
 
@@ -187,6 +188,10 @@ namespace GameDll
             // Closing removes the current entry, so index 0 afterwards is the next popup; the
             // callback may have changed the queue, hence the second count check.
             CloseCurrentPopUi();
+            if (m_CurrentPopUIArg != null)
+            {
+                return true;
+            }
             //开始当前
             if (m_PopUIArgs.Count > 0)
             {
