@@ -663,6 +663,7 @@ namespace GameDll
             DeckSelectControl.ShowDeckHeroHead(m_DeckSelectControl.GetSelectedDeck(), deckTrans);
             m_DeckSelectControl.m_OnDeckClick = OnDeckClick;
 
+            GetObject().transform.FindChild("StartPanel/Btn_Start").GetComponent<DataComponent>().SetObject(1);
             // Training has no level list, so 0 is passed. ShowDupReward takes the training reward
             // from config instead.
             ShowDupReward(0, false);
@@ -1478,6 +1479,7 @@ namespace GameDll
             m_TrainingObj.SetActive(false);
             m_YuXuGongObj.SetActive(true);
 
+            GetObject().transform.FindChild("StartPanel/Btn_Start").GetComponent<DataComponent>().SetObject(1);
             m_YuXuGongObj.transform.FindChild("bg_time/Text").GetComponent<Text>().text = Util.GetString("WeekUpdate");
 
             int eachCount = 5;
