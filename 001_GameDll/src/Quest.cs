@@ -188,9 +188,9 @@ namespace GameDll
             }
 
             questData.m_Cur = cur;
-            // Reaching m_Total marks the quest completed (1). This dereferences m_QuestData, so a
-            // quest whose id is missing from the table would throw here.
-            if (questData.m_Cur >= questData.m_QuestData.m_Total)
+            // Reaching m_Total marks the quest completed (1). A quest whose id is missing from the
+            // table keeps its state.
+            if (questData.m_QuestData != null && questData.m_Cur >= questData.m_QuestData.m_Total)
             {
                 questData.m_State = 1;
                 // Only activity quests notify the Lua side, through a SendMessage to the main
