@@ -189,12 +189,16 @@ namespace GameDll
                 }
             }
 
-            // Days are numbered from 1 by child order under Day7Quests, whether or not a day node
+            // Days are numbered from 1 by element order under Day7Quests, whether or not a day node
             // holds any valid quests.
             ushort day = 1;
             XmlElement day7Node = (XmlElement)npc_root.SelectSingleNode("Day7Quests");
             foreach (XmlNode dayNode in day7Node.ChildNodes)
             {
+                if (!(dayNode is XmlElement))
+                {
+                    continue;
+                }
                 foreach (XmlNode questItemNode in dayNode.ChildNodes)
                 {
                     if (questItemNode is XmlElement)
@@ -223,13 +227,13 @@ namespace GameDll
             //活跃度配置
             m_DayActivityRewardList.Clear();
             XmlElement dayNode3 = (XmlElement)npc_root.SelectSingleNode("DayActivityValueReward");
-            foreach (XmlNode rewardNode in dayNode3.ChildNodes)
+            foreach (XmlNode rewardNode in dayNode3.SelectNodes("*"))
             {
-                // Every child of a reward section must be an element with a numeric Value. A
+                // Every element child of a reward section must have a numeric Value. A
                 // duplicate Value makes Hashtable.Add throw.
                 uint value = uint.Parse(((XmlElement)rewardNode).GetAttribute("Value"));
                 List<MultiItemData> rewardList = new List<MultiItemData>();
-                foreach (XmlNode itemNode in rewardNode.ChildNodes)
+                foreach (XmlNode itemNode in rewardNode.SelectNodes("*"))
                 {
                     MultiItemData multiItemData = new MultiItemData();
                     multiItemData.LoadFromXml((XmlElement)itemNode);
@@ -240,11 +244,11 @@ namespace GameDll
 
             m_WeekActivityRewardList.Clear();
             XmlElement dayNode4 = (XmlElement)npc_root.SelectSingleNode("WeekActivityValueReward");
-            foreach (XmlNode rewardNode in dayNode4.ChildNodes)
+            foreach (XmlNode rewardNode in dayNode4.SelectNodes("*"))
             {
                 uint value = uint.Parse(((XmlElement)rewardNode).GetAttribute("Value"));
                 List<MultiItemData> rewardList = new List<MultiItemData>();
-                foreach (XmlNode itemNode in rewardNode.ChildNodes)
+                foreach (XmlNode itemNode in rewardNode.SelectNodes("*"))
                 {
                     MultiItemData multiItemData = new MultiItemData();
                     multiItemData.LoadFromXml((XmlElement)itemNode);
@@ -255,11 +259,11 @@ namespace GameDll
 
             m_7DayRewardList.Clear();
             XmlElement dayNode5 = (XmlElement)npc_root.SelectSingleNode("Day7QuestValueReward");
-            foreach (XmlNode rewardNode in dayNode5.ChildNodes)
+            foreach (XmlNode rewardNode in dayNode5.SelectNodes("*"))
             {
                 uint value = uint.Parse(((XmlElement)rewardNode).GetAttribute("Value"));
                 List<MultiItemData> rewardList = new List<MultiItemData>();
-                foreach (XmlNode itemNode in rewardNode.ChildNodes)
+                foreach (XmlNode itemNode in rewardNode.SelectNodes("*"))
                 {
                     MultiItemData multiItemData = new MultiItemData();
                     multiItemData.LoadFromXml((XmlElement)itemNode);
