@@ -434,12 +434,12 @@ namespace GameDll
 
             UiUtil.SetText(cell, "Text_Content", questData.m_QuestData.m_Content + content);
             UiUtil.SetText(cell, "Text_Name", questData.m_QuestData.m_QuestName);
-            // The ingot widgets are hidden again on every reward iteration, so they stay visible
-            // only if the last matching reward is item 2.
+            // The ingot widgets are hidden once before the loop and shown again if any reward is
+            // item 2.
+            cell.FindChild("Image3").gameObject.SetActive(false);
+            cell.FindChild("Text_Yuanbao").gameObject.SetActive(false);
             for (int i = 0; i < questData.m_QuestData.m_Rewards.Count; ++i)
             {
-                cell.FindChild("Image3").gameObject.SetActive(false);
-                cell.FindChild("Text_Yuanbao").gameObject.SetActive(false);
 
                 if (questData.m_QuestData.m_Rewards[i].m_ItemId == 34000)
                 {
@@ -570,7 +570,8 @@ namespace GameDll
             for (int i = 0; i < m_Content_Daily.childCount; ++i)
             {
                 Transform cell = m_Content_Daily.GetChild(i);
-		        if (ushort.Parse(cell.name) == questData.m_QuestId)
+		        ushort cellId;
+		        if (ushort.TryParse(cell.name, out cellId) && cellId == questData.m_QuestId)
 		        {
 			        UpdateDailyCell(cell, questData);
 			        break;
@@ -588,7 +589,8 @@ namespace GameDll
                 for (int i = 0; i < m_Content_Daily.childCount; ++i)
                 {
                     Transform cell = m_Content_Daily.GetChild(i);
-                    if (ushort.Parse(cell.name) == questId)
+                    ushort cellId;
+                    if (ushort.TryParse(cell.name, out cellId) && cellId == questId)
                     {
                         GameObject.DestroyObject(cell.gameObject);
                         break;
@@ -607,7 +609,8 @@ namespace GameDll
             for (int i = 0; i < m_Content_Daily.childCount; ++i)
             {
                 Transform cell = m_Content_Daily.GetChild(i);
-                if (ushort.Parse(cell.name) == questId)
+                ushort cellId;
+                if (ushort.TryParse(cell.name, out cellId) && cellId == questId)
                 {
                     cell.name = newQuestData.m_QuestId.ToString();
                     cell.parent.GetComponent<GridLayoutGroup>().enabled = false;
