@@ -224,6 +224,10 @@ namespace GameDll
             //请求第一页数据
             SeasonList seasonList1 = m_SeasonLists[m_TabIndex];
             SeasonData seasonData = seasonList1.GetData(m_SelectedSeasonDate);
+            if (seasonData == null)
+            {
+                return;
+            }
             // The begin index is the first entry of the current page. For example, page 2 with a
             // page size of 10 starts at entry 20. It is written as a ushort, so values above 65535
             // wrap.
