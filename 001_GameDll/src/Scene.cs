@@ -1655,7 +1655,6 @@ public class Scene
                 else if (resultType == EResultType.Giveup)
                 {
                     subDesc = (m_WinnerIndex == m_LocalFighterIndex) ? "(对手认输)" : "(我认输)";
-                    subDesc =  UnityEngine.Random.Range(0,2) == 0 ? "你赢了" : "我输了" ;
                 }
                 else if (resultType == EResultType.Timeout)
                 {
@@ -2517,7 +2516,7 @@ public class Scene
                 // A hero skill may come from an equipped weapon. The skill's source card is looked
                 // up so the effect plays on that weapon.
                 Card skillSource = card;
-                if (card.ToCreatureCard() != null)
+                if (card.ToCreatureCard() != null && card.ToCreatureCard().m_GetActiveSkills != null)
                 {
                     foreach(var data in card.ToCreatureCard().m_GetActiveSkills)
                     {
