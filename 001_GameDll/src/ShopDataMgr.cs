@@ -259,9 +259,10 @@ namespace GameDll
                     this.m_NewPlayerShop.Add(deckObj);
                 }
 
-                // The currency exchange map is never cleared; a repeated load overwrites entries
-                // with the same Yuanbao key and keeps keys that no longer appear.
+                // The currency exchange map is cleared first too, so a repeated load keeps no key
+                // that no longer appears.
                 nodeList = root.GetElementsByTagName("MoneyShop");
+                m_MoneyShopMap.Clear();
                 foreach (XmlElement itemNode in nodeList)
                 {
                     uint yuanbao = uint.Parse(itemNode.GetAttribute("Yuanbao"));
@@ -271,9 +272,10 @@ namespace GameDll
                     m_MoneyShopMap[yuanbao] = money;
                 }
 
-                // Head, combo bag, weekly and daily offers are appended without clearing first, so
-                // loading twice duplicates their entries.
+                // Head, combo bag, weekly and daily offers are also cleared first, so loading
+                // twice replaces their entries.
                 nodeList = root.GetElementsByTagName("HeadShop");
+                m_HeadMap.Clear();
                 foreach (XmlElement itemNode in nodeList)
                 {
                     ushort headId = ushort.Parse(itemNode.GetAttribute("HeadId"));
@@ -295,6 +297,7 @@ namespace GameDll
                 }
 
                 nodeList = root.GetElementsByTagName("ComboBag");
+                m_ComboBagDataMap.Clear();
                 foreach (XmlElement itemNode in nodeList)
                 {
                     ComboBagData deckObj = new ComboBagData();
@@ -322,6 +325,7 @@ namespace GameDll
 
                 // Each Week element becomes one LongzhuData in document order, so a week's
                 // position in m_LongzhuShopData follows its order in the XML.
+                m_LongzhuShopData.Clear();
                 foreach (XmlElement itemNode in root.GetElementsByTagName("Week"))
                 {
                     LongzhuData longzhuData = new LongzhuData();
@@ -334,6 +338,7 @@ namespace GameDll
                     m_LongzhuShopData.Add(longzhuData);
                 }
 
+                m_DaySmallPayData.Clear();
                 foreach (XmlElement itemNode in root.GetElementsByTagName("SmallPayShop"))
                 {
                     DaySmallPayData dayData = new DaySmallPayData();
