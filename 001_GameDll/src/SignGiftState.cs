@@ -74,15 +74,16 @@ namespace GameDll
                     {
                         if (child.Name == "GiftPackages")
                         {
-                            foreach (XmlElement gift in child)
+                            foreach (XmlNode giftNode in child)
                             {
-                                if (gift.Name == "GiftPackage")
+                                XmlElement gift = giftNode as XmlElement;
+                                if (gift != null && gift.Name == "GiftPackage")
                                 {
                                     int packageType = int.Parse(gift.GetAttribute("value"));
                                     // If a package value appears twice, the later list replaces
                                     // the earlier one.
                                     m_mapGiftPackages[packageType] = new List<SGiftData>();
-                                    foreach (XmlElement item in gift)
+                                    foreach (XmlElement item in gift.SelectNodes("*"))
                                     {
                                         SGiftData giftData = new SGiftData();
                                         giftData.m_ItemId = (EItemId)int.Parse(item.GetAttribute("ItemId"));
@@ -96,13 +97,13 @@ namespace GameDll
                         }
                         else if (child.Name == "FirstRoundGiftPackages")
                         {
-                            foreach (XmlElement gift in child)
+                            foreach (XmlElement gift in child.SelectNodes("*"))
                             {
                                 if (gift.Name == "GiftPackage")
                                 {
                                     int packageType = int.Parse(gift.GetAttribute("value"));
                                     m_mapFirstRoundGiftPackages[packageType] = new List<SGiftData>();
-                                    foreach (XmlElement item in gift)
+                                    foreach (XmlElement item in gift.SelectNodes("*"))
                                     {
                                         SGiftData giftData = new SGiftData();
                                         giftData.m_ItemId = (EItemId)int.Parse(item.GetAttribute("ItemId"));
