@@ -239,15 +239,14 @@ namespace GameDll
         }
 
         /// <summary>
-        /// Accepts fighter 0 or 1 and slots 0..MAX_SLOT_COUNT inclusive, so the upper bound lets
-        /// through one index past the last slot.
+        /// Accepts fighter 0 or 1 and slots 0..MAX_SLOT_COUNT - 1.
         /// </summary>
         public static bool IsValidSlotValue(int slotValue)
         {
             int fIndex = slotValue / 10;
             int ssIndex = slotValue % 10;
             if ((fIndex != 0 && fIndex != 1) ||
-                 ssIndex < 0 || ssIndex > CardZone.MAX_SLOT_COUNT)
+                 ssIndex < 0 || ssIndex >= CardZone.MAX_SLOT_COUNT)
                 return false;
             return true;
         }
