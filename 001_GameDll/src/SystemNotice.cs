@@ -54,9 +54,9 @@ namespace GameDll
                 }
             }
 
-            // A chat line is added for Tips and Chat but not for TipsWithChat. This happens
+            // A chat line is added for TipsWithChat and Chat but not for Tips. This happens
             // regardless of the tip type.
-            if (noticeType == (UInt16)ENoticeType.Notice_Tips || noticeType == (UInt16)ENoticeType.Notice_Chat)
+            if (noticeType == (UInt16)ENoticeType.Notice_TipsWithChat || noticeType == (UInt16)ENoticeType.Notice_Chat)
             {
                 ChatBox.GetInstance().AddSystemMsg(1, (uint)EChatChannel.EChatChannel_System, notice);
             }
