@@ -614,14 +614,6 @@ namespace GameDll
                     inputText.onEndEdit.RemoveAllListeners();
                     inputText.onEndEdit.AddListener((str) =>
                     {
-                        // The local notice or time is stored before the support check. A rejected
-                        // string therefore stays in m_DescStr or m_TimeStr and is sent with the
-                        // next accepted edit.
-                        if (name == "Notice")
-                            tdata.m_DescStr = str;
-                        else
-                            tdata.m_TimeStr = str;
-
                         // interactable is turned off 0.1 seconds after editing ends rather than at
                         // once. The sequence is scheduled before the support check, so the field
                         // locks again even when the text is rejected.
@@ -637,6 +629,11 @@ namespace GameDll
                             MessageBox.ShowNormalTip(Util.GetString("Prompt"), "修改失败:含有系统不支持的字符");
                             return;
                         }
+                        // The local notice or time is stored only after the support check passes.
+                        if (name == "Notice")
+                            tdata.m_DescStr = str;
+                        else
+                            tdata.m_TimeStr = str;
                         ClientConnection Connection = NetFramework.GetInstance().GetClientConnection();
                         // Both notice and time are always sent together, so editing one field
                         // resends the current value of the other.
@@ -674,6 +671,7 @@ namespace GameDll
             if (waitGetPackNum > 0)
             {
                 awardp.FindChild("lingqu/point").gameObject.SetActive(true);
+                UiUtil.SetImageGrayStyle(awardp.FindChild("lingqu").gameObject, false);
                 UiUtil.BtnAddOnClickListener(awardp, "lingqu", () =>
                 {
                     ClientConnection Connection = NetFramework.GetInstance().GetClientConnection();
