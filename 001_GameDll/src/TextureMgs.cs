@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Xml;
+using System.Globalization;
 using GamePlugin;
 
 
@@ -192,17 +193,18 @@ namespace GameDll
             string newpackName = ast.m_PackName;
             if (m_WaitingList.ContainsKey(newpackName))
             {
-                foreach(WaitingSetTextureArg item in m_WaitingList[newpackName])
+                List<object> pending = new List<object>(m_WaitingList[newpackName]);
+                //因为列表中可能有空的对象,所以直接暴力清空列表
+                m_WaitingList[newpackName].Clear();
+                foreach(WaitingSetTextureArg item in pending)
                 {
-                    // Targets are skipped rather than removed, so the Clear below also drops them.
+                    // Targets are skipped rather than removed, so the Clear above also drops them.
                     if (item.obj != null)
                     {
                         SetSpriteOrTextrue(ast, item.fileName, item.obj);
                         item.call?.Invoke();
                     }
                 }
-                //因为列表中可能有空的对象,所以直接暴力清空列表
-                m_WaitingList[newpackName].Clear();
             }
         }
         public void RemoveFromAssetRefrenceMap(Asset ast, object obj)
@@ -406,7 +408,7 @@ namespace GameDll
         //解析UV坐标配置信息
         public void ReadUVData(string dataStr)
         {
-            // Replaces all UV data. float.Parse depends on the current culture and throws on a
+            // Replaces all UV data. float.Parse uses the invariant culture and throws on a
             // missing attribute, and a duplicate ID throws from Add.
             m_UVDatas.Clear();
 
@@ -415,15 +417,15 @@ namespace GameDll
             xmlDocumentHDQ.XmlResolver = null;
             xmlDocumentHDQ.LoadXml(dataStr);
             XmlElement xmlElementHDQ = xmlDocumentHDQ.DocumentElement;
-            foreach (XmlElement element in xmlElementHDQ)
+            foreach (XmlElement element in xmlElementHDQ.SelectNodes("*"))
             {
                 if (element.Name == "UVData")
                 {
                     string spritename = element.GetAttribute("ID");
-                    float xx = float.Parse(element.GetAttribute("X"));
-                    float yy = float.Parse(element.GetAttribute("Y"));
-                    float ww = float.Parse(element.GetAttribute("W"));
-                    float hh = float.Parse(element.GetAttribute("H"));
+                    float xx = float.Parse(element.GetAttribute("X"), CultureInfo.InvariantCulture);
+                    float yy = float.Parse(element.GetAttribute("Y"), CultureInfo.InvariantCulture);
+                    float ww = float.Parse(element.GetAttribute("W"), CultureInfo.InvariantCulture);
+                    float hh = float.Parse(element.GetAttribute("H"), CultureInfo.InvariantCulture);
                     m_UVDatas.Add(spritename, new Rect(xx,yy,ww,hh));
                 }
             }
