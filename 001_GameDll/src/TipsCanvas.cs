@@ -411,9 +411,10 @@ namespace GameDll
             Transform textTemplateNode = parentNode.Find("MaskRect/Text");
             if (textTemplateNode == null)
                 return;
-            // Kills tweens on the transform, then fades the background image in again; when the
-            // banner was hidden, alpha starts from zero.
+            // Kills tweens on the transform and its image, then fades the background image in
+            // again; when the banner was hidden, alpha starts from zero.
             parentNode.DOKill();
+            parentNode.GetComponent<Image>().DOKill();
             if (!parentNode.gameObject.activeSelf)
             {
                 parentNode.gameObject.SetActive(true);
