@@ -264,8 +264,13 @@ namespace GameDll
         }
         public static Tweener DoCameraShake(Camera camera, TweenCallback completeAction)
         {
-            // The callback is never attached to this tween.
-            return camera.DOShakePosition(0.5f, new Vector3(0.4f, 0.4f, 0), 14, 90, true);
+            // The callback, when given, runs once the shake ends.
+            Tweener twShake = camera.DOShakePosition(0.5f, new Vector3(0.4f, 0.4f, 0), 14, 90, true);
+            if (completeAction != null)
+            {
+                twShake.OnComplete(completeAction);
+            }
+            return twShake;
         }
     }
 }
