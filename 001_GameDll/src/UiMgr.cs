@@ -329,6 +329,11 @@ namespace GameDll {
             ui.m_OptionAndStyle = OptAndStyle;
             if (OptAndStyle.m_DestoryUnderFull) {
                 DestroyFullUi();
+                ui = GetUiByTag(tag);
+                if (ui == null) {
+                    ui = CreateUiByTag(tag, OptAndStyle, path, file);
+                }
+                ui.m_OptionAndStyle = OptAndStyle;
             }
             OpenFullScreenUi(ui, OptAndStyle.m_IsFullsceneUI);
             if (tag == EUiTag.Deck || tag == EUiTag.OpenDeck)//进入反卡,聊天框展示不能跟反卡结合紧密 会出一些问题
@@ -418,7 +423,7 @@ namespace GameDll {
         /// </summary>
         private void CloseFullScreenUi(UiBase ui) {
             if (ui == null) return;
-            ActiveNextFullScreenUi(ui, m_FullUiList.Count - 1);
+            ActiveNextFullScreenUi(ui, m_FullUiList.IndexOf(ui) - 1);
             m_FullUiList.Remove(ui);
             DestroyUi(ui);
             if (m_FullUiList.Count > 0) {
