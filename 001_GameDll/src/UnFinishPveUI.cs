@@ -214,14 +214,14 @@ namespace GameDll
         {
             int index = m_unPreFinishIndex >= 0 ? m_unPreFinishIndex+1 : 1;
 
-            // Past the end it wraps to index 0; with no chapters at all the lookup below throws.
-            if (index >= DupDataMgr.GetInstance().m_UnFinishSceneVec.Count)
+            // Past the end it wraps to toggle 1; with no chapters at all the lookup below throws.
+            if (index > DupDataMgr.GetInstance().m_UnFinishSceneVec.Count)
             {
-                index = 0;
+                index = 1;
                 m_unPreFinishIndex = 0;
             }
 
-            ushort duId = DupDataMgr.GetInstance().m_UnFinishSceneVec[index];
+            ushort duId = DupDataMgr.GetInstance().m_UnFinishSceneVec[index - 1];
             DupData duData = DupDataMgr.GetInstance().GetDupData(duId);
 
             // If that chapter is still locked, index 1 is used instead, which points at toggle
@@ -660,7 +660,7 @@ namespace GameDll
                     return;
                 }
 
-                Transform child = content.GetChild(index);
+                Transform child = m_TempHeroHead[index].transform;
                 ParticleSystemMgr.SetSelecedEffect(child, true);
 
                 ushort ccId = showList[index];
