@@ -1595,7 +1595,7 @@ namespace GameDll
         {
             if (jd.Keys.Contains(key))
             {
-                jd.Keys.Remove(key);
+                ((IDictionary)jd).Remove(key);
             }
             return jd;
         }
@@ -1671,11 +1671,11 @@ namespace GameDll
         public static XmlElement[] GetXmlElements(XmlElement root, string name)
         {
             List<XmlElement> list = new List<XmlElement>();
-            foreach (XmlElement node in root)
+            foreach (XmlNode node in root)
             {
-                if (node.Name == name)
+                if (node is XmlElement && node.Name == name)
                 {
-                    list.Add(node);
+                    list.Add((XmlElement)node);
 
                 }
             }
@@ -1747,6 +1747,11 @@ namespace GameDll
             //确保UTF8码 最多只有3位
             for (int i = 0; i < str.Length; ++i)
             {
+                if (char.IsSurrogate(str[i]))
+                {
+                    LogUtil.LogError("utf8 4 :" + str[i]);
+                    return true;
+                }
                 byte[] oParam = System.Text.Encoding.Default.GetBytes(str.Substring(i, 1));
                 byte[] oRet = System.Text.Encoding.Convert(System.Text.Encoding.Default, System.Text.Encoding.UTF8, oParam);
                 if (oRet.Length == 0)
