@@ -378,6 +378,7 @@ namespace GameDll
                     if (m_SceneInfos[matchIndex][j].m_FightSceneId == info.m_FightSceneId)
                     {
                         m_SceneInfos[matchIndex][j].ParseStream(packet);
+                        info = m_SceneInfos[matchIndex][j];
                         isParseStream = true;
                         isContinue = true;
                         break;
@@ -396,7 +397,8 @@ namespace GameDll
                 isContinue = false;
                 // The history list is only refreshed from the stream when neither visible-list
                 // branch already read it. Since the visible list was cleared above, the new info
-                // is always parsed before this loop, so this branch only checks membership.
+                // is always parsed before this loop, so this branch only checks membership and
+                // points the history entry at the shown object.
                 for (int j = 0; j < m_AllSceneInfos[matchIndex].Count; ++j)
                 {
                     if (m_AllSceneInfos[matchIndex][j].m_FightSceneId == info.m_FightSceneId)
@@ -406,6 +408,7 @@ namespace GameDll
                             m_AllSceneInfos[matchIndex][j].ParseStream(packet);
                             isParseStream = true;
                         }
+                        m_AllSceneInfos[matchIndex][j] = info;
                         isContinue = true;
                         break;
                     }
