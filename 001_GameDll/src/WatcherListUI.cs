@@ -481,6 +481,8 @@ namespace GameDll
             if (pages > 1)
             {
                 //箭头状态.
+                GetObject().transform.FindChild("Button_PrevPage").gameObject.SetActive(true);
+                GetObject().transform.FindChild("Button_NextPage").gameObject.SetActive(true);
                 UiUtil.SetImageGrayStyle(GetObject().transform.FindChild("Button_PrevPage").gameObject, !(m_PageIndex > 0), true);
                 UiUtil.SetImageGrayStyle(GetObject().transform.FindChild("Button_NextPage").gameObject, !(m_PageIndex < pages - 1), true);
             }
