@@ -24,6 +24,7 @@ public class btn:MonoBehaviour{
                 && scene.m_PriorityFighterIndex == scene.m_LocalFighterIndex)
             {
                 Vector3 _vct = new Vector3(0,0.05f, 0.01f);
+                this.transform.DOComplete();
                 this.transform.DOMove(this.transform.position + _vct, 0.1f);
             }
    
