@@ -1,5 +1,6 @@
 using GamePlugin;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -236,7 +237,7 @@ namespace BrireTra
         /// <summary>
         /// Attributes that are absent keep their field defaults, which are 0 for the plain fields.
         /// Parse throws on malformed text rather than returning false, and float.Parse uses the
-        /// current culture.
+        /// invariant culture.
         /// </summary>
         public bool ReadNumberFromXml(XmlElement node)
         {
@@ -246,15 +247,15 @@ namespace BrireTra
             }
             if (node.HasAttribute("M"))
             {
-                m_Multiply = float.Parse(node.GetAttribute("M"));
+                m_Multiply = float.Parse(node.GetAttribute("M"), CultureInfo.InvariantCulture);
             }
             if (node.HasAttribute("A1"))
             {
-                m_Addition1 = float.Parse(node.GetAttribute("A1"));
+                m_Addition1 = float.Parse(node.GetAttribute("A1"), CultureInfo.InvariantCulture);
             }
             if (node.HasAttribute("A2"))
             {
-                m_Addition2 = float.Parse(node.GetAttribute("A2"));
+                m_Addition2 = float.Parse(node.GetAttribute("A2"), CultureInfo.InvariantCulture);
             }
             if( node.HasAttribute("R"))
             {
