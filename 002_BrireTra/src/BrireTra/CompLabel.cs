@@ -162,6 +162,13 @@ namespace BrireTra
 			JsonData jsonData = m_JsonData[ "Lbs"];
 			m_X = 0.0f;
 			m_Y = 0.0f;
+			m_Height = S_MINLIMITHEIGHT;
+			m_MaxWidth = 0.0f;
+			m_LastLineTrans.Clear();
+			if (m_TransMap != null)
+			{
+				m_TransMap.Clear();
+			}
 			
 			for(int i=0; i<jsonData.Count; i++)
 			{
@@ -172,6 +179,7 @@ namespace BrireTra
 				
 				AppendLayout(lb);
 			}
+			m_Sid = Mathf.Max(m_Sid, jsonData.Count - 1);
 		}
 		
 		public void Init()
@@ -575,7 +583,7 @@ namespace BrireTra
 			{
 				int key = GetResKeyAsInt(prop);
 
-				if( key != 0 && m_TextSamples[key]!= null)
+				if( key != 0 && m_TextSamples != null && m_TextSamples[key]!= null)
 				{
 					Transform sample = m_TextSamples[key] as Transform;		
 					
@@ -605,8 +613,8 @@ namespace BrireTra
 			rtrans.anchorMin = new Vector2(0,1);
 			
 			// WrapNum is written back into the label data and goes up by one for each piece made
-			// from the run. The pieces are named "5", then "5_1", "5_2" for sid 5. It only counts
-			// up, so a run that is laid out again keeps going from its stored value.
+			// from the run. The pieces are named "5", then "5_1", "5_2" for sid 5. AppendLayout
+			// resets it to zero before the run is laid out again.
 			int wrapNum = GetWrapNum(prop);
 			wrapNum += 1;
 			prop["WrapNum"] = wrapNum;
@@ -675,6 +683,8 @@ namespace BrireTra
 				text_0.raycastTarget = true;
 				
 				Button btn = go.AddComponent<Button>();
+				System.Object callarg = GetCallArg(prop);
+				btn.onClick.AddListener(() => callfun(callarg));
 
 			}
 			
@@ -861,6 +871,7 @@ namespace BrireTra
 				if(m_X + rtrans.sizeDelta.x + 5 > m_MaxLimitWidth)
 				{
 					ChangeLine();
+					rtrans.localPosition = new Vector3(m_X,m_Y , 0 );
 				}
 				
 				m_Height = Mathf.Max(m_Height,h);
@@ -887,6 +898,10 @@ namespace BrireTra
 		private void AppendLayout(JsonData lb)
 		{
 			int type = 0;
+			if(lb.Keys.Contains("WrapNum"))
+			{
+				lb["WrapNum"] = 0;
+			}
 			if(lb.Keys.Contains("TP"))
 			{
 				int.TryParse(lb["TP"].ToString(),out type);
@@ -911,8 +926,8 @@ namespace BrireTra
 						}
 						
 						// A '/' followed by three digits that parse to more than zero is taken as
-						// a face-icon code and uses up four characters. Any other '/' is skipped
-						// without being passed on as text.
+						// a face-icon code and uses up four characters. Any other '/' is drawn
+						// as text.
 						int t_index = strContent.IndexOf('/',index);
 						
 						if(t_index >= 0 )
@@ -935,11 +950,13 @@ namespace BrireTra
 								}
 								else
 								{
+									pAppendTextLab("/",lb);
 									index = t_index + 1;
 								}
 							}
 							else 
 							{
+								pAppendTextLab("/",lb);
 								index = t_index + 1;
 							}
 						}
@@ -981,6 +998,9 @@ namespace BrireTra
 			{
 				string t_text = lb["T"].ToString();
 				RectTransform item = CreateLab(t_text,lb,0,0,true);
+				Text richText = item.GetComponent<Text>();
+				item.sizeDelta = new Vector2(item.sizeDelta.x,richText.preferredHeight);
+				m_Height = Mathf.Max(m_Height,item.sizeDelta.y);
 			}
 			
 			RefreshLinePosY();
@@ -1051,6 +1071,9 @@ namespace BrireTra
 				m_CallBackArgs.Clear();
 
 			m_IndentCounter = 0;
+			m_X = 0.0f;
+			m_MaxWidth = 0.0f;
+			m_Height = S_MINLIMITHEIGHT;
 		}
 
         void Update()
