@@ -55,7 +55,8 @@ public class GVoiceComponent : MonoBehaviour
         // content must carry "roomName", the same key OnQuitRoom reads.
         string roomName = jsonDatas["roomName"].ToString();
         m_voiceengine.JoinTeamRoom(roomName, 15000);
-        m_voiceengine.OnJoinRoomComplete += delegate(IGCloudVoice.GCloudVoiceCompleteCode code, string rroomName, int memberID)
+        m_voiceengine.OnJoinRoomComplete -= s_joinRoomCompleteHandler;
+        s_joinRoomCompleteHandler = delegate(IGCloudVoice.GCloudVoiceCompleteCode code, string rroomName, int memberID)
         {
             Debug.Log("On Join Room With " + code);
             Debug.Log("OnJoinRoomComplete ret=" + code + " roomName:" + rroomName + " memberID:" + memberID);
@@ -69,6 +70,7 @@ public class GVoiceComponent : MonoBehaviour
             // engine event.
             Launcher.LauncherMain.s_MainMonoBhvObj.SendMessage("OnJoinRoomComplete", JsonMapper.ToJson(obj2));
         };
+        m_voiceengine.OnJoinRoomComplete += s_joinRoomCompleteHandler;
     }
 
     //退出语音房间
@@ -81,7 +83,8 @@ public class GVoiceComponent : MonoBehaviour
         JsonData jsonDatas = JsonMapper.ToObject(content);
         string roomName = jsonDatas["roomName"].ToString();
         m_voiceengine.QuitRoom(roomName, 15000); 
-        m_voiceengine.OnQuitRoomComplete += delegate (IGCloudVoice.GCloudVoiceCompleteCode code,string rroomName,int memberID){
+        m_voiceengine.OnQuitRoomComplete -= s_quitRoomCompleteHandler;
+        s_quitRoomCompleteHandler = delegate (IGCloudVoice.GCloudVoiceCompleteCode code,string rroomName,int memberID){
         Debug.Log("OnQuitRoomComplete ret=" + code + " roomName:" + rroomName + " memberID:" + memberID);
             JsonData obj2 = new JsonData();
             obj2["code"] =(int)code;
@@ -90,6 +93,7 @@ public class GVoiceComponent : MonoBehaviour
             // This mirrors the join reply, with the same fields and types.
             Launcher.LauncherMain.s_MainMonoBhvObj.SendMessage("OnQuitRoomComplete", JsonMapper.ToJson(obj2));
         };
+        m_voiceengine.OnQuitRoomComplete += s_quitRoomCompleteHandler;
     }
 
     //打开麦克风
