@@ -379,9 +379,9 @@ namespace Launcher
             {
                 if (fileInfos[i] == null) continue;
                 if (fileInfos[i]["NM"] == null) continue;
-                string NM = fileInfos[i]["NM"].ToString();
-                string SD = fileInfos[i]["SD"].ToString();
-                string SI = fileInfos[i]["SI"].ToString();
+                string NM = EscapeJsonString(fileInfos[i]["NM"].ToString());
+                string SD = EscapeJsonString(fileInfos[i]["SD"].ToString());
+                string SI = EscapeJsonString(fileInfos[i]["SI"].ToString());
                 long SZ = long.Parse(fileInfos[i]["SZ"].ToString());
                 string strBuf = string.Empty;
                 int ST = int.Parse(fileInfos[i]["ST"].ToString());
@@ -391,7 +391,7 @@ namespace Launcher
                 if (ST == 1 && fileInfos[i].Keys.Contains("DLSI") == true)
                 {
                    
-                    string DLSI = fileInfos[i]["DLSI"].ToString();
+                    string DLSI = EscapeJsonString(fileInfos[i]["DLSI"].ToString());
                     strBuf = "\n{\"NM\":\"" + NM + "\",\"SD\":\"" + SD
                             + "\",\"DLSI\":\"" + DLSI
                             + "\",\"SI\":\"" + SI
@@ -417,6 +417,18 @@ namespace Launcher
             //关闭流
             sw.Close();
             sw.Dispose();
+        }
+        private static string EscapeJsonString(string s)
+        {
+            StringBuilder sb = new StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                if (c == '\\') sb.Append("\\\\");
+                else if (c == '"') sb.Append("\\\"");
+                else if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+                else sb.Append(c);
+            }
+            return sb.ToString();
         }
         private string LoadFile(string path, string name)
         {
