@@ -1000,9 +1000,13 @@ namespace Launcher
                     }
                     break;
                 case LoadState.LoadPatchError:
-                    USE_CDN_IP = false;
-                    InitUpdate();
-                    ReportEvent("STEP", "LoadPatchError3");
+                    if (m_ResetTime > 0 && Time.realtimeSinceStartup >= m_ResetTime)
+                    {
+                        m_ResetTime = 0;
+                        USE_CDN_IP = false;
+                        InitUpdate();
+                        ReportEvent("STEP", "LoadPatchError3");
+                    }
                     break;
             }
         }
