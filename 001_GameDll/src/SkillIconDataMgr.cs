@@ -42,7 +42,7 @@ namespace GameDll
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml(text);
                 XmlElement root = xmlDoc.DocumentElement;
-                foreach (XmlElement node in root)
+                foreach (XmlElement node in root.SelectNodes("*"))
                 {
                     if (node.Name == "SkillIcon")
                     {
