@@ -181,7 +181,7 @@ namespace GameDll
                 //读取根节点
                 XmlElement root = doc.DocumentElement;
                 //教练
-                foreach (XmlElement element in root.SelectSingleNode("HallGuide"))
+                foreach (XmlElement element in root.SelectSingleNode("HallGuide").SelectNodes("*"))
                 {
                     if (element.Name == "Talks")
                     {
@@ -219,7 +219,7 @@ namespace GameDll
 
                 // Only Card children are read, and each id must fit a ushort. Duplicate ids are
                 // added twice.
-                foreach (XmlElement element in root.SelectSingleNode("SkillCantAttackSelf"))
+                foreach (XmlElement element in root.SelectSingleNode("SkillCantAttackSelf").SelectNodes("*"))
                 {
                     if (element.Name == "Card")
                     {
