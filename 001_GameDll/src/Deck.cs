@@ -193,7 +193,7 @@ namespace GameDll
             XmlElement heroCardNode = (XmlElement)heroNode.SelectSingleNode("Card");
             m_HeroCardId = ushort.Parse(heroCardNode.GetAttribute("Id"));
             XmlElement mainsNode = (XmlElement)deckNode.SelectSingleNode("Main");
-            foreach (XmlElement mainCardNode in mainsNode.ChildNodes)
+            foreach (XmlElement mainCardNode in mainsNode.SelectNodes("*"))
             {
                 ushort cardId = ushort.Parse(mainCardNode.GetAttribute("Id"));
                 if (m_MainCards.ContainsKey(cardId))
