@@ -108,7 +108,7 @@ namespace BrireTra
                 // file.
                 doc.XmlResolver = null;
                 doc.Load(path);
-                XmlNodeList cardNodes = doc.SelectSingleNode("Cards").ChildNodes;
+                XmlNodeList cardNodes = doc.SelectSingleNode("Cards").SelectNodes("*");
                 foreach (XmlElement element in cardNodes)
                 {
                     // Only the first Card element with a matching ID is changed, and the file is
