@@ -189,21 +189,21 @@ namespace GameDll
                 LogUtil.Log("LoadNameData 2 xing " + xingNode.GetHashCode());
                 // Lists are appended to, not cleared, so a second load would duplicate every
                 // entry.
-                foreach (XmlNode node in xingNode.ChildNodes)
+                foreach (XmlNode node in xingNode.SelectNodes("*"))
                 {
                     XmlElement nodeElem = (XmlElement)node;
                     m_XingList.Add(nodeElem.GetAttribute("Value"));
                 }
                 XmlElement manNode = (XmlElement)xmlElem.SelectSingleNode("Man");
                 LogUtil.Log("LoadNameData 3 manNode " + manNode.GetHashCode());
-                foreach (XmlNode node in manNode.ChildNodes)
+                foreach (XmlNode node in manNode.SelectNodes("*"))
                 {
                     string mingStr = ((XmlElement)node).GetAttribute("Value");
                     m_ManMingList.Add(mingStr);
                 }
                 XmlElement womanNode = (XmlElement)xmlElem.SelectSingleNode("Woman");
                 LogUtil.Log("LoadNameData 4 womanNode " + womanNode.GetHashCode());
-                foreach (XmlNode node in womanNode.ChildNodes)
+                foreach (XmlNode node in womanNode.SelectNodes("*"))
                 {
                     string mingStr = ((XmlElement)node).GetAttribute("Value");
                     m_WomanMingList.Add(mingStr);
