@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using DG.Tweening;
@@ -165,9 +166,9 @@ namespace GameDll
                         XmlElement tag = node as XmlElement;
                         if (tag.Name == "EnterBattel")
                         {
-                            // Every child is cast to XmlElement, so a comment or text node inside
-                            // EnterBattel throws and ends the load.
-                            foreach (XmlElement elem in tag)
+                            // Only element children are read, so a comment or text node inside
+                            // EnterBattel is skipped.
+                            foreach (XmlElement elem in tag.SelectNodes("*"))
                             {
                                 EnterBattelEffect effect = new EnterBattelEffect();
                                 // The type attribute is required; a missing value fails int.Parse.
@@ -208,17 +209,17 @@ namespace GameDll
                                 }
                                 if (elem.HasAttribute("effectOutDelayTime"))
                                 {
-                                    effect.m_EffectOutDelayTime = float.Parse(elem.GetAttribute("effectOutDelayTime"));
+                                    effect.m_EffectOutDelayTime = float.Parse(elem.GetAttribute("effectOutDelayTime"), CultureInfo.InvariantCulture);
                                 }
                                 if (elem.HasAttribute("effectFlyDelayTime"))
                                 {
-                                    effect.m_EffectFlyDelayTime = float.Parse(elem.GetAttribute("effectFlyDelayTime"));
+                                    effect.m_EffectFlyDelayTime = float.Parse(elem.GetAttribute("effectFlyDelayTime"), CultureInfo.InvariantCulture);
                                 }
                                 if (elem.HasAttribute("effectDownFinishTime"))
                                 {
-                                    // float.Parse uses the current culture, so a decimal comma
-                                    // locale reads "1.5" differently.
-                                    effect.m_EffectDownFinishTime = float.Parse(elem.GetAttribute("effectDownFinishTime"));
+                                    // float.Parse uses the invariant culture, so "1.5" reads the
+                                    // same under a decimal comma locale.
+                                    effect.m_EffectDownFinishTime = float.Parse(elem.GetAttribute("effectDownFinishTime"), CultureInfo.InvariantCulture);
                                 }
                                 if (elem.HasAttribute("cardParent"))
                                 {
@@ -229,7 +230,7 @@ namespace GameDll
                         }
                         else if (tag.Name == "BigSkill")
                         {
-                            foreach (XmlElement elem in tag)
+                            foreach (XmlElement elem in tag.SelectNodes("*"))
                             {
                                 BigSkillEffect effect = new BigSkillEffect();
                                 effect.m_CardId = (ushort)(int.Parse(elem.GetAttribute("cardId")));
@@ -245,7 +246,7 @@ namespace GameDll
                                 }
                                 if (elem.HasAttribute("delayTime"))
                                 {
-                                    effect.m_DelayTime = float.Parse(elem.GetAttribute("delayTime"));
+                                    effect.m_DelayTime = float.Parse(elem.GetAttribute("delayTime"), CultureInfo.InvariantCulture);
                                 }
                                 if (elem.HasAttribute("hitEffect"))
                                 {
@@ -259,17 +260,17 @@ namespace GameDll
 
                                 if (elem.HasAttribute("shakeDelay"))
                                 {
-                                    effect.m_ShakeDelayTime = float.Parse(elem.GetAttribute("shakeDelay"));
+                                    effect.m_ShakeDelayTime = float.Parse(elem.GetAttribute("shakeDelay"), CultureInfo.InvariantCulture);
                                 }
 
                                 if (elem.HasAttribute("shakeTime"))
                                 {
-                                    effect.m_ShakeTime = float.Parse(elem.GetAttribute("shakeTime"));
+                                    effect.m_ShakeTime = float.Parse(elem.GetAttribute("shakeTime"), CultureInfo.InvariantCulture);
                                 }
 
                                 if (elem.HasAttribute("shakeStrength"))
                                 {
-                                    effect.m_ShakeStrength = float.Parse(elem.GetAttribute("shakeStrength"));
+                                    effect.m_ShakeStrength = float.Parse(elem.GetAttribute("shakeStrength"), CultureInfo.InvariantCulture);
                                 }
                                 if (elem.HasAttribute("shakeVibrato"))
                                 {
@@ -278,7 +279,7 @@ namespace GameDll
 
                                 if (elem.HasAttribute("hitDelayShowDamage"))
                                 {
-                                    effect.m_HitDelayShowDamageTime = float.Parse(elem.GetAttribute("hitDelayShowDamage"));
+                                    effect.m_HitDelayShowDamageTime = float.Parse(elem.GetAttribute("hitDelayShowDamage"), CultureInfo.InvariantCulture);
                                 }
                                 // Keyed by card id, unlike entry effects, which are keyed by
                                 // creature type.
