@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -452,15 +453,15 @@ namespace BrireTra
             doc.Load(path);
             XmlElement root = doc.DocumentElement;
 
-            foreach (XmlElement node in root)
+            foreach (XmlElement node in root.SelectNodes("*"))
             {
                 if (node.Name == "UVData")
                 {
                     string id = node.GetAttribute("ID");
-                    float x = float.Parse(node.GetAttribute("X"));
-                    float y = float.Parse(node.GetAttribute("Y"));
-                    float w = float.Parse(node.GetAttribute("W"));
-                    float h = float.Parse(node.GetAttribute("H"));
+                    float x = float.Parse(node.GetAttribute("X"), CultureInfo.InvariantCulture);
+                    float y = float.Parse(node.GetAttribute("Y"), CultureInfo.InvariantCulture);
+                    float w = float.Parse(node.GetAttribute("W"), CultureInfo.InvariantCulture);
+                    float h = float.Parse(node.GetAttribute("H"), CultureInfo.InvariantCulture);
 
                     // Add throws on a duplicate ID in the file, and float.Parse can throw on a
                     // missing or malformed attribute.
@@ -501,18 +502,18 @@ namespace BrireTra
                 id.InnerText = file.Key;
                 childNode.Attributes.Append(id);
                 XmlAttribute x = doc.CreateAttribute("X");
-                // ToString uses the current culture, and ReadData parses with it as well, so both
-                // must run under the same culture.
-                x.InnerText = file.Value.x.ToString();
+                // ToString uses the invariant culture, as ReadData and the game's TextureMgs parse
+                // with it.
+                x.InnerText = file.Value.x.ToString(CultureInfo.InvariantCulture);
                 childNode.Attributes.Append(x);
                 XmlAttribute y = doc.CreateAttribute("Y");
-                y.InnerText = file.Value.y.ToString();
+                y.InnerText = file.Value.y.ToString(CultureInfo.InvariantCulture);
                 childNode.Attributes.Append(y);
                 XmlAttribute w = doc.CreateAttribute("W");
-                w.InnerText = file.Value.width.ToString();
+                w.InnerText = file.Value.width.ToString(CultureInfo.InvariantCulture);
                 childNode.Attributes.Append(w);
                 XmlAttribute h = doc.CreateAttribute("H");
-                h.InnerText = file.Value.height.ToString();
+                h.InnerText = file.Value.height.ToString(CultureInfo.InvariantCulture);
                 childNode.Attributes.Append(h);
 
                 root.AppendChild(childNode);
