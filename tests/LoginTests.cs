@@ -128,6 +128,10 @@ namespace Tests
             Assert.Equal(20001UL, BitConverter.ToUInt64(m_Server.WaitForPacket(20, 0).Body, 0));
             Assert.Contains("standin-verify-code", request);
             Assert.NotNull(GameObject.Find(Hall));
+
+            // A drop after a reconnect is reconnected too.
+            m_Server.DropClients();
+            Assert.True(EngineHost.RunUntil(() => m_Server.ReceivedPackets().FindAll(p => p.Command == 20).Count == 2, 300));
         }
 
         [Fact]

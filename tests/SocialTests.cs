@@ -177,6 +177,10 @@ namespace Tests
             Assert.Equal(30003ul, BitConverter.ToUInt64(line, 6));
             Assert.Contains("see you at eight", Encoding.UTF8.GetString(line));
             Assert.True(EngineHost.RunUntil(() => TextsUnder(Person + "/AllContents/Viewport/Content").Contains("AllyGot it, see you there!"), 100));
+
+            // A '/' that starts no face code is shown as it is.
+            m_Server.Send(2308, 8u, 30003ul, "Ally", 4u, (ushort)0, 20001ul, "Tester", 1700000200u, (ushort)0, "8/9 or 9/", 0f, 0u);
+            Assert.True(EngineHost.RunUntil(() => TextsUnder(Person + "/AllContents/Viewport/Content").Contains("Ally8/9 or 9/"), 100));
         }
 
         /// <summary>World chat needs level 10: the level-1 player gets the tip and nothing goes out.</summary>
@@ -466,6 +470,11 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => TextsUnder("AllTipsCanvas/SystemNotice").Contains("欢迎Tester来到五行之境！"), 100));
             OpenChat();
             Assert.Contains("系统小秘书欢迎Tester来到五行之境！", TextsUnder(ChatLines));
+
+            // A plain tip (ENoticeType.Notice_Tips) scrolls and stays out of the chat.
+            m_Server.Send(2365, "SysNoticeWelcome", (ushort)1, "Visitor", (ushort)5, (ushort)1, (ushort)1);
+            Assert.True(EngineHost.RunUntil(() => TextsUnder("AllTipsCanvas/SystemNotice").Contains("欢迎Visitor"), 1000));
+            Assert.DoesNotContain("Visitor", TextsUnder(ChatLines));
         }
 
         [Fact]

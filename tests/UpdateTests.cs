@@ -165,6 +165,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AFileTheCdnDoesNotServeIsAskedForAgainOnlyAfterAPause()
+        {
+            // The CDN's list still names patchnote.txt, which it no longer serves.
+            using (var cdn = new Cdn(folder => File.Delete(Path.Combine(folder, "AssetsBundles", "windows", "patchnote.txt"))))
+            {
+                using (TempFolder copy = CopyHost(cdn.Url + "launcher.json?channel="))
+                {
+                    string[] lines = RunStart(copy.m_Path, "", "frames 400", "quit");
+
+                    Assert.Contains("[Error] Download /patchnote.txt Error:404 File not found", lines);
+                    // The error's five seconds pass before the game's list is asked for again, once in these frames.
+                    Assert.Equal(2, lines.Count(l => l == "====== Server files.ini url=" + cdn.Url + "AssetsBundles/windows/files.ini"));
+                }
+            }
+        }
+
+        [Fact]
         public void ACdnThatDoesNotAnswerIsRetriedAndSkippedAfterTheFifthFailure()
         {
             // The channel reply answers, but names a CDN where nothing listens (by name and by IP, told apart by path).
