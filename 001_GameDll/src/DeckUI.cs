@@ -112,7 +112,7 @@ namespace GameDll
 			return null;
 		}
 
-#if FIRST_COMMIT_DUPLICATE // the ESubUIType of DeckUI.RecommendAndBatch.cs is the one built
+#if DUPLICATE_DECLARATION // the ESubUIType of DeckUI.RecommendAndBatch.cs is the one built
 		//用于表示当前牌组界面的状态
 		public enum ESubUIType
 		{

@@ -28,7 +28,7 @@ namespace GameDll
         String,
     }
 
-#if FIRST_COMMIT_DUPLICATE // the ECardOption of ECardOption.cs is the one built
+#if DUPLICATE_DECLARATION // the ECardOption of ECardOption.cs is the one built
     // 卡片操作类型
     public enum ECardOption
     {
@@ -50,7 +50,7 @@ namespace GameDll
     };
 #endif
 
-#if FIRST_COMMIT_DUPLICATE // the ESlotOption of ESlotOption.cs is the one built
+#if DUPLICATE_DECLARATION // the ESlotOption of ESlotOption.cs is the one built
     public enum ESlotOption
     {
         None				= 0x0000,
