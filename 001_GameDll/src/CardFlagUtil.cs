@@ -212,12 +212,12 @@ namespace GameDll
 			}
 			// The value is resolved against the caster with a null target, so a Number that
 			// depends on the target card cannot see it.
-			int num = NumberUtil.GetInstance ().GetValue (number, caster, casterCard, null, stackArg);
+			int requiredTurnCount = NumberUtil.GetInstance ().GetValue (number, caster, casterCard, null, stackArg);
 			CreatureCard creatureCard = targetCard.ToCreatureCard ();
 			if (creatureCard == null) {
 				return false;
 			}
-			if (creatureCard.m_TurnCount != num) {
+			if (creatureCard.m_TurnCount != requiredTurnCount) {
 				return false;
 			}
 			return true;
@@ -229,13 +229,13 @@ namespace GameDll
 			if (number == null) {
 				return false;
 			}
-			int num = NumberUtil.GetInstance ().GetValue (number, caster, casterCard, null, stackArg);
+			int requiredTurnCount = NumberUtil.GetInstance ().GetValue (number, caster, casterCard, null, stackArg);
 			CreatureCard creatureCard = targetCard.ToCreatureCard ();
 			if (creatureCard == null) {
 				return false;
 			}
-			// For example, with num = 3, creatures with m_TurnCount 3 or more pass and 2 fails.
-			if (creatureCard.m_TurnCount < num) {
+			// For example, with requiredTurnCount = 3, creatures with m_TurnCount 3 or more pass and 2 fails.
+			if (creatureCard.m_TurnCount < requiredTurnCount) {
 				return false;
 			}
 			return true;
@@ -249,12 +249,12 @@ namespace GameDll
 			if (number0 == null || number1 == null || number2 == null) {
 				return false;
 			}
-			int num0 = NumberUtil.GetInstance ().GetValue (number0, caster, casterCard, null, stackArg);
-			int num1 = NumberUtil.GetInstance ().GetValue (number1, caster, casterCard, null, stackArg);
-			int num2 = NumberUtil.GetInstance ().GetValue (number2, caster, casterCard, null, stackArg);
-			// Passes when |num0 - num1| >= num2, e.g. 7 and 3 with threshold 4 passes, with
+			int firstValue = NumberUtil.GetInstance ().GetValue (number0, caster, casterCard, null, stackArg);
+			int secondValue = NumberUtil.GetInstance ().GetValue (number1, caster, casterCard, null, stackArg);
+			int threshold = NumberUtil.GetInstance ().GetValue (number2, caster, casterCard, null, stackArg);
+			// Passes when |firstValue - secondValue| >= threshold, e.g. 7 and 3 with threshold 4 passes, with
 			// threshold 5 fails. If any of the three numbers is missing, the card fails.
-			if (Math.Abs(num0 - num1) < num2) {
+			if (Math.Abs(firstValue - secondValue) < threshold) {
 				return false;
 			}
 			return true;
