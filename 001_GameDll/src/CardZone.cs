@@ -47,9 +47,9 @@ namespace GameDll {
                     card.Destory();
                 }
             }
-            foreach (Card card2 in this.m_Cards) {
-                if (card2 != null) {
-                    CreatureCard creatureCard = card2.ToCreatureCard();
+            foreach (Card dataCard in this.m_Cards) {
+                if (dataCard != null) {
+                    CreatureCard creatureCard = dataCard.ToCreatureCard();
                     if (creatureCard != null) {
                         for (int i = 0; i < creatureCard.GetMaxWeaponCount(); i++) {
                             if (creatureCard.m_Weapons[i] != null) {
@@ -58,12 +58,12 @@ namespace GameDll {
                             }
                         }
                     }
-                    if (card2.GetCardRender () != null)
+                    if (dataCard.GetCardRender () != null)
 					{
-						card2.GetCardRender ().ShowArrow (false, null, null);
-						card2.GetCardRender ().ShowCreaturePreviewMesh (false, Vector3.zero);
+						dataCard.GetCardRender ().ShowArrow (false, null, null);
+						dataCard.GetCardRender ().ShowCreaturePreviewMesh (false, Vector3.zero);
 					}
-                    card2.Destory();
+                    dataCard.Destory();
                 }
             }
             this.m_Cards.Clear();
@@ -95,35 +95,35 @@ namespace GameDll {
 
         // Token: 0x0600A97F RID: 43391 RVA: 0x002DAA98 File Offset: 0x002D8C98
         public int GetCreatureCount() {
-            int num = 0;
+            int creatureCount = 0;
             for (int i = 0; i < this.m_Cards.Count; i++) {
                 if (this.m_Cards[i] != null && this.m_Cards[i].GetCardData().GetType() == ECardType.Creature) {
-                    num++;
+                    creatureCount++;
                 }
             }
-            return num;
+            return creatureCount;
         }
 
         // Token: 0x0600A980 RID: 43392 RVA: 0x002DAAF4 File Offset: 0x002D8CF4
         public int GetCardCount(ushort cardId) {
-            int num = 0;
+            int cardCount = 0;
             for (int i = 0; i < this.m_Cards.Count; i++) {
                 if (this.m_Cards[i] != null && this.m_Cards[i].GetCardData().GetId() == cardId) {
-                    num++;
+                    cardCount++;
                 }
             }
-            return num;
+            return cardCount;
         }
 
         // Token: 0x0600A981 RID: 43393 RVA: 0x002DAB48 File Offset: 0x002D8D48
         public int GetCardCountByLvl(int lvl) {
-            int num = 0;
+            int cardCount = 0;
             for (int i = 0; i < this.m_Cards.Count; i++) {
                 if (this.m_Cards[i] != null && this.m_Cards[i].GetCardData().GetLevel().m_Value == lvl && this.m_Cards[i].GetCardData().m_Type == ECardType.Creature) {
-                    num++;
+                    cardCount++;
                 }
             }
-            return num;
+            return cardCount;
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace GameDll {
 
         // Token: 0x0600A987 RID: 43399 RVA: 0x002DACFC File Offset: 0x002D8EFC
         public int GetEmptySlotNum() {
-            int num = 0;
+            int emptySlotCount = 0;
             if (this.m_CardZoneType != ECardZone.Battle) {
                 // Non-battle zones have no slot limit; a large fixed number is returned so that
                 // callers checking for room always find some.
@@ -237,10 +237,10 @@ namespace GameDll {
             }
             for (int i = 0; i < CardZone.MAX_SLOT_COUNT; i++) {
                 if (this.m_Cards[i] == null) {
-                    num++;
+                    emptySlotCount++;
                 }
             }
-            return num;
+            return emptySlotCount;
         }
 
         // Token: 0x0600A988 RID: 43400 RVA: 0x002DAD40 File Offset: 0x002D8F40
@@ -391,9 +391,9 @@ namespace GameDll {
                 // The battle transform has children named Zone1 through Zone6; each handler gets
                 // the zero-based slot id, so Zone3 receives id 2.
                 for (uint i = 0; i < 6u; i++) {
-                    Transform trans1 = trans.FindChild("Zone" + (i + 1));
-                    if (trans1 != null) {
-                        GameObject go = trans1.gameObject;
+                    Transform slotTrans = trans.FindChild("Zone" + (i + 1));
+                    if (slotTrans != null) {
+                        GameObject go = slotTrans.gameObject;
                         ZoneTouchEvent touchEvent = go.GetComponent<ZoneTouchEvent>();
                         if (touchEvent != null) GameObject.Destroy(touchEvent);
                         touchEvent = go.AddComponent<ZoneTouchEvent>();
@@ -487,9 +487,9 @@ namespace GameDll {
                     }
                 }
             } else {
-                foreach (Card card2 in this.m_CardModels) {
-                    if (card2 != null && card2.m_SerialId == sid) {
-                        return card2;
+                foreach (Card cardModel in this.m_CardModels) {
+                    if (cardModel != null && cardModel.m_SerialId == sid) {
+                        return cardModel;
                     }
                 }
             }
@@ -543,16 +543,16 @@ namespace GameDll {
 
         // Token: 0x0600A99B RID: 43419 RVA: 0x002DB394 File Offset: 0x002D9594
         public void DumpCardInfor() {
-            string text = " ZZZZZZone " + GetCardZoneType() + "  ModelS ";
+            string modelsInfo = " ZZZZZZone " + GetCardZoneType() + "  ModelS ";
             foreach (Card card in this.m_CardModels) {
-                text = text + "  " + (card != null ? (object)card.m_LocalSid : "null");
+                modelsInfo = modelsInfo + "  " + (card != null ? (object)card.m_LocalSid : "null");
             }
-            LogUtil.Log(text);
-            string text2 = " ZZZZZZone " + GetCardZoneType() + "  Entered ModelS ";
-            foreach (Card card2 in this.m_EnteredCardModels) {
-                text2 = text2 + "  " + card2.m_LocalSid;
+            LogUtil.Log(modelsInfo);
+            string enteredModelsInfo = " ZZZZZZone " + GetCardZoneType() + "  Entered ModelS ";
+            foreach (Card enteredCard in this.m_EnteredCardModels) {
+                enteredModelsInfo = enteredModelsInfo + "  " + enteredCard.m_LocalSid;
             }
-            LogUtil.Log(text2);
+            LogUtil.Log(enteredModelsInfo);
         }
 
         // Token: 0x0600A99C RID: 43420 RVA: 0x002DB47C File Offset: 0x002D967C
@@ -564,7 +564,7 @@ namespace GameDll {
         public static CardZone GetLocationCardZone(Card cd) {
             Scene scene = Scene.Get();
             if (scene != null) {
-                List<CardZone> list = new List<CardZone>();
+                List<CardZone> searchZones = new List<CardZone>();
                 // The opponent's zones are searched first, then the local fighter's, then the
                 // shared stack, out-of-game and token graveyard zones; the first zone holding the
                 // model wins.
@@ -573,16 +573,16 @@ namespace GameDll {
                     if (i == 1) {
                         fighter = scene.GetLocalFighter();
                     }
-                    list.Add(fighter.m_LibraryZone);
-                    list.Add(fighter.m_HandZone);
-                    list.Add(fighter.m_ManaZone);
-                    list.Add(fighter.m_BattleZone);
-                    list.Add(fighter.m_GraveyardZone);
+                    searchZones.Add(fighter.m_LibraryZone);
+                    searchZones.Add(fighter.m_HandZone);
+                    searchZones.Add(fighter.m_ManaZone);
+                    searchZones.Add(fighter.m_BattleZone);
+                    searchZones.Add(fighter.m_GraveyardZone);
                 }
-                list.Add(scene.m_StackZone);
-                list.Add(scene.m_OutGameZone);
-                list.Add(scene.m_TokenGraveyardZone);
-                foreach (CardZone cardZone in list) {
+                searchZones.Add(scene.m_StackZone);
+                searchZones.Add(scene.m_OutGameZone);
+                searchZones.Add(scene.m_TokenGraveyardZone);
+                foreach (CardZone cardZone in searchZones) {
                     if (cardZone.HasCardModel(cd)) {
                         return cardZone;
                     }
