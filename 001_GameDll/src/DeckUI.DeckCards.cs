@@ -28,19 +28,19 @@ namespace GameDll
         {
             // Any open selection or preview is dismissed before the unlock popup opens.
             OnClick_EmptySpace((GameObject) null);
-            UiOpenOptionAndStyle s = UiOpenOptionAndStyle.OPEN_POPUP_SCENE;
-            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, s, (string) null, (string) null);
+            UiOpenOptionAndStyle openOption = UiOpenOptionAndStyle.OPEN_POPUP_SCENE;
+            UiMgr.GetInstance().OpenUi(EUiTag.UnlockDeck, openOption, (string) null, (string) null);
         }
 
         public static void InitCardWithNumFromDeck(Deck deck, List<CardWithNum>[] cardWithNums)
         {
             // Index 0 is filled from m_MainCards and index 1 from m_ReserveCards. Each list is
             // cleared first, so calling this again replaces the lists instead of adding to them.
-            for (int index1 = 0; index1 < 2; ++index1)
+            for (int listIndex = 0; listIndex < 2; ++listIndex)
             {
-                cardWithNums[index1].Clear();
-                Hashtable hashtable = index1 == 0 ? deck.m_MainCards : deck.m_ReserveCards;
-                foreach (ushort key in (IEnumerable) hashtable.Keys)
+                cardWithNums[listIndex].Clear();
+                Hashtable cardCountTable = listIndex == 0 ? deck.m_MainCards : deck.m_ReserveCards;
+                foreach (ushort key in (IEnumerable) cardCountTable.Keys)
                 {
                     CardData cardData = CardDataMgr.GetInstance().GetCardData(key);
                     // An unknown card id is logged and left out, so the list can hold fewer
@@ -51,13 +51,13 @@ namespace GameDll
                     }
                     else
                     {
-                        CardWithNum cardWithNum = new CardWithNum(cardData, (ushort) hashtable[(object) key]);
-                        cardWithNums[index1].Add(cardWithNum);
+                        CardWithNum cardWithNum = new CardWithNum(cardData, (ushort) cardCountTable[(object) key]);
+                        cardWithNums[listIndex].Add(cardWithNum);
                     }
                 }
                 // Each list is sorted by the shared static sort type. Changing s_SortType affects
                 // every deck built after that.
-                DeckUI.SortCardsInDeck(cardWithNums[index1]);
+                DeckUI.SortCardsInDeck(cardWithNums[listIndex]);
             }
         }
 
@@ -126,14 +126,14 @@ namespace GameDll
             this.m_Scroll_Deck.localPosition = new Vector3(-47f, this.m_Scroll_Deck.localPosition.y, this.m_Scroll_Deck.localPosition.z);
             for (int index = 0; index < 2; ++index)
             {
-                Toggle component = this.m_Panel_Tabs.FindChild(index == 0 ? "Toggle_Main" : "Toggle_Reserve").GetComponent<Toggle>();
+                Toggle tabToggle = this.m_Panel_Tabs.FindChild(index == 0 ? "Toggle_Main" : "Toggle_Reserve").GetComponent<Toggle>();
                 // Remove the old listeners so that calling InitDeck again doesn't stack extra tab
                 // handlers.
-                component.onValueChanged.RemoveAllListeners();
+                tabToggle.onValueChanged.RemoveAllListeners();
                 // Copy the loop counter. The lambda would otherwise capture the shared variable
                 // and see its final value of 2.
                 int tabIndex = index;
-                component.onValueChanged.AddListener((UnityAction<bool>) (isChecked =>
+                tabToggle.onValueChanged.AddListener((UnityAction<bool>) (isChecked =>
                 {
                     // Toggles also fire when they are switched off. Only the tab being switched on
                     // counts.
@@ -160,12 +160,12 @@ namespace GameDll
             UiUtil.SetHeroIcon(this.m_Panel_DupAwardInfo.Find("DeckTemp/Toggle/HeadMask/HeroHead"), dupData.m_AwardHero);
             UiUtil.SetText(this.m_Panel_DupAwardInfo.Find("DeckTemp/Toggle"), "HeroText", cardData.GetName());
             PlayerInfoUI.SetHeroDescpWithCompleLabel(this.m_Panel_DupAwardInfo.FindChild("Des"), cardData.GetRule(), 40, 360f, 0);
-            Transform child1 = this.m_Panel_DupAwardInfo.FindChild("ItemIcon");
-            Transform child2 = this.m_Panel_DupAwardInfo.FindChild("ItemCount");
-            if ((UnityEngine.Object) child1 != (UnityEngine.Object) null && (UnityEngine.Object) child2 != (UnityEngine.Object) null)
+            Transform itemIcon = this.m_Panel_DupAwardInfo.FindChild("ItemIcon");
+            Transform itemCount = this.m_Panel_DupAwardInfo.FindChild("ItemCount");
+            if ((UnityEngine.Object) itemIcon != (UnityEngine.Object) null && (UnityEngine.Object) itemCount != (UnityEngine.Object) null)
             {
-                child2.gameObject.SetActive(false);
-                child1.gameObject.SetActive(false);
+                itemCount.gameObject.SetActive(false);
+                itemIcon.gameObject.SetActive(false);
                 // The item preview is shown only when there are no dungeon award cards and the
                 // first drop has this item id with a sub id that isn't a card. In every other case
                 // both item widgets stay hidden.
@@ -174,13 +174,13 @@ namespace GameDll
                     LevelData levelData = DupDataMgr.GetInstance().GetLevelData(unFinishPveUi.GetShowList()[unFinishPveUi.GetDeckIndex()]);
                     if (levelData != null && levelData.m_DropItem.Count > 0 && ((int) levelData.m_DropItem[0].m_ItemId == 32000 && CardDataMgr.GetInstance().GetCardData(levelData.m_DropItem[0].m_SubId) == null))
                     {
-                        child2.gameObject.SetActive(true);
-                        child1.gameObject.SetActive(true);
+                        itemCount.gameObject.SetActive(true);
+                        itemIcon.gameObject.SetActive(true);
                         this.m_CardBookControl.ShowTextPageInfo(false);
-                        Sprite spr = HeadImageMgr.Instance().GetHeadSprite("Item_" + (object) levelData.m_DropItem[0].m_SubId);
-                        if ((UnityEngine.Object) spr != (UnityEngine.Object) null)
-                            child1.GetComponent<Image>().sprite = spr;
-                        child2.GetComponent<Text>().text = string.Concat((object) levelData.m_DropItem[0].m_ItemCount);
+                        Sprite itemSprite = HeadImageMgr.Instance().GetHeadSprite("Item_" + (object) levelData.m_DropItem[0].m_SubId);
+                        if ((UnityEngine.Object) itemSprite != (UnityEngine.Object) null)
+                            itemIcon.GetComponent<Image>().sprite = itemSprite;
+                        itemCount.GetComponent<Text>().text = string.Concat((object) levelData.m_DropItem[0].m_ItemCount);
                         // Return early and leave the item icon and count visible.
                         return;
                     }
@@ -192,17 +192,17 @@ namespace GameDll
 
         public void InitPracticeInfo()
         {
-            int[] numArray = new int[3];
+            int[] rarityCounts = new int[3];
             foreach (ushort key in (IEnumerable) this.m_Deck.m_MainCards.Keys)
             {
-                ushort num = (ushort) this.m_Deck.m_MainCards[(object) key];
+                ushort cardCount = (ushort) this.m_Deck.m_MainCards[(object) key];
                 CardData cardData = CardDataMgr.GetInstance().GetCardData(key);
                 if (cardData != null)
-                    numArray[(int) cardData.m_Rarity - 1] += (int) num;
+                    rarityCounts[(int) cardData.m_Rarity - 1] += (int) cardCount;
             }
-            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity3Count", string.Concat((object) numArray[2]));
-            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity2Count", string.Concat((object) numArray[1]));
-            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity1Count", string.Concat((object) numArray[0]));
+            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity3Count", string.Concat((object) rarityCounts[2]));
+            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity2Count", string.Concat((object) rarityCounts[1]));
+            UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Rarity1Count", string.Concat((object) rarityCounts[0]));
             this.m_Panel_PracticeInfo.FindChild("Text_Title").gameObject.SetActive(true);
             this.m_Panel_PracticeInfo.FindChild("Desc").gameObject.SetActive(true);
             UiUtil.SetText(this.m_Panel_PracticeInfo, "Text_Title", "查看牌组");
@@ -267,27 +267,27 @@ namespace GameDll
                 this.m_Panel_OpenCardInfo.FindChild("Anim_OpenAll").gameObject.SetActive(false);
             }
             this.m_Panel_OpenCardInfo.FindChild("luckyInfo").gameObject.SetActive(false);
-            int[] numArray1 = new int[3];
-            int[] numArray2 = new int[3];
+            int[] newRarityCounts = new int[3];
+            int[] breakRarityCounts = new int[3];
             // Index 0 and 1 of m_OpenCards and m_BreakCards are summed together, so the counts
             // cover both sides.
-            for (int index1 = 0; index1 < 2; ++index1)
+            for (int tableIndex = 0; tableIndex < 2; ++tableIndex)
             {
-                foreach (ushort key in (IEnumerable) OpenDeckUI.m_OpenCards[index1].Keys)
+                foreach (ushort key in (IEnumerable) OpenDeckUI.m_OpenCards[tableIndex].Keys)
                 {
-                    ushort num = (ushort) OpenDeckUI.m_OpenCards[index1][(object) key];
+                    ushort cardCount = (ushort) OpenDeckUI.m_OpenCards[tableIndex][(object) key];
                     CardData cardData = CardDataMgr.GetInstance().GetCardData(key);
                     // Same 1-based rarity indexing as in the practice info. Counts for main and
                     // reserve from both open tables add into the same three totals.
                     if (cardData != null)
-                        numArray1[(int) cardData.m_Rarity - 1] += (int) num;
+                        newRarityCounts[(int) cardData.m_Rarity - 1] += (int) cardCount;
                 }
-                foreach (ushort key in (IEnumerable) OpenDeckUI.m_BreakCards[index1].Keys)
+                foreach (ushort key in (IEnumerable) OpenDeckUI.m_BreakCards[tableIndex].Keys)
                 {
-                    ushort num = (ushort) OpenDeckUI.m_BreakCards[index1][(object) key];
+                    ushort cardCount = (ushort) OpenDeckUI.m_BreakCards[tableIndex][(object) key];
                     CardData cardData = CardDataMgr.GetInstance().GetCardData(key);
                     if (cardData != null)
-                        numArray2[(int) cardData.m_Rarity - 1] += (int) num;
+                        breakRarityCounts[(int) cardData.m_Rarity - 1] += (int) cardCount;
                 }
             }
             this.m_Panel_OpenCardInfo.FindChild("Text_OpenDeckCount").GetComponent<Text>().text = "开包数:" + (object) OpenDeckUI.m_OpenPackCount + (object) "个";
@@ -295,16 +295,16 @@ namespace GameDll
             // gain. Otherwise it shows new counts only, and the gain text is cleared.
             if (OpenDeckUI.m_ShowLishiBreak)
             {
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity3Count").GetComponent<Text>().text = "新增:" + (object) numArray1[2] + "张\n分解:" + (object) numArray2[2] + "张";
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity2Count").GetComponent<Text>().text = "新增:" + (object) numArray1[1] + "张\n分解:" + (object) numArray2[1] + "张";
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity1Count").GetComponent<Text>().text = "新增:" + (object) numArray1[0] + "张\n分解:" + (object) numArray2[0] + "张";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity3Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[2] + "张\n分解:" + (object) breakRarityCounts[2] + "张";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity2Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[1] + "张\n分解:" + (object) breakRarityCounts[1] + "张";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity1Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[0] + "张\n分解:" + (object) breakRarityCounts[0] + "张";
                 this.m_Panel_OpenCardInfo.FindChild("Text_BreakLingshi").GetComponent<Text>().text = "获得" + (object) OpenDeckUI.m_TotalBreakLingshi + "灵石";
             }
             else
             {
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity3Count").GetComponent<Text>().text = "新增:" + (object) numArray1[2] + (object) "张\n";
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity2Count").GetComponent<Text>().text = "新增:" + (object) numArray1[1] + (object) "张\n";
-                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity1Count").GetComponent<Text>().text = "新增:" + (object) numArray1[0] + (object) "张\n";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity3Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[2] + (object) "张\n";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity2Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[1] + (object) "张\n";
+                this.m_Panel_OpenCardInfo.FindChild("Text_Rarity1Count").GetComponent<Text>().text = "新增:" + (object) newRarityCounts[0] + (object) "张\n";
                 this.m_Panel_OpenCardInfo.FindChild("Text_BreakLingshi").GetComponent<Text>().text = "";
             }
         }
@@ -316,11 +316,11 @@ namespace GameDll
                 // Dot count for the opening animation. It goes up by one every half second and
                 // wraps after five dots: at 3.2s, 32 / 5 = 6 and 6 % 6 = 0 dots; at 3.7s, 37 / 5 =
                 // 7 and 7 % 6 = 1 dot.
-                int num = (int) (Time.realtimeSinceStartup * 10f) / 5 % 6;
-                string str = "";
-                for (int index = 0; index < num; ++index)
-                    str += ".";
-                this.m_Panel_OpenCardInfo.FindChild("Anim_OpenAll").GetComponent<Text>().text = "正在开包" + str;
+                int dotCount = (int) (Time.realtimeSinceStartup * 10f) / 5 % 6;
+                string dots = "";
+                for (int index = 0; index < dotCount; ++index)
+                    dots += ".";
+                this.m_Panel_OpenCardInfo.FindChild("Anim_OpenAll").GetComponent<Text>().text = "正在开包" + dots;
                 this.m_Panel_OpenCardInfo.FindChild("Anim_OpenAll").gameObject.SetActive(true);
                 this.m_Panel_OpenCardInfo.FindChild("luckyInfo/Text1").GetComponent<Text>().text = Util.GetString("XiyouCardDesc1");
                 this.m_Panel_OpenCardInfo.FindChild("luckyInfo/Text2").GetComponent<Text>().text = string.Format(Util.GetString("XiyouCardDesc2"), (object) Player.GetLocalPlayer().m_OwnCards.m_CurMaxXiyouCardLucky);
@@ -351,13 +351,13 @@ namespace GameDll
             // With no hero, a placeholder name is shown and its animation runs, prompting the
             // player to pick one. Once a hero is set, the animation stops.
             this.m_Text_HeroName.GetComponent<Text>().text = this.m_HeroCard == null ? "选择门派" : this.m_HeroCard.GetName();
-            Animation component = this.m_Text_HeroName.GetComponent<Animation>();
-            if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-                component.enabled = this.m_HeroCard == null;
-            Text component1 = this.m_Button_Hero.FindChild("Text").GetComponent<Text>();
+            Animation heroNameAnimation = this.m_Text_HeroName.GetComponent<Animation>();
+            if ((UnityEngine.Object) heroNameAnimation != (UnityEngine.Object) null)
+                heroNameAnimation.enabled = this.m_HeroCard == null;
+            Text deckNameText = this.m_Button_Hero.FindChild("Text").GetComponent<Text>();
             // The deck name label is hidden in NowMatch and Now8Match scenes.
-            component1.gameObject.SetActive(this.m_SceneType != ESceneType.NowMatch && this.m_SceneType != ESceneType.Now8Match);
-            component1.text = this.m_DeckName;
+            deckNameText.gameObject.SetActive(this.m_SceneType != ESceneType.NowMatch && this.m_SceneType != ESceneType.Now8Match);
+            deckNameText.text = this.m_DeckName;
             // Without a hero, id 0 is used to look up the icon.
             ushort iconId = SkillIconDataMgr.GetInstance().GetIconId(this.m_HeroCard != null ? this.m_HeroCard.GetId() : (ushort) 0);
             TextureMgs.GetInstance().LoadTexture("ui/skillicon", "skill" + (object) iconId, this.m_Button_Hero.FindChild("head/Image").GetComponent<RawImage>(), null, null);
@@ -381,31 +381,31 @@ namespace GameDll
 
         public void InitDeckControl(bool actoin = true)
         {
-            Transform child1 = this.m_Scroll_Deck.FindChild("Viewport/Content");
+            Transform contentTrans = this.m_Scroll_Deck.FindChild("Viewport/Content");
             // Old cells are destroyed first, so every call rebuilds the list from m_CardWithNums
             // for the current tab.
-            Util.SafeDestroyObjectChildren(child1);
-            GridLayoutGroup component1 = child1.gameObject.GetComponent<GridLayoutGroup>();
+            Util.SafeDestroyObjectChildren(contentTrans);
+            GridLayoutGroup gridLayout = contentTrans.gameObject.GetComponent<GridLayoutGroup>();
             RectTransform rectTransform = this.m_Scroll_Deck.gameObject.GetComponent<RectTransform>();
-            Transform child2 = this.m_Scroll_Deck.FindChild("Bg");
+            Transform scrollBg = this.m_Scroll_Deck.FindChild("Bg");
             // The click handler on the background is added only once. Later rebuilds reuse it
             // instead of stacking components.
-            if ((UnityEngine.Object) child2.GetComponent<DeckScrollPanelBgEvent>() == (UnityEngine.Object) null)
-                child2.gameObject.AddComponent<DeckScrollPanelBgEvent>().m_OnClick = new DeckScrollPanelBgEvent.OnClickEventHandler(this.OnClick_DeckScrollEmpty);
-            int num1 = 7;
-            component1.spacing = new Vector2(component1.spacing.x, 10f);
-            float num3 = 0.0f;
+            if ((UnityEngine.Object) scrollBg.GetComponent<DeckScrollPanelBgEvent>() == (UnityEngine.Object) null)
+                scrollBg.gameObject.AddComponent<DeckScrollPanelBgEvent>().m_OnClick = new DeckScrollPanelBgEvent.OnClickEventHandler(this.OnClick_DeckScrollEmpty);
+            int visibleRowCount = 7;
+            gridLayout.spacing = new Vector2(gridLayout.spacing.x, 10f);
+            float scrollPosY = 0.0f;
             // The viewport is sized to show exactly seven rows. For example, with cellSize.y = 60
             // and a spacing of 10 it is 7 * 60 + 6 * 10 = 480 high.
-            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, (float) num1 * component1.cellSize.y + (float) (num1 - 1) * component1.spacing.y);
-            rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, num3, rectTransform.localPosition.z);
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, (float) visibleRowCount * gridLayout.cellSize.y + (float) (visibleRowCount - 1) * gridLayout.spacing.y);
+            rectTransform.localPosition = new Vector3(rectTransform.localPosition.x, scrollPosY, rectTransform.localPosition.z);
             for (int index = 0; index < this.m_CardWithNums[this.m_TabIndex].Count; ++index)
-                this.CreateNewCardCell(this.m_CardWithNums[this.m_TabIndex][index]).SetParent(child1, false);
-            Util.UpdateContentSize(this.m_Scroll_Deck, child1, true, false);
+                this.CreateNewCardCell(this.m_CardWithNums[this.m_TabIndex][index]).SetParent(contentTrans, false);
+            Util.UpdateContentSize(this.m_Scroll_Deck, contentTrans, true, false);
             if (actoin)
             {
                 this.m_Scroll_Deck.gameObject.SetActive(false);
-                RectTransform contentRect = child1 as RectTransform;
+                RectTransform contentRect = contentTrans as RectTransform;
                 Vector3 localPosition = contentRect.localPosition;
                 // Push the content down by its own height while the scroll view is hidden, so the
                 // delayed tween can slide it up to y = 0.
@@ -423,14 +423,14 @@ namespace GameDll
 
         public Transform GetCardCellInDeck(CardData cardData)
         {
-            Transform child = this.m_Scroll_Deck.FindChild("Viewport/Content");
-            for (int index = 0; index < child.childCount; ++index)
+            Transform content = this.m_Scroll_Deck.FindChild("Viewport/Content");
+            for (int index = 0; index < content.childCount; ++index)
             {
-                Transform transform = child.GetChild(index);
+                Transform cell = content.GetChild(index);
                 // Every cell is expected to carry a DataComponent holding a CardWithNum. The match
                 // is by CardData reference, and the first match wins.
-                if (((CardWithNum) transform.GetComponent<DataComponent>().GetObject()).m_CardData == cardData)
-                    return transform;
+                if (((CardWithNum) cell.GetComponent<DataComponent>().GetObject()).m_CardData == cardData)
+                    return cell;
             }
             return (Transform) null;
         }
@@ -442,10 +442,10 @@ namespace GameDll
             cell.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             cell.FindChild("Text_Name").GetComponent<Text>().text = cardWithNum.m_CardData.GetName();
             cell.FindChild("Text_Level").GetComponent<Text>().text = cardWithNum.m_CardData.GetLevel().m_Value.ToString();
-            Text component = cell.FindChild("Text_Num").GetComponent<Text>();
-            component.text = cardWithNum.m_Num.ToString();
+            Text numText = cell.FindChild("Text_Num").GetComponent<Text>();
+            numText.text = cardWithNum.m_Num.ToString();
             // The count badge and its background appear only when there is more than one copy.
-            component.gameObject.SetActive((int) cardWithNum.m_Num > 1);
+            numText.gameObject.SetActive((int) cardWithNum.m_Num > 1);
             cell.FindChild("Image_Num").gameObject.SetActive((int) cardWithNum.m_Num > 1);
             cell.FindChild("Image_Selected").gameObject.SetActive(false);
             cell.gameObject.AddComponent<DataComponent>().SetObject((object) cardWithNum);
@@ -456,17 +456,17 @@ namespace GameDll
             // Colour sprites are picked by the 1-based colour index, taken from template children
             // named Image_Color_N.
             string name = "Panel_CardBg/Image_Color_" + (object) (cardWithNum.m_CardData.GetColorIndex() + 1);
-            Sprite sprite = this.m_Panel_Deck.FindChild(name).GetComponent<Image>().sprite;
-            cell.FindChild("Image_Bg").GetComponent<Image>().sprite = sprite;
-            Sprite spr = this.m_Panel_Deck.FindChild(name + "_gold").GetComponent<Image>().sprite;
-            cell.FindChild("Image_Bg2").GetComponent<Image>().sprite = spr;
+            Sprite bgSprite = this.m_Panel_Deck.FindChild(name).GetComponent<Image>().sprite;
+            cell.FindChild("Image_Bg").GetComponent<Image>().sprite = bgSprite;
+            Sprite goldBgSprite = this.m_Panel_Deck.FindChild(name + "_gold").GetComponent<Image>().sprite;
+            cell.FindChild("Image_Bg2").GetComponent<Image>().sprite = goldBgSprite;
             // The gold background is used once the player owns at least one Flash copy of the
             // card. Otherwise the plain colour background is shown.
             int ownCardCount = this.GetOwnCardCount(cardWithNum.m_CardData.GetId(), EOwnCardType.Flash);
             cell.FindChild("Image_Bg").gameObject.SetActive(ownCardCount <= 0);
             cell.FindChild("Image_Bg2").gameObject.SetActive(ownCardCount > 0);
-            Sprite sprite1 = this.m_Panel_Deck.FindChild("Panel_LevelBg/Image_Color_" + (object) (cardWithNum.m_CardData.GetColorIndex() + 1)).GetComponent<Image>().sprite;
-            cell.FindChild("Image_Level").GetComponent<Image>().sprite = sprite1;
+            Sprite levelBgSprite = this.m_Panel_Deck.FindChild("Panel_LevelBg/Image_Color_" + (object) (cardWithNum.m_CardData.GetColorIndex() + 1)).GetComponent<Image>().sprite;
+            cell.FindChild("Image_Level").GetComponent<Image>().sprite = levelBgSprite;
             return cell;
         }
 
@@ -475,12 +475,12 @@ namespace GameDll
             // Deck updates only refresh the list while the deck list sub-UI is showing.
             if (this.m_SubUIType != DeckUI.ESubUIType.DeckList)
                 return;
-            Transform child = this.m_Scroll_DeckList.FindChild("Viewport/Content");
+            Transform content = this.m_Scroll_DeckList.FindChild("Viewport/Content");
             // The deck index is also the child position in the deck list. Indexes past the last
             // cell are ignored.
-            if ((int) deck.m_DeckIndex >= child.childCount)
+            if ((int) deck.m_DeckIndex >= content.childCount)
                 return;
-            Transform cell = child.GetChild((int) deck.m_DeckIndex);
+            Transform cell = content.GetChild((int) deck.m_DeckIndex);
             if (!((UnityEngine.Object) cell != (UnityEngine.Object) null))
                 return;
             this.UpdateDeckListCell(cell, deck);
@@ -506,7 +506,7 @@ namespace GameDll
                 }
                 else
                 {
-                    Canvas component = this.GetObject().GetComponent<Canvas>();
+                    Canvas canvas = this.GetObject().GetComponent<Canvas>();
                     // A click outside the deck scroll rect clears the selection instead of opening
                     // the panel.
                     if (!UiUtil.PointIsInRectTransform(this.GetObject(), this.m_Scroll_Deck))
@@ -533,12 +533,12 @@ namespace GameDll
 
         public void SetSelectedCardCellInDeck(Transform selectedCell)
         {
-            Transform child = this.m_Scroll_Deck.FindChild("Viewport/Content");
-            for (int index = 0; index < child.childCount; ++index)
+            Transform content = this.m_Scroll_Deck.FindChild("Viewport/Content");
+            for (int index = 0; index < content.childCount; ++index)
             {
-                Transform transform = child.GetChild(index);
+                Transform cell = content.GetChild(index);
                 // Only the given cell is highlighted. Passing null clears every highlight.
-                transform.FindChild("Image_Selected").gameObject.SetActive(transform == selectedCell);
+                cell.FindChild("Image_Selected").gameObject.SetActive(cell == selectedCell);
             }
         }
 
@@ -564,18 +564,18 @@ namespace GameDll
             CardData cardData = this.m_Panel_AddRemoveInDeck.GetComponent<DataComponent>().GetObject() as CardData;
             if (cardData == null || this.m_SubUIType != DeckUI.ESubUIType.Deck && this.m_SubUIType != DeckUI.ESubUIType.DeckAssist)
                 return;
-            bool flag = false;
+            bool hasMoreCopies = false;
             for (int index = 0; index < this.m_CardWithNums[this.m_TabIndex].Count; ++index)
             {
                 if (this.m_CardWithNums[this.m_TabIndex][index].m_CardData == cardData)
                 {
                     // If more than one copy remains after this removal, the panel stays open for
                     // further clicks. Removing the last copy hides the panel.
-                    flag = (int) this.m_CardWithNums[this.m_TabIndex][index].m_Num > 1;
+                    hasMoreCopies = (int) this.m_CardWithNums[this.m_TabIndex][index].m_Num > 1;
                     break;
                 }
             }
-            if (!flag)
+            if (!hasMoreCopies)
                 this.m_Panel_AddRemoveInDeck.gameObject.SetActive(false);
             this.DelayAddOrDelCardToDeck(cardData, false);
             // Stats are refreshed right away, even though the removal itself is delayed.
