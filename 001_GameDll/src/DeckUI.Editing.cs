@@ -15,25 +15,25 @@ namespace GameDll
 		{
 			// Button tinting only applies in the Deck and DeckAssist views; with no panel,
 			// component or card data it does nothing.
-			bool flag = this.m_SubUIType != DeckUI.ESubUIType.Deck && this.m_SubUIType != DeckUI.ESubUIType.DeckAssist;
-			if (!flag)
+			bool skipUpdate = this.m_SubUIType != DeckUI.ESubUIType.Deck && this.m_SubUIType != DeckUI.ESubUIType.DeckAssist;
+			if (!skipUpdate)
 			{
 				Transform tf = (!isLeft) ? this.m_Panel_AddRemoveInDeck : this.m_CardBookControl.m_Panel_AddRemove;
-                flag = (tf == null);
-				if (!flag)
+                skipUpdate = (tf == null);
+				if (!skipUpdate)
 				{
-					flag = (tf.GetComponent<DataComponent>() == null);
-					if (!flag)
+					skipUpdate = (tf.GetComponent<DataComponent>() == null);
+					if (!skipUpdate)
 					{
 						CardData cardData = tf.GetComponent<DataComponent>().GetObject() as CardData;
-						flag = (cardData == null);
-						if (!flag)
+						skipUpdate = (cardData == null);
+						if (!skipUpdate)
 						{
-							int num = this.GetSelectCardCountToDeck(cardData.GetId());
+							int countInDeck = this.GetSelectCardCountToDeck(cardData.GetId());
 							// Add is greyed out once the deck holds as many copies as are owned or
 							// as the per-card limit allows, whichever is reached first.
-							bool flag2 = num >= this.GetOwnCardCount(cardData.GetId(), EOwnCardType.All) || num >= this.GetCardNumLimitInDeck(cardData);
-							if (flag2)
+							bool cannotAddMore = countInDeck >= this.GetOwnCardCount(cardData.GetId(), EOwnCardType.All) || countInDeck >= this.GetCardNumLimitInDeck(cardData);
+							if (cannotAddMore)
 							{
 								tf.FindChild("Button_Add").GetComponent<Image>().color = new Color(0f, 0f, 0f, 1f);
 							}
@@ -41,8 +41,8 @@ namespace GameDll
 							{
 								tf.FindChild("Button_Add").GetComponent<Image>().color = new Color(255f, 255f, 255f, 1f);
 							}
-							bool flag3 = num == 0;
-							if (flag3)
+							bool noneInDeck = countInDeck == 0;
+							if (noneInDeck)
 							{
 								tf.FindChild("Button_Remove").GetComponent<Image>().color = new Color(0f, 0f, 0f, 1f);
 							}
@@ -59,65 +59,65 @@ namespace GameDll
 		public bool CheckCanAddToDeck(CardData addCardData)
 		{
 			ushort maxDeckCount = Deck.GetMaxDeckCount(this.m_HeroCard, this.m_SceneType);
-			ushort num = 0;
-			ushort num2 = 0;
+			ushort mainCardCount = 0;
+			ushort mainColorMask = 0;
 			bool result;
 			// Only the main list (index 0) counts towards deck size and colours here; reserve
 			// cards are left out.
 			foreach (CardWithNum current in this.m_CardWithNums[0])
 			{
-				num += (ushort)current.m_Num;
-				num2 |= (ushort)current.m_CardData.GetColor();
+				mainCardCount += (ushort)current.m_Num;
+				mainColorMask |= (ushort)current.m_CardData.GetColor();
 			}
-			bool flag = num >= maxDeckCount;
-			if (flag)
+			bool isDeckFull = mainCardCount >= maxDeckCount;
+			if (isDeckFull)
 			{
 				MessageBox.ShowNormalTip(Util.GetString("Prompt"), "卡牌数量已达上限", "__MessageBoxNormalTip__");
 				result = false;
 			}
 			else
 			{
-				int num3 = 5;
-				int num4 = 5;
+				int colorLimit = 5;
+				int openColorCount = 5;
 				// In NowMatch and Now8Match the unlocked-colour limit is never read and stays at
 				// 5.
-				bool flag2 = this.m_SceneType != ESceneType.NowMatch && this.m_SceneType != ESceneType.Now8Match;
-				if (flag2)
+				bool isNotMatchScene = this.m_SceneType != ESceneType.NowMatch && this.m_SceneType != ESceneType.Now8Match;
+				if (isNotMatchScene)
 				{
-					bool flag3 = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
-					if (flag3)
+					bool isDeckAssist = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
+					if (isDeckAssist)
 					{
-						num4 = (int)Player.GetLocalPlayer().m_DeckAssist.GetMaxColorCountHasOpen();
+						openColorCount = (int)Player.GetLocalPlayer().m_DeckAssist.GetMaxColorCountHasOpen();
 					}
 					else
 					{
-						num4 = (int)Player.GetLocalPlayer().m_HeroOpen.GetMaxColorCountHasOpen();
+						openColorCount = (int)Player.GetLocalPlayer().m_HeroOpen.GetMaxColorCountHasOpen();
 					}
 				}
-				bool flag4 = this.m_HeroCard != null;
-				if (flag4)
+				bool hasHero = this.m_HeroCard != null;
+				if (hasHero)
 				{
 					// With a hero chosen, the hero's level is the colour limit; the unlocked
 					// colour count only applies when no hero is set.
-					num3 = (int)(ushort)this.m_HeroCard.m_Level.m_Value;
+					colorLimit = (int)(ushort)this.m_HeroCard.m_Level.m_Value;
 				}
 				else
 				{
-					num3 = num4;
+					colorLimit = openColorCount;
 				}
 				// Colours are combined as bit flags, so a card whose colour is already in the deck
 				// leaves the mask unchanged and is never blocked by the colour limit. For example,
 				// a mask of 0b0011 plus a 0b0010 card stays 0b0011.
-				ushort num5 = (ushort)(num2 | (ushort)addCardData.GetColor());
+				ushort newColorMask = (ushort)(mainColorMask | (ushort)addCardData.GetColor());
 				// Both conditions must hold: the card adds a new colour, and the new total goes
 				// past the allowed count.
-				bool flag5 = num5 > num2 && Deck.GetColorCount(num5) > num3;
-				if (flag5)
+				bool exceedsColorLimit = newColorMask > mainColorMask && Deck.GetColorCount(newColorMask) > colorLimit;
+				if (exceedsColorLimit)
 				{
-					bool flag6 = this.m_HeroCard != null;
-					if (flag6)
+					bool isHeroColorLimit = this.m_HeroCard != null;
+					if (isHeroColorLimit)
 					{
-						MessageBoxArg messageBoxArg = new MessageBoxArg("Tip", Util.GetString("Prompt"), string.Format(Util.GetString("ColorLimitBox"), this.m_HeroCard.GetName(), num3, num3), "确定", null, "", null);
+						MessageBoxArg messageBoxArg = new MessageBoxArg("Tip", Util.GetString("Prompt"), string.Format(Util.GetString("ColorLimitBox"), this.m_HeroCard.GetName(), colorLimit, colorLimit), "确定", null, "", null);
 						this.ShowMessageBoxWithTouchBlock(messageBoxArg);
 					}
 					else
@@ -129,8 +129,8 @@ namespace GameDll
 				else
 				{
 					int selectCardCountToDeck = this.GetSelectCardCountToDeck(addCardData.GetId());
-					bool flag7 = selectCardCountToDeck >= this.GetOwnCardCount(addCardData.GetId(), EOwnCardType.All) || selectCardCountToDeck >= this.GetCardNumLimitInDeck(addCardData);
-					result = !flag7;
+					bool isAtCopyLimit = selectCardCountToDeck >= this.GetOwnCardCount(addCardData.GetId(), EOwnCardType.All) || selectCardCountToDeck >= this.GetCardNumLimitInDeck(addCardData);
+					result = !isAtCopyLimit;
 				}
 			}
 			return result;
@@ -138,30 +138,30 @@ namespace GameDll
 
 		public void DelayAddOrDelCardToDeck(CardData addCardData, bool isAdd)
 		{
-			bool flag = isAdd && !this.CheckCanAddToDeck(addCardData);
-			if (!flag)
+			bool cannotAdd = isAdd && !this.CheckCanAddToDeck(addCardData);
+			if (!cannotAdd)
 			{
 				string name = addCardData.GetName();
-				bool flag2 = this.m_CardMoveTime.ContainsKey(name);
-				if (flag2)
+				bool hasMoveTime = this.m_CardMoveTime.ContainsKey(name);
+				if (hasMoveTime)
 				{
-					float num = Time.realtimeSinceStartup - this.m_CardMoveTime[name];
-					bool flag3 = num < DeckUI.m_DelayMoveCardTime;
-					if (flag3)
+					float timeSinceLastMove = Time.realtimeSinceStartup - this.m_CardMoveTime[name];
+					bool isWithinDelay = timeSinceLastMove < DeckUI.m_DelayMoveCardTime;
+					if (isWithinDelay)
 					{
 						// A second request for the same card inside the delay window is not
 						// dropped but queued, so rapid taps still each take effect once the
 						// earlier move has had time to play.
-						Util.DelayCall(0.3f - num, this.GetObject(), delegate
+						Util.DelayCall(0.3f - timeSinceLastMove, this.GetObject(), delegate
 						{
-							bool isAdd2 = isAdd;
-							if (isAdd2)
+							bool isDelayedAdd = isAdd;
+							if (isDelayedAdd)
 							{
 								// The add check runs again when the delayed call fires, because
 								// the deck may have reached a copy, colour or size limit while
 								// this call was waiting.
-								bool flag5 = !this.CheckCanAddToDeck(addCardData);
-								if (!flag5)
+								bool cannotAddNow = !this.CheckCanAddToDeck(addCardData);
+								if (!cannotAddNow)
 								{
 									this.OnAddCardToDeck(addCardData);
 								}
@@ -181,8 +181,8 @@ namespace GameDll
 				// Only a move that runs straight away records the current time; the next tap on
 				// this card within the delay window is measured against it.
 				this.m_CardMoveTime[name] = Time.realtimeSinceStartup;
-				bool flag4 = isAdd;
-				if (flag4)
+				bool shouldAdd = isAdd;
+				if (shouldAdd)
 				{
 					this.OnAddCardToDeck(addCardData);
 				}
@@ -195,26 +195,26 @@ namespace GameDll
 
 		public void OnAddCardToDeck(CardData addCardData)
 		{
-			bool flag = this.GetSelectCardCountToDeck(addCardData.GetId()) >= this.GetCardNumLimitInDeck(addCardData);
-			if (!flag)
+			bool isAtLimit = this.GetSelectCardCountToDeck(addCardData.GetId()) >= this.GetCardNumLimitInDeck(addCardData);
+			if (!isAtLimit)
 			{
 				SoundPlayMgr.GetInstance().PlayEffect("JoinCard", ESoundPlayChannel.None);
-				Transform transform = this.m_Scroll_Deck.FindChild("Viewport/Content");
+				Transform deckContent = this.m_Scroll_Deck.FindChild("Viewport/Content");
 				for (int i = 0; i < this.m_CardWithNums[this.m_TabIndex].Count; i++)
 				{
-					bool flag2 = this.m_CardWithNums[this.m_TabIndex][i].m_CardData == addCardData;
-					if (flag2)
+					bool isSameCard = this.m_CardWithNums[this.m_TabIndex][i].m_CardData == addCardData;
+					if (isSameCard)
 					{
 						this.m_CardWithNums[this.m_TabIndex][i].m_Num++;
 						// This relies on the deck content's child order matching the list order of
 						// the current tab.
-						Transform child = transform.GetChild(i);
-						bool flag3 = child != null;
-						if (flag3)
+						Transform child = deckContent.GetChild(i);
+						bool hasRow = child != null;
+						if (hasRow)
 						{
-							Text component = child.FindChild("Text_Num").GetComponent<Text>();
-							component.text = this.m_CardWithNums[this.m_TabIndex][i].m_Num.ToString();
-							component.gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
+							Text numText = child.FindChild("Text_Num").GetComponent<Text>();
+							numText.text = this.m_CardWithNums[this.m_TabIndex][i].m_Num.ToString();
+							numText.gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
 							child.FindChild("Image_Num").gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
 						}
 						this.m_CardBookControl.UpdateCardNum(addCardData);
@@ -226,8 +226,8 @@ namespace GameDll
 				}
 				// A card with a limit below one is never put in the list, which keeps zero-count
 				// entries out of the deck.
-				bool flag4 = this.GetCardNumLimitInDeck(addCardData) < 1;
-				if (!flag4)
+				bool isLimitBelowOne = this.GetCardNumLimitInDeck(addCardData) < 1;
+				if (!isLimitBelowOne)
 				{
 					this.m_CardWithNums[this.m_TabIndex].Add(new CardWithNum(addCardData, 1));
 					// The new entry is sorted in and the deck view is rebuilt, because the child
@@ -246,31 +246,31 @@ namespace GameDll
 		public void OnRemoveCardFromDeck(CardData removeCardData, bool hasAnim = true)
 		{
 			SoundPlayMgr.GetInstance().PlayEffect("RemoveCard", ESoundPlayChannel.None);
-			Transform transform = this.m_Scroll_Deck.FindChild("Viewport/Content");
+			Transform deckContent = this.m_Scroll_Deck.FindChild("Viewport/Content");
 			for (int i = 0; i < this.m_CardWithNums[this.m_TabIndex].Count; i++)
 			{
-				bool flag = this.m_CardWithNums[this.m_TabIndex][i].m_CardData == removeCardData;
-				if (flag)
+				bool isSameCard = this.m_CardWithNums[this.m_TabIndex][i].m_CardData == removeCardData;
+				if (isSameCard)
 				{
 					// An entry that is already at zero is not decremented, but the book count,
 					// stats and modified flag are still refreshed.
-					bool flag2 = this.m_CardWithNums[this.m_TabIndex][i].m_Num > 0;
-					if (flag2)
+					bool hasCopies = this.m_CardWithNums[this.m_TabIndex][i].m_Num > 0;
+					if (hasCopies)
 					{
 						this.m_CardWithNums[this.m_TabIndex][i].m_Num--;
-						Transform child = transform.GetChild(i);
-						bool flag3 = child != null;
-						if (flag3)
+						Transform child = deckContent.GetChild(i);
+						bool hasRow = child != null;
+						if (hasRow)
 						{
-							bool flag4 = this.m_CardWithNums[this.m_TabIndex][i].m_Num > 0;
-							if (flag4)
+							bool hasCopiesLeft = this.m_CardWithNums[this.m_TabIndex][i].m_Num > 0;
+							if (hasCopiesLeft)
 							{
 								// With hasAnim false no book cell is passed, so the removal
 								// animation has no source in the card book.
 								this.PlayDelCardInListAnim(removeCardData, hasAnim ? this.m_CardBookControl.GetCardCell(removeCardData) : null, child, true);
-								Text component = child.FindChild("Text_Num").GetComponent<Text>();
-								component.text = this.m_CardWithNums[this.m_TabIndex][i].m_Num.ToString();
-								component.gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
+								Text numText = child.FindChild("Text_Num").GetComponent<Text>();
+								numText.text = this.m_CardWithNums[this.m_TabIndex][i].m_Num.ToString();
+								numText.gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
 								child.FindChild("Image_Num").gameObject.SetActive(this.m_CardWithNums[this.m_TabIndex][i].m_Num > 1);
 							}
 							else
@@ -294,33 +294,33 @@ namespace GameDll
 
 		public void UpdateStatNum()
 		{
-			int num = 0;
+			int mainCardCount = 0;
 			foreach (CardWithNum current in this.m_CardWithNums[0])
 			{
-				num += current.m_Num;
+				mainCardCount += current.m_Num;
 			}
 			int minDeckCount = Deck.GetMinDeckCount(this.m_HeroCard, this.m_SceneType);
 			int maxDeckCount = Deck.GetMaxDeckCount(this.m_HeroCard, this.m_SceneType);
-			Text component = this.m_Panel_Deck.FindChild("Button_Stat/Text").GetComponent<Text>();
-			component.text = num.ToString();
+			Text statText = this.m_Panel_Deck.FindChild("Button_Stat/Text").GetComponent<Text>();
+			statText.text = mainCardCount.ToString();
 			// The count is green only when the main deck is within the min–max size for this hero
 			// and scene, both ends included.
-			bool flag = num >= minDeckCount && num <= maxDeckCount;
-			if (flag)
+			bool isSizeInRange = mainCardCount >= minDeckCount && mainCardCount <= maxDeckCount;
+			if (isSizeInRange)
 			{
-				component.color = Color.green;
+				statText.color = Color.green;
 			}
 			else
 			{
-				component.color = Color.red;
+				statText.color = Color.red;
 			}
-			bool activeInHierarchy = this.m_CardBookControl.m_Panel_AddRemove.gameObject.activeInHierarchy;
-			if (activeInHierarchy)
+			bool isBookAddRemoveActive = this.m_CardBookControl.m_Panel_AddRemove.gameObject.activeInHierarchy;
+			if (isBookAddRemoveActive)
 			{
 				this.UpdateAddRemoveButtonStatus(true);
 			}
-			bool activeInHierarchy2 = this.m_Panel_AddRemoveInDeck.gameObject.activeInHierarchy;
-			if (activeInHierarchy2)
+			bool isDeckAddRemoveActive = this.m_Panel_AddRemoveInDeck.gameObject.activeInHierarchy;
+			if (isDeckAddRemoveActive)
 			{
 				this.UpdateAddRemoveButtonStatus(false);
 			}
@@ -330,9 +330,9 @@ namespace GameDll
 		{
 			// In NowMatch and Now8Match the per-card limit is however many copies the match pool
 			// gives, so it can be zero or more than three; elsewhere it is a fixed three.
-			bool flag = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match;
+			bool isMatchScene = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match;
 			int result;
-			if (flag)
+			if (isMatchScene)
 			{
 				result = this.GetOwnCardCount(cardData.GetId(), EOwnCardType.All);
 			}
@@ -357,33 +357,33 @@ namespace GameDll
 			deck.m_DeckIndex = this.m_Deck.m_DeckIndex;
 			deck.m_ModifyCount = this.m_Deck.m_ModifyCount;
 			deck.m_HeroCardId = (ushort)((this.m_HeroCard == null) ? 0 : this.m_HeroCard.GetId());
-			int num = 3;
+			int copyLimit = 3;
 			// A hero with flag 128 lowers the per-card copy limit from three to one; the same
 			// check guards the whole block below.
-			bool flag = this.m_HeroCard != null && this.m_HeroCard.HasOtherFlag(128u);
-			if (flag)
+			bool hasSingleCopyHero = this.m_HeroCard != null && this.m_HeroCard.HasOtherFlag(128u);
+			if (hasSingleCopyHero)
 			{
-				bool flag2 = this.m_HeroCard.HasOtherFlag(128u);
-				if (flag2)
+				bool hasSingleCopyFlag = this.m_HeroCard.HasOtherFlag(128u);
+				if (hasSingleCopyFlag)
 				{
-					num = 1;
+					copyLimit = 1;
 				}
-				bool flag3 = this.m_HeroCard.GetType() != ECardType.Hero;
-				if (flag3)
+				bool isNotHeroType = this.m_HeroCard.GetType() != ECardType.Hero;
+				if (isNotHeroType)
 				{
-					bool flag4 = showTip;
-					if (flag4)
+					bool shouldShowTip = showTip;
+					if (shouldShowTip)
 					{
 						MessageBox.ShowNormalTip(Util.GetString("Prompt"), Util.GetString("DeckError:" + 4), "__MessageBoxNormalTip__");
 					}
 					result = null;
 					return result;
 				}
-				bool flag5 = !this.m_HeroCard.CanPlayerUse();
-				if (flag5)
+				bool isHeroUnusable = !this.m_HeroCard.CanPlayerUse();
+				if (isHeroUnusable)
 				{
-					bool flag6 = showTip;
-					if (flag6)
+					bool shouldShowTip = showTip;
+					if (shouldShowTip)
 					{
 						MessageBox.ShowNormalTip(Util.GetString("Prompt"), "组了玩家不能使用的门派:" + this.m_HeroCard.GetName(), "__MessageBoxNormalTip__");
 					}
@@ -391,68 +391,68 @@ namespace GameDll
 					return result;
 				}
 			}
-			Hashtable hashtable = new Hashtable();
-			Hashtable hashtable2 = new Hashtable();
+			Hashtable countById = new Hashtable();
+			Hashtable countByColor = new Hashtable();
 			// Pass 0 fills the main cards and pass 1 the reserve cards. Per-id and per-colour
 			// totals run across both, so copy limits count main and reserve together.
 			for (int i = 0; i < 2; i++)
 			{
-				Hashtable hashtable3 = (i != 0) ? deck.m_ReserveCards : deck.m_MainCards;
+				Hashtable targetCards = (i != 0) ? deck.m_ReserveCards : deck.m_MainCards;
 				for (int j = 0; j < this.m_CardWithNums[i].Count; j++)
 				{
 					CardData cardData = this.m_CardWithNums[i][j].m_CardData;
-					bool flag5 = cardData.GetType() == ECardType.Hero;
-					if (flag5)
+					bool isHeroCard = cardData.GetType() == ECardType.Hero;
+					if (isHeroCard)
 					{
-						bool flag6 = showTip;
-						if (flag6)
+						bool shouldShowTip = showTip;
+						if (shouldShowTip)
 						{
 							MessageBox.ShowNormalTip(Util.GetString("Prompt"), "卡牌类型错误:" + cardData.GetName(), "__MessageBoxNormalTip__");
 						}
 						result = null;
 						return result;
 					}
-					bool flag7 = !cardData.CanPlayerUse();
-					if (flag7)
+					bool isCardUnusable = !cardData.CanPlayerUse();
+					if (isCardUnusable)
 					{
-						bool flag8 = showTip;
-						if (flag8)
+						bool shouldShowTip = showTip;
+						if (shouldShowTip)
 						{
 							MessageBox.ShowNormalTip(Util.GetString("Prompt"), "组了玩家不能使用的卡牌:" + cardData.GetName(), "__MessageBoxNormalTip__");
 						}
 						result = null;
 						return result;
 					}
-					int key = (int)cardData.GetColor();
-					bool flag9 = hashtable2.ContainsKey(key);
-					if (flag9)
+					int colorKey = (int)cardData.GetColor();
+					bool hasColor = countByColor.ContainsKey(colorKey);
+					if (hasColor)
 					{
-						hashtable2[key] = (int)hashtable2[key] + this.m_CardWithNums[i][j].m_Num;
+						countByColor[colorKey] = (int)countByColor[colorKey] + this.m_CardWithNums[i][j].m_Num;
 					}
 					else
 					{
-						hashtable2[key] = this.m_CardWithNums[i][j].m_Num;
+						countByColor[colorKey] = this.m_CardWithNums[i][j].m_Num;
 					}
-					bool flag10 = hashtable.ContainsKey(cardData.GetId());
-					if (flag10)
+					bool hasCardId = countById.ContainsKey(cardData.GetId());
+					if (hasCardId)
 					{
-						hashtable[cardData.GetId()] = (int)hashtable[cardData.GetId()] + this.m_CardWithNums[i][j].m_Num;
+						countById[cardData.GetId()] = (int)countById[cardData.GetId()] + this.m_CardWithNums[i][j].m_Num;
 					}
 					else
 					{
-						hashtable[cardData.GetId()] = this.m_CardWithNums[i][j].m_Num;
+						countById[cardData.GetId()] = this.m_CardWithNums[i][j].m_Num;
 					}
 					// The copy limit is only enforced for Undefined, Invite and LadderMatch;
 					// exceeding it aborts and returns null instead of an invalid deck.
-					bool flag11 = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
-					if (flag11)
+					bool isCopyLimitScene = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
+					if (isCopyLimitScene)
 					{
-						bool flag12 = (int)hashtable[cardData.GetId()] > num;
-						if (flag12)
+						bool isOverCopyLimit = (int)countById[cardData.GetId()] > copyLimit;
+						if (isOverCopyLimit)
 						{
 							deck.m_IsValid = false;
-							bool flag13 = showTip;
-							if (flag13)
+							bool shouldShowTip = showTip;
+							if (shouldShowTip)
 							{
 								MessageBox.ShowNormalTip(Util.GetString("Prompt"), "同张牌的数量超出限制:" + cardData.GetName(), "__MessageBoxNormalTip__");
 							}
@@ -462,70 +462,70 @@ namespace GameDll
 					}
 					// Having too few owned copies marks the deck invalid but still builds it, so
 					// it can be saved and shown as invalid.
-					bool flag14 = (int)hashtable[cardData.GetId()] > this.GetOwnCardCount(cardData.GetId(), EOwnCardType.All);
-					if (flag14)
+					bool isOverOwned = (int)countById[cardData.GetId()] > this.GetOwnCardCount(cardData.GetId(), EOwnCardType.All);
+					if (isOverOwned)
 					{
 						deck.m_IsValid = false;
-						bool flag15 = showTip;
-						if (flag15)
+						bool shouldShowTip = showTip;
+						if (shouldShowTip)
 						{
 							MessageBox.ShowNormalTip(Util.GetString("Prompt"), "数量不足:" + cardData.GetName(), "__MessageBoxNormalTip__");
 						}
 					}
 					// Hashtable.Add throws if an id repeats within one list, so each list must
 					// hold a card id at most once.
-					hashtable3.Add(cardData.GetId(), (ushort)this.m_CardWithNums[i][j].m_Num);
+					targetCards.Add(cardData.GetId(), (ushort)this.m_CardWithNums[i][j].m_Num);
 				}
 			}
 			int minDeckCount = Deck.GetMinDeckCount(this.m_HeroCard, this.m_SceneType);
 			int maxDeckCount = Deck.GetMaxDeckCount(this.m_HeroCard, this.m_SceneType);
 			// An empty deck skips both size checks, so saving an empty deck stays valid.
-			bool flag16 = !deck.IsEmptyDeck();
-			if (flag16)
+			bool checkMinSize = !deck.IsEmptyDeck();
+			if (checkMinSize)
 			{
-				bool flag17 = (int)deck.GetMainCardCount() < minDeckCount;
-				if (flag17)
+				bool isTooFew = (int)deck.GetMainCardCount() < minDeckCount;
+				if (isTooFew)
 				{
 					deck.m_IsValid = false;
-					bool flag18 = showTip;
-					if (flag18)
+					bool shouldShowTip = showTip;
+					if (shouldShowTip)
 					{
 						MessageBox.ShowNormalTip(Util.GetString("Prompt"), string.Format("卡牌数量不足。\n需要包含{0}~{1}张卡牌", minDeckCount, maxDeckCount), "__MessageBoxNormalTip__");
 					}
 				}
 			}
-			bool flag19 = !deck.IsEmptyDeck();
-			if (flag19)
+			bool checkMaxSize = !deck.IsEmptyDeck();
+			if (checkMaxSize)
 			{
-				bool flag20 = (int)deck.GetMainCardCount() > maxDeckCount;
-				if (flag20)
+				bool isTooMany = (int)deck.GetMainCardCount() > maxDeckCount;
+				if (isTooMany)
 				{
 					deck.m_IsValid = false;
-					bool flag21 = showTip;
-					if (flag21)
+					bool shouldShowTip = showTip;
+					if (shouldShowTip)
 					{
 						MessageBox.ShowNormalTip(Util.GetString("Prompt"), string.Format("卡牌数量过多。\n需要包含{0}~{1}张卡牌", minDeckCount, maxDeckCount), "__MessageBoxNormalTip__");
 					}
 				}
 			}
-			bool flag22 = deck.GetReserveCardCount() > (long)((ulong)Deck.MAX_RESERVE_CARD_COUNT);
-			if (flag22)
+			bool isTooManyReserve = deck.GetReserveCardCount() > (long)((ulong)Deck.MAX_RESERVE_CARD_COUNT);
+			if (isTooManyReserve)
 			{
 				deck.m_IsValid = false;
-				bool flag23 = showTip;
-				if (flag23)
+				bool shouldShowTip = showTip;
+				if (shouldShowTip)
 				{
 					MessageBox.ShowNormalTip(Util.GetString("Prompt"), "备牌数量不能超过10张", "__MessageBoxNormalTip__");
 				}
 			}
 			// The colour check counts the distinct colours over main and reserve cards against the
 			// hero's level.
-			bool flag24 = this.m_HeroCard != null && hashtable2.Count > (int)((int)this.m_HeroCard.GetLevel().m_Value);
-			if (flag24)
+			bool isTooManyColors = this.m_HeroCard != null && countByColor.Count > (int)((int)this.m_HeroCard.GetLevel().m_Value);
+			if (isTooManyColors)
 			{
 				deck.m_IsValid = false;
-				bool flag25 = showTip;
-				if (flag25)
+				bool shouldShowTip = showTip;
+				if (shouldShowTip)
 				{
 					MessageBox.ShowNormalTip(Util.GetString("Prompt"), string.Format("卡牌所属的五行过多。\n【{0}】弟子只能用一种{1}行的卡牌", this.m_HeroCard.GetName(), Util.GetString("Num_" + (int)this.m_HeroCard.GetLevel().m_Value)), "__MessageBoxNormalTip__");
 				}
@@ -536,49 +536,49 @@ namespace GameDll
 
 		public int GetAreadySelectColorCount()
 		{
-			Hashtable hashtable = new Hashtable();
+			Hashtable countByColor = new Hashtable();
 			for (int i = 0; i < 2; i++)
 			{
 				for (int j = 0; j < this.m_CardWithNums[i].Count; j++)
 				{
-					int key = (int)this.m_CardWithNums[i][j].m_CardData.GetColor();
-					bool flag = hashtable.ContainsKey(key);
-					if (flag)
+					int colorKey = (int)this.m_CardWithNums[i][j].m_CardData.GetColor();
+					bool hasColor = countByColor.ContainsKey(colorKey);
+					if (hasColor)
 					{
-						hashtable[key] = (int)hashtable[key] + this.m_CardWithNums[i][j].m_Num;
+						countByColor[colorKey] = (int)countByColor[colorKey] + this.m_CardWithNums[i][j].m_Num;
 					}
 					else
 					{
-						hashtable[key] = this.m_CardWithNums[i][j].m_Num;
+						countByColor[colorKey] = this.m_CardWithNums[i][j].m_Num;
 					}
 				}
 			}
-			return hashtable.Count;
+			return countByColor.Count;
 		}
 
 		public void OnClickHero()
 		{
 			this.OnClick_EmptySpace(null);
-			bool flag = this.m_SubUIType == DeckUI.ESubUIType.PracticeDeck || this.m_SubUIType == DeckUI.ESubUIType.ViewRecommendDeck || this.m_SubUIType == DeckUI.ESubUIType.CheckDeck;
-			if (!flag)
+			bool isReadOnlyView = this.m_SubUIType == DeckUI.ESubUIType.PracticeDeck || this.m_SubUIType == DeckUI.ESubUIType.ViewRecommendDeck || this.m_SubUIType == DeckUI.ESubUIType.CheckDeck;
+			if (!isReadOnlyView)
 			{
-				int num = this.GetAreadySelectColorCount();
+				int colorCount = this.GetAreadySelectColorCount();
 				// The hero panel is opened with at least the hero's level as the colour count,
 				// even if fewer colours are in use.
-				bool flag2 = this.m_HeroCard != null && (int)num < (int)this.m_HeroCard.m_Level.m_Value;
-				if (flag2)
+				bool isLevelAboveColorCount = this.m_HeroCard != null && (int)colorCount < (int)this.m_HeroCard.m_Level.m_Value;
+				if (isLevelAboveColorCount)
 				{
-					num = (int)this.m_HeroCard.m_Level.m_Value;
+					colorCount = (int)this.m_HeroCard.m_Level.m_Value;
 				}
-				this.m_HeroControl.OpenUI(this.m_HeroCard, num);
+				this.m_HeroControl.OpenUI(this.m_HeroCard, colorCount);
 			}
 		}
 
 		public void OnSelectedHero(CardData heroCardData, string deckName)
 		{
 			// Picking the same hero and name again does not mark the deck as modified.
-			bool flag = this.m_HeroCard != heroCardData || this.m_DeckName != deckName;
-			if (flag)
+			bool isChanged = this.m_HeroCard != heroCardData || this.m_DeckName != deckName;
+			if (isChanged)
 			{
 				this.SetModify(true);
 			}
@@ -614,24 +614,24 @@ namespace GameDll
 		public void OnAIAutoDeck()
 		{
 			this.OnClick_CloseStat();
-			bool flag = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
-			if (!flag)
+			bool isDeckAssist = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
+			if (!isDeckAssist)
 			{
 				// Match scenes build the deck straight from the match pool; other scenes open the
 				// colour picker with the current deck instead.
-				bool flag2 = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match;
-				if (flag2)
+				bool isMatchScene = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match;
+				if (isMatchScene)
 				{
 					Deck deck = null;
-					bool flag3 = this.m_SceneType == ESceneType.NowMatch;
-					if (flag3)
+					bool isNowMatch = this.m_SceneType == ESceneType.NowMatch;
+					if (isNowMatch)
 					{
 						deck = Player.GetLocalPlayer().m_NowMatchDeck.AutoDeck();
 					}
 					else
 					{
-						bool flag4 = this.m_SceneType == ESceneType.Now8Match;
-						if (!flag4)
+						bool isNow8Match = this.m_SceneType == ESceneType.Now8Match;
+						if (!isNow8Match)
 						{
 							return;
 						}
@@ -668,8 +668,8 @@ namespace GameDll
 		public void OnButton_PlayWithNpc()
 		{
 			this.OnClick_EmptySpace(null);
-			bool flag = this.m_SubUIType == DeckUI.ESubUIType.Deck;
-			if (flag)
+			bool isDeckView = this.m_SubUIType == DeckUI.ESubUIType.Deck;
+			if (isDeckView)
 			{
 				bool isModify = this.m_IsModify;
 				if (isModify)
@@ -681,8 +681,8 @@ namespace GameDll
 				}
 				else
 				{
-					bool flag2 = !this.m_Deck.IsValid();
-					if (flag2)
+					bool isDeckInvalid = !this.m_Deck.IsValid();
+					if (isDeckInvalid)
 					{
 						MessageBox.ShowUpTipString("牌组无效,无法测试", true, 0);
 					}
@@ -729,8 +729,8 @@ namespace GameDll
 			Deck deck = this.OnSaveDeckWithArg(false);
 			// The NPC match only starts when saving gave back a valid deck; a null or invalid
 			// result ends the flow quietly after any tips.
-			bool flag = deck != null && deck.IsValid();
-			if (flag)
+			bool isSavedValid = deck != null && deck.IsValid();
+			if (isSavedValid)
 			{
 				this.SendPlayWithNpc();
 			}
@@ -738,8 +738,8 @@ namespace GameDll
 
 		public void SendPlayWithNpc()
 		{
-			bool flag = this.m_SceneType == ESceneType.NowMatch;
-			if (flag)
+			bool isNowMatch = this.m_SceneType == ESceneType.NowMatch;
+			if (isNowMatch)
 			{
 				ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
 				clientConnection.BeginWritePacket(2052).Write(33u);
@@ -748,14 +748,14 @@ namespace GameDll
 			else
 			{
 				// Other scenes send the saved deck's index; NowMatch sends no index at all.
-				bool flag2 = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
-				if (flag2)
+				bool isDeckSlotScene = this.m_SceneType == ESceneType.None || this.m_SceneType == ESceneType.Invite || this.m_SceneType == ESceneType.LadderMatch;
+				if (isDeckSlotScene)
 				{
-					ClientConnection clientConnection2 = NetFramework.GetInstance().GetClientConnection();
-					Packet packet = clientConnection2.BeginWritePacket(2052);
+					ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
+					Packet packet = clientConnection.BeginWritePacket(2052);
 					packet.Write(32u);
 					packet.Write(this.m_Deck.m_DeckIndex);
-					clientConnection2.EndPacket();
+					clientConnection.EndPacket();
 				}
 			}
 		}
@@ -764,8 +764,8 @@ namespace GameDll
 		{
 			ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
 			Packet packet = null;
-			bool flag = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
-			if (flag)
+			bool isDeckAssist = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
+			if (isDeckAssist)
 			{
 				packet = clientConnection.BeginWritePacket(2584);
 				packet.Write(Player.GetLocalPlayer().m_DeckAssist.m_TargetPlayerId);
@@ -776,16 +776,16 @@ namespace GameDll
 			}
 			// In match scenes the packet begun above is replaced by a new one, so the save goes
 			// out under the match id with the scene type written in place of a deck index.
-			bool flag2 = sceneType == ESceneType.NowMatch || sceneType == ESceneType.Now8Match;
-			if (flag2)
+			bool isMatchScene = sceneType == ESceneType.NowMatch || sceneType == ESceneType.Now8Match;
+			if (isMatchScene)
 			{
 				packet = clientConnection.BeginWritePacket(2569);
 				packet.Write((uint)sceneType);
 			}
 			else
 			{
-				bool flag3 = sceneType == ESceneType.None || sceneType == ESceneType.Invite || sceneType == ESceneType.LadderMatch;
-				if (flag3)
+				bool isDeckSlotScene = sceneType == ESceneType.None || sceneType == ESceneType.Invite || sceneType == ESceneType.LadderMatch;
+				if (isDeckSlotScene)
 				{
 					packet.Write(deck.m_DeckIndex);
 				}
@@ -801,15 +801,15 @@ namespace GameDll
 			packet.Write(deck.m_HeroCardId);
 			packet.Write((ushort)deck.m_MainCards.Count);
 			packet.Write((ushort)deck.m_ReserveCards.Count);
-			foreach (ushort key in deck.m_MainCards.Keys)
+			foreach (ushort mainCardId in deck.m_MainCards.Keys)
 			{
-				packet.Write(key);
-				packet.Write((ushort)deck.m_MainCards[key]);
+				packet.Write(mainCardId);
+				packet.Write((ushort)deck.m_MainCards[mainCardId]);
 			}
-			foreach (ushort key2 in deck.m_ReserveCards.Keys)
+			foreach (ushort reserveCardId in deck.m_ReserveCards.Keys)
 			{
-				packet.Write(key2);
-				packet.Write((ushort)deck.m_ReserveCards[key2]);
+				packet.Write(reserveCardId);
+				packet.Write((ushort)deck.m_ReserveCards[reserveCardId]);
 			}
 			return clientConnection.EndPacket();
 		}
@@ -818,16 +818,16 @@ namespace GameDll
 		{
 			this.OnClick_EmptySpace(null);
 			Deck deck = this.GenerateDeck(true);
-			bool flag = deck == null;
+			bool isBuildFailed = deck == null;
 			Deck result;
-			if (flag)
+			if (isBuildFailed)
 			{
 				result = null;
 			}
 			else
 			{
-				bool flag2 = !this.SendSaveDeck(deck, this.m_SceneType);
-				if (flag2)
+				bool isSendFailed = !this.SendSaveDeck(deck, this.m_SceneType);
+				if (isSendFailed)
 				{
 					result = null;
 				}
@@ -838,39 +838,39 @@ namespace GameDll
 					this.SetModify(false);
 					// Without a hero, a deck that already meets the minimum size opens hero
 					// selection; this is skipped when saving before exit.
-					bool flag3 = this.m_HeroCard == null && !isSaveAndExit;
-					if (flag3)
+					bool needsHeroPick = this.m_HeroCard == null && !isSaveAndExit;
+					if (needsHeroPick)
 					{
-						ushort num = Deck.GetMinDeckCount(this.m_HeroCard, this.m_SceneType);
-						bool flag4 = (int)deck.GetMainCardCount() >= (int)num;
-						if (flag4)
+						ushort minDeckCount = Deck.GetMinDeckCount(this.m_HeroCard, this.m_SceneType);
+						bool hasMinCards = (int)deck.GetMainCardCount() >= (int)minDeckCount;
+						if (hasMinCards)
 						{
 							this.OnClickHero();
 							MessageBox.ShowUpTipString("请先选择门派", true, 0);
 						}
 					}
-					bool flag5 = !isSaveAndExit;
-					if (flag5)
+					bool shouldShowAdvise = !isSaveAndExit;
+					if (shouldShowAdvise)
 					{
 						this.ShowDeckAdvise(deck);
 					}
-					bool flag6 = deck.m_HeroCardId != 0;
-					if (flag6)
+					bool hasHero = deck.m_HeroCardId != 0;
+					if (hasHero)
 					{
-						bool flag7 = false;
-						bool flag8 = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
-						if (flag8)
+						bool isHeroUnlocked = false;
+						bool isDeckAssist = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
+						if (isDeckAssist)
 						{
-							flag7 = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+							isHeroUnlocked = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
 						}
 						else
 						{
-							flag7 = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+							isHeroUnlocked = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
 						}
 						// A deck whose hero is locked can still be saved, but the player is
 						// warned, unless the deck is empty.
-						bool flag9 = !deck.IsEmptyDeck() && !flag7;
-						if (flag9)
+						bool shouldWarnLockedHero = !deck.IsEmptyDeck() && !isHeroUnlocked;
+						if (shouldWarnLockedHero)
 						{
 							MessageBoxArg messageBoxArg = new MessageBoxArg("门派未解锁", "牌组保存后将成为无效牌组!", "", null, "", null);
 							this.ShowMessageBoxWithTouchBlock(messageBoxArg);
@@ -889,14 +889,14 @@ namespace GameDll
 
 		public void ShowDeckAdvise(Deck deck)
 		{
-			bool flag = deck.m_IsValid && Player.GetLocalPlayer().IsNewbiePlayer();
-			if (flag)
+			bool isNewbieValidDeck = deck.m_IsValid && Player.GetLocalPlayer().IsNewbiePlayer();
+			if (isNewbieValidDeck)
 			{
-				int num = deck.GetMainCardCount();
+				int mainCardCount = deck.GetMainCardCount();
 				// Each advice is shown only while its bit (1, 2 or 4) in m_Setting2 is clear, so
 				// one the player has turned off never comes back.
-				bool flag2 = (int)num > 50 && (Player.GetLocalPlayer().m_Setting2 & 1u) == 0u;
-				if (flag2)
+				bool shouldAdviseSize = (int)mainCardCount > 50 && (Player.GetLocalPlayer().m_Setting2 & 1u) == 0u;
+				if (shouldAdviseSize)
 				{
 					DeckAdviseUI.AdviseData createArg = new DeckAdviseUI.AdviseData
 					{
@@ -911,36 +911,36 @@ namespace GameDll
 				// Creature share is type-1 cards over the main count. For example, 36 of 45 is
 				// 0.8, which is not above 0.8, so no advice is shown. A zero main count divides to
 				// NaN or infinity here.
-				float num2 = (float)deck.GetCardCountByCardType(1u) / (float)num;
-				bool flag3 = num2 > 0.8f;
-				if (flag3)
+				float creatureShare = (float)deck.GetCardCountByCardType(1u) / (float)mainCardCount;
+				bool isCreatureShareHigh = creatureShare > 0.8f;
+				if (isCreatureShareHigh)
 				{
-					bool flag4 = (Player.GetLocalPlayer().m_Setting2 & 2u) == 0u;
-					if (flag4)
+					bool isHighCreatureAdviseOn = (Player.GetLocalPlayer().m_Setting2 & 2u) == 0u;
+					if (isHighCreatureAdviseOn)
 					{
-						DeckAdviseUI.AdviseData createArg2 = new DeckAdviseUI.AdviseData
+						DeckAdviseUI.AdviseData createArg = new DeckAdviseUI.AdviseData
 						{
 							m_SettingValue = 2u,
 							m_Advise = "生灵牌最好只占60%~80%",
 							m_Reason = "站满生灵后生灵牌就无用了,且法术和装备能让战术更灵活"
 						};
-						UiOpenOptionAndStyle uiOpenOptionAndStyle2 = UiOpenOptionAndStyle.NewPopupScene();
-						uiOpenOptionAndStyle2.m_CreateArg = createArg2;
-						PopUIMgr.GetInstance().AddPopUI(new PopUIArg(EUiTag.DeckAdvise, uiOpenOptionAndStyle2, null));
+						UiOpenOptionAndStyle uiOpenOptionAndStyle = UiOpenOptionAndStyle.NewPopupScene();
+						uiOpenOptionAndStyle.m_CreateArg = createArg;
+						PopUIMgr.GetInstance().AddPopUI(new PopUIArg(EUiTag.DeckAdvise, uiOpenOptionAndStyle, null));
 					}
 				}
 				else
 				{
-					bool flag5 = num2 < 0.6f && (Player.GetLocalPlayer().m_Setting2 & 4u) == 0u;
-					if (flag5)
+					bool shouldAdviseLowCreature = creatureShare < 0.6f && (Player.GetLocalPlayer().m_Setting2 & 4u) == 0u;
+					if (shouldAdviseLowCreature)
 					{
 						DeckAdviseUI.AdviseData adviseData = new DeckAdviseUI.AdviseData();
 						adviseData.m_SettingValue = 4u;
 						adviseData.m_Advise = "生灵牌最好占60%~80%";
 						adviseData.m_Reason = "生灵是攻防的主力,不能太少了";
-						UiOpenOptionAndStyle uiOpenOptionAndStyle3 = UiOpenOptionAndStyle.NewPopupScene();
-						uiOpenOptionAndStyle3.m_CreateArg = adviseData;
-						PopUIMgr.GetInstance().AddPopUI(new PopUIArg(EUiTag.DeckAdvise, uiOpenOptionAndStyle3, null));
+						UiOpenOptionAndStyle uiOpenOptionAndStyle = UiOpenOptionAndStyle.NewPopupScene();
+						uiOpenOptionAndStyle.m_CreateArg = adviseData;
+						PopUIMgr.GetInstance().AddPopUI(new PopUIArg(EUiTag.DeckAdvise, uiOpenOptionAndStyle, null));
 					}
 				}
 			}
@@ -951,23 +951,23 @@ namespace GameDll
 			// Owned counts are looked up by base id, so a flagged copy shares its count with the
 			// plain card.
 			cardId = CardData.GetBaseCardId(cardId);
-			bool flag = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
+			bool isDeckAssist = this.m_SubUIType == DeckUI.ESubUIType.DeckAssist;
 			int result;
-			if (flag)
+			if (isDeckAssist)
 			{
 				result = (int)Player.GetLocalPlayer().m_DeckAssist.GetCardCount(cardId, ownType);
 			}
 			else
 			{
-				bool flag2 = this.m_SceneType == ESceneType.NowMatch;
-				if (flag2)
+				bool isNowMatch = this.m_SceneType == ESceneType.NowMatch;
+				if (isNowMatch)
 				{
 					result = (int)Player.m_LocalPlayer.m_NowMatchDeck.GetCardCountByCardId(cardId, ownType);
 				}
 				else
 				{
-					bool flag3 = this.m_SceneType == ESceneType.Now8Match;
-					if (flag3)
+					bool isNow8Match = this.m_SceneType == ESceneType.Now8Match;
+					if (isNow8Match)
 					{
 						result = (int)Player.m_LocalPlayer.m_Now8MatchDeck.GetCardCountByCardId(cardId, ownType);
 					}
@@ -982,43 +982,43 @@ namespace GameDll
 
 		public int GetSelectCardCountToDeck(ushort cardId)
 		{
-			int num = 0;
+			int selectCount = 0;
 			for (int i = 0; i < 2; i++)
 			{
 				foreach (CardWithNum current in this.m_CardWithNums[i])
 				{
 					// Both sides are compared by base id, so a flagged id such as a flash copy
 					// counts against the same card's total.
-					bool flag = current.m_CardData.GetId() == CardData.GetBaseCardId(cardId);
-					if (flag)
+					bool isSameCard = current.m_CardData.GetId() == CardData.GetBaseCardId(cardId);
+					if (isSameCard)
 					{
-						num += current.m_Num;
+						selectCount += current.m_Num;
 						// Each list is assumed to hold a card at most once, so the scan stops at
 						// the first match in each list.
 						break;
 					}
 				}
 			}
-			return num;
+			return selectCount;
 		}
 
 		public void ReadyShowPreviewCard(CardData cardData)
 		{
-			MyMonoBehaviour component = this.GetObject().GetComponent<MyMonoBehaviour>();
-			bool flag = this.m_DelayPreviewCardCoroutine != null;
-			if (flag)
+			MyMonoBehaviour monoBehaviour = this.GetObject().GetComponent<MyMonoBehaviour>();
+			bool hasPendingPreview = this.m_DelayPreviewCardCoroutine != null;
+			if (hasPendingPreview)
 			{
-				component.StopCoroutine(this.m_DelayPreviewCardCoroutine);
+				monoBehaviour.StopCoroutine(this.m_DelayPreviewCardCoroutine);
 			}
 			// Only one preview delay runs at a time; a new request stops the old coroutine so only
 			// the last card shown gets the preview.
 			this.m_DelayPreviewCardCoroutine = this.DelayShowPreviewCard();
-			bool flag2 = !component.gameObject.activeInHierarchy;
-			if (flag2)
+			bool isInactive = !monoBehaviour.gameObject.activeInHierarchy;
+			if (isInactive)
 			{
 				LogUtil.LogError("DeckUI.cd  -ReadyShowPreviewCard - MyMonoBehaviour.gameObject.activeInHierarchy == false");
 			}
-			component.StartCoroutine(this.m_DelayPreviewCardCoroutine);
+			monoBehaviour.StartCoroutine(this.m_DelayPreviewCardCoroutine);
 			// The card is stored after the coroutine starts; this still works because the
 			// coroutine waits before it reads the field.
 			this.m_DelayPreviewCard = cardData;
@@ -1027,8 +1027,8 @@ namespace GameDll
 		private IEnumerator DelayShowPreviewCard()
 		{
 			yield return new WaitForSeconds(DeckUI.m_DelayMoveCardTime);
-			bool flag = this.m_DelayPreviewCard != null;
-			if (flag)
+			bool hasPreviewCard = this.m_DelayPreviewCard != null;
+			if (hasPreviewCard)
 			{
 				this.ShowPreviewCard(this.m_DelayPreviewCard, false);
 				this.m_DelayPreviewCard = null;
@@ -1094,9 +1094,9 @@ namespace GameDll
 			int cardCount = (int)Player.GetLocalPlayer().m_OwnCards.GetCardCount(cardid, EOwnCardType.All);
 			// In match, assist and check views every card is rendered as owned; elsewhere the
 			// player's own collection decides.
-			bool flag = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match || this.m_SubUIType == DeckUI.ESubUIType.DeckAssist || this.m_SubUIType == DeckUI.ESubUIType.CheckDeck;
+			bool showsAllAsOwned = this.m_SceneType == ESceneType.NowMatch || this.m_SceneType == ESceneType.Now8Match || this.m_SubUIType == DeckUI.ESubUIType.DeckAssist || this.m_SubUIType == DeckUI.ESubUIType.CheckDeck;
 			bool result;
-			if (flag)
+			if (showsAllAsOwned)
 			{
 				result = true;
 			}
@@ -1109,16 +1109,16 @@ namespace GameDll
 
 		private GameObject CreatPreviewCardObject(Card card, CardData cardData, bool isFlash)
 		{
-			bool flag = card == null;
+			bool isNoCard = card == null;
 			GameObject result;
-			if (flag)
+			if (isNoCard)
 			{
 				result = null;
 			}
 			else
 			{
-				bool flag2 = isFlash;
-				if (flag2)
+				bool showFlash = isFlash;
+				if (showFlash)
 				{
 					// The preview card id carries the flash flag or is reduced to its base id, so
 					// the same card data can show either form.
@@ -1140,8 +1140,8 @@ namespace GameDll
 				cardRender.SetAllCardInfo();
 				card.m_RenderObject = cardRender;
 				renderInstance.name = "AllCard";
-				bool flag3 = renderInstance.transform.Find("TipsCanvas") != null;
-				if (flag3)
+				bool hasTipsCanvas = renderInstance.transform.Find("TipsCanvas") != null;
+				if (hasTipsCanvas)
 				{
 					// Sorting is overridden on the tips canvas so the tips are drawn above other
 					// canvases.
