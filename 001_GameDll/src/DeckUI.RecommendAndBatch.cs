@@ -68,24 +68,24 @@ namespace GameDll
             Deck aEmptyDeck = Player.GetLocalPlayer().m_Decks.GetAEmptyDeck();
             // Total copies missing across all cards. For example, a deck wants 3 of a card and the
             // player owns 1, so 2 are added.
-            int num = 0;
-            foreach (ushort num2 in this.m_Deck.m_MainCards.Keys)
+            int missingCount = 0;
+            foreach (ushort cardId in this.m_Deck.m_MainCards.Keys)
             {
-                ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(num2);
-                int num4 = Player.GetLocalPlayer().m_OwnCards.GetCardCount(num2, EOwnCardType.All);
-                if (num4 < cardCountByCardId)
+                ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(cardId);
+                int ownCount = Player.GetLocalPlayer().m_OwnCards.GetCardCount(cardId, EOwnCardType.All);
+                if (ownCount < cardCountByCardId)
                 {
-                    num += cardCountByCardId - num4;
+                    missingCount += cardCountByCardId - ownCount;
                 }
             }
-            if (num == 0)
+            if (missingCount == 0)
             {
                 aEmptyDeck.m_DeckName = this.m_Deck.m_DeckName;
                 aEmptyDeck.m_HeroCardId = this.m_Deck.m_HeroCardId;
-                foreach (ushort num5 in this.m_Deck.m_MainCards.Keys)
+                foreach (ushort cardId in this.m_Deck.m_MainCards.Keys)
                 {
-                    ushort num6 = this.m_Deck.GetCardCountByCardId(num5);
-                    aEmptyDeck.m_MainCards[num5] = num6;
+                    ushort cardCount = this.m_Deck.GetCardCountByCardId(cardId);
+                    aEmptyDeck.m_MainCards[cardId] = cardCount;
                 }
                 // The deck is saved even when the check fails; the result is kept only as the
                 // validity flag.
@@ -94,7 +94,7 @@ namespace GameDll
             }
             else
             {
-                MessageBoxArg arg = new MessageBoxArg("缺少" + num + "张卡牌", "你可以保存残缺的牌组,缺少的牌手动去补满.也可以由系统智能补满(新手推荐)", "保存残缺牌组", new GamePlugin.UnityActionParameter(this.OnClick_SaveLackRecommend), "智能补满牌组", new GamePlugin.UnityActionParameter(this.OnClick_Save_Recommend_AutoDeck));
+                MessageBoxArg arg = new MessageBoxArg("缺少" + missingCount + "张卡牌", "你可以保存残缺的牌组,缺少的牌手动去补满.也可以由系统智能补满(新手推荐)", "保存残缺牌组", new GamePlugin.UnityActionParameter(this.OnClick_SaveLackRecommend), "智能补满牌组", new GamePlugin.UnityActionParameter(this.OnClick_Save_Recommend_AutoDeck));
                 arg.m_ShowCloseButton = true;
                 this.ShowMessageBoxWithTouchBlock(arg);
             }
@@ -123,7 +123,7 @@ namespace GameDll
         /// </summary>
         public void OnClick_Save_Recommend_AutoDeck(object obj)
         {
-            ushort num10;
+            ushort baseCardId;
             Deck aEmptyDeck = Player.GetLocalPlayer().m_Decks.GetAEmptyDeck();
             if (aEmptyDeck == null)
             {
@@ -134,73 +134,73 @@ namespace GameDll
             aEmptyDeck.m_HeroCardId = this.m_Deck.m_HeroCardId;
             // Bitwise OR of the colours of every card in the suggestion. A candidate card
             // qualifies when its colour shares at least one bit with this mask.
-            uint num = 0;
+            uint colorMask = 0;
             // Creature copies already kept, grouped by level. A level value of 10 or more would
             // fall outside this array.
-            List<CardData>[] listArray = new List<CardData>[10];
+            List<CardData>[] creaturesByLevel = new List<CardData>[10];
             // Running count of creature copies in the new deck. It is compared against the target
             // of 25 further down.
-            int num2 = 0;
-            for (int i = 0; i < listArray.Length; i++)
+            int creatureCount = 0;
+            for (int i = 0; i < creaturesByLevel.Length; i++)
             {
-                listArray[i] = new List<CardData>();
+                creaturesByLevel[i] = new List<CardData>();
             }
-            foreach (ushort num5 in this.m_Deck.m_MainCards.Keys)
+            foreach (ushort cardId in this.m_Deck.m_MainCards.Keys)
             {
-                CardData cardData = CardDataMgr.GetInstance().GetCardData(num5);
+                CardData cardData = CardDataMgr.GetInstance().GetCardData(cardId);
                 if (cardData != null)
                 {
-                    num |= (uint) cardData.m_Color;
-                    ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(num5);
-                    int cardCount = Player.GetLocalPlayer().m_OwnCards.GetCardCount(num5, EOwnCardType.All);
+                    colorMask |= (uint) cardData.m_Color;
+                    ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(cardId);
+                    int cardCount = Player.GetLocalPlayer().m_OwnCards.GetCardCount(cardId, EOwnCardType.All);
                     if (cardCount != 0)
                     {
                         if (cardCount < cardCountByCardId)
                         {
                             cardCountByCardId = (ushort) cardCount;
                         }
-                        aEmptyDeck.m_MainCards[num5] = cardCountByCardId;
+                        aEmptyDeck.m_MainCards[cardId] = cardCountByCardId;
                         if (cardData.IsCreature())
                         {
                             for (int j = 0; j < cardCountByCardId; j++)
                             {
-                                listArray[cardData.GetLevel().m_Value].Add(cardData);
+                                creaturesByLevel[cardData.GetLevel().m_Value].Add(cardData);
                             }
-                            num2 += cardCountByCardId;
+                            creatureCount += cardCountByCardId;
                         }
                     }
                 }
             }
-            int num7 = 0;
+            int ownCountInColors = 0;
             // This mutates the player's owned-card table in place: variant counts from table 1 are
             // added into their base card ids in table 0. Running this again adds the variants a
             // second time.
-            Hashtable hashtable = Player.GetLocalPlayer().m_OwnCards.m_Cards[0];
-            Hashtable hashtable2 = Player.GetLocalPlayer().m_OwnCards.m_Cards[1];
-            foreach (ushort num9 in hashtable2.Keys)
+            Hashtable ownCards = Player.GetLocalPlayer().m_OwnCards.m_Cards[0];
+            Hashtable ownVariantCards = Player.GetLocalPlayer().m_OwnCards.m_Cards[1];
+            foreach (ushort variantCardId in ownVariantCards.Keys)
             {
-                num10 = CardData.GetBaseCardId(num9);
-                if (hashtable.ContainsKey(num10))
+                baseCardId = CardData.GetBaseCardId(variantCardId);
+                if (ownCards.ContainsKey(baseCardId))
                 {
                     // Ushort arithmetic, so a sum above 65535 wraps around.
-                    hashtable[num10] = (ushort) (((ushort) hashtable[num10]) + ((ushort) hashtable2[num9]));
+                    ownCards[baseCardId] = (ushort) (((ushort) ownCards[baseCardId]) + ((ushort) ownVariantCards[variantCardId]));
                 }
                 else
                 {
-                    hashtable.Add(num10, (ushort) hashtable2[num9]);
+                    ownCards.Add(baseCardId, (ushort) ownVariantCards[variantCardId]);
                 }
             }
-            foreach (ushort num14 in hashtable.Keys)
+            foreach (ushort ownCardId in ownCards.Keys)
             {
-                CardData data3 = CardDataMgr.GetInstance().GetCardData(num14);
+                CardData ownCardData = CardDataMgr.GetInstance().GetCardData(ownCardId);
                 // Copies the player owns in the deck's colours. Below 40, no full deck can be
                 // built, and nothing is saved.
-                if ((data3 != null) && ((num & (uint) data3.m_Color) > 0))
+                if ((ownCardData != null) && ((colorMask & (uint) ownCardData.m_Color) > 0))
                 {
-                    num7 += (ushort) hashtable[num14];
+                    ownCountInColors += (ushort) ownCards[ownCardId];
                 }
             }
-            if (num7 < 40)
+            if (ownCountInColors < 40)
             {
                 MessageBox.ShowNormalTip(Util.GetString("Prompt"), "保存失败，卡牌不足", "__MessageBoxNormalTip__");
             }
@@ -210,39 +210,39 @@ namespace GameDll
                 // highest-weight cards first. Levels 0 and 5 to 9 are never topped up.
                 for (int i = 4; i >= 1; i--)
                 {
-                    if (listArray[i].Count < 4)
+                    if (creaturesByLevel[i].Count < 4)
                     {
-                        List<CardWithNum> list = new List<CardWithNum>();
-                        foreach (ushort num15 in hashtable.Keys)
+                        List<CardWithNum> levelCandidates = new List<CardWithNum>();
+                        foreach (ushort ownCardId in ownCards.Keys)
                         {
-                            CardData data4 = CardDataMgr.GetInstance().GetCardData(num15);
-                            if (((data4 != null) && data4.IsCreature()) && ((data4.GetLevel().m_Value == i) && ((num & (uint) data4.m_Color) > 0)))
+                            CardData ownCardData = CardDataMgr.GetInstance().GetCardData(ownCardId);
+                            if (((ownCardData != null) && ownCardData.IsCreature()) && ((ownCardData.GetLevel().m_Value == i) && ((colorMask & (uint) ownCardData.m_Color) > 0)))
                             {
-                                CardWithNum item = new CardWithNum(data4, (ushort) hashtable[num15]);
-                                if (aEmptyDeck.m_MainCards.Contains(num15))
+                                CardWithNum candidate = new CardWithNum(ownCardData, (ushort) ownCards[ownCardId]);
+                                if (aEmptyDeck.m_MainCards.Contains(ownCardId))
                                 {
                                     // Subtracts the copies the deck already holds, so only spare
                                     // copies count as candidates.
-                                    item.m_Num -= (ushort) aEmptyDeck.m_MainCards[num15];
+                                    candidate.m_Num -= (ushort) aEmptyDeck.m_MainCards[ownCardId];
                                 }
-                                if (item.m_Num > 0)
+                                if (candidate.m_Num > 0)
                                 {
-                                    list.Add(item);
+                                    levelCandidates.Add(candidate);
                                 }
                             }
                         }
-                        list.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
+                        levelCandidates.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
                         {
-                            int num16 = 4 - listArray[i].Count;
-                            int num17 = 0;
+                            int copiesToAdd = 4 - creaturesByLevel[i].Count;
+                            int passIndex = 0;
                             // One copy is added per pass. If no candidate qualifies, the pass adds
                             // nothing but still counts, so the level can end up with fewer than 4.
-                            while (num17 < num16)
+                            while (passIndex < copiesToAdd)
                             {
-                                for (int j = 0; j < list.Count; j++)
+                                for (int j = 0; j < levelCandidates.Count; j++)
                                 {
-                                    ushort cardId = list[j].m_CardData.GetId();
-                                    if ((list[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(cardId) < 3))
+                                    ushort cardId = levelCandidates[j].m_CardData.GetId();
+                                    if ((levelCandidates[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(cardId) < 3))
                                     {
                                         if (aEmptyDeck.m_MainCards.Contains(cardId))
                                         {
@@ -252,108 +252,108 @@ namespace GameDll
                                         {
                                             aEmptyDeck.m_MainCards.Add(cardId, (ushort) 1);
                                         }
-                                        list[j].m_Num = (ushort) (list[j].m_Num - 1);
-                                        num2++;
+                                        levelCandidates[j].m_Num = (ushort) (levelCandidates[j].m_Num - 1);
+                                        creatureCount++;
                                         break;
                                     }
                                 }
-                                num17++;
+                                passIndex++;
                             }
                         }
                     }
                 }
                 // Overall creature target. Copies added in the later non-creature and any-card
-                // steps do not update num2.
-                if (num2 < 25)
+                // steps do not update creatureCount.
+                if (creatureCount < 25)
                 {
-                    List<CardWithNum> list2 = new List<CardWithNum>();
-                    foreach (ushort num19 in hashtable.Keys)
+                    List<CardWithNum> creatureCandidates = new List<CardWithNum>();
+                    foreach (ushort ownCardId in ownCards.Keys)
                     {
-                        CardData data5 = CardDataMgr.GetInstance().GetCardData(num19);
-                        if (((data5 != null) && data5.IsCreature()) && ((num & (uint) data5.m_Color) > 0))
+                        CardData ownCardData = CardDataMgr.GetInstance().GetCardData(ownCardId);
+                        if (((ownCardData != null) && ownCardData.IsCreature()) && ((colorMask & (uint) ownCardData.m_Color) > 0))
                         {
-                            CardWithNum num20 = new CardWithNum(data5, (ushort) hashtable[num19]);
-                            if (aEmptyDeck.m_MainCards.Contains(num19))
+                            CardWithNum candidate = new CardWithNum(ownCardData, (ushort) ownCards[ownCardId]);
+                            if (aEmptyDeck.m_MainCards.Contains(ownCardId))
                             {
-                                num20.m_Num -= (ushort) aEmptyDeck.m_MainCards[num19];
+                                candidate.m_Num -= (ushort) aEmptyDeck.m_MainCards[ownCardId];
                             }
-                            if (num20.m_Num > 0)
+                            if (candidate.m_Num > 0)
                             {
-                                list2.Add(num20);
+                                creatureCandidates.Add(candidate);
                             }
                         }
                     }
-                    list2.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
+                    creatureCandidates.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
                     // Same one-copy-per-pass fill. A pass finds nothing once spare copies run out
                     // or every candidate already has 3 copies.
-                    for (int k = 0; k < (25 - num2); k++)
+                    for (int k = 0; k < (25 - creatureCount); k++)
                     {
-                        for (int j = 0; j < list2.Count; j++)
+                        for (int j = 0; j < creatureCandidates.Count; j++)
                         {
-                            ushort num6 = list2[j].m_CardData.GetId();
-                            if ((list2[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(num6) < 3))
+                            ushort cardId = creatureCandidates[j].m_CardData.GetId();
+                            if ((creatureCandidates[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(cardId) < 3))
                             {
-                                if (aEmptyDeck.m_MainCards.Contains(num6))
+                                if (aEmptyDeck.m_MainCards.Contains(cardId))
                                 {
-                                    aEmptyDeck.m_MainCards[num6] = (ushort) (((ushort) aEmptyDeck.m_MainCards[num6]) + 1);
+                                    aEmptyDeck.m_MainCards[cardId] = (ushort) (((ushort) aEmptyDeck.m_MainCards[cardId]) + 1);
                                 }
                                 else
                                 {
-                                    aEmptyDeck.m_MainCards.Add(num6, (ushort) 1);
+                                    aEmptyDeck.m_MainCards.Add(cardId, (ushort) 1);
                                 }
-                                list2[j].m_Num = (ushort) (list2[j].m_Num - 1);
+                                creatureCandidates[j].m_Num = (ushort) (creatureCandidates[j].m_Num - 1);
                                 break;
                             }
                         }
                     }
                 }
-                int num22 = 0;
-                foreach (ushort num24 in aEmptyDeck.m_MainCards.Keys)
+                int nonCreatureCount = 0;
+                foreach (ushort deckCardId in aEmptyDeck.m_MainCards.Keys)
                 {
-                    CardData data6 = CardDataMgr.GetInstance().GetCardData(num24);
-                    if ((data6 != null) && !data6.IsCreature())
+                    CardData deckCardData = CardDataMgr.GetInstance().GetCardData(deckCardId);
+                    if ((deckCardData != null) && !deckCardData.IsCreature())
                     {
-                        num22 += (ushort) aEmptyDeck.m_MainCards[num24];
+                        nonCreatureCount += (ushort) aEmptyDeck.m_MainCards[deckCardId];
                     }
                 }
                 // Target of 10 non-creature copies, counted again from the deck since the creature
                 // steps did not track them.
-                if (num22 < 10)
+                if (nonCreatureCount < 10)
                 {
-                    List<CardWithNum> list3 = new List<CardWithNum>();
-                    foreach (ushort num24 in hashtable.Keys)
+                    List<CardWithNum> nonCreatureCandidates = new List<CardWithNum>();
+                    foreach (ushort ownCardId in ownCards.Keys)
                     {
-                        CardData data7 = CardDataMgr.GetInstance().GetCardData(num24);
-                        if (((data7 != null) && !data7.IsCreature()) && ((num & (uint) data7.m_Color) > 0))
+                        CardData ownCardData = CardDataMgr.GetInstance().GetCardData(ownCardId);
+                        if (((ownCardData != null) && !ownCardData.IsCreature()) && ((colorMask & (uint) ownCardData.m_Color) > 0))
                         {
-                            CardWithNum item = new CardWithNum(data7, (ushort) hashtable[num24]);
-                            if (aEmptyDeck.m_MainCards.Contains(num24))
+                            CardWithNum candidate = new CardWithNum(ownCardData, (ushort) ownCards[ownCardId]);
+                            if (aEmptyDeck.m_MainCards.Contains(ownCardId))
                             {
-                                item.m_Num -= (ushort) aEmptyDeck.m_MainCards[num24];
+                                candidate.m_Num -= (ushort) aEmptyDeck.m_MainCards[ownCardId];
                             }
-                            if (item.m_Num > 0)
+                            if (candidate.m_Num > 0)
                             {
-                                list3.Add(item);
+                                nonCreatureCandidates.Add(candidate);
                             }
                         }
                     }
-                    list3.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
-                    for (int k = 0; k < (10 - num22); k++)
+                    nonCreatureCandidates.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
+                    for (int k = 0; k < (10 - nonCreatureCount); k++)
                     {
-                        for (int j = 0; j < list3.Count; j++)
+                        for (int j = 0; j < nonCreatureCandidates.Count; j++)
                         {
-                            ushort num6 = list3[j].m_CardData.GetId();
-                            if ((list3[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(num6) < 3))
+                            ushort cardId = nonCreatureCandidates[j].m_CardData.GetId();
+                            if ((nonCreatureCandidates[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(cardId) < 3))
                             {
-                                if (aEmptyDeck.m_MainCards.Contains(num6))
+                                if (aEmptyDeck.m_MainCards.Contains(cardId))
                                 {
-                                    aEmptyDeck.m_MainCards[num6] = (ushort) (((ushort) aEmptyDeck.m_MainCards[num6]) + 1);
+                                    aEmptyDeck.m_MainCards[cardId] = (ushort) (((ushort) aEmptyDeck.m_MainCards[cardId]) + 1);
                                 }
                                 else
                                 {
-                                    aEmptyDeck.m_MainCards.Add(num6, (ushort) 1);
+                                    aEmptyDeck.m_MainCards.Add(cardId, (ushort) 1);
                                 }
-                                list3[j].m_Num = (ushort) (list3[j].m_Num - 1);
+                                nonCreatureCandidates[j].m_Num = (ushort) (nonCreatureCandidates[j].m_Num - 1);
                                 break;
                             }
                         }
@@ -361,43 +361,43 @@ namespace GameDll
                 }
                 // Tops the deck up to 40 with any card in the deck's colours. The 3-copy limit can
                 // still leave it short of 40.
-                int num25 = 40 - aEmptyDeck.GetMainCardCount();
-                if (num25 > 0)
+                int missingToForty = 40 - aEmptyDeck.GetMainCardCount();
+                if (missingToForty > 0)
                 {
-                    List<CardWithNum> list4 = new List<CardWithNum>();
-                    foreach (ushort num24 in hashtable.Keys)
+                    List<CardWithNum> anyCandidates = new List<CardWithNum>();
+                    foreach (ushort ownCardId in ownCards.Keys)
                     {
-                        CardData data8 = CardDataMgr.GetInstance().GetCardData(num24);
-                        if ((data8 != null) && ((num & (uint) data8.m_Color) > 0))
+                        CardData ownCardData = CardDataMgr.GetInstance().GetCardData(ownCardId);
+                        if ((ownCardData != null) && ((colorMask & (uint) ownCardData.m_Color) > 0))
                         {
-                            CardWithNum item = new CardWithNum(data8, (ushort) hashtable[num24]);
-                            if (aEmptyDeck.m_MainCards.Contains(num24))
+                            CardWithNum candidate = new CardWithNum(ownCardData, (ushort) ownCards[ownCardId]);
+                            if (aEmptyDeck.m_MainCards.Contains(ownCardId))
                             {
-                                item.m_Num -= (ushort) aEmptyDeck.m_MainCards[num24];
+                                candidate.m_Num -= (ushort) aEmptyDeck.m_MainCards[ownCardId];
                             }
-                            if (item.m_Num > 0)
+                            if (candidate.m_Num > 0)
                             {
-                                list4.Add(item);
+                                anyCandidates.Add(candidate);
                             }
                         }
                     }
-                    list4.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
-                    for (int k = 0; k < num25; k++)
+                    anyCandidates.Sort(new Comparison<CardWithNum>(AutoDeck.SortByLadderWeight));
+                    for (int k = 0; k < missingToForty; k++)
                     {
-                        for (int j = 0; j < list4.Count; j++)
+                        for (int j = 0; j < anyCandidates.Count; j++)
                         {
-                            ushort num6 = list4[j].m_CardData.GetId();
-                            if ((list4[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(num6) < 3))
+                            ushort cardId = anyCandidates[j].m_CardData.GetId();
+                            if ((anyCandidates[j].m_Num > 0) && (aEmptyDeck.GetCardCountByCardId(cardId) < 3))
                             {
-                                if (aEmptyDeck.m_MainCards.Contains(num6))
+                                if (aEmptyDeck.m_MainCards.Contains(cardId))
                                 {
-                                    aEmptyDeck.m_MainCards[num6] = (ushort) (((ushort) aEmptyDeck.m_MainCards[num6]) + 1);
+                                    aEmptyDeck.m_MainCards[cardId] = (ushort) (((ushort) aEmptyDeck.m_MainCards[cardId]) + 1);
                                 }
                                 else
                                 {
-                                    aEmptyDeck.m_MainCards.Add(num6, (ushort) 1);
+                                    aEmptyDeck.m_MainCards.Add(cardId, (ushort) 1);
                                 }
-                                list4[j].m_Num = (ushort) (list4[j].m_Num - 1);
+                                anyCandidates[j].m_Num = (ushort) (anyCandidates[j].m_Num - 1);
                                 break;
                             }
                         }
@@ -431,19 +431,19 @@ namespace GameDll
             // player is offered a slot unlock, or told saving is impossible.
             if (this.m_Deck.m_DeckIndex == 0x270f)
             {
-                bool flag = false;
+                bool foundEmptySlot = false;
                 Decks decks = Player.GetLocalPlayer().m_Decks;
                 for (int i = 0; i < decks.GetDeckCount(); i++)
                 {
                     Deck deckByIndex = decks.GetDeckByIndex(i);
                     if (deckByIndex.IsEmptyDeck())
                     {
-                        flag = true;
+                        foundEmptySlot = true;
                         this.m_Deck.m_DeckIndex = deckByIndex.m_DeckIndex;
                         break;
                     }
                 }
-                if (!flag)
+                if (!foundEmptySlot)
                 {
                     if (decks.m_Decks.Length < ValueConfigs.GetInstance().m_DecksConfig.m_MaxCount)
                     {
@@ -484,10 +484,10 @@ namespace GameDll
                         ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
                         Packet packet = clientConnection.BeginWritePacket(0xa13);
                         packet.Write((ushort) notOwnCards.Count);
-                        foreach (ushort num2 in notOwnCards.Keys)
+                        foreach (ushort cardId in notOwnCards.Keys)
                         {
-                            packet.Write(num2);
-                            packet.Write((ushort) notOwnCards[num2]);
+                            packet.Write(cardId);
+                            packet.Write((ushort) notOwnCards[cardId]);
                         }
                         clientConnection.EndPacket();
                     }
@@ -510,17 +510,17 @@ namespace GameDll
             {
                 aEmptyDeck.m_DeckName = this.m_Deck.m_DeckName;
                 aEmptyDeck.m_HeroCardId = this.m_Deck.m_HeroCardId;
-                foreach (ushort num in this.m_Deck.m_MainCards.Keys)
+                foreach (ushort cardId in this.m_Deck.m_MainCards.Keys)
                 {
-                    ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(num);
-                    int cardCount = Player.GetLocalPlayer().m_OwnCards.GetCardCount(num, EOwnCardType.All);
+                    ushort cardCountByCardId = this.m_Deck.GetCardCountByCardId(cardId);
+                    int cardCount = Player.GetLocalPlayer().m_OwnCards.GetCardCount(cardId, EOwnCardType.All);
                     if (cardCount != 0)
                     {
                         if (cardCount < cardCountByCardId)
                         {
                             cardCountByCardId = (ushort) cardCount;
                         }
-                        aEmptyDeck.m_MainCards[num] = cardCountByCardId;
+                        aEmptyDeck.m_MainCards[cardId] = cardCountByCardId;
                     }
                 }
                 aEmptyDeck.m_IsValid = aEmptyDeck.CheckData(ESceneType.LadderMatch) == EDeckErrorType.OK;
@@ -542,19 +542,19 @@ namespace GameDll
             }
             else
             {
-                bool flag;
+                bool isHeroUnlocked;
                 if (this.m_SubUIType == ESubUIType.DeckAssist)
                 {
-                    flag = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(this.m_Deck.m_HeroCardId);
+                    isHeroUnlocked = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(this.m_Deck.m_HeroCardId);
                 }
                 else
                 {
-                    flag = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(this.m_Deck.m_HeroCardId);
+                    isHeroUnlocked = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(this.m_Deck.m_HeroCardId);
                 }
-                if (!flag)
+                if (!isHeroUnlocked)
                 {
-                    MessageBoxArg arg2 = new MessageBoxArg("门派未解锁", "牌组保存后将成为无效牌组,可手动更换门派.是否继续?", "确定", new GamePlugin.UnityActionParameter(this.Check_SaveRecommendDeck_Cards), "取消", null);
-                    this.ShowMessageBoxWithTouchBlock(arg2);
+                    MessageBoxArg lockedHeroArg = new MessageBoxArg("门派未解锁", "牌组保存后将成为无效牌组,可手动更换门派.是否继续?", "确定", new GamePlugin.UnityActionParameter(this.Check_SaveRecommendDeck_Cards), "取消", null);
+                    this.ShowMessageBoxWithTouchBlock(lockedHeroArg);
                 }
                 else
                 {
@@ -565,7 +565,7 @@ namespace GameDll
 
         public void OnClick_StartBatchBreak()
         {
-            Toggle component;
+            Toggle onlyFullFlashToggle;
             // The total label is shown only when something can be broken, so its visibility
             // doubles as the empty check.
             if (!this.m_Panel_BatchBreak.FindChild("Lingshi_Total").gameObject.activeSelf)
@@ -574,21 +574,21 @@ namespace GameDll
             }
             else
             {
-                component = this.m_Panel_BatchBreak.FindChild("Toggle_OnlyFullFlash").GetComponent<Toggle>();
-                Toggle toggle2 = this.m_Panel_BatchBreak.FindChild("Toggle_3").GetComponent<Toggle>();
-                Toggle toggle3 = this.m_Panel_BatchBreak.FindChild("Toggle_2").GetComponent<Toggle>();
-                Toggle toggle4 = this.m_Panel_BatchBreak.FindChild("Toggle_1").GetComponent<Toggle>();
+                onlyFullFlashToggle = this.m_Panel_BatchBreak.FindChild("Toggle_OnlyFullFlash").GetComponent<Toggle>();
+                Toggle rarity3Toggle = this.m_Panel_BatchBreak.FindChild("Toggle_3").GetComponent<Toggle>();
+                Toggle rarity2Toggle = this.m_Panel_BatchBreak.FindChild("Toggle_2").GetComponent<Toggle>();
+                Toggle rarity1Toggle = this.m_Panel_BatchBreak.FindChild("Toggle_1").GetComponent<Toggle>();
                 ClientConnection clientConnection = NetFramework.GetInstance().GetClientConnection();
                 Packet packet = clientConnection.BeginWritePacket(0xa12);
                 // Field order of the request: full-flash-only flag, colour filter, type filter,
                 // then the flags for Toggle_3, Toggle_2 and Toggle_1, each flag sent as a ushort 0
                 // or 1.
-                packet.Write((ushort) (component.isOn ? 1 : 0));
+                packet.Write((ushort) (onlyFullFlashToggle.isOn ? 1 : 0));
                 packet.Write(this.m_CardBookControl.m_CardSearch.m_CardFilter.m_Color);
                 packet.Write(this.m_CardBookControl.m_CardSearch.m_CardFilter.m_Type);
-                packet.Write((ushort) (toggle2.isOn ? 1 : 0));
-                packet.Write((ushort) (toggle3.isOn ? 1 : 0));
-                packet.Write((ushort) (toggle4.isOn ? 1 : 0));
+                packet.Write((ushort) (rarity3Toggle.isOn ? 1 : 0));
+                packet.Write((ushort) (rarity2Toggle.isOn ? 1 : 0));
+                packet.Write((ushort) (rarity1Toggle.isOn ? 1 : 0));
                 clientConnection.EndPacket();
             }
         }
