@@ -51,21 +51,21 @@ namespace GameDll
                 {
                     // The local file is read into a fresh Deck carrying only the index. This
                     // leaves m_Deck untouched if the file is rejected.
-                    Deck deck2 = new Deck();
-                    deck2.m_DeckIndex = m_Deck.m_DeckIndex;
-                    if (DeckHelper.LoadDeckDataFromLocalFile(deck2, m_SceneType))
+                    Deck localDeck = new Deck();
+                    localDeck.m_DeckIndex = m_Deck.m_DeckIndex;
+                    if (DeckHelper.LoadDeckDataFromLocalFile(localDeck, m_SceneType))
                     {
                         // The local autosave is used only when its modify count equals the
                         // in-memory deck's. Any mismatch means the file is stale, so it is deleted
                         // rather than loaded.
-                        if (deck2.m_ModifyCount == m_Deck.m_ModifyCount)
+                        if (localDeck.m_ModifyCount == m_Deck.m_ModifyCount)
                         {
-                            deck = deck2;
+                            deck = localDeck;
                             LogUtil.Log("Use local save deck data");
                         }
                         else
                         {
-                            DeckHelper.DeleteLocalDeckData(deck2, m_SceneType);
+                            DeckHelper.DeleteLocalDeckData(localDeck, m_SceneType);
                         }
                     }
                 }
@@ -160,9 +160,9 @@ namespace GameDll
                 m_CardBookControl.m_Panel_Adv.FindChild("Dropdown_Own").FindChild("Arrow").gameObject.SetActive(false);
                 // "Hide full" starts on each time Build opens, and the search flag mirrors the
                 // toggle.
-                Toggle component = m_Panel_Build.FindChild("Toggle_HideFull").GetComponent<Toggle>();
-                component.isOn = true;
-                m_CardBookControl.m_CardSearch.m_HideTotalFullCards = component.isOn;
+                Toggle hideFullToggle = m_Panel_Build.FindChild("Toggle_HideFull").GetComponent<Toggle>();
+                hideFullToggle.isOn = true;
+                m_CardBookControl.m_CardSearch.m_HideTotalFullCards = hideFullToggle.isOn;
                 this.InitBuildInfo();
                 return;
             }
@@ -417,98 +417,98 @@ namespace GameDll
 
         public void InitDeckList()
         {
-            Transform transform = m_Scroll_DeckList.FindChild("Viewport/Content");
+            Transform listContent = m_Scroll_DeckList.FindChild("Viewport/Content");
             Decks decks = Player.m_LocalPlayer.m_Decks;
             Transform original = m_Panel_DeckList.FindChild("cell_deckname");
             // The list is rebuilt from scratch on each call.
-            Util.SafeDestroyObjectChildren(transform);
+            Util.SafeDestroyObjectChildren(listContent);
             for (int i = 0; i < decks.m_Decks.Length; i++)
             {
                 Deck deck = decks.m_Decks[i];
-                Transform t = UnityEngine.Object.Instantiate<Transform>(original);
-                t.gameObject.SetActive(true);
-                t.SetParent(transform, false);
+                Transform deckCell = UnityEngine.Object.Instantiate<Transform>(original);
+                deckCell.gameObject.SetActive(true);
+                deckCell.SetParent(listContent, false);
                 CardData cardData = CardDataMgr.GetInstance().GetCardData(deck.m_HeroCardId);
-                UiUtil.SetHeroIcon(t.FindChild("head/Image"), deck.m_HeroCardId);
-                t.FindChild("Text_HeroName").GetComponent<Text>().text = ((cardData != null) ? cardData.GetName() : "");
-                Button button = t.FindChild("Button_Name").GetComponent<Button>();
-                Text component = button.transform.FindChild("Text").GetComponent<Text>();
-                component.text = deck.GetShowDeckName();
+                UiUtil.SetHeroIcon(deckCell.FindChild("head/Image"), deck.m_HeroCardId);
+                deckCell.FindChild("Text_HeroName").GetComponent<Text>().text = ((cardData != null) ? cardData.GetName() : "");
+                Button button = deckCell.FindChild("Button_Name").GetComponent<Button>();
+                Text nameText = button.transform.FindChild("Text").GetComponent<Text>();
+                nameText.text = deck.GetShowDeckName();
                 if (deck.IsEmptyDeck())
                 {
-                    component.alignment = TextAnchor.MiddleLeft;
+                    nameText.alignment = TextAnchor.MiddleLeft;
                 }
                 button.onClick.RemoveAllListeners();
                 // Copy the loop variable so each click handler captures its own index.
                 int deckIndex = i;
                 // The index stored here is what FadeInSubUI_Deck uses to find the chosen cell and
                 // to order the fly-out.
-                t.gameObject.AddComponent<DataComponent>().SetObject(deckIndex);
+                deckCell.gameObject.AddComponent<DataComponent>().SetObject(deckIndex);
                 UiUtil.BtnAddOnClickListener(button.gameObject, delegate
                 {
                     this.OnClickDeckOfDeckList(deckIndex);
                 }, true, true);
-                bool flag = true;
-                bool flag2 = false;
+                bool isDeckValid = true;
+                bool isHeroAvailable = false;
                 if (m_SubUIType == DeckUI.ESubUIType.DeckAssist)
                 {
                     // In assist mode, hero availability is checked against the assist state
                     // instead of the local player's heroes.
-                    flag2 = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+                    isHeroAvailable = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
                 }
                 else
                 {
-                    flag2 = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+                    isHeroAvailable = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
                 }
-                if (!flag2)
+                if (!isHeroAvailable)
                 {
-                    flag = false;
+                    isDeckValid = false;
                 }
-                if (flag)
+                if (isDeckValid)
                 {
-                    flag = deck.IsValid();
+                    isDeckValid = deck.IsValid();
                 }
                 // The X mark is shown when the hero isn't unlocked or open, or the deck is
                 // invalid. It is never shown on an empty deck.
-                t.FindChild("Image_X").gameObject.SetActive(!flag && !deck.IsEmptyDeck());
+                deckCell.FindChild("Image_X").gameObject.SetActive(!isDeckValid && !deck.IsEmptyDeck());
                 if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
                 {
-                    t.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
+                    deckCell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
                 }
                 else
                 {
-                    t.FindChild("Text_DeckAssistStatus").gameObject.SetActive(false);
+                    deckCell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(false);
                 }
             }
             // Below the configured maximum, one extra locked slot is appended. Its stored index
             // equals the deck count, one past the last deck.
             if (decks.m_Decks.Length < ValueConfigs.GetInstance().m_DecksConfig.m_MaxCount)
             {
-                Transform t2 = UnityEngine.Object.Instantiate<Transform>(original);
-                t2.gameObject.SetActive(true);
-                t2.SetParent(transform, false);
-                t2.gameObject.AddComponent<DataComponent>().SetObject(decks.m_Decks.Length);
-                UiUtil.SetHeroIcon(t2.FindChild("head/Image"), 0);
-                t2.FindChild("Text_HeroName").gameObject.SetActive(false);
-                Button button2 = t2.FindChild("Button_Name").GetComponent<Button>();
-                Text component2 = button2.transform.FindChild("Text").GetComponent<Text>();
-                component2.text = "尚未解锁";
-                component2.alignment = TextAnchor.MiddleLeft;
-                UiUtil.BtnAddOnClickListener(button2.gameObject, new OnClickHandler(OnClick_UnlockDeck), true, true);
+                Transform lockedCell = UnityEngine.Object.Instantiate<Transform>(original);
+                lockedCell.gameObject.SetActive(true);
+                lockedCell.SetParent(listContent, false);
+                lockedCell.gameObject.AddComponent<DataComponent>().SetObject(decks.m_Decks.Length);
+                UiUtil.SetHeroIcon(lockedCell.FindChild("head/Image"), 0);
+                lockedCell.FindChild("Text_HeroName").gameObject.SetActive(false);
+                Button lockedNameButton = lockedCell.FindChild("Button_Name").GetComponent<Button>();
+                Text lockedNameText = lockedNameButton.transform.FindChild("Text").GetComponent<Text>();
+                lockedNameText.text = "尚未解锁";
+                lockedNameText.alignment = TextAnchor.MiddleLeft;
+                UiUtil.BtnAddOnClickListener(lockedNameButton.gameObject, new OnClickHandler(OnClick_UnlockDeck), true, true);
             }
-            Util.UpdateContentSize(m_Scroll_DeckList, transform, true, false);
-            Text component3 = m_Panel_DeckList.FindChild("Text_DeckCount").GetComponent<Text>();
+            Util.UpdateContentSize(m_Scroll_DeckList, listContent, true, false);
+            Text deckCountText = m_Panel_DeckList.FindChild("Text_DeckCount").GetComponent<Text>();
             // The counter shows non-empty decks over all decks. For example, 3 filled decks out of
             // 5 gives "3/5".
-            int num = 0;
+            int nonEmptyDeckCount = 0;
             for (int j = 0; j < Player.GetLocalPlayer().m_Decks.GetDeckCount(); j++)
             {
                 if (Player.GetLocalPlayer().m_Decks.GetDeckByIndex(j).m_MainCards.Count > 0)
                 {
-                    num++;
+                    nonEmptyDeckCount++;
                 }
             }
-            component3.text = num.ToString() + "/" + Player.GetLocalPlayer().m_Decks.GetDeckCount();
+            deckCountText.text = nonEmptyDeckCount.ToString() + "/" + Player.GetLocalPlayer().m_Decks.GetDeckCount();
         }
 
         /// <summary>
@@ -520,31 +520,31 @@ namespace GameDll
             CardData cardData = CardDataMgr.GetInstance().GetCardData(deck.m_HeroCardId);
             UiUtil.SetHeroIcon(cell.FindChild("head/Image"), deck.m_HeroCardId);
             cell.FindChild("Text_HeroName").GetComponent<Text>().text = ((cardData != null) ? cardData.GetName() : "");
-            Text component = cell.FindChild("Button_Name").GetComponent<Button>().transform.FindChild("Text").GetComponent<Text>();
-            component.text = deck.GetShowDeckName();
+            Text nameText = cell.FindChild("Button_Name").GetComponent<Button>().transform.FindChild("Text").GetComponent<Text>();
+            nameText.text = deck.GetShowDeckName();
             if (deck.IsEmptyDeck())
             {
-                component.alignment = TextAnchor.MiddleCenter;
+                nameText.alignment = TextAnchor.MiddleCenter;
             }
-            bool flag = true;
-            bool flag2 = false;
+            bool isDeckValid = true;
+            bool isHeroAvailable = false;
             if (m_SubUIType == DeckUI.ESubUIType.DeckAssist)
             {
-                flag2 = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+                isHeroAvailable = Player.GetLocalPlayer().m_DeckAssist.IsHeroUnlockOrOpen(deck.m_HeroCardId);
             }
             else
             {
-                flag2 = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
+                isHeroAvailable = Player.GetLocalPlayer().m_HeroOpen.IsHeroUnlockOrOpen(deck.m_HeroCardId);
             }
-            if (!flag2)
+            if (!isHeroAvailable)
             {
-                flag = false;
+                isDeckValid = false;
             }
-            if (flag)
+            if (isDeckValid)
             {
-                flag = deck.IsValid();
+                isDeckValid = deck.IsValid();
             }
-            cell.FindChild("Image_X").gameObject.SetActive(!flag && !deck.IsEmptyDeck());
+            cell.FindChild("Image_X").gameObject.SetActive(!isDeckValid && !deck.IsEmptyDeck());
             if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deck.m_DeckIndex)
             {
                 cell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
@@ -559,12 +559,12 @@ namespace GameDll
             {
                 return;
             }
-            Transform transform = m_Scroll_DeckList.FindChild("Viewport/Content");
+            Transform listContent = m_Scroll_DeckList.FindChild("Viewport/Content");
             // Bounded by both the child count and the deck count, so the trailing locked slot is
             // skipped. This relies on cell order matching deck index.
-            for (int i = 0; i < transform.childCount && i < Player.GetLocalPlayer().m_Decks.GetDeckCount(); i++)
+            for (int i = 0; i < listContent.childCount && i < Player.GetLocalPlayer().m_Decks.GetDeckCount(); i++)
             {
-                Transform cell = transform.GetChild(i);
+                Transform cell = listContent.GetChild(i);
                 if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == i)
                 {
                     cell.FindChild("Text_DeckAssistStatus").gameObject.SetActive(true);
@@ -647,7 +647,7 @@ namespace GameDll
             // Out-of-range indices, including the locked slot's, are ignored.
             if (deckIndex >= 0 && deckIndex < decks.GetDeckCount())
             {
-                Deck deckByIndex = decks.GetDeckByIndex(deckIndex);
+                Deck clickedDeck = decks.GetDeckByIndex(deckIndex);
                 // Opening the deck that is currently shared for assistance resets the assist
                 // state.
                 if (Player.GetLocalPlayer().m_DeckAssist.m_Status >= EDeckAssistStatus.RequestOK && Player.GetLocalPlayer().m_DeckAssist.m_DeckIndex == deckIndex)
@@ -656,53 +656,53 @@ namespace GameDll
                 }
                 // When this setting bit is clear, an empty deck opens the recommended-type popup
                 // instead of the editor.
-                if ((Player.GetLocalPlayer().m_Setting2 & 8u) == 0u && deckByIndex.IsEmptyDeck())
+                if ((Player.GetLocalPlayer().m_Setting2 & 8u) == 0u && clickedDeck.IsEmptyDeck())
                 {
                     UiOpenOptionAndStyle createScene = UiOpenOptionAndStyle.NewPopupScene();
-                    createScene.m_CreateArg = deckByIndex;
+                    createScene.m_CreateArg = clickedDeck;
                     UiMgr.GetInstance().OpenUi(EUiTag.DeckRecommendType, createScene, null, null);
                     return;
                 }
-                this.FadeInSubUI_Deck(deckByIndex);
+                this.FadeInSubUI_Deck(clickedDeck);
             }
         }
 
         public void FadeInSubUI_Deck(Deck deck)
         {
             // Copy the children into a list before animating, because DeckCellRun reparents each
-            // cell to m_Button_HeroPos. That shrinks transform.childCount, so indexing the content
+            // cell to m_Button_HeroPos. That shrinks listContent.childCount, so indexing the content
             // directly during the loop would skip cells.
-            Transform transform = m_Scroll_DeckList.FindChild("Viewport/Content");
-            List<Transform> list = new List<Transform>();
-            for (int i = 0; i < transform.childCount; i++)
+            Transform listContent = m_Scroll_DeckList.FindChild("Viewport/Content");
+            List<Transform> deckCells = new List<Transform>();
+            for (int i = 0; i < listContent.childCount; i++)
             {
-                Transform child = transform.GetChild(i);
+                Transform child = listContent.GetChild(i);
                 if (!(child == null))
                 {
-                    list.Add(child);
+                    deckCells.Add(child);
                 }
             }
-            foreach (Transform transform2 in list)
+            foreach (Transform deckCell in deckCells)
             {
-                int num = (int)transform2.GetComponent<DataComponent>().GetObject();
-                if (num == deck.m_DeckIndex)
+                int cellDeckIndex = (int)deckCell.GetComponent<DataComponent>().GetObject();
+                if (cellDeckIndex == deck.m_DeckIndex)
                 {
                     // The chosen deck's cell (dir 0) moves to the hero slot's origin in a fixed
                     // 0.5s. Its completion callback is what actually switches to the deck view.
-                    this.DeckCellRun(transform2, 0, m_Button_HeroPos, new Vector3(0f, 0f, 0f), 0.5f);
+                    this.DeckCellRun(deckCell, 0, m_Button_HeroPos, new Vector3(0f, 0f, 0f), 0.5f);
                 }
-                else if (num < deck.m_DeckIndex)
+                else if (cellDeckIndex < deck.m_DeckIndex)
                 {
                     // Duration is distance / 1200, so cells move at a constant 1200 units per
                     // second. For example, a cell at y = -295 travels |-55 - (-295)| = 240 units,
                     // which takes 0.2s.
-                    this.DeckCellRun(transform2, 1, m_Button_HeroPos, new Vector3(0f, -55f, 0f), Math.Abs(-55f - transform2.localPosition.y) / 1200f);
+                    this.DeckCellRun(deckCell, 1, m_Button_HeroPos, new Vector3(0f, -55f, 0f), Math.Abs(-55f - deckCell.localPosition.y) / 1200f);
                 }
                 else
                 {
                     // Cells below the chosen deck fly down to y = -800 at the same 1200 units/s. A
                     // cell at y = -400 needs 400 / 1200 ≈ 0.33s.
-                    this.DeckCellRun(transform2, -1, m_Button_HeroPos, new Vector3(0f, -800f, 0f), Math.Abs(-800f - transform2.localPosition.y) / 1200f);
+                    this.DeckCellRun(deckCell, -1, m_Button_HeroPos, new Vector3(0f, -800f, 0f), Math.Abs(-800f - deckCell.localPosition.y) / 1200f);
                 }
             }
         }
