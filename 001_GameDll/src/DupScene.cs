@@ -243,15 +243,15 @@ namespace GameDll
                 if (type == 1)
                 {
                     ushort id = packet.ReadUInt16();
-                    ushort num = packet.ReadUInt16();
+                    ushort cardCount = packet.ReadUInt16();
                     // The card is added before the check, so a zero id or count still reaches
                     // AddCard but shows no popup.
-                    Player.GetLocalPlayer().m_OwnCards.AddCard(id, num);
+                    Player.GetLocalPlayer().m_OwnCards.AddCard(id, cardCount);
 
-                    if (id > 0 && num > 0)
+                    if (id > 0 && cardCount > 0)
                     {
                         UiOpenOptionAndStyle option = UiOpenOptionAndStyle.NewPopupScene();
-                        option.m_CreateArg = new DupAwardUI.CreateArg(id, num);
+                        option.m_CreateArg = new DupAwardUI.CreateArg(id, cardCount);
                         PopUIMgr.GetInstance().AddPopUI(new PopUIArg(EUiTag.DupAward, option));
                     }
                 }
@@ -378,10 +378,10 @@ namespace GameDll
             {
                 if (DupDataMgr.GetInstance().m_TianGongDatas.Count > 0)
                 {
-                    List<ushort> list1 = DupDataMgr.GetInstance().m_TianGongDatas[DupDataMgr.GetInstance().m_TianGongDatas.Count - 1] as List<ushort>;
-                    if (list1.Count > 0)
+                    List<ushort> tianGongLevels = DupDataMgr.GetInstance().m_TianGongDatas[DupDataMgr.GetInstance().m_TianGongDatas.Count - 1] as List<ushort>;
+                    if (tianGongLevels.Count > 0)
                     {
-                        levelid = list1[list1.Count - 1];
+                        levelid = tianGongLevels[tianGongLevels.Count - 1];
                     }
                 }
             }
@@ -389,10 +389,10 @@ namespace GameDll
             {
                 if (DupDataMgr.GetInstance().m_TianGongDatas.Count > 0)
                 {
-                    List<ushort> list1 = DupDataMgr.GetInstance().m_TianGongDatas[5 + DupDataMgr.GetInstance().m_TianGongDatas.Count - 1] as List<ushort>;
-                    if (list1.Count > 0)
+                    List<ushort> shuijinGongLevels = DupDataMgr.GetInstance().m_TianGongDatas[5 + DupDataMgr.GetInstance().m_TianGongDatas.Count - 1] as List<ushort>;
+                    if (shuijinGongLevels.Count > 0)
                     {
-                        levelid = list1[list1.Count - 1];
+                        levelid = shuijinGongLevels[shuijinGongLevels.Count - 1];
                     }
                 }
             }
@@ -473,7 +473,7 @@ namespace GameDll
 
             foreach (ushort card in deck.m_MainCards.Keys)
             {
-                ushort num = (ushort)deck.m_MainCards[card];
+                ushort cardCount = (ushort)deck.m_MainCards[card];
                 CardData cardData = CardDataMgr.GetInstance().GetCardData(card);
                 if (null == cardData)
                 {
