@@ -167,47 +167,47 @@ namespace GameDll
 		public Card SmallMana()
 		{
 			Card card = null;
-			List<Card> list = new List<Card>();
+			List<Card> sameLevelCreatures = new List<Card>();
 			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 			{
-				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
 				// Keeps a creature only if another hand card shares its level. For example, levels
 				// {2,2,4} keep both level-2 cards.
-				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_HandZone.GetCardCountByLvl(cardByIndex.GetCardData().GetLevel().m_Value) > 1)
+				if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_HandZone.GetCardCountByLvl(handCard.GetCardData().GetLevel().m_Value) > 1)
 				{
-					list.Add(cardByIndex);
+					sameLevelCreatures.Add(handCard);
 				}
 			}
 			// Needs at least two such creatures, then takes the lowest level. On equal
 			// m_XiulianLvl the later card wins because the check is >=.
-			if (list.Count > 1)
+			if (sameLevelCreatures.Count > 1)
 			{
-				int num = 99;
-				for (int j = 0; j < list.Count; j++)
+				int lowestLevel = 99;
+				for (int j = 0; j < sameLevelCreatures.Count; j++)
 				{
-					if (list[j].GetCardData().GetLevel().m_Value < num)
+					if (sameLevelCreatures[j].GetCardData().GetLevel().m_Value < lowestLevel)
 					{
-						num = list[j].GetCardData().GetLevel().m_Value;
-						card = list[j];
+						lowestLevel = sameLevelCreatures[j].GetCardData().GetLevel().m_Value;
+						card = sameLevelCreatures[j];
 					}
-					else if (list[j].GetCardData().GetLevel().m_Value == num)
+					else if (sameLevelCreatures[j].GetCardData().GetLevel().m_Value == lowestLevel)
 					{
 						if (card.GetCardData().IsMagic())
 						{
-							if (list[j].GetCardData().IsMagic() && list[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+							if (sameLevelCreatures[j].GetCardData().IsMagic() && sameLevelCreatures[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 							{
-								card = list[j];
+								card = sameLevelCreatures[j];
 							}
 						}
 						else if (card.GetCardData().m_Type == ECardType.Creature)
 						{
-							if (list[j].GetCardData().IsMagic())
+							if (sameLevelCreatures[j].GetCardData().IsMagic())
 							{
-								card = list[j];
+								card = sameLevelCreatures[j];
 							}
-							else if (list[j].GetCardData().m_Type == ECardType.Creature && list[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+							else if (sameLevelCreatures[j].GetCardData().m_Type == ECardType.Creature && sameLevelCreatures[j].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 							{
-								card = list[j];
+								card = sameLevelCreatures[j];
 							}
 						}
 					}
@@ -215,47 +215,47 @@ namespace GameDll
 			}
 			if (card == null)
 			{
-				List<Card> list2 = new List<Card>();
+				List<Card> spellCards = new List<Card>();
 				for (int k = 0; k < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); k++)
 				{
-					Card cardByIndex2 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(k);
-					if (cardByIndex2 != null && (cardByIndex2.GetCardData().GetType() == ECardType.Magic || cardByIndex2.GetCardData().GetType() == ECardType.InstantMagic))
+					Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(k);
+					if (handCard != null && (handCard.GetCardData().GetType() == ECardType.Magic || handCard.GetCardData().GetType() == ECardType.InstantMagic))
 					{
-						list2.Add(cardByIndex2);
+						spellCards.Add(handCard);
 					}
 				}
 				// Spells are suggested only when there are two or more, so the player keeps at
 				// least one. The highest m_XiulianLvl wins.
-				if (list2.Count >= 2)
+				if (spellCards.Count >= 2)
 				{
-					int num2 = 0;
-					for (int l = 0; l < list2.Count; l++)
+					int highestXiulianLvl = 0;
+					for (int l = 0; l < spellCards.Count; l++)
 					{
-						if (card == null || list2[l].GetCardData().m_XiulianLvl > num2)
+						if (card == null || spellCards[l].GetCardData().m_XiulianLvl > highestXiulianLvl)
 						{
-							num2 = list2[l].GetCardData().m_XiulianLvl;
-							card = list2[l];
+							highestXiulianLvl = spellCards[l].GetCardData().m_XiulianLvl;
+							card = spellCards[l];
 						}
-						else if (list2[l].GetCardData().m_XiulianLvl == num2)
+						else if (spellCards[l].GetCardData().m_XiulianLvl == highestXiulianLvl)
 						{
-							if (list2[l].GetCardData().m_XiulianLvl > card.GetCardData().m_XiulianLvl)
+							if (spellCards[l].GetCardData().m_XiulianLvl > card.GetCardData().m_XiulianLvl)
 							{
-								card = list2[l];
-								num2 = list2[l].GetCardData().m_XiulianLvl;
+								card = spellCards[l];
+								highestXiulianLvl = spellCards[l].GetCardData().m_XiulianLvl;
 							}
-							else if (list2[l].GetCardData().m_XiulianLvl == card.GetCardData().m_XiulianLvl)
+							else if (spellCards[l].GetCardData().m_XiulianLvl == card.GetCardData().m_XiulianLvl)
 							{
-								if (list2[l].GetCardData().m_LadderDeckWeight < card.GetCardData().m_LadderDeckWeight)
+								if (spellCards[l].GetCardData().m_LadderDeckWeight < card.GetCardData().m_LadderDeckWeight)
 								{
-									card = list2[l];
-									num2 = list2[l].GetCardData().m_XiulianLvl;
+									card = spellCards[l];
+									highestXiulianLvl = spellCards[l].GetCardData().m_XiulianLvl;
 								}
-								else if (list2[l].GetCardData().m_LadderDeckWeight == card.GetCardData().m_LadderDeckWeight)
+								else if (spellCards[l].GetCardData().m_LadderDeckWeight == card.GetCardData().m_LadderDeckWeight)
 								{
 									// On a full tie in m_XiulianLvl and m_LadderDeckWeight, a coin
 									// flip decides, so the result can differ between calls.
-									card = ((UnityEngine.Random.Range(0, 2) != 0) ? card : list2[l]);
-									num2 = card.GetCardData().m_XiulianLvl;
+									card = ((UnityEngine.Random.Range(0, 2) != 0) ? card : spellCards[l]);
+									highestXiulianLvl = card.GetCardData().m_XiulianLvl;
 								}
 							}
 						}
@@ -263,44 +263,44 @@ namespace GameDll
 				}
 				if (card == null)
 				{
-					List<Card> list3 = new List<Card>();
+					List<Card> expensiveCards = new List<Card>();
 					for (int m = 0; m < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); m++)
 					{
-						Card cardByIndex3 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(m);
+						Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(m);
 						// Level 5 and above counts as expensive, worth giving up early.
-						if (cardByIndex3 != null && cardByIndex3.GetCardData().GetLevel().m_Value >= 5)
+						if (handCard != null && handCard.GetCardData().GetLevel().m_Value >= 5)
 						{
-							list3.Add(cardByIndex3);
+							expensiveCards.Add(handCard);
 						}
 					}
-					if (list3.Count > 0)
+					if (expensiveCards.Count > 0)
 					{
-						int num3 = 0;
-						for (int n = 0; n < list3.Count; n++)
+						int highestXiulianLvl = 0;
+						for (int n = 0; n < expensiveCards.Count; n++)
 						{
-							if (card == null || list3[n].GetCardData().m_XiulianLvl > num3)
+							if (card == null || expensiveCards[n].GetCardData().m_XiulianLvl > highestXiulianLvl)
 							{
-								num3 = list3[n].GetCardData().m_XiulianLvl;
-								card = list3[n];
+								highestXiulianLvl = expensiveCards[n].GetCardData().m_XiulianLvl;
+								card = expensiveCards[n];
 							}
-							else if (list3[n].GetCardData().m_XiulianLvl == num3)
+							else if (expensiveCards[n].GetCardData().m_XiulianLvl == highestXiulianLvl)
 							{
 								if (card.GetCardData().IsMagic())
 								{
-									if (list3[n].GetCardData().IsMagic() && list3[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									if (expensiveCards[n].GetCardData().IsMagic() && expensiveCards[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = list3[n];
+										card = expensiveCards[n];
 									}
 								}
 								else if (card.GetCardData().m_Type == ECardType.Creature)
 								{
-									if (list3[n].GetCardData().IsMagic())
+									if (expensiveCards[n].GetCardData().IsMagic())
 									{
-										card = list3[n];
+										card = expensiveCards[n];
 									}
-									else if (list3[n].GetCardData().m_Type == ECardType.Creature && list3[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									else if (expensiveCards[n].GetCardData().m_Type == ECardType.Creature && expensiveCards[n].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = list3[n];
+										card = expensiveCards[n];
 									}
 								}
 							}
@@ -310,35 +310,35 @@ namespace GameDll
 					// qualifies.
 					if (card == null)
 					{
-						int num4 = -1;
-						for (int num5 = 0; num5 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num5++)
+						int highestLevel = -1;
+						for (int handIndex = 0; handIndex < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); handIndex++)
 						{
-							Card cardByIndex4 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num5);
-							if (cardByIndex4 != null && cardByIndex4.GetCardData().GetType() == ECardType.Creature)
+							Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(handIndex);
+							if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature)
 							{
-								if (cardByIndex4.GetCardData().GetLevel().m_Value > num4)
+								if (handCard.GetCardData().GetLevel().m_Value > highestLevel)
 								{
-									num4 = cardByIndex4.GetCardData().GetLevel().m_Value;
-									card = cardByIndex4;
+									highestLevel = handCard.GetCardData().GetLevel().m_Value;
+									card = handCard;
 								}
-								else if (cardByIndex4.GetCardData().GetLevel().m_Value == num4)
+								else if (handCard.GetCardData().GetLevel().m_Value == highestLevel)
 								{
 									if (card.GetCardData().IsMagic())
 									{
-										if (cardByIndex4.GetCardData().IsMagic() && cardByIndex4.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+										if (handCard.GetCardData().IsMagic() && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 										{
-											card = cardByIndex4;
+											card = handCard;
 										}
 									}
 									else if (card.GetCardData().m_Type == ECardType.Creature)
 									{
-										if (cardByIndex4.GetCardData().IsMagic())
+										if (handCard.GetCardData().IsMagic())
 										{
-											card = cardByIndex4;
+											card = handCard;
 										}
-										else if (cardByIndex4.GetCardData().m_Type == ECardType.Creature && cardByIndex4.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+										else if (handCard.GetCardData().m_Type == ECardType.Creature && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 										{
-											card = cardByIndex4;
+											card = handCard;
 										}
 									}
 								}
@@ -361,86 +361,86 @@ namespace GameDll
 			// A creature is offered only when our board is at least as large as the opponent's.
 			if (Scene.Get().GetLocalFighter().m_BattleZone.GetCreatureCount() >= Scene.Get().GetOpponentFighter().m_BattleZone.GetCreatureCount())
 			{
-				int num = 99;
+				int lowestLevel = 99;
 				for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 				{
-					Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+					Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
 					// Only creatures costing at most m_Xiuwei - 1. For example, with m_Xiuwei 4
 					// the cost is at most 3.
-					if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_Xiuwei - cardByIndex.GetCardData().GetLevel().m_Value >= 1)
+					if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature && Scene.Get().GetLocalFighter().m_Xiuwei - handCard.GetCardData().GetLevel().m_Value >= 1)
 					{
-						if (cardByIndex.GetCardData().GetLevel().m_Value < num)
+						if (handCard.GetCardData().GetLevel().m_Value < lowestLevel)
 						{
-							num = cardByIndex.GetCardData().GetLevel().m_Value;
-							card = cardByIndex;
+							lowestLevel = handCard.GetCardData().GetLevel().m_Value;
+							card = handCard;
 						}
-						else if (cardByIndex.GetCardData().GetLevel().m_Value == num)
+						else if (handCard.GetCardData().GetLevel().m_Value == lowestLevel)
 						{
 							if (card.GetCardData().IsMagic())
 							{
-								if (cardByIndex.GetCardData().IsMagic() && cardByIndex.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+								if (handCard.GetCardData().IsMagic() && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 								{
-									card = cardByIndex;
+									card = handCard;
 								}
 							}
 							else if (card.GetCardData().m_Type == ECardType.Creature)
 							{
-								if (cardByIndex.GetCardData().IsMagic())
+								if (handCard.GetCardData().IsMagic())
 								{
-									card = cardByIndex;
+									card = handCard;
 								}
-								else if (cardByIndex.GetCardData().m_Type == ECardType.Creature && cardByIndex.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+								else if (handCard.GetCardData().m_Type == ECardType.Creature && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 								{
-									card = cardByIndex;
+									card = handCard;
 								}
 							}
 						}
 					}
 				}
 			}
-			List<Card> list = new List<Card>();
+			List<Card> spellCards = new List<Card>();
 			for (int j = 0; j < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); j++)
 			{
-				Card cardByIndex2 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(j);
-				if (cardByIndex2 != null && (cardByIndex2.GetCardData().GetType() == ECardType.Magic || cardByIndex2.GetCardData().GetType() == ECardType.InstantMagic))
+				Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(j);
+				if (handCard != null && (handCard.GetCardData().GetType() == ECardType.Magic || handCard.GetCardData().GetType() == ECardType.InstantMagic))
 				{
-					list.Add(cardByIndex2);
+					spellCards.Add(handCard);
 				}
 			}
-			if (list.Count >= 2)
+			if (spellCards.Count >= 2)
 			{
 				// Under 6 creatures on board, a spell is given up (card 1306 is never chosen). At
 				// 6, the cheapest creature is given up instead.
 				if (Scene.Get().GetLocalFighter().m_BattleZone.GetCreatureCount() < 6)
 				{
-					int num2 = 99;
-					for (int k = 0; k < list.Count; k++)
+					int lowestLevel = 99;
+					for (int k = 0; k < spellCards.Count; k++)
 					{
-						if (1306 != list[k].GetCardData().GetId())
+						if (1306 != spellCards[k].GetCardData().GetId())
 						{
-							if (list[k].GetCardData().GetLevel().m_Value < num2)
+							if (spellCards[k].GetCardData().GetLevel().m_Value < lowestLevel)
 							{
-								num2 = list[k].GetCardData().GetLevel().m_Value;
-								card = list[k];
+								lowestLevel = spellCards[k].GetCardData().GetLevel().m_Value;
+								card = spellCards[k];
 							}
-							else if (list[k].GetCardData().GetLevel().m_Value == num2)
+							else if (spellCards[k].GetCardData().GetLevel().m_Value == lowestLevel)
 							{
 								if (card.GetCardData().IsMagic())
 								{
-									if (list[k].GetCardData().IsMagic() && list[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									if (spellCards[k].GetCardData().IsMagic() && spellCards[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = list[k];
+										card = spellCards[k];
 									}
 								}
 								else if (card.GetCardData().m_Type == ECardType.Creature)
 								{
-									if (list[k].GetCardData().IsMagic())
+									if (spellCards[k].GetCardData().IsMagic())
 									{
-										card = list[k];
+										card = spellCards[k];
 									}
-									else if (list[k].GetCardData().m_Type == ECardType.Creature && list[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									else if (spellCards[k].GetCardData().m_Type == ECardType.Creature && spellCards[k].GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = list[k];
+										card = spellCards[k];
 									}
 								}
 							}
@@ -449,35 +449,35 @@ namespace GameDll
 				}
 				else
 				{
-					int num3 = 99;
+					int lowestLevel = 99;
 					for (int l = 0; l < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); l++)
 					{
-						Card cardByIndex3 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(l);
-						if (cardByIndex3 != null && cardByIndex3.GetCardData().GetType() == ECardType.Creature)
+						Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(l);
+						if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature)
 						{
-							if (cardByIndex3.GetCardData().GetLevel().m_Value < num3)
+							if (handCard.GetCardData().GetLevel().m_Value < lowestLevel)
 							{
-								num3 = cardByIndex3.GetCardData().GetLevel().m_Value;
-								card = cardByIndex3;
+								lowestLevel = handCard.GetCardData().GetLevel().m_Value;
+								card = handCard;
 							}
-							else if (cardByIndex3.GetCardData().GetLevel().m_Value == num3)
+							else if (handCard.GetCardData().GetLevel().m_Value == lowestLevel)
 							{
 								if (card.GetCardData().IsMagic())
 								{
-									if (cardByIndex3.GetCardData().IsMagic() && cardByIndex3.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									if (handCard.GetCardData().IsMagic() && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = cardByIndex3;
+										card = handCard;
 									}
 								}
 								else if (card.GetCardData().m_Type == ECardType.Creature)
 								{
-									if (cardByIndex3.GetCardData().IsMagic())
+									if (handCard.GetCardData().IsMagic())
 									{
-										card = cardByIndex3;
+										card = handCard;
 									}
-									else if (cardByIndex3.GetCardData().m_Type == ECardType.Creature && cardByIndex3.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									else if (handCard.GetCardData().m_Type == ECardType.Creature && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = cardByIndex3;
+										card = handCard;
 									}
 								}
 							}
@@ -487,71 +487,71 @@ namespace GameDll
 			}
 			if (card == null)
 			{
-				int num4 = 0;
-				for (int num5 = 0; num5 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num5++)
+				int creatureCount = 0;
+				for (int handIndex = 0; handIndex < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); handIndex++)
 				{
-					Card cardByIndex4 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num5);
-					if (cardByIndex4 != null && cardByIndex4.GetCardData().GetType() == ECardType.Creature)
+					Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(handIndex);
+					if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature)
 					{
-						num4++;
+						creatureCount++;
 					}
 				}
 				// Needs two or more creatures so one stays playable.
-				if (num4 >= 2)
+				if (creatureCount >= 2)
 				{
-					int num6 = -1;
-					Card card2 = null;
-					for (int num7 = 0; num7 < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); num7++)
+					int largestDistance = -1;
+					Card lowLevelCreature = null;
+					for (int handIndex = 0; handIndex < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); handIndex++)
 					{
-						Card cardByIndex5 = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(num7);
-						if (cardByIndex5 != null && cardByIndex5.GetCardData().GetType() == ECardType.Creature)
+						Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(handIndex);
+						if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature)
 						{
 							// A level-1 creature ends the scan and always wins. Otherwise the last
 							// level-2 creature seen wins if one exists.
-							if (cardByIndex5.GetCardData().GetLevel().m_Value == 1)
+							if (handCard.GetCardData().GetLevel().m_Value == 1)
 							{
-								card2 = cardByIndex5;
+								lowLevelCreature = handCard;
 								break;
 							}
-							if (cardByIndex5.GetCardData().GetLevel().m_Value == 2)
+							if (handCard.GetCardData().GetLevel().m_Value == 2)
 							{
-								card2 = cardByIndex5;
+								lowLevelCreature = handCard;
 							}
 							// The distance from next turn's m_Xiuwei decides. For example, with
 							// m_Xiuwei 3, level 6 gives |6-4| = 2 and level 1 gives 3. The larger
 							// distance is chosen.
-							int num8 = Math.Abs(cardByIndex5.GetCardData().GetLevel().m_Value - (Scene.Get().GetLocalFighter().m_Xiuwei + 1));
-							if (num8 > num6)
+							int distance = Math.Abs(handCard.GetCardData().GetLevel().m_Value - (Scene.Get().GetLocalFighter().m_Xiuwei + 1));
+							if (distance > largestDistance)
 							{
-								num6 = num8;
-								card = cardByIndex5;
+								largestDistance = distance;
+								card = handCard;
 							}
-							else if (num8 == num6)
+							else if (distance == largestDistance)
 							{
 								if (card.GetCardData().IsMagic())
 								{
-									if (cardByIndex5.GetCardData().IsMagic() && cardByIndex5.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									if (handCard.GetCardData().IsMagic() && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = cardByIndex5;
+										card = handCard;
 									}
 								}
 								else if (card.GetCardData().m_Type == ECardType.Creature)
 								{
-									if (cardByIndex5.GetCardData().IsMagic())
+									if (handCard.GetCardData().IsMagic())
 									{
-										card = cardByIndex5;
+										card = handCard;
 									}
-									else if (cardByIndex5.GetCardData().m_Type == ECardType.Creature && cardByIndex5.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
+									else if (handCard.GetCardData().m_Type == ECardType.Creature && handCard.GetCardData().m_XiulianLvl >= card.GetCardData().m_XiulianLvl)
 									{
-										card = cardByIndex5;
+										card = handCard;
 									}
 								}
 							}
 						}
 					}
-					if (card2 != null)
+					if (lowLevelCreature != null)
 					{
-						card = card2;
+						card = lowLevelCreature;
 					}
 				}
 			}
@@ -568,46 +568,46 @@ namespace GameDll
 			{
 				return false;
 			}
-			bool flag = false;
+			bool shouldSuggest = false;
 			// Below 4 any card qualifies. From 4 to 5 the hand must be large relative to the cards
 			// above m_Xiuwei. At 6 or more no mana hint is given.
 			if (Scene.Get().GetLocalFighter().m_Xiuwei < 4)
 			{
 				if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 1)
 				{
-					flag = true;
+					shouldSuggest = true;
 				}
 			}
 			else if (Scene.Get().GetLocalFighter().m_Xiuwei >= 4 && Scene.Get().GetLocalFighter().m_Xiuwei < 6)
 			{
-				int num = 0;
+				int aboveXiuweiCount = 0;
 				for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 				{
-					Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
-					if (cardByIndex != null && cardByIndex.GetCardData().GetLevel().m_Value > Scene.Get().GetLocalFighter().m_Xiuwei)
+					Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+					if (handCard != null && handCard.GetCardData().GetLevel().m_Value > Scene.Get().GetLocalFighter().m_Xiuwei)
 					{
-						num++;
+						aboveXiuweiCount++;
 					}
 				}
 				// Two or more cards above m_Xiuwei are enough, one needs a hand of 3 or more, and
 				// none needs 4 or more.
-				if (num >= 2)
+				if (aboveXiuweiCount >= 2)
 				{
-					flag = true;
+					shouldSuggest = true;
 				}
-				else if (num == 1)
+				else if (aboveXiuweiCount == 1)
 				{
 					if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 3)
 					{
-						flag = true;
+						shouldSuggest = true;
 					}
 				}
 				else if (Scene.Get().GetLocalFighter().m_HandZone.GetCardCount() >= 4)
 				{
-					flag = true;
+					shouldSuggest = true;
 				}
 			}
-			if (flag)
+			if (shouldSuggest)
 			{
 				Card card = null;
 				// The MoreMana/SmallMana split is at m_Xiuwei 1: 1 and below use SmallMana.
@@ -640,40 +640,40 @@ namespace GameDll
 				return false;
 			}
 			Card card = null;
-			int num = -1;
-			int num2 = -1;
-			int num3 = -1;
+			int bestLevel = -1;
+			int bestUseLvl = -1;
+			int bestRarity = -1;
 			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 			{
-				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
-				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.Creature)
+				Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				if (handCard != null && handCard.GetCardData().GetType() == ECardType.Creature)
 				{
-					bool flag = false;
-					int value = cardByIndex.GetCardData().GetLevel().m_Value;
-					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					bool isBetter = false;
+					int cardLevel = handCard.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= cardLevel)
 					{
-						if (value > num)
+						if (cardLevel > bestLevel)
 						{
-							flag = true;
+							isBetter = true;
 						}
-						else if (value == num)
+						else if (cardLevel == bestLevel)
 						{
-							if (cardByIndex.GetCardData().m_UseLvl > num2)
+							if (handCard.GetCardData().m_UseLvl > bestUseLvl)
 							{
-								flag = true;
+								isBetter = true;
 							}
-							else if (cardByIndex.GetCardData().m_UseLvl == num2 && cardByIndex.GetCardData().m_Rarity >= num3)
+							else if (handCard.GetCardData().m_UseLvl == bestUseLvl && handCard.GetCardData().m_Rarity >= bestRarity)
 							{
-								flag = true;
+								isBetter = true;
 							}
 						}
 					}
-					if (flag)
+					if (isBetter)
 					{
-						card = cardByIndex;
-						num = value;
-						num2 = cardByIndex.GetCardData().m_UseLvl;
-						num3 = cardByIndex.GetCardData().m_Rarity;
+						card = handCard;
+						bestLevel = cardLevel;
+						bestUseLvl = handCard.GetCardData().m_UseLvl;
+						bestRarity = handCard.GetCardData().m_Rarity;
 					}
 				}
 			}
@@ -714,15 +714,15 @@ namespace GameDll
 			Card card = null;
 			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 			{
-				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
 				// Needs an affordable instant card whose base id is 1707. The first match in hand
 				// order is used.
-				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.InstantMagic && CardData.GetBaseCardId(cardByIndex.m_CardId) == 1707)
+				if (handCard != null && handCard.GetCardData().GetType() == ECardType.InstantMagic && CardData.GetBaseCardId(handCard.m_CardId) == 1707)
 				{
-					int value = cardByIndex.GetCardData().GetLevel().m_Value;
-					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					int cardLevel = handCard.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= cardLevel)
 					{
-						card = cardByIndex;
+						card = handCard;
 						break;
 					}
 				}
@@ -731,43 +731,43 @@ namespace GameDll
 			{
 				return false;
 			}
-			Card card2 = null;
-			int num = -1;
-			int num2 = -1;
-			int num3 = -1;
+			Card targetCard = null;
+			int bestLevel = -1;
+			int bestUseLvl = -1;
+			int bestRarity = -1;
 			CardZone opponentBattleZone = Scene.Get().GetOpponentFighter().m_BattleZone;
 			for (int j = 0; j <= CardZone.MAX_SLOT_COUNT; j++)
 			{
-				Card card3 = opponentBattleZone.m_CardModels[j];
-				if (card3 != null && opponentBattleZone.IsInEnteredCardModel(card3))
+				Card battleCard = opponentBattleZone.m_CardModels[j];
+				if (battleCard != null && opponentBattleZone.IsInEnteredCardModel(battleCard))
 				{
-					bool flag = false;
-					int value2 = card3.GetCardData().GetLevel().m_Value;
-					if (value2 > num)
+					bool isBetter = false;
+					int cardLevel = battleCard.GetCardData().GetLevel().m_Value;
+					if (cardLevel > bestLevel)
 					{
-						flag = true;
+						isBetter = true;
 					}
-					else if (value2 == num)
+					else if (cardLevel == bestLevel)
 					{
-						if (card3.GetCardData().m_UseLvl > num2)
+						if (battleCard.GetCardData().m_UseLvl > bestUseLvl)
 						{
-							flag = true;
+							isBetter = true;
 						}
-						else if (card3.GetCardData().m_UseLvl == num2 && card3.GetCardData().m_Rarity >= num3)
+						else if (battleCard.GetCardData().m_UseLvl == bestUseLvl && battleCard.GetCardData().m_Rarity >= bestRarity)
 						{
-							flag = true;
+							isBetter = true;
 						}
 					}
-					if (flag)
+					if (isBetter)
 					{
-						card2 = card3;
-						num = value2;
-						num2 = card3.GetCardData().m_UseLvl;
-						num3 = card3.GetCardData().m_Rarity;
+						targetCard = battleCard;
+						bestLevel = cardLevel;
+						bestUseLvl = battleCard.GetCardData().m_UseLvl;
+						bestRarity = battleCard.GetCardData().m_Rarity;
 					}
 				}
 			}
-			if (card2 == null)
+			if (targetCard == null)
 			{
 				return false;
 			}
@@ -777,7 +777,7 @@ namespace GameDll
 				Scene.Get().m_TrigerUseStackMagicCard = 1u;
 				GuideBoundleData boundle = new GuideBoundleData();
 				boundle.m_CardSid = (int)card.m_SerialId;
-				boundle.m_OppCardSid = (int)card2.m_SerialId;
+				boundle.m_OppCardSid = (int)targetCard.m_SerialId;
 				BeginGuideBhvArg arg = new BeginGuideBhvArg(205, boundle);
 				Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
 				return true;
@@ -807,13 +807,13 @@ namespace GameDll
 			Card card = null;
 			for (int i = 0; i < Scene.Get().GetLocalFighter().m_HandZone.GetCardCount(); i++)
 			{
-				Card cardByIndex = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
-				if (cardByIndex != null && cardByIndex.GetCardData().GetType() == ECardType.CreatureWeapon)
+				Card handCard = Scene.Get().GetLocalFighter().m_HandZone.GetCardByIndex(i);
+				if (handCard != null && handCard.GetCardData().GetType() == ECardType.CreatureWeapon)
 				{
-					int value = cardByIndex.GetCardData().GetLevel().m_Value;
-					if (Scene.Get().GetLocalFighter().m_Mana >= value)
+					int cardLevel = handCard.GetCardData().GetLevel().m_Value;
+					if (Scene.Get().GetLocalFighter().m_Mana >= cardLevel)
 					{
-						card = cardByIndex;
+						card = handCard;
 						break;
 					}
 				}
@@ -822,43 +822,43 @@ namespace GameDll
 			{
 				return false;
 			}
-			Card card2 = null;
-			int num = -1;
-			int num2 = -1;
-			int num3 = -1;
+			Card targetCard = null;
+			int bestLevel = -1;
+			int bestUseLvl = -1;
+			int bestRarity = -1;
 			CardZone battleZone = Scene.Get().GetLocalFighter().m_BattleZone;
 			for (int j = 0; j <= CardZone.MAX_SLOT_COUNT; j++)
 			{
-				Card card3 = battleZone.m_CardModels[j];
-				if (card3 != null && battleZone.IsInEnteredCardModel(card3))
+				Card battleCard = battleZone.m_CardModels[j];
+				if (battleCard != null && battleZone.IsInEnteredCardModel(battleCard))
 				{
-					bool flag = false;
-					int value2 = card3.GetCardData().GetLevel().m_Value;
-					if (value2 > num)
+					bool isBetter = false;
+					int cardLevel = battleCard.GetCardData().GetLevel().m_Value;
+					if (cardLevel > bestLevel)
 					{
-						flag = true;
+						isBetter = true;
 					}
-					else if (value2 == num)
+					else if (cardLevel == bestLevel)
 					{
-						if (card3.GetCardData().m_UseLvl > num2)
+						if (battleCard.GetCardData().m_UseLvl > bestUseLvl)
 						{
-							flag = true;
+							isBetter = true;
 						}
-						else if (card3.GetCardData().m_UseLvl == num2 && card3.GetCardData().m_Rarity >= num3)
+						else if (battleCard.GetCardData().m_UseLvl == bestUseLvl && battleCard.GetCardData().m_Rarity >= bestRarity)
 						{
-							flag = true;
+							isBetter = true;
 						}
 					}
-					if (flag)
+					if (isBetter)
 					{
-						card2 = card3;
-						num = value2;
-						num2 = card3.GetCardData().m_UseLvl;
-						num3 = card3.GetCardData().m_Rarity;
+						targetCard = battleCard;
+						bestLevel = cardLevel;
+						bestUseLvl = battleCard.GetCardData().m_UseLvl;
+						bestRarity = battleCard.GetCardData().m_Rarity;
 					}
 				}
 			}
-			if (card2 == null)
+			if (targetCard == null)
 			{
 				return false;
 			}
@@ -868,7 +868,7 @@ namespace GameDll
 				Scene.Get().m_TrigerUseCreatureEquipFlag = 1u;
 				GuideBoundleData boundle = new GuideBoundleData();
 				boundle.m_CardSid = (int)card.m_SerialId;
-				boundle.m_SelfCardSid = (int)card2.m_SerialId;
+				boundle.m_SelfCardSid = (int)targetCard.m_SerialId;
 				BeginGuideBhvArg arg = new BeginGuideBhvArg(204, boundle);
 				Scene.Get().m_BehaviourHandler.PushBehaviourArg(arg, 0u);
 				return true;
