@@ -31,10 +31,10 @@ namespace GameDll
 
         public static void PushEnterModelAction(Card cd, CardZoneLayout.RefreshZoneArg arg)
         {
-            CardAction card = CardAction.CreateCallBackFun();
-            card.m_CallBackFun1 += new CardAction.CallBackFun1(MoveCard.SetEnterCardZoneModel);
-            card.m_CallFunArg1 = arg;
-            cd.PushAction(card);
+            CardAction callbackAction = CardAction.CreateCallBackFun();
+            callbackAction.m_CallBackFun1 += new CardAction.CallBackFun1(MoveCard.SetEnterCardZoneModel);
+            callbackAction.m_CallFunArg1 = arg;
+            cd.PushAction(callbackAction);
         }
 
         /// <summary>
@@ -49,21 +49,21 @@ namespace GameDll
                 cd.m_IsInOperation = false;
             }
             tozone = Scene.Get().GetLocalFighter().m_HandZone;
-            List<Card> list = new List<Card>();
-            foreach (Card card2 in tozone.m_CardModels)
+            List<Card> needDealCards = new List<Card>();
+            foreach (Card handCard in tozone.m_CardModels)
             {
-                if (CardZoneLayout.IsNeedDealHandCardPostion(card2))
+                if (CardZoneLayout.IsNeedDealHandCardPostion(handCard))
                 {
-                    list.Add(card2);
+                    needDealCards.Add(handCard);
                 }
             }
-            LogUtil.Log("  LocalOperationRefreshZone  =====  >>>>>>>>>>>>>>> " + list.Count + "   Time " + Time.time);
-            using (List<Card>.Enumerator enumerator2 = list.GetEnumerator())
+            LogUtil.Log("  LocalOperationRefreshZone  =====  >>>>>>>>>>>>>>> " + needDealCards.Count + "   Time " + Time.time);
+            using (List<Card>.Enumerator needDealEnumerator = needDealCards.GetEnumerator())
             {
                 Card card;
-                while (enumerator2.MoveNext())
+                while (needDealEnumerator.MoveNext())
                 {
-                    card = enumerator2.Current;
+                    card = needDealEnumerator.Current;
                     if ((card != null) && (card.GetGameObject() != null))
                     {
                         card.GetGameObject().SetActive(true);
@@ -114,12 +114,12 @@ namespace GameDll
 
         public static void CopyPosition(Card src, Card des)
         {
-            Transform transform = src.GetTransform();
-            Transform transform2 = des.GetTransform();
-            if ((transform != null) && (transform2 != null))
+            Transform srcTransform = src.GetTransform();
+            Transform desTransform = des.GetTransform();
+            if ((srcTransform != null) && (desTransform != null))
             {
-                transform2.position = transform.position;
-                transform2.rotation = transform.rotation;
+                desTransform.position = srcTransform.position;
+                desTransform.rotation = srcTransform.rotation;
             }
         }
 
@@ -129,10 +129,10 @@ namespace GameDll
         /// </summary>
         public static bool MoveEquipCard(Card ecard, float ntime = 0.5f, bool showEnterAction = false)
         {
-            WeaponCard card = ecard as WeaponCard;
-            if (card != null)
+            WeaponCard weaponCard = ecard as WeaponCard;
+            if (weaponCard != null)
             {
-                CreatureCard target = card.m_EquipTarget;
+                CreatureCard target = weaponCard.m_EquipTarget;
                 if (target != null)
                 {
                     GameObject weaponPos = target.GetWeaponPos(ecard);
@@ -167,17 +167,17 @@ namespace GameDll
                 CardArgs[] args = moveCardArg.m_StackArg.m_Args;
                 if ((args != null) && (args.Length > 0))
                 {
-                    CardArgs args2 = args[0];
-                    if ((args2 != null) && (args2.m_Args != null) && (args2.m_Args.Length > 0))
+                    CardArgs firstArg = args[0];
+                    if ((firstArg != null) && (firstArg.m_Args != null) && (firstArg.m_Args.Length > 0))
                     {
-                        int num = (int) args2.m_Args[0];
+                        int encodedSlot = (int) firstArg.m_Args[0];
                         // The encoded value packs fighter index and slot as fighterIndex * 10 +
                         // slot, e.g. 13 means fighter 1, slot 3; child names are one-based, so
                         // slot 3 finds "Zone4".
-                        int index = num / 10;
-                        int num3 = num % 10;
-                        Transform transform = Scene.Get().GetFighterByIndex(index).m_BattleZone.m_Transform.FindChild("Zone" + (num3 + 1));
-                        if (transform != null)
+                        int fighterIndex = encodedSlot / 10;
+                        int slotIndex = encodedSlot % 10;
+                        Transform slotTransform = Scene.Get().GetFighterByIndex(fighterIndex).m_BattleZone.m_Transform.FindChild("Zone" + (slotIndex + 1));
+                        if (slotTransform != null)
                         {
                             ushort sndType = card.GetCardData().m_SndType;
                             if (ParticleSystemMgr.HasEnterBatteEffect(card))
@@ -185,9 +185,9 @@ namespace GameDll
                                 ParticleSystemMgr.EnterBattelEffect effect = ParticleSystemMgr.m_EnterBattelEffects[sndType];
                                 if (effect.m_Effect_Preview != "")
                                 {
-                                    Transform transform2 = ParticleSystemMgr.ShowEffect(transform, effect.m_Effect_Preview, true, 0f, 0f);
-                                    transform2.name = "data.m_Effect_Preview";
-                                    card.GetCardRender().m_previewEffect = transform2;
+                                    Transform previewEffect = ParticleSystemMgr.ShowEffect(slotTransform, effect.m_Effect_Preview, true, 0f, 0f);
+                                    previewEffect.name = "data.m_Effect_Preview";
+                                    card.GetCardRender().m_previewEffect = previewEffect;
                                 }
                             }
                         }
@@ -206,26 +206,26 @@ namespace GameDll
             // index is taken and reused as the moving card.
             if ((card == null) && !fromZone.m_IsLocalFighterCanSee)
             {
-                Card card2 = fromZone.GetBackCardModelByIndex(moveCardArg.m_FromIndex);
-                if (card2 == null)
+                Card backCardModel = fromZone.GetBackCardModelByIndex(moveCardArg.m_FromIndex);
+                if (backCardModel == null)
                 {
                     LogUtil.LogError("暗卡区到暗卡区，获取模型失败");
                 }
-                fromZone.RemoveCardModel(card2);
-                moveCard = card2;
+                fromZone.RemoveCardModel(backCardModel);
+                moveCard = backCardModel;
                 moveCard.SetCardZone(toZone);
             }
             else if ((card != null) && !fromZone.m_IsLocalFighterCanSee)
             {
                 if (fromZone.m_CardZoneType == ECardZone.Hand)
                 {
-                    Card card3 = fromZone.GetBackCardModelByIndex(moveCardArg.m_FromIndex);
-                    if (card3 == null)
+                    Card handBackCardModel = fromZone.GetBackCardModelByIndex(moveCardArg.m_FromIndex);
+                    if (handBackCardModel == null)
                     {
                         LogUtil.LogError("暗卡区到明卡区，获取模型失败");
                     }
-                    fromZone.RemoveCardModel(card3);
-                    card3.Destory();
+                    fromZone.RemoveCardModel(handBackCardModel);
+                    handBackCardModel.Destory();
                 }
                 // An inactive revealed card is first placed at the source zone so it animates out
                 // of there instead of from its last position.
@@ -259,8 +259,8 @@ namespace GameDll
                 {
                     if (moveCard.m_RenderType == ECardRenderType.Dummy)
                     {
-                        Transform transform3 = fromZone.m_Transform;
-                        moveCard.PushAction(CardAction.CreateInitPos(transform3, new Vector3(0f, 0f, 0f), true));
+                        Transform hostLibraryTransform = fromZone.m_Transform;
+                        moveCard.PushAction(CardAction.CreateInitPos(hostLibraryTransform, new Vector3(0f, 0f, 0f), true));
                     }
                     else
                     {
@@ -293,21 +293,21 @@ namespace GameDll
 
                         moveCard.PushAction(CardAction.Create(ECardAct.HandEnter, 0f));
                         moveCard.PushAction(CardAction.CreateDelayTime(0.8f));
-                        CardAction action3 = CardAction.CreateCallBackFun();
-                        action3.m_CallBackFun1 += delegate(object a)
+                        CardAction setBGModeAction = CardAction.CreateCallBackFun();
+                        setBGModeAction.m_CallBackFun1 += delegate(object a)
                         {
                             // The background mode switch runs 0.15s after the callback fires and
                             // checks the render again, since the card may have lost it in the
                             // meantime.
                             Util.DelayCall(0.15f, moveCard.GetGameObject(), () => { if (moveCard.GetCardRender() != null) { moveCard.GetCardRender().Set_BGMode(true);  } });                                
                         };
-                        moveCard.PushAction(action3);
+                        moveCard.PushAction(setBGModeAction);
                     }
                 }
                 if (fromZone.IsOpponentZone() && (toZone.IsOpponentZone()))
                 {
-                    Transform transform4 = fromZone.m_Transform;
-                    moveCard.PushAction(CardAction.CreateInitPos(transform4, new Vector3(0f, 0f, 0f), true));
+                    Transform opponentLibraryTransform = fromZone.m_Transform;
+                    moveCard.PushAction(CardAction.CreateInitPos(opponentLibraryTransform, new Vector3(0f, 0f, 0f), true));
                 }
             }
 
@@ -373,15 +373,15 @@ namespace GameDll
                     ParticleSystemMgr.HasEnterBatteEffect(moveCard))
                 {
                     #region 入场由浮空时间轴控制
-                    CardAction act = CardAction.Create(ECardAct.LeaveStackZone_out, 0.5f);
-                    act.m_ToZone = toZone;
-                    moveCard.PushAction(act);
-                    CardAction act2 = CardAction.Create(ECardAct.LeaveStackZone_Fly , 0.5f);
-                    act2.m_ToZone = toZone;
-                    moveCard.PushAction(act2);
-                    CardAction act3 = CardAction.Create(ECardAct.LeaveStackZone_Down, 0f);
-                    act3.m_ToZone = toZone;
-					moveCard.PushAction(act3);
+                    CardAction leaveOutAction = CardAction.Create(ECardAct.LeaveStackZone_out, 0.5f);
+                    leaveOutAction.m_ToZone = toZone;
+                    moveCard.PushAction(leaveOutAction);
+                    CardAction leaveFlyAction = CardAction.Create(ECardAct.LeaveStackZone_Fly , 0.5f);
+                    leaveFlyAction.m_ToZone = toZone;
+                    moveCard.PushAction(leaveFlyAction);
+                    CardAction leaveDownAction = CardAction.Create(ECardAct.LeaveStackZone_Down, 0f);
+                    leaveDownAction.m_ToZone = toZone;
+					moveCard.PushAction(leaveDownAction);
                     #endregion
                 }
                 else
@@ -389,10 +389,10 @@ namespace GameDll
                     moveCard.PushAction(CardAction.Create(ECardAct.EnterBattle, 0f));
                 }
                 
-                CreatureCard card6 = moveCard.ToCreatureCard();
+                CreatureCard creatureCard = moveCard.ToCreatureCard();
                 // Creatures with no turns yet show the sleep effect unless they may attack on
                 // their first turn.
-                if (((card6 != null) && (card6.m_TurnCount <= 0)) && !card6.HasSpecialAbility(ESpecialAbilityType.CanAttackFirstTurn))
+                if (((creatureCard != null) && (creatureCard.m_TurnCount <= 0)) && !creatureCard.HasSpecialAbility(ESpecialAbilityType.CanAttackFirstTurn))
                 {
                     moveCard.PushAction(CardAction.CreateShowSleepEffect(true));
                 }
