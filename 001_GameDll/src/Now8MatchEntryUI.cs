@@ -58,33 +58,33 @@ namespace GameDll
 
         public GameObject GetObject()
         {
-            GameObject obj2 = base.GetObject();
-            if (obj2 != null)
+            GameObject baseObject = base.GetObject();
+            if (baseObject != null)
             {
-                Transform root = obj2.transform.FindChild("Root");
-                return ((root == null) ? obj2 : root.gameObject);
+                Transform root = baseObject.transform.FindChild("Root");
+                return ((root == null) ? baseObject : root.gameObject);
             }
             return null;
         }
 
         public override void Init()
         {
-            GameObject obj2 = this.GetObject();
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_Fanhui", new OnClickHandler(this.OnBack), true, true);
+            GameObject uiObject = this.GetObject();
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_Fanhui", new OnClickHandler(this.OnBack), true, true);
             EventTriggerListener.Get(this.GetObject().transform.Find("Button_Fanhui").gameObject).onDown = new OnClickHandlerParameter(this.OnCloseDown);
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_Apply", new OnClickHandler(this.OnEntry), true, true);
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_Cancel", new OnClickHandler(this.OnCancel), true, true);
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_BackToMatch", new OnClickHandler(this.OnOpenNow8MatchUI), true, true);
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_MacthRecord", new OnClickHandler(this.OnClick_MacthRecord), true, true);
-            UiUtil.BtnAddOnClickListener(obj2.transform, "Button_Help", new OnClickHandler(this.OnClick_Help), true, true);
-            this.m_Btn_Entry = obj2.transform.Find("Button_Apply");
-            this.m_Btn_Cancel = obj2.transform.Find("Button_Cancel");
-            this.m_Btn_OpenNow8MatchUI = obj2.transform.Find("Button_BackToMatch");
-            this.m_Btn_MatchRecord = obj2.transform.Find("Button_MacthRecord");
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_Apply", new OnClickHandler(this.OnEntry), true, true);
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_Cancel", new OnClickHandler(this.OnCancel), true, true);
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_BackToMatch", new OnClickHandler(this.OnOpenNow8MatchUI), true, true);
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_MacthRecord", new OnClickHandler(this.OnClick_MacthRecord), true, true);
+            UiUtil.BtnAddOnClickListener(uiObject.transform, "Button_Help", new OnClickHandler(this.OnClick_Help), true, true);
+            this.m_Btn_Entry = uiObject.transform.Find("Button_Apply");
+            this.m_Btn_Cancel = uiObject.transform.Find("Button_Cancel");
+            this.m_Btn_OpenNow8MatchUI = uiObject.transform.Find("Button_BackToMatch");
+            this.m_Btn_MatchRecord = uiObject.transform.Find("Button_MacthRecord");
             this.UpdateUI();
             if (!this.m_NoOpenAnim)
             {
-                UiUtil.SetChildrenFadeIn(obj2, 0.4f);
+                UiUtil.SetChildrenFadeIn(uiObject, 0.4f);
             }
             this.UpdateQueuePlayerInfos(false);
             // The coroutine passed to StartCoroutineEx is what polls; the direct call after it
@@ -245,10 +245,10 @@ namespace GameDll
             // is hidden.
             for (int i = 1; i <= 3; i++)
             {
-                List<MultiItemData> list2 = ValueConfigs.GetInstance().m_Now8MatchAward[i];
-                if (list2.Count > 0)
+                List<MultiItemData> awardItems = ValueConfigs.GetInstance().m_Now8MatchAward[i];
+                if (awardItems.Count > 0)
                 {
-                    UiUtil.SetItemIcon(gameObject.transform.FindChild("Rewards/Image" + i), list2[0], gameObject.transform.FindChild("Rewards/Image" + i + "/ItemCount"), true, true);
+                    UiUtil.SetItemIcon(gameObject.transform.FindChild("Rewards/Image" + i), awardItems[0], gameObject.transform.FindChild("Rewards/Image" + i + "/ItemCount"), true, true);
                 }
                 else
                 {
@@ -257,18 +257,18 @@ namespace GameDll
             }
             // Times are stored as HHMM, so 1930 shows as 19 and 30.
             UiUtil.SetText(gameObject.transform, "Text_OpenTime", Util.GetString("OpenTime", new object[] { ValueConfigs.GetInstance().m_Now8MatchBeginTime / 100, ValueConfigs.GetInstance().m_Now8MatchBeginTime % 100, ValueConfigs.GetInstance().m_Now8MatchEndTime / 100, ValueConfigs.GetInstance().m_Now8MatchEndTime % 100 }));
-            bool flag3 = true;
+            bool isOpenTime = true;
             DateTime now = DateTime.Now;
             // The current local time in the same HHMM form, e.g. 14:05 gives 1405; both ends of
             // the window count as open. A window that runs past midnight (begin greater than end)
             // always reads as closed.
-            int num2 = (now.Hour * 100) + now.Minute;
-            if ((num2 < ValueConfigs.GetInstance().m_Now8MatchBeginTime) || (num2 > ValueConfigs.GetInstance().m_Now8MatchEndTime))
+            int currentHourMinute = (now.Hour * 100) + now.Minute;
+            if ((currentHourMinute < ValueConfigs.GetInstance().m_Now8MatchBeginTime) || (currentHourMinute > ValueConfigs.GetInstance().m_Now8MatchEndTime))
             {
-                flag3 = false;
+                isOpenTime = false;
             }
             // Outside the hours the entry button is only greyed; clicks still reach OnEntry.
-            UiUtil.SetImageGrayStyle(this.m_Btn_Entry.gameObject, !flag3, false);
+            UiUtil.SetImageGrayStyle(this.m_Btn_Entry.gameObject, !isOpenTime, false);
         }
 
         /// <summary>
