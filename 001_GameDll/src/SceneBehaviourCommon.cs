@@ -17,18 +17,18 @@ namespace GameDll
         public BhvArgType m_BhvType;
         public override string GetDebugStatusInfor()
         {
-            string text = base.GetDebugStatusInfor();
-            text = text + " BhvArgType " + m_BhvType;
+            string statusInfo = base.GetDebugStatusInfor();
+            statusInfo = statusInfo + " BhvArgType " + m_BhvType;
             if (m_BhvType == BhvArgType.BeginGuide && m_Guide != null)
             {
-                text = text + " GuideType " + m_Guide.m_Type + " step:" + m_Guide.m_Step;
+                statusInfo = statusInfo + " GuideType " + m_Guide.m_Type + " step:" + m_Guide.m_Step;
                 if (GuideMgr.GetInstance().m_CurGuide != null)
                 {
-                    text = text + " GuideTypeBhv_Same " + (GuideMgr.GetInstance().m_CurGuide.m_SceneBhv == this);
+                    statusInfo = statusInfo + " GuideTypeBhv_Same " + (GuideMgr.GetInstance().m_CurGuide.m_SceneBhv == this);
                 }
             }
 
-            return text;
+            return statusInfo;
         }
 
         /// <summary>
@@ -163,10 +163,10 @@ namespace GameDll
                         moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isInGraveyard: true);
                     }
 
-                    Transform transform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
-                    if ((bool)transform)
+                    Transform maskTransform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
+                    if ((bool)maskTransform)
                     {
-                        transform.gameObject.SetActive(moveCardBhvArg.m_ToZone.m_Transform.childCount > 1);
+                        maskTransform.gameObject.SetActive(moveCardBhvArg.m_ToZone.m_Transform.childCount > 1);
                     }
                 }
 
@@ -227,10 +227,10 @@ namespace GameDll
 
                         if (moveCardBhvArg.m_Card.ToWeaponCard() != null && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget != null)
                         {
-                            Fighter fighter = moveCardBhvArg.m_Card.GetControler().GetOpponent();
+                            Fighter controllerOpponent = moveCardBhvArg.m_Card.GetControler().GetOpponent();
                             // The hero's button is hidden only when the new controller's opponent
                             // hero has no active skills.
-                            if (moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.m_isHero && fighter.m_HeroCard.GetActiveSkillCount() <= 0 && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender() != null)
+                            if (moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.m_isHero && controllerOpponent.m_HeroCard.GetActiveSkillCount() <= 0 && moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender() != null)
                             {
                                 moveCardBhvArg.m_Card.ToWeaponCard().m_EquipTarget.GetCardRender().SetUI_ShowSkillBtn(isShow: false);
                             }
@@ -258,16 +258,16 @@ namespace GameDll
                 // shown again later without exposing the face.
                 if (moveCardBhvArg.m_Card != null && moveCardBhvArg.m_Card.GetGameObject() != null && !moveCardBhvArg.m_ToZone.m_IsLocalFighterCanSee)
                 {
-                    Card card = MoveCard.CreateDummyCard(moveCardBhvArg.m_Card.GetCardRender(), moveCardBhvArg.m_ToZone);
-                    card.m_CardData = moveCardBhvArg.m_Card.m_CardData;
-                    card.SetCardZone(moveCardBhvArg.m_ToZone);
+                    Card dummyCard = MoveCard.CreateDummyCard(moveCardBhvArg.m_Card.GetCardRender(), moveCardBhvArg.m_ToZone);
+                    dummyCard.m_CardData = moveCardBhvArg.m_Card.m_CardData;
+                    dummyCard.SetCardZone(moveCardBhvArg.m_ToZone);
                     // The real card is removed from the zone's data and models before the dummy is
                     // added, so the zone never counts both.
                     moveCardBhvArg.m_ToZone.RemoveCardModel(moveCardBhvArg.m_Card);
                     moveCardBhvArg.m_ToZone.RemoveCard(moveCardBhvArg.m_Card);
-                    moveCardBhvArg.m_ToZone.AddCardModel(card);
-                    moveCardBhvArg.m_ToZone.AddEnteredCardModel(card);
-                    moveCardBhvArg.m_ToZone.AddCard(card);
+                    moveCardBhvArg.m_ToZone.AddCardModel(dummyCard);
+                    moveCardBhvArg.m_ToZone.AddEnteredCardModel(dummyCard);
+                    moveCardBhvArg.m_ToZone.AddCard(dummyCard);
                     moveCardBhvArg.m_Card.m_RenderObject = null;
                     if (moveCardBhvArg.m_Card.m_SerialId != 0)
                     {
@@ -298,10 +298,10 @@ namespace GameDll
                 AllCreatureMoveRightBhvArg allCreatureMoveRightBhvArg = (AllCreatureMoveRightBhvArg)m_Args;
                 for (int i = 0; i < allCreatureMoveRightBhvArg.m_MoveCards.Count; i++)
                 {
-                    Card card2 = allCreatureMoveRightBhvArg.m_MoveCards[i];
-                    if (card2 != null && card2.GetCardZone() != null)
+                    Card movedCard = allCreatureMoveRightBhvArg.m_MoveCards[i];
+                    if (movedCard != null && movedCard.GetCardZone() != null)
                     {
-                        card2.GetCardZone().AddEnteredCardModel(card2);
+                        movedCard.GetCardZone().AddEnteredCardModel(movedCard);
                     }
                 }
             }
@@ -497,11 +497,11 @@ namespace GameDll
                 LogUtil.LogError("ActiveHeroEntry arg.m_CardHero.GetGameObject()=null SerialId=" + initHeroBhvArg.m_CardHero.m_SerialId);
             }
 
-            bool isOn = initHeroBhvArg.m_Fighter.m_FighterIndex == Scene.Get().m_LocalFighterIndex;
+            bool isLocalFighter = initHeroBhvArg.m_Fighter.m_FighterIndex == Scene.Get().m_LocalFighterIndex;
             // The first argument is true for the opponent's side of the UI.
-            SceneMgr.GetInstance().m_GameScene.SetUI_LibraryNum(!isOn, initHeroBhvArg.m_Fighter.m_LibraryZone.GetCardCount());
+            SceneMgr.GetInstance().m_GameScene.SetUI_LibraryNum(!isLocalFighter, initHeroBhvArg.m_Fighter.m_LibraryZone.GetCardCount());
             SceneMgr.GetInstance().m_GameScene.SetFighterName(initHeroBhvArg.m_Fighter);
-            SceneMgr.GetInstance().m_GameScene.SetUI_ManaNum(!isOn, initHeroBhvArg.m_Fighter.m_Mana, initHeroBhvArg.m_Fighter.m_Xiuwei, showChangeAction: false, -1f);
+            SceneMgr.GetInstance().m_GameScene.SetUI_ManaNum(!isLocalFighter, initHeroBhvArg.m_Fighter.m_Mana, initHeroBhvArg.m_Fighter.m_Xiuwei, showChangeAction: false, -1f);
             initHeroBhvArg.m_CardHero.GetCardZone().AddCardModel(initHeroBhvArg.m_CardHero, (int)CardZone.MAX_SLOT_COUNT);
             initHeroBhvArg.m_CardHero.PushAction(CardAction.CreateEnterZone(0f, initHeroBhvArg.m_CardHero.GetCardZone(), (int)CardZone.MAX_SLOT_COUNT));
             initHeroBhvArg.m_CardHero.PushAction(CardAction.Create(ECardAct.EnterBattle, 0f));
@@ -549,27 +549,27 @@ namespace GameDll
                 // s, card 1 at 1.5 s, card 2 at 3 s.
                 if ((int)Scene.Get().m_ShowCardType == 1)
                 {
-                    float num = 0f;
+                    float delayTime = 0f;
                     for (int i = 0; i < dealHandCardsBhvArg.m_Cards.Count; i++)
                     {
                         Card card = dealHandCardsBhvArg.m_Cards[i];
-                        if (num > 0.001f)
+                        if (delayTime > 0.001f)
                         {
-                            card.PushAction(CardAction.CreateDelayTime(num));
+                            card.PushAction(CardAction.CreateDelayTime(delayTime));
                         }
 
                         card.GetGameObject().transform.SetParent(dealHandCardsBhvArg.m_Fighter.m_LibraryZone.m_Transform);
                         MoveCard.Move(card, dealHandCardsBhvArg.m_Fighter.m_LibraryZone, handZone, new MoveCardArg());
-                        num += 1.5f;
+                        delayTime += 1.5f;
                     }
                 }
                 else if (Scene.Get().m_ShowCardType == (ushort)EShowCardType.Re_Init && dealHandCardsBhvArg.m_Fighter == Scene.Get().GetLocalFighter())
                 {
-                    foreach (Card card2 in dealHandCardsBhvArg.m_Cards)
+                    foreach (Card dealtCard in dealHandCardsBhvArg.m_Cards)
                     {
-                        card2.GetGameObject().SetActive(value: false);
-                        handZone.AddCardModel(card2);
-                        handZone.AddEnteredCardModel(card2);
+                        dealtCard.GetGameObject().SetActive(value: false);
+                        handZone.AddCardModel(dealtCard);
+                        handZone.AddEnteredCardModel(dealtCard);
                     }
 
                     OnCompleted();
@@ -597,13 +597,13 @@ namespace GameDll
                             ctable.m_NeedChooseNum = 3;
                         }
                     }
-                    foreach (Card card4 in dealHandCardsBhvArg.m_Cards)
+                    foreach (Card dealtCard in dealHandCardsBhvArg.m_Cards)
                     {
-                        card4.GetGameObject().SetActive(value: true);
-                        Transform parent = dealHandCardsBhvArg.m_Fighter.m_LibraryZone.m_Transform;
-                        card4.PushAction(CardAction.CreateInitPos(parent, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
-                        ctable.PushCard(card4);
-                        Scene.Get().DebugCard("ActiveDealHandCards  Active Table》》》》》 ", card4);
+                        dealtCard.GetGameObject().SetActive(value: true);
+                        Transform libraryTransform = dealHandCardsBhvArg.m_Fighter.m_LibraryZone.m_Transform;
+                        dealtCard.PushAction(CardAction.CreateInitPos(libraryTransform, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
+                        ctable.PushCard(dealtCard);
+                        Scene.Get().DebugCard("ActiveDealHandCards  Active Table》》》》》 ", dealtCard);
                     }
 
                     ctable.NeedSetReadyForBhv(this);
@@ -633,12 +633,12 @@ namespace GameDll
                 return;
             }
 
-            bool flag = false;
+            bool isFirstPveLevel = false;
             for (int i = 0; i < DupDataMgr.GetInstance().m_FirstPve.Count; i++)
             {
                 if (Player.GetLocalPlayer().m_DupScene.m_CurLevelId == DupDataMgr.GetInstance().m_FirstPve[i])
                 {
-                    flag = true;
+                    isFirstPveLevel = true;
                     break;
                 }
             }
@@ -658,7 +658,7 @@ namespace GameDll
                     }, null, "ChangeCard");
                 });
             }
-            else if (flag)
+            else if (isFirstPveLevel)
             {
                 Util.DelayCall(2.5f, GameScene.GetTableRoot(), delegate
                 {
@@ -680,20 +680,20 @@ namespace GameDll
         /// </summary>
         public static int GetSmaeLvlCount(List<Card> cardList, int lvl, List<Card> exitList)
         {
-            int num = 0;
+            int sameLevelCount = 0;
             for (int i = 0; i < cardList.Count; i++)
             {
                 if (cardList[i] != null && !IsSelectCard(exitList, cardList[i]))
                 {
-                    int value = cardList[i].GetCardData().GetLevel().m_Value;
-                    if (value == lvl)
+                    int cardLevel = cardList[i].GetCardData().GetLevel().m_Value;
+                    if (cardLevel == lvl)
                     {
-                        num++;
+                        sameLevelCount++;
                     }
                 }
             }
 
-            return num;
+            return sameLevelCount;
         }
 
         /// <summary>
@@ -721,117 +721,117 @@ namespace GameDll
         /// </summary>
         public static List<Card> GetRecommondCard(List<Card> cardList)
         {
-            List<Card> list = new List<Card>();
-            bool flag = true;
+            List<Card> recommendedCards = new List<Card>();
+            bool keepSearching = true;
             // The loop ends once two cards are chosen, or when neither rule can add a card. The
             // flag is re-armed at the start of the fallback, so one failed rule does not end the
             // search by itself.
             do
             {
-                int num = -1;
-                int num2 = -1;
+                int highestLevel = -1;
+                int highestIndex = -1;
                 for (int i = 0; i < cardList.Count; i++)
                 {
-                    if (cardList[i] != null && !IsSelectCard(list, cardList[i]) && cardList[i].GetCardData().GetLevel().m_Value > num)
+                    if (cardList[i] != null && !IsSelectCard(recommendedCards, cardList[i]) && cardList[i].GetCardData().GetLevel().m_Value > highestLevel)
                     {
-                        num = cardList[i].GetCardData().GetLevel().m_Value;
-                        num2 = i;
+                        highestLevel = cardList[i].GetCardData().GetLevel().m_Value;
+                        highestIndex = i;
                     }
                 }
 
                 // Stopping at level 5 or below hands the choice to the duplicate-level rule. The
                 // -1 start value also lands here when no unpicked card remains.
-                if (num <= 5)
+                if (highestLevel <= 5)
                 {
-                    flag = false;
+                    keepSearching = false;
                 }
-                else if (num2 >= 0)
+                else if (highestIndex >= 0)
                 {
-                    list.Add(cardList[num2]);
+                    recommendedCards.Add(cardList[highestIndex]);
                 }
                 else
                 {
-                    flag = false;
+                    keepSearching = false;
                 }
 
-                if (!flag)
+                if (!keepSearching)
                 {
-                    flag = true;
-                    List<Card> list2 = new List<Card>();
+                    keepSearching = true;
+                    List<Card> sameLevelCards = new List<Card>();
                     for (int j = 0; j < cardList.Count; j++)
                     {
                         // A card qualifies only if another unpicked card has the same level. The
                         // count excludes cards already picked, so a pair is broken once one of
                         // them is chosen.
-                        if (cardList[j] != null && !IsSelectCard(list, cardList[j]) && !IsSelectCard(list2, cardList[j]) && GetSmaeLvlCount(cardList, cardList[j].GetCardData().GetLevel().m_Value, list) > 1)
+                        if (cardList[j] != null && !IsSelectCard(recommendedCards, cardList[j]) && !IsSelectCard(sameLevelCards, cardList[j]) && GetSmaeLvlCount(cardList, cardList[j].GetCardData().GetLevel().m_Value, recommendedCards) > 1)
                         {
-                            list2.Add(cardList[j]);
+                            sameLevelCards.Add(cardList[j]);
                         }
                     }
 
                     // The duplicate rule needs at least two candidates. Among cards at the lowest
                     // level, a magic card with lower rarity wins, then a weapon, and the 99
                     // sentinels mean "no magic or weapon seen yet".
-                    if (list2.Count >= 2)
+                    if (sameLevelCards.Count >= 2)
                     {
-                        int num3 = 99;
-                        int num4 = -1;
-                        int num5 = 99;
-                        int num6 = 99;
-                        int num7 = 99;
-                        for (int k = 0; k < list2.Count; k++)
+                        int lowestLevel = 99;
+                        int pickedIndex = -1;
+                        int lowestMagicRarity = 99;
+                        int lowestWeaponRarity = 99;
+                        int lowestCreatureRarity = 99;
+                        for (int k = 0; k < sameLevelCards.Count; k++)
                         {
-                            if (list2[k] != null)
+                            if (sameLevelCards[k] != null)
                             {
-                                if (list2[k].GetCardData().GetLevel().m_Value < num3)
+                                if (sameLevelCards[k].GetCardData().GetLevel().m_Value < lowestLevel)
                                 {
-                                    num3 = list2[k].GetCardData().GetLevel().m_Value;
-                                    num4 = k;
+                                    lowestLevel = sameLevelCards[k].GetCardData().GetLevel().m_Value;
+                                    pickedIndex = k;
                                 }
-                                else if (list2[k].GetCardData().GetLevel().m_Value == num3)
+                                else if (sameLevelCards[k].GetCardData().GetLevel().m_Value == lowestLevel)
                                 {
-                                    if (list2[k].GetCardData().IsMagic())
+                                    if (sameLevelCards[k].GetCardData().IsMagic())
                                     {
-                                        if (list2[k].GetCardData().GetRarity() < num5)
+                                        if (sameLevelCards[k].GetCardData().GetRarity() < lowestMagicRarity)
                                         {
-                                            num5 = list2[k].GetCardData().GetRarity();
-                                            num4 = k;
+                                            lowestMagicRarity = sameLevelCards[k].GetCardData().GetRarity();
+                                            pickedIndex = k;
                                         }
                                     }
-                                    else if (list2[k].GetCardData().IsWeapon())
+                                    else if (sameLevelCards[k].GetCardData().IsWeapon())
                                     {
-                                        if (num5 == 99 && list2[k].GetCardData().GetRarity() < num6)
+                                        if (lowestMagicRarity == 99 && sameLevelCards[k].GetCardData().GetRarity() < lowestWeaponRarity)
                                         {
-                                            num6 = list2[k].GetCardData().GetRarity();
-                                            num4 = k;
+                                            lowestWeaponRarity = sameLevelCards[k].GetCardData().GetRarity();
+                                            pickedIndex = k;
                                         }
                                     }
-                                    else if (list2[k].GetCardData().GetType() == ECardType.Creature && num5 == 99 && num6 == 99 && list2[k].GetCardData().GetRarity() < num7)
+                                    else if (sameLevelCards[k].GetCardData().GetType() == ECardType.Creature && lowestMagicRarity == 99 && lowestWeaponRarity == 99 && sameLevelCards[k].GetCardData().GetRarity() < lowestCreatureRarity)
                                     {
-                                        num7 = list2[k].GetCardData().GetRarity();
-                                        num2 = k;
+                                        lowestCreatureRarity = sameLevelCards[k].GetCardData().GetRarity();
+                                        highestIndex = k;
                                     }
                                 }
                             }
                         }
 
-                        if (num4 >= 0)
+                        if (pickedIndex >= 0)
                         {
-                            list.Add(list2[num4]);
+                            recommendedCards.Add(sameLevelCards[pickedIndex]);
                         }
                         else
                         {
-                            flag = false;
+                            keepSearching = false;
                         }
                     }
                     else
                     {
-                        flag = false;
+                        keepSearching = false;
                     }
                 }
             }
-            while (flag && list.Count < 2);
-            return list;
+            while (keepSearching && recommendedCards.Count < 2);
+            return recommendedCards;
         }
 
         /// <summary>
@@ -853,10 +853,10 @@ namespace GameDll
                 {
                     if (recommondCard[i] == cards[j])
                     {
-                        GameObject gameObject = GuideMgr.GetInstance().ShowMsgTipOnTransPos(cards[j].GetTransform(), "GuideUseSkillSed", new Vector3(0f, 0f, 0f), "");
+                        GameObject tipObject = GuideMgr.GetInstance().ShowMsgTipOnTransPos(cards[j].GetTransform(), "GuideUseSkillSed", new Vector3(0f, 0f, 0f), "");
                         // The tip object is named after the serial id so it can be found for that
                         // card.
-                        gameObject.name = string.Concat(recommondCard[i].m_SerialId);
+                        tipObject.name = string.Concat(recommondCard[i].m_SerialId);
                         break;
                     }
                 }
@@ -894,22 +894,22 @@ namespace GameDll
         {
             Fighter fighter = fighterObj as Fighter;
             CardZone handZone = fighter.m_HandZone;
-            Card card = null;
+            Card lastCard = null;
 
             DealHandCardsBhvArg dealHandCardsBhvArg = m_Args as DealHandCardsBhvArg;
             DealHandCardsResultBhvArg dealHandCardsResultBhvArg = m_Args as DealHandCardsResultBhvArg;
-            List<Card> list = new List<Card>();
-            int num = 0;
+            List<Card> handCards = new List<Card>();
+            int initialCount = 0;
             if (dealHandCardsBhvArg != null)
             {
-                list = dealHandCardsBhvArg.m_Cards;
-                num = dealHandCardsBhvArg.m_InitedNum;
+                handCards = dealHandCardsBhvArg.m_Cards;
+                initialCount = dealHandCardsBhvArg.m_InitedNum;
             }
 
             if (dealHandCardsResultBhvArg != null)
             {
-                list = dealHandCardsResultBhvArg.m_Cards;
-                num = dealHandCardsResultBhvArg.m_InitedNum;
+                handCards = dealHandCardsResultBhvArg.m_Cards;
+                initialCount = dealHandCardsResultBhvArg.m_InitedNum;
                 foreach (Card delCard in dealHandCardsResultBhvArg.m_DelCards)
                 {
                     if (delCard.GetGameObject() != null)
@@ -925,42 +925,42 @@ namespace GameDll
             // destroyed if it is a dummy.
             if (!handZone.m_IsLocalFighterCanSee)
             {
-                foreach (Card cardModel2 in handZone.m_CardModels)
+                foreach (Card existingModel in handZone.m_CardModels)
                 {
                     // Existing models are appended only until the list reaches the initial count,
                     // so real models are reused before any dummy is made.
-                    if (list.Count >= num)
+                    if (handCards.Count >= initialCount)
                     {
                         break;
                     }
 
-                    if (!list.Contains(cardModel2))
+                    if (!handCards.Contains(existingModel))
                     {
-                        list.Add(cardModel2);
+                        handCards.Add(existingModel);
                     }
                 }
 
-                int num2 = list.Count - num;
-                if (num2 > 0)
+                int excessCount = handCards.Count - initialCount;
+                if (excessCount > 0)
                 {
-                    for (int i = 0; i < num2; i++)
+                    for (int i = 0; i < excessCount; i++)
                     {
-                        Card card2 = list[0];
-                        list.RemoveAt(0);
-                        if (card2 != null && card2.m_RenderType == ECardRenderType.Dummy)
+                        Card removedCard = handCards[0];
+                        handCards.RemoveAt(0);
+                        if (removedCard != null && removedCard.m_RenderType == ECardRenderType.Dummy)
                         {
-                            Object.Destroy(card2.GetGameObject());
+                            Object.Destroy(removedCard.GetGameObject());
                         }
                     }
                 }
 
-                if (num2 < 0)
+                if (excessCount < 0)
                 {
-                    for (int j = 0; j < -num2; j++)
+                    for (int j = 0; j < -excessCount; j++)
                     {
-                        Card card3 = MoveCard.CreateDummyCard(null, handZone);
-                        card3.GetGameObject().SetActive(value: true);
-                        list.Add(card3);
+                        Card dummyCard = MoveCard.CreateDummyCard(null, handZone);
+                        dummyCard.GetGameObject().SetActive(value: true);
+                        handCards.Add(dummyCard);
                     }
                 }
             }
@@ -971,7 +971,7 @@ namespace GameDll
             foreach (Card cardModel in handZone.m_CardModels)
             {
                 cardModel.GetGameObject().SetActive(value: false);
-                if (!list.Contains(cardModel) && cardModel != null && cardModel.m_RenderType == ECardRenderType.Dummy)
+                if (!handCards.Contains(cardModel) && cardModel != null && cardModel.m_RenderType == ECardRenderType.Dummy)
                 {
                     Object.Destroy(cardModel.GetGameObject());
                 }
@@ -981,7 +981,7 @@ namespace GameDll
             foreach (Card enteredCardModel in handZone.m_EnteredCardModels)
             {
                 enteredCardModel.GetGameObject().SetActive(value: false);
-                if (!list.Contains(enteredCardModel) && enteredCardModel != null && enteredCardModel.m_RenderType == ECardRenderType.Dummy)
+                if (!handCards.Contains(enteredCardModel) && enteredCardModel != null && enteredCardModel.m_RenderType == ECardRenderType.Dummy)
                 {
                     Object.Destroy(enteredCardModel.GetGameObject());
                 }
@@ -996,14 +996,14 @@ namespace GameDll
                 ChooseTable chooseTable = Scene.Get().m_GameScene.m_ChooseTable;
                 if (chooseTable.IsActived() && (chooseTable.m_BhvType == BhvArgType.DealHandCards || chooseTable.m_BhvType == BhvArgType.DealHandCardsResult))
                 {
-                    List<Card> list2 = new List<Card>();
-                    list2.InsertRange(0, chooseTable.m_Cards);
-                    foreach (Card item in list)
+                    List<Card> tableCards = new List<Card>();
+                    tableCards.InsertRange(0, chooseTable.m_Cards);
+                    foreach (Card handCard in handCards)
                     {
-                        chooseTable.RemoveCard(item, false, false);
+                        chooseTable.RemoveCard(handCard, false, false);
                     }
 
-                    chooseTable.MoveToScreenCenter(list2);
+                    chooseTable.MoveToScreenCenter(tableCards);
                 }
 
                 if (chooseTable.m_BhvType != BhvArgType.DealHandCards && chooseTable.m_BhvType != BhvArgType.DealHandCardsResult)
@@ -1015,28 +1015,28 @@ namespace GameDll
             // Only the last non-null card gets the completion callback. If the list is empty,
             // completion is immediate below, so the behaviour cannot hang waiting for a card
             // action.
-            foreach (Card item2 in list)
+            foreach (Card handCard in handCards)
             {
-                if (item2 != null)
+                if (handCard != null)
                 {
-                    handZone.AddCardModel(item2);
-                    card = item2;
-                    Scene.Get().DebugCard(fighter.m_FighterIndex + " 初始化的手牌 ", item2);
+                    handZone.AddCardModel(handCard);
+                    lastCard = handCard;
+                    Scene.Get().DebugCard(fighter.m_FighterIndex + " 初始化的手牌 ", handCard);
                     // Hand text is hidden only when no choose table is open; while the table shows
                     // the cards, their text must stay visible.
-                    if (!Scene.Get().m_GameScene.m_ChooseTable.IsActived() && item2 != null && item2.GetCardRender() != null)
+                    if (!Scene.Get().m_GameScene.m_ChooseTable.IsActived() && handCard != null && handCard.GetCardRender() != null)
                     {
-                        item2.GetCardRender().HidenTextInHand(isHid: true);
+                        handCard.GetCardRender().HidenTextInHand(isHid: true);
                     }
                 }
             }
             CardZoneLayout.RefreshCardZone(handZone, null, refreshENtryCardModel: true);
-            if (card != null)
+            if (lastCard != null)
             {
                 CardAction cardAction = CardAction.CreateCallBackFun();
                 cardAction.m_CallBackFun1 += SetHandCardZoneEnterModels;
                 cardAction.m_CallFunArg1 = fighter;
-                card.PushAction(cardAction);
+                lastCard.PushAction(cardAction);
             }
             else
             {
@@ -1052,21 +1052,21 @@ namespace GameDll
         public void OnClientDealRequest(List<Card> cards)
         {
             Packet packet = Scene.Get().m_GameConn.BeginWritePacket(1036);
-            ushort num = 0;
+            ushort selectedCount = 0;
             foreach (Card card in cards)
             {
                 if (card.m_State == Card.EState.Seled)
                 {
-                    num++;
+                    selectedCount++;
                 }
             }
 
-            packet.Write(num);
-            foreach (Card card2 in cards)
+            packet.Write(selectedCount);
+            foreach (Card tableCard in cards)
             {
-                if (card2.m_State == Card.EState.Seled)
+                if (tableCard.m_State == Card.EState.Seled)
                 {
-                    packet.Write(card2.m_SerialId);
+                    packet.Write(tableCard.m_SerialId);
                 }
             }
 
@@ -1116,39 +1116,39 @@ namespace GameDll
                 return;
             }
 
-            bool flag = dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter();
-            List<Card> list = handZoneModel.m_CardModels;
+            bool isLocalFighter = dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter();
+            List<Card> sourceCards = handZoneModel.m_CardModels;
             // For the local fighter with an open table, the table's cards are the source and the
             // table is retagged as a result table, so later closing checks match this behaviour.
-            if (flag && chooseTable.IsActived())
+            if (isLocalFighter && chooseTable.IsActived())
             {
-                list = chooseTable.m_Cards;
+                sourceCards = chooseTable.m_Cards;
                 chooseTable.m_BhvType = m_Args.GetAType();
             }
-            Card card = null;
+            Card lastReturnedCard = null;
             // When the server sends only a count, the first N cards of the current list are
             // treated as the replaced ones, which assumes the list holds at least that many.
             if (dealHandCardsReslt.m_DelCards.Count == 0)
             {
                 for (int i = 0; i < dealHandCardsReslt.m_NumChanged; i++)
                 {
-                    dealHandCardsReslt.m_DelCards.Add(list[i]);
+                    dealHandCardsReslt.m_DelCards.Add(sourceCards[i]);
                 }
             }
 
-            foreach (Card item in list)
+            foreach (Card sourceCard in sourceCards)
             {
-                if (item != null && dealHandCardsReslt.m_DelCards.Contains(item))
+                if (sourceCard != null && dealHandCardsReslt.m_DelCards.Contains(sourceCard))
                 {
-                    CardAction cardAction = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform, 0.5f, isBlack: false);
-                    item.PushAction(cardAction);
-                    card = item;
+                    CardAction moveToLibraryAction = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform, 0.5f, isBlack: false);
+                    sourceCard.PushAction(moveToLibraryAction);
+                    lastReturnedCard = sourceCard;
                 }
             }
 
             foreach (Card delCard in dealHandCardsReslt.m_DelCards)
             {
-                if (flag)
+                if (isLocalFighter)
                 {
                     chooseTable.RemoveCard(delCard, false, false);
                 }
@@ -1156,11 +1156,11 @@ namespace GameDll
                 handZoneModel.RemoveCardModel(delCard);
             }
 
-            if (card != null)
+            if (lastReturnedCard != null)
             {
-                CardAction cardAction2 = CardAction.CreateCallBackFun();
-                cardAction2.m_CallBackFun += DealCardsAfterEnterLibZone;
-                card.PushAction(cardAction2);
+                CardAction callbackAction = CardAction.CreateCallBackFun();
+                callbackAction.m_CallBackFun += DealCardsAfterEnterLibZone;
+                lastReturnedCard.PushAction(callbackAction);
                 LogUtil.Log("换掉桌面的牌，移到卡堆");
             }
             else
@@ -1173,37 +1173,37 @@ namespace GameDll
         {
             DealHandCardsResultBhvArg dealHandCardsReslt = m_Args as DealHandCardsResultBhvArg;
             CardZone handZone = dealHandCardsReslt.m_Fighter.m_HandZone;
-            bool flag = dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter();
+            bool isLocalFighter = dealHandCardsReslt.m_Fighter == Scene.Get().GetLocalFighter();
             ChooseTable chooseTable = Scene.Get().m_GameScene.m_ChooseTable;
             foreach (Card delCard in dealHandCardsReslt.m_DelCards)
             {
                 delCard.GetGameObject().SetActive(value: false);
             }
 
-            Card card = null;
+            Card lastNewCard = null;
             // Hidden redeals carry no card identities, so one dummy per changed card is created to
             // animate the draw.
             if (dealHandCardsReslt.m_NewCards.Count == 0)
             {
                 for (int i = 0; i < dealHandCardsReslt.m_NumChanged; i++)
                 {
-                    Card card2 = MoveCard.CreateDummyCard(null, handZone);
-                    card2.GetGameObject().SetActive(value: true);
-                    dealHandCardsReslt.m_NewCards.Add(card2);
+                    Card dummyCard = MoveCard.CreateDummyCard(null, handZone);
+                    dummyCard.GetGameObject().SetActive(value: true);
+                    dealHandCardsReslt.m_NewCards.Add(dummyCard);
                 }
             }
-            if (flag)
+            if (isLocalFighter)
             {
                 foreach (Card newCard in dealHandCardsReslt.m_NewCards)
                 {
                     if (newCard != null)
                     {
-                        Transform parent = dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform;
-                        newCard.PushAction(CardAction.CreateInitPos(parent, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
+                        Transform libraryTransform = dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform;
+                        newCard.PushAction(CardAction.CreateInitPos(libraryTransform, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
                         chooseTable.AppendToEmptySlot(newCard, BhvArgType.DealHandCards);
                         handZone.AddCardModel(newCard);
                         newCard.GetGameObject().SetActive(value: true);
-                        card = newCard;
+                        lastNewCard = newCard;
                     }
                 }
                 // The table now holds the final hand in order; it is copied into m_Cards so the
@@ -1211,14 +1211,14 @@ namespace GameDll
                 dealHandCardsReslt.m_Cards.Clear();
                 dealHandCardsReslt.m_Cards.InsertRange(0, chooseTable.m_Cards);
                 chooseTable.AllCardsEntryFinished();
-                if (card != null)
+                if (lastNewCard != null)
                 {
                     // Holds the new cards on screen for 1.5 s before they move into the hand.
-                    card.PushAction(CardAction.CreateDelayTime(1.5f));
-                    CardAction cardAction = CardAction.CreateCallBackFun();
-                    cardAction.m_CallBackFun1 += RunHandCardEnterZoneAction;
-                    cardAction.m_CallFunArg1 = dealHandCardsReslt.m_Fighter;
-                    card.PushAction(cardAction);
+                    lastNewCard.PushAction(CardAction.CreateDelayTime(1.5f));
+                    CardAction callbackAction = CardAction.CreateCallBackFun();
+                    callbackAction.m_CallBackFun1 += RunHandCardEnterZoneAction;
+                    callbackAction.m_CallFunArg1 = dealHandCardsReslt.m_Fighter;
+                    lastNewCard.PushAction(callbackAction);
                     LogUtil.Log("展示新换的牌");
                 }
                 else
@@ -1228,22 +1228,22 @@ namespace GameDll
             }
             else
             {
-                foreach (Card newCard2 in dealHandCardsReslt.m_NewCards)
+                foreach (Card newCard in dealHandCardsReslt.m_NewCards)
                 {
-                    handZone.AddCardModel(newCard2);
-                    newCard2.GetGameObject().SetActive(value: true);
-                    Transform parent2 = dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform;
-                    newCard2.PushAction(CardAction.CreateInitPos(parent2, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
-                    CardAction cardAction2 = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_HandZone.m_Transform, 0.5f, isBlack: false);
-                    newCard2.PushAction(cardAction2);
-                    card = newCard2;
+                    handZone.AddCardModel(newCard);
+                    newCard.GetGameObject().SetActive(value: true);
+                    Transform libraryTransform = dealHandCardsReslt.m_Fighter.m_LibraryZone.m_Transform;
+                    newCard.PushAction(CardAction.CreateInitPos(libraryTransform, new Vector3(0f, 0f, 0f), !handZone.m_IsLocalFighterCanSee));
+                    CardAction moveToHandAction = CardAction.CreateMoveTo(dealHandCardsReslt.m_Fighter.m_HandZone.m_Transform, 0.5f, isBlack: false);
+                    newCard.PushAction(moveToHandAction);
+                    lastNewCard = newCard;
                 }
-                if (card != null)
+                if (lastNewCard != null)
                 {
-                    CardAction cardAction3 = CardAction.CreateCallBackFun();
-                    cardAction3.m_CallBackFun1 += RunHandCardEnterZoneAction;
-                    cardAction3.m_CallFunArg1 = dealHandCardsReslt.m_Fighter;
-                    card.PushAction(cardAction3);
+                    CardAction callbackAction = CardAction.CreateCallBackFun();
+                    callbackAction.m_CallBackFun1 += RunHandCardEnterZoneAction;
+                    callbackAction.m_CallFunArg1 = dealHandCardsReslt.m_Fighter;
+                    lastNewCard.PushAction(callbackAction);
                 }
                 else
                 {
@@ -1330,17 +1330,17 @@ namespace GameDll
                     GameObject weaponNode = creatureCard.GetCardRender().GetWeaponNode(i);
                     if (weaponNode != null && weaponNode.transform.childCount > 0)
                     {
-                        Transform[] array = new Transform[weaponNode.transform.childCount];
+                        Transform[] weaponChildren = new Transform[weaponNode.transform.childCount];
                         for (int j = 0; j < weaponNode.transform.childCount; j++)
                         {
-                            array[j] = weaponNode.transform.GetChild(j);
+                            weaponChildren[j] = weaponNode.transform.GetChild(j);
                         }
-                        for (int k = 0; k < array.Length; k++)
+                        for (int k = 0; k < weaponChildren.Length; k++)
                         {
-                            Transform transform = array[k];
-                            if (transform != null && transform.gameObject.name.Contains("Card"))
+                            Transform weaponChild = weaponChildren[k];
+                            if (weaponChild != null && weaponChild.gameObject.name.Contains("Card"))
                             {
-                                transform.SetParent(creatureCard.GetCardRender().GetObject().transform.parent, worldPositionStays: true);
+                                weaponChild.SetParent(creatureCard.GetCardRender().GetObject().transform.parent, worldPositionStays: true);
                                 LogUtil.Log("TTTTTooooooRRRRRRRRemove Weapon Node " + i);
                             }
                         }
@@ -1401,13 +1401,13 @@ namespace GameDll
                 }
                 else
                 {
-                    CardAction cardAction = CardAction.CreateCallBackFun();
-                    cardAction.m_CallBackFun = delegate
+                    CardAction deathEffectAction = CardAction.CreateCallBackFun();
+                    deathEffectAction.m_CallBackFun = delegate
                     {
                         SoundPlayMgr.GetInstance().PlayEffect("siwang_guaiwu");
                         ParticleSystemMgr.ShowEffect(moveCardBhvArg.m_Card.GetGameObject().transform.parent, ParticleConfig.ParticleType_CreatureDead, true, 0f, 0f);
                     };
-                    moveCardBhvArg.m_Card.PushAction(cardAction);
+                    moveCardBhvArg.m_Card.PushAction(deathEffectAction);
                     moveCardBhvArg.m_Card.PushAction(CardAction.CreateDelayTime(0.4f));
                 }
             }
@@ -1423,10 +1423,10 @@ namespace GameDll
             }
             // MoveCard.Move may create the card when the argument had none; the result is stored
             // so AfterOnCompleted works on the same card.
-            Card card = MoveCard.Move(moveCardBhvArg.m_Card, moveCardBhvArg.m_FromZone, moveCardBhvArg.m_ToZone, moveCardBhvArg.m_MoveCardArg);
+            Card movedCard = MoveCard.Move(moveCardBhvArg.m_Card, moveCardBhvArg.m_FromZone, moveCardBhvArg.m_ToZone, moveCardBhvArg.m_MoveCardArg);
             if (moveCardBhvArg.m_Card == null)
             {
-                moveCardBhvArg.m_Card = card;
+                moveCardBhvArg.m_Card = movedCard;
             }
 
             if (moveCardBhvArg.m_ToZone != null && moveCardBhvArg.m_Card.GetGameObject() != null && !moveCardBhvArg.m_ToZone.m_IsLocalFighterCanSee)
@@ -1441,10 +1441,10 @@ namespace GameDll
                     moveCardBhvArg.m_Card.GetCardRender().HidenTextInGraveyard(isInGraveyard: false);
                 }
 
-                Transform transform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
-                if ((bool)transform)
+                Transform maskTransform = moveCardBhvArg.m_ToZone.m_Transform.Find("mask");
+                if ((bool)maskTransform)
                 {
-                    transform.gameObject.SetActive(moveCardBhvArg.m_ToZone.m_Transform.childCount > 1);
+                    maskTransform.gameObject.SetActive(moveCardBhvArg.m_ToZone.m_Transform.childCount > 1);
                 }
             }
 
@@ -1467,8 +1467,8 @@ namespace GameDll
 
             if (moveCardBhvArg.m_FromZone != null && moveCardBhvArg.m_ToZone != null && moveCardBhvArg.m_FromZone.GetCardZoneType() != ECardZone.Battle && moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Battle)
             {
-                CardAction cardAction2 = CardAction.CreateCallBackFun();
-                cardAction2.m_CallBackFun1 += delegate
+                CardAction enterBattleAction = CardAction.CreateCallBackFun();
+                enterBattleAction.m_CallBackFun1 += delegate
                 {
                     if (moveCardBhvArg.m_Card.ToCreatureCard() != null)
                     {
@@ -1491,12 +1491,12 @@ namespace GameDll
 
                     SoundPlayMgr.GetInstance().PlayCardVoice("enterbattle", moveCardBhvArg.m_Card, (int)moveCardBhvArg.m_Card.m_SerialId);
                 };
-                moveCardBhvArg.m_Card.PushAction(cardAction2);
-                string text = "";
+                moveCardBhvArg.m_Card.PushAction(enterBattleAction);
+                string talkText = "";
                 float delayTime = 0f;
-                if (CreatureCardTalk.GetInstance().ShowTalk(moveCardBhvArg.m_Card, ref text, ref delayTime))
+                if (CreatureCardTalk.GetInstance().ShowTalk(moveCardBhvArg.m_Card, ref talkText, ref delayTime))
                 {
-                    moveCardBhvArg.m_Card.PushAction(CardAction.CreateCreatureCardTalk(text));
+                    moveCardBhvArg.m_Card.PushAction(CardAction.CreateCreatureCardTalk(talkText));
                     if (delayTime > 0.001f)
                     {
                         moveCardBhvArg.m_Card.PushAction(CardAction.CreateDelayTime(delayTime));
@@ -1506,34 +1506,34 @@ namespace GameDll
 
             // Without an action handler, nothing would run the completion action, so completion is
             // immediate.
-            if (card != null && card.GetActionHandler() != null)
+            if (movedCard != null && movedCard.GetActionHandler() != null)
             {
                 // When a shown opponent card listed in the guide goes from hand to stack, 0.5 s is
                 // added so the guide tip can appear.
-                if (card.GetOwner() != Scene.Get().GetLocalFighter() && Player.m_LocalPlayer.m_Guide != null && Player.m_LocalPlayer.m_Guide.HasGuide(EGuideType.ShowCardsTips) && moveCardBhvArg.m_FromZone.GetCardZoneType() == ECardZone.Hand && moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Stack)
+                if (movedCard.GetOwner() != Scene.Get().GetLocalFighter() && Player.m_LocalPlayer.m_Guide != null && Player.m_LocalPlayer.m_Guide.HasGuide(EGuideType.ShowCardsTips) && moveCardBhvArg.m_FromZone.GetCardZoneType() == ECardZone.Hand && moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Stack)
                 {
-                    bool flag = false;
+                    bool isGuideShowCard = false;
                     for (int i = 0; i < Player.m_LocalPlayer.m_Guide.m_ShowCards.Count; i++)
                     {
-                        if (Player.m_LocalPlayer.m_Guide.m_ShowCards[i] == card.GetCardData().GetId())
+                        if (Player.m_LocalPlayer.m_Guide.m_ShowCards[i] == movedCard.GetCardData().GetId())
                         {
-                            flag = true;
+                            isGuideShowCard = true;
                             break;
                         }
                     }
-                    if (flag)
+                    if (isGuideShowCard)
                     {
-                        card.PushAction(CardAction.CreateDelayTime(0.5f));
+                        movedCard.PushAction(CardAction.CreateDelayTime(0.5f));
                     }
                 }
 
                 // Magic on the stack is held 1 s so it can be read.
-                if (moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Stack && card.GetCardData() != null && card.GetCardData().IsMagic())
+                if (moveCardBhvArg.m_ToZone.GetCardZoneType() == ECardZone.Stack && movedCard.GetCardData() != null && movedCard.GetCardData().IsMagic())
                 {
-                    card.PushAction(CardAction.CreateDelayTime(1f));
+                    movedCard.PushAction(CardAction.CreateDelayTime(1f));
                 }
 
-                PushCompleteFun(card);
+                PushCompleteFun(movedCard);
             }
             else
             {
@@ -1573,23 +1573,23 @@ namespace GameDll
                 return;
             }
 
-            CardAction cardAction = CardAction.Create(ECardAct.Block, 0f);
-            cardAction.m_BhvArg = m_Args;
-            blockCard.PushAction(cardAction);
-            CardAction cardAction2 = CardAction.Create(ECardAct.ATTACK, 0f);
-            cardAction2.m_BhvArg = attackArg;
-            castCard.PushAction(cardAction2);
-            CardAction cardAction3 = CardAction.CreateCallBackFun();
-            cardAction3.m_CallBackFun1 += UnBlockAtkedCard;
-            cardAction3.m_CallFunArg1 = attackArg;
-            castCard.PushAction(cardAction3);
+            CardAction blockAction = CardAction.Create(ECardAct.Block, 0f);
+            blockAction.m_BhvArg = m_Args;
+            blockCard.PushAction(blockAction);
+            CardAction attackAction = CardAction.Create(ECardAct.ATTACK, 0f);
+            attackAction.m_BhvArg = attackArg;
+            castCard.PushAction(attackAction);
+            CardAction unblockAction = CardAction.CreateCallBackFun();
+            unblockAction.m_CallBackFun1 += UnBlockAtkedCard;
+            unblockAction.m_CallFunArg1 = attackArg;
+            castCard.PushAction(unblockAction);
             PushCompleteFun(castCard);
             // Under a multi-attack buff the attacker stays forward; ActiveAtkEnd returns it to its
             // slot later.
             if (!attackArg.m_HasMulitAttackBuff)
             {
-                CardAction cardAction4 = CardAction.CreateMoveTo(castCard.GetTransform().parent, 0.1f, isBlack: false);
-                castCard.PushAction(cardAction4);
+                CardAction moveBackAction = CardAction.CreateMoveTo(castCard.GetTransform().parent, 0.1f, isBlack: false);
+                castCard.PushAction(moveBackAction);
             }
         }
 
@@ -1600,11 +1600,11 @@ namespace GameDll
         public void ActiveAtkEnd()
         {
             AttackEnd atkedEnd = (AttackEnd)m_Args;
-            Card cardBySerialId = Scene.Get().GetCardBySerialId(atkedEnd.m_CastCardId);
-            if (cardBySerialId != null)
+            Card castCard = Scene.Get().GetCardBySerialId(atkedEnd.m_CastCardId);
+            if (castCard != null)
             {
-                CardAction cardAction = CardAction.CreateMoveTo(cardBySerialId.GetTransform().parent, 0.1f, isBlack: false);
-                cardBySerialId.PushAction(cardAction);
+                CardAction cardAction = CardAction.CreateMoveTo(castCard.GetTransform().parent, 0.1f, isBlack: false);
+                castCard.PushAction(cardAction);
             }
             OnCompleted();
         }
@@ -1709,23 +1709,23 @@ namespace GameDll
                     {
                         // The effect is rotated 180 degrees for the opponent's side and only plays
                         // on a loss or a zero change.
-                        float num = (proptUpdateArg.m_Card.GetControler() == Scene.Get().GetLocalFighter()) ? 0f : 180f;
+                        float effectAngle = (proptUpdateArg.m_Card.GetControler() == Scene.Get().GetLocalFighter()) ? 0f : 180f;
                         if (proptUpdateArg.m_DelVal <= 0)
                         {
-                            ParticleSystemMgr.ShowEffect(proptUpdateArg.m_Card.GetControler().m_HeroCard.GetTransform(), ParticleConfig.ParticleType_XiuweiDel, true, num, 0f);
+                            ParticleSystemMgr.ShowEffect(proptUpdateArg.m_Card.GetControler().m_HeroCard.GetTransform(), ParticleConfig.ParticleType_XiuweiDel, true, effectAngle, 0f);
                         }
                     }
                     else if (proptUpdateArg.m_ProptType == CardProptType.AtkPower)
                     {
-                        Card card = infor.m_CasterCard;
+                        Card casterCard = infor.m_CasterCard;
                         Card dest = proptUpdateArg.m_Card;
-                        if (card != null && dest != null)
+                        if (casterCard != null && dest != null)
                         {
-                            if ((card.GetGameObject() != null && card.GetGameObject().activeInHierarchy) || (dest.GetGameObject() != null && dest.GetGameObject().activeInHierarchy))
+                            if ((casterCard.GetGameObject() != null && casterCard.GetGameObject().activeInHierarchy) || (dest.GetGameObject() != null && dest.GetGameObject().activeInHierarchy))
                             {
-                                if (ParticleSystemMgr.HasBigSkillEffect(card) && m_BhvType == BhvArgType.ProptUpdate)
+                                if (ParticleSystemMgr.HasBigSkillEffect(casterCard) && m_BhvType == BhvArgType.ProptUpdate)
                                 {
-                                    ParticleSystemMgr.BigSkillEffect data = ParticleSystemMgr.m_BigSkillEffects[(ushort)card.GetCardData().GetId()];
+                                    ParticleSystemMgr.BigSkillEffect data = ParticleSystemMgr.m_BigSkillEffects[(ushort)casterCard.GetCardData().GetId()];
                                     CardAction cardAction = CardAction.CreateCallBackFun();
                                     cardAction.m_CallBackFun = delegate
                                     {
@@ -1765,21 +1765,21 @@ namespace GameDll
 
             if (skillInfor != null && skillInfor.m_CasterCard != null)
             {
-                Card card = skillInfor.m_CasterCard;
-                Card card2 = target;
-                if (card != null && card2 != null)
+                Card casterCard = skillInfor.m_CasterCard;
+                Card targetCard = target;
+                if (casterCard != null && targetCard != null)
                 {
                     // If either card is off screen, only the target's damage figure is shown, and
                     // only for property updates where the target is visible; no projectile is
                     // sent.
-                    if (card.GetGameObject() == null || !card.GetGameObject().activeInHierarchy || card2.GetGameObject() == null || !card2.GetGameObject().activeInHierarchy)
+                    if (casterCard.GetGameObject() == null || !casterCard.GetGameObject().activeInHierarchy || targetCard.GetGameObject() == null || !targetCard.GetGameObject().activeInHierarchy)
                     {
                         if (m_BhvType == BhvArgType.ProptUpdate)
                         {
-                            ProptUpdateArg arg0 = (ProptUpdateArg)m_Args;
-                            if (card2.GetGameObject() != null && card2.GetGameObject().activeInHierarchy)
+                            ProptUpdateArg proptUpdateArg = (ProptUpdateArg)m_Args;
+                            if (targetCard.GetGameObject() != null && targetCard.GetGameObject().activeInHierarchy)
                             {
-                                PlaySkillAtkEfts(arg0);
+                                PlaySkillAtkEfts(proptUpdateArg);
                             }
                         }
 
@@ -1789,30 +1789,30 @@ namespace GameDll
                     // Cards with a big skill effect get only the hit effect, an optional delay and
                     // the damage figure on the target; the flight itself is driven by
                     // ShowBigSkillEffect.
-                    if (ParticleSystemMgr.HasBigSkillEffect(card))
+                    if (ParticleSystemMgr.HasBigSkillEffect(casterCard))
                     {
                         if (m_BhvType == BhvArgType.ProptUpdate)
                         {
-                            ParticleSystemMgr.BigSkillEffect data = ParticleSystemMgr.m_BigSkillEffects[(ushort)card.GetCardData().GetId()];
-                            CardAction cardAction = CardAction.CreateCallBackFun();
-                            cardAction.m_CallBackFun = delegate
+                            ParticleSystemMgr.BigSkillEffect data = ParticleSystemMgr.m_BigSkillEffects[(ushort)casterCard.GetCardData().GetId()];
+                            CardAction hitEffectAction = CardAction.CreateCallBackFun();
+                            hitEffectAction.m_CallBackFun = delegate
                             {
-                                ParticleSystemMgr.ShowEffect(card2.GetTransform(), data.m_hitEfffectName, true, 0f, 0f);
+                                ParticleSystemMgr.ShowEffect(targetCard.GetTransform(), data.m_hitEfffectName, true, 0f, 0f);
                             };
-                            card2.PushAction(cardAction);
+                            targetCard.PushAction(hitEffectAction);
                             if (data.m_HitDelayShowDamageTime > 0.001f)
                             {
-                                card2.PushAction(CardAction.CreateDelayTime(data.m_HitDelayShowDamageTime));
+                                targetCard.PushAction(CardAction.CreateDelayTime(data.m_HitDelayShowDamageTime));
                             }
-                            ProptUpdateArg arg = (ProptUpdateArg)m_Args;
-                            CardAction cardAction2 = CardAction.CreateCallBackFun();
-                            cardAction2.m_CallBackFun1 += PlaySkillAtkEfts;
-                            cardAction2.m_CallFunArg1 = arg;
-                            card2.PushAction(cardAction2);
+                            ProptUpdateArg proptUpdateArg = (ProptUpdateArg)m_Args;
+                            CardAction damageAction = CardAction.CreateCallBackFun();
+                            damageAction.m_CallBackFun1 += PlaySkillAtkEfts;
+                            damageAction.m_CallFunArg1 = proptUpdateArg;
+                            targetCard.PushAction(damageAction);
                             // An extra 0.5 s lets a dying creature's damage show before it leaves.
-                            if (card2.ToCreatureCard() != null && card2.ToCreatureCard().IsDead())
+                            if (targetCard.ToCreatureCard() != null && targetCard.ToCreatureCard().IsDead())
                             {
-                                card2.PushAction(CardAction.CreateDelayTime(0.5f));
+                                targetCard.PushAction(CardAction.CreateDelayTime(0.5f));
                             }
                         }
 
@@ -1821,10 +1821,10 @@ namespace GameDll
 
                     // Checked before the block is pushed, so a skill attack already queued on the
                     // target for this resolve is not doubled.
-                    bool hasAction = card2.GetActionHandler().FindActionByRsolveId(skillInfor.m_ResolveSerialId);
-                    CardAction cardAction4 = CardAction.Create(ECardAct.Block, 0f);
-                    cardAction4.m_BhvArg = m_Args;
-                    card2.PushAction(cardAction4);
+                    bool hasAction = targetCard.GetActionHandler().FindActionByRsolveId(skillInfor.m_ResolveSerialId);
+                    CardAction targetBlockAction = CardAction.Create(ECardAct.Block, 0f);
+                    targetBlockAction.m_BhvArg = m_Args;
+                    targetCard.PushAction(targetBlockAction);
                     float delayTime = 0.5f;
                     if (skillInfor.m_CasterCard.m_isHero && skillInfor.m_SkillData.m_SkillType == ESkillType.Trigger)
                     {
@@ -1832,65 +1832,65 @@ namespace GameDll
                     }
                     // With a one-bullet effect, several targets share one projectile: the attack
                     // is queued on the caster only if it is not already there for this resolve.
-                    if (ParticleSystemMgr.IsSkillBulletEffectOnlyOne(card, card2, skillInfor))
+                    if (ParticleSystemMgr.IsSkillBulletEffectOnlyOne(casterCard, targetCard, skillInfor))
                     {
-                        if (!card.GetActionHandler().FindSkillActionByRsolveId(skillInfor.m_ResolveSerialId))
+                        if (!casterCard.GetActionHandler().FindSkillActionByRsolveId(skillInfor.m_ResolveSerialId))
                         {
-                            CardAction cardAction6 = CardAction.CreateSkillAttack(target, skillInfor, delayTime);
-                            card.PushAction(cardAction6);
+                            CardAction skillAttackAction = CardAction.CreateSkillAttack(target, skillInfor, delayTime);
+                            casterCard.PushAction(skillAttackAction);
                         }
 
                         if (m_BhvType == BhvArgType.ProptUpdate)
                         {
-                            ProptUpdateArg arg2 = (ProptUpdateArg)m_Args;
-                            CardAction cardAction7 = CardAction.CreateCallBackFun();
-                            cardAction7.m_CallBackFun1 += PlaySkillAtkEfts;
-                            cardAction7.m_CallFunArg1 = arg2;
-                            card.PushAction(cardAction7);
-                            if (card2.ToCreatureCard() != null && card2.ToCreatureCard().IsDead())
+                            ProptUpdateArg proptUpdateArg = (ProptUpdateArg)m_Args;
+                            CardAction damageAction = CardAction.CreateCallBackFun();
+                            damageAction.m_CallBackFun1 += PlaySkillAtkEfts;
+                            damageAction.m_CallFunArg1 = proptUpdateArg;
+                            casterCard.PushAction(damageAction);
+                            if (targetCard.ToCreatureCard() != null && targetCard.ToCreatureCard().IsDead())
                             {
-                                card.PushAction(CardAction.CreateDelayTime(0.5f));
+                                casterCard.PushAction(CardAction.CreateDelayTime(0.5f));
                             }
                         }
 
-                        CardAction cardAction9 = CardAction.CreateCallBackFun();
-                        cardAction9.m_CallBackFun1 += UnBlockSkillAtkCard;
-                        cardAction9.m_CallFunArg1 = m_Args;
-                        card.PushAction(cardAction9);
+                        CardAction unblockAction = CardAction.CreateCallBackFun();
+                        unblockAction.m_CallBackFun1 += UnBlockSkillAtkCard;
+                        unblockAction.m_CallFunArg1 = m_Args;
+                        casterCard.PushAction(unblockAction);
                     }
                     else
                     {
                         // Otherwise the caster is blocked, and its attack, damage and unblock run
                         // as one sequence, so the steps cannot interleave with other queued
                         // actions.
-                        CardAction cardAction10 = CardAction.Create(ECardAct.Block, 0f);
-                        cardAction10.m_BhvArg = m_Args;
-                        card.PushAction(cardAction10);
-                        List<CardAction> list = new List<CardAction>();
+                        CardAction casterBlockAction = CardAction.Create(ECardAct.Block, 0f);
+                        casterBlockAction.m_BhvArg = m_Args;
+                        casterCard.PushAction(casterBlockAction);
+                        List<CardAction> actionSequence = new List<CardAction>();
                         if (!hasAction)
                         {
-                            CardAction item = CardAction.CreateSkillAttack(target, skillInfor, delayTime);
-                            list.Add(item);
+                            CardAction skillAttackAction = CardAction.CreateSkillAttack(target, skillInfor, delayTime);
+                            actionSequence.Add(skillAttackAction);
                         }
 
                         if (m_BhvType == BhvArgType.ProptUpdate)
                         {
-                            ProptUpdateArg arg3 = (ProptUpdateArg)m_Args;
-                            CardAction cardAction11 = CardAction.CreateCallBackFun();
-                            cardAction11.m_CallBackFun1 += PlaySkillAtkEfts;
-                            cardAction11.m_CallFunArg1 = arg3;
-                            list.Add(cardAction11);
-                            if (card2.ToCreatureCard() != null && card2.ToCreatureCard().IsDead())
+                            ProptUpdateArg proptUpdateArg = (ProptUpdateArg)m_Args;
+                            CardAction damageAction = CardAction.CreateCallBackFun();
+                            damageAction.m_CallBackFun1 += PlaySkillAtkEfts;
+                            damageAction.m_CallFunArg1 = proptUpdateArg;
+                            actionSequence.Add(damageAction);
+                            if (targetCard.ToCreatureCard() != null && targetCard.ToCreatureCard().IsDead())
                             {
-                                list.Add(CardAction.CreateDelayTime(0.5f));
+                                actionSequence.Add(CardAction.CreateDelayTime(0.5f));
                             }
                         }
 
-                        CardAction cardAction13 = CardAction.CreateCallBackFun();
-                        cardAction13.m_CallBackFun1 += UnBlockSkillAtkCard;
-                        cardAction13.m_CallFunArg1 = m_Args;
-                        list.Add(cardAction13);
-                        card.GetActionHandler().RunAction(CardAction.CreateSequeue(list));
+                        CardAction unblockAction = CardAction.CreateCallBackFun();
+                        unblockAction.m_CallBackFun1 += UnBlockSkillAtkCard;
+                        unblockAction.m_CallFunArg1 = m_Args;
+                        actionSequence.Add(unblockAction);
+                        casterCard.GetActionHandler().RunAction(CardAction.CreateSequeue(actionSequence));
                     }
 
                     return true;
@@ -1912,27 +1912,27 @@ namespace GameDll
             }
 
             SwapSlotBhvArg swapSlotBhvArg = (SwapSlotBhvArg)m_Args;
-            Card card = swapSlotBhvArg.m_Card1;
-            Card card2 = swapSlotBhvArg.m_Card2;
-            CardZone zone = swapSlotBhvArg.m_Zone1;
-            CardZone zone2 = swapSlotBhvArg.m_Zone2;
-            zone.RemoveCardModel(card);
-            zone2.RemoveCardModel(card2);
+            Card firstCard = swapSlotBhvArg.m_Card1;
+            Card secondCard = swapSlotBhvArg.m_Card2;
+            CardZone firstZone = swapSlotBhvArg.m_Zone1;
+            CardZone secondZone = swapSlotBhvArg.m_Zone2;
+            firstZone.RemoveCardModel(firstCard);
+            secondZone.RemoveCardModel(secondCard);
 
-            zone.AddCardModel(card2, swapSlotBhvArg.m_Slot1);
-            zone2.AddCardModel(card, swapSlotBhvArg.m_Slot2);
+            firstZone.AddCardModel(secondCard, swapSlotBhvArg.m_Slot1);
+            secondZone.AddCardModel(firstCard, swapSlotBhvArg.m_Slot2);
 
-            card.GetActionHandler().PushAction(CardAction.CreateEnterZone(0.6f, zone2, swapSlotBhvArg.m_Slot2));
-            card2.GetActionHandler().PushAction(CardAction.CreateEnterZone(0.6f, zone, swapSlotBhvArg.m_Slot1));
-            PushCompleteFun(card);
-            if (card.GetCardRender() != null)
+            firstCard.GetActionHandler().PushAction(CardAction.CreateEnterZone(0.6f, secondZone, swapSlotBhvArg.m_Slot2));
+            secondCard.GetActionHandler().PushAction(CardAction.CreateEnterZone(0.6f, firstZone, swapSlotBhvArg.m_Slot1));
+            PushCompleteFun(firstCard);
+            if (firstCard.GetCardRender() != null)
             {
-                card.GetCardRender().ShowEffectOwnerUserNotSame(zone);
+                firstCard.GetCardRender().ShowEffectOwnerUserNotSame(firstZone);
             }
 
-            if (card2.GetCardRender() != null)
+            if (secondCard.GetCardRender() != null)
             {
-                card2.GetCardRender().ShowEffectOwnerUserNotSame(zone2);
+                secondCard.GetCardRender().ShowEffectOwnerUserNotSame(secondZone);
             }
         }
 
@@ -2024,10 +2024,10 @@ namespace GameDll
                     {
                         ctable.m_ResonStr = arg.m_SkillInfor.m_CasterCard.GetCardData().GetName() + " 效果";
                     }
-                    foreach (Card card2 in arg.m_Cards)
+                    foreach (Card cardToSort in arg.m_Cards)
                     {
-                        card2.GetGameObject().SetActive(value: true);
-                        ctable.PushCard(card2);
+                        cardToSort.GetGameObject().SetActive(value: true);
+                        ctable.PushCard(cardToSort);
                     }
                     ctable.PushCardEnded();
                     ctable.NeedSetReadyForBhv(this);
@@ -2084,10 +2084,10 @@ namespace GameDll
                     {
                         ctable.m_ResonStr = arg.m_SkillInfor.m_CasterCard.GetCardData().GetName() + " 效果";
                     }
-                    foreach (Card card2 in arg.m_Cards)
+                    foreach (Card cardToSee in arg.m_Cards)
                     {
-                        card2.GetGameObject().SetActive(value: true);
-                        ctable.PushCard(card2);
+                        cardToSee.GetGameObject().SetActive(value: true);
+                        ctable.PushCard(cardToSee);
                     }
 
                     ctable.PushCardEnded();
@@ -2110,26 +2110,26 @@ namespace GameDll
         public void OnClientDiscardResult(List<Card> cards)
         {
             DiscardCardBhvArg discardCardBhvArg = (DiscardCardBhvArg)m_Args;
-            uint num = 0u;
+            uint selectedCount = 0u;
             foreach (Card card in cards)
             {
                 if (card.m_State == Card.EState.Seled)
                 {
-                    num++;
+                    selectedCount++;
                 }
             }
 
-            if (num == discardCardBhvArg.m_Count)
+            if (selectedCount == discardCardBhvArg.m_Count)
             {
                 if (!Scene.Get().m_IsWatchMode)
                 {
                     Packet packet = SceneMgr.GetConn().BeginWritePacket(1089);
                     packet.Write((ushort)discardCardBhvArg.m_Count);
-                    foreach (Card card2 in cards)
+                    foreach (Card tableCard in cards)
                     {
-                        if (card2.m_State == Card.EState.Seled)
+                        if (tableCard.m_State == Card.EState.Seled)
                         {
-                            packet.Write(card2.m_SerialId);
+                            packet.Write(tableCard.m_SerialId);
                         }
                     }
 
@@ -2175,10 +2175,10 @@ namespace GameDll
                     {
                         ctable.m_ResonStr = "手牌超过上限";
                     }
-                    foreach (Card cardModel2 in Scene.Get().GetLocalFighter().m_HandZone.m_Cards)
+                    foreach (Card handCard in Scene.Get().GetLocalFighter().m_HandZone.m_Cards)
                     {
-                        cardModel2.GetGameObject().SetActive(value: true);
-                        ctable.PushCard(cardModel2);
+                        handCard.GetGameObject().SetActive(value: true);
+                        ctable.PushCard(handCard);
                     }
                     ctable.PushCardEnded();
                     ctable.m_CallBackFun += OnClientDiscardResult;
@@ -2222,15 +2222,15 @@ namespace GameDll
 
             if (refreshCardZoneBhvArg.m_Zone.GetCardZoneType() == ECardZone.Stack)
             {
-                foreach (Card card2 in refreshCardZoneBhvArg.m_Zone.m_Cards)
+                foreach (Card stackCard in refreshCardZoneBhvArg.m_Zone.m_Cards)
                 {
-                    if (card2 != null && card2.m_SerialId > 0)
+                    if (stackCard != null && stackCard.m_SerialId > 0)
                     {
-                        MoveCardArg moveCardArg = (MoveCardArg)refreshCardZoneBhvArg.m_MoveArgs[card2.m_SerialId];
+                        MoveCardArg moveCardArg = (MoveCardArg)refreshCardZoneBhvArg.m_MoveArgs[stackCard.m_SerialId];
                         if (moveCardArg != null)
                         {
-                            card2.GetCardRender().ShowArrow(isShow: true, refreshCardZoneBhvArg.m_Zone, moveCardArg);
-                            MoveCard.ShowStackCardTips(card2, moveCardArg);
+                            stackCard.GetCardRender().ShowArrow(isShow: true, refreshCardZoneBhvArg.m_Zone, moveCardArg);
+                            MoveCard.ShowStackCardTips(stackCard, moveCardArg);
                         }
                     }
                 }
@@ -2240,7 +2240,7 @@ namespace GameDll
         private void ActiveRefreshZone()
         {
             RefreshCardZoneBhvArg refreshCardZoneBhvArg = (RefreshCardZoneBhvArg)m_Args;
-            Card card = null;
+            Card lastCard = null;
             // During the initial deal the local hand is driven by the deal or redeal flow;
             // refreshing it here before the fighter has redealt would redraw cards the choose
             // table still owns.
@@ -2257,18 +2257,18 @@ namespace GameDll
                     cardModel.GetGameObject().SetActive(value: true);
                     refreshCardZoneBhvArg.m_Zone.AddCardModel(cardModel, refreshCardZoneBhvArg.m_Zone.GetCardPosId(cardModel));
                     refreshCardZoneBhvArg.m_Zone.AddEnteredCardModel(cardModel);
-                    card = cardModel;
+                    lastCard = cardModel;
                 }
             }
 
             CardZoneLayout.RefreshCardZone(refreshCardZoneBhvArg.m_Zone, null, refreshENtryCardModel: true);
             if (refreshCardZoneBhvArg.m_Zone.GetCardZoneType() == ECardZone.Battle)
             {
-                foreach (Card cardModel2 in refreshCardZoneBhvArg.m_Zone.m_CardModels)
+                foreach (Card battleCardModel in refreshCardZoneBhvArg.m_Zone.m_CardModels)
                 {
-                    if (cardModel2 != null && !cardModel2.m_isHero)
+                    if (battleCardModel != null && !battleCardModel.m_isHero)
                     {
-                        cardModel2.PushAction(CardAction.Create(ECardAct.EnterBattle, 0f));
+                        battleCardModel.PushAction(CardAction.Create(ECardAct.EnterBattle, 0f));
                     }
                 }
             }
@@ -2276,12 +2276,12 @@ namespace GameDll
             Scene.Get().GetLocalFighter().ShowAllCardSkillBtn(Scene.Get().GetActiveFighter() == Scene.Get().GetLocalFighter());
             Scene.Get().m_Fighters[0].RefreshCardSleepEffect();
             Scene.Get().m_Fighters[1].RefreshCardSleepEffect();
-            if (card != null)
+            if (lastCard != null)
             {
                 CardAction cardAction = CardAction.CreateCallBackFun();
                 cardAction.m_CallBackFun1 += RefreshArgsAndWeapons;
                 cardAction.m_CallFunArg1 = refreshCardZoneBhvArg;
-                card.PushAction(cardAction);
+                lastCard.PushAction(cardAction);
             }
             else
             {
@@ -2299,71 +2299,71 @@ namespace GameDll
         {
             RefreshWatcherZoneVisibleBhvArg refreshWatcherZoneVisibleBhvArg = (RefreshWatcherZoneVisibleBhvArg)m_Args;
             CardZone zone = refreshWatcherZoneVisibleBhvArg.m_Zone;
-            int count = zone.m_Cards.Count;
-            int count2 = zone.m_CardModels.Count;
-            int count3 = zone.m_EnteredCardModels.Count;
-            int count4 = refreshWatcherZoneVisibleBhvArg.m_Cards.Count;
-            LogUtil.LogFormat("设置卡区可见性 Cards={0} CardModes={1} EnteredCards={2} ============> VisibleCards={3}  {4} ", count, count2, count3, count4, refreshWatcherZoneVisibleBhvArg.m_IsOn);
+            int cardCount = zone.m_Cards.Count;
+            int cardModelCount = zone.m_CardModels.Count;
+            int enteredModelCount = zone.m_EnteredCardModels.Count;
+            int visibleCardCount = refreshWatcherZoneVisibleBhvArg.m_Cards.Count;
+            LogUtil.LogFormat("设置卡区可见性 Cards={0} CardModes={1} EnteredCards={2} ============> VisibleCards={3}  {4} ", cardCount, cardModelCount, enteredModelCount, visibleCardCount, refreshWatcherZoneVisibleBhvArg.m_IsOn);
             // Making a zone visible cancels any pending local deal or redeal behaviours and their
             // table, so the watcher view does not wait on a choice that will never be sent.
-            SceneBehaviourResolve sceneBehaviourResolve = Scene.Get().m_BehaviourHandler.GetBehaviourById(SceneBehaviourHandler.DEAL_HANDS_RESOLVEID) as SceneBehaviourResolve;
-            if (sceneBehaviourResolve != null)
+            SceneBehaviourResolve dealHandsResolve = Scene.Get().m_BehaviourHandler.GetBehaviourById(SceneBehaviourHandler.DEAL_HANDS_RESOLVEID) as SceneBehaviourResolve;
+            if (dealHandsResolve != null)
             {
-                SceneBehaviourResolve resolveBehaviourById = sceneBehaviourResolve.GetResolveBehaviourById(Scene.Get().GetLocalFighter().m_FighterIndex, false);
-                if (resolveBehaviourById != null)
+                SceneBehaviourResolve localFighterResolve = dealHandsResolve.GetResolveBehaviourById(Scene.Get().GetLocalFighter().m_FighterIndex, false);
+                if (localFighterResolve != null)
                 {
-                    SceneBehaviourCommon commonBehaviourByType = resolveBehaviourById.GetCommonBehaviourByType(BhvArgType.DealHandCards, true);
-                    if (commonBehaviourByType != null)
+                    SceneBehaviourCommon dealBehaviour = localFighterResolve.GetCommonBehaviourByType(BhvArgType.DealHandCards, true);
+                    if (dealBehaviour != null)
                     {
-                        commonBehaviourByType.SetForceFinish(isForce: true);
+                        dealBehaviour.SetForceFinish(isForce: true);
                         ChooseTable chooseTable = Scene.Get().m_GameScene.m_ChooseTable;
                         if (chooseTable != null && chooseTable.IsActived())
                         {
                             chooseTable.CloseTable();
                         }
                         LogUtil.LogWarning(" ====================== ActiveRefreshZoneVisible  BhvArgType.DealHandCards");
-                        LogUtil.LogFormat("nCard {0} nCardMods {1} nCardEnterMods{2} nVisibleCards{3}", count, count2, count3, count4);
+                        LogUtil.LogFormat("nCard {0} nCardMods {1} nCardEnterMods{2} nVisibleCards{3}", cardCount, cardModelCount, enteredModelCount, visibleCardCount);
                     }
 
-                    SceneBehaviourCommon commonBehaviourByType2 = resolveBehaviourById.GetCommonBehaviourByType(BhvArgType.DealHandCardsResult, true);
-                    if (commonBehaviourByType2 != null)
+                    SceneBehaviourCommon dealResultBehaviour = localFighterResolve.GetCommonBehaviourByType(BhvArgType.DealHandCardsResult, true);
+                    if (dealResultBehaviour != null)
                     {
-                        commonBehaviourByType2.SetForceFinish(isForce: true);
-                        ChooseTable chooseTable2 = Scene.Get().m_GameScene.m_ChooseTable;
-                        if (chooseTable2 != null && chooseTable2.IsActived())
+                        dealResultBehaviour.SetForceFinish(isForce: true);
+                        ChooseTable chooseTable = Scene.Get().m_GameScene.m_ChooseTable;
+                        if (chooseTable != null && chooseTable.IsActived())
                         {
-                            chooseTable2.CloseTable();
+                            chooseTable.CloseTable();
                         }
                         LogUtil.LogWarning("======================ActiveRefreshZoneVisible  BhvArgType.DealHandCardsResult");
-                        LogUtil.LogFormat("nCard {0} nCardMods {1} nCardEnterMods{2} nVisibleCards{3}", count, count2, count3, count4);
+                        LogUtil.LogFormat("nCard {0} nCardMods {1} nCardEnterMods{2} nVisibleCards{3}", cardCount, cardModelCount, enteredModelCount, visibleCardCount);
                     }
 
-                    resolveBehaviourById.SetForceFinish(isForce: true);
+                    localFighterResolve.SetForceFinish(isForce: true);
                 }
             }
 
             // If no card is added, completion happens at once; otherwise it waits for the last
             // card's queued actions.
-            Card card = null;
+            Card lastCard = null;
             if (refreshWatcherZoneVisibleBhvArg.m_IsOn)
             {
                 zone.m_IsLocalFighterCanSee = true;
                 zone.ClearDataAndMode();
-                foreach (Card card2 in refreshWatcherZoneVisibleBhvArg.m_Cards)
+                foreach (Card visibleCard in refreshWatcherZoneVisibleBhvArg.m_Cards)
                 {
-                    if (card2 != null)
+                    if (visibleCard != null)
                     {
-                        zone.AddCard(card2);
-                        zone.AddCardModel(card2);
-                        card2.SetCardZone(zone);
-                        zone.AddEnteredCardModel(card2);
-                        card2.GetGameObject().SetActive(value: true);
+                        zone.AddCard(visibleCard);
+                        zone.AddCardModel(visibleCard);
+                        visibleCard.SetCardZone(zone);
+                        zone.AddEnteredCardModel(visibleCard);
+                        visibleCard.GetGameObject().SetActive(value: true);
                         if (zone.GetCardZoneType() == ECardZone.Hand)
                         {
-                            card2.GetCardRender().HidenTextInHand(isHid: true);
+                            visibleCard.GetCardRender().HidenTextInHand(isHid: true);
                         }
 
-                        card = card2;
+                        lastCard = visibleCard;
                     }
                 }
             }
@@ -2372,24 +2372,24 @@ namespace GameDll
                 // When visibility is turned off, the zone keeps only its card count and is
                 // refilled with that many dummies. For example, 4 visible hand cards become 4
                 // face-down dummies.
-                int count5 = zone.m_CardModels.Count;
+                int dummyCount = zone.m_CardModels.Count;
                 zone.ClearDataAndMode();
                 zone.m_IsLocalFighterCanSee = false;
-                zone.m_CardCount = count5;
-                for (int i = 0; i < count5; i++)
+                zone.m_CardCount = dummyCount;
+                for (int i = 0; i < dummyCount; i++)
                 {
-                    Card card3 = MoveCard.CreateDummyCard(null, zone);
-                    zone.AddCard(card3);
-                    zone.AddCardModel(card3);
-                    card3.SetCardZone(zone);
-                    card = card3;
+                    Card dummyCard = MoveCard.CreateDummyCard(null, zone);
+                    zone.AddCard(dummyCard);
+                    zone.AddCardModel(dummyCard);
+                    dummyCard.SetCardZone(zone);
+                    lastCard = dummyCard;
                 }
             }
 
             CardZoneLayout.RefreshCardZone(refreshWatcherZoneVisibleBhvArg.m_Zone, null, refreshENtryCardModel: true);
-            if (card != null)
+            if (lastCard != null)
             {
-                PushCompleteFun(card);
+                PushCompleteFun(lastCard);
             }
             else
             {
@@ -2615,19 +2615,19 @@ namespace GameDll
 
         private void ActiveSkillEnterAnim()
         {
-            Transform parent = Scene.Get().m_GameScene.m_UpSkillParent.parent;
-            Transform parent2 = Scene.Get().m_GameScene.m_DownSkillParent.parent;
-            parent.position = Vector3.zero;
-            parent2.position = Vector3.zero;
-            parent.gameObject.SetActive(value: true);
-            parent2.gameObject.SetActive(value: true);
-            if (parent.GetComponent<Animation>() != null)
+            Transform upSkillRoot = Scene.Get().m_GameScene.m_UpSkillParent.parent;
+            Transform downSkillRoot = Scene.Get().m_GameScene.m_DownSkillParent.parent;
+            upSkillRoot.position = Vector3.zero;
+            downSkillRoot.position = Vector3.zero;
+            upSkillRoot.gameObject.SetActive(value: true);
+            downSkillRoot.gameObject.SetActive(value: true);
+            if (upSkillRoot.GetComponent<Animation>() != null)
             {
-                parent.GetComponent<Animation>().Play("gameScene_SkillEnter_up");
+                upSkillRoot.GetComponent<Animation>().Play("gameScene_SkillEnter_up");
             }
-            if (parent2.GetComponent<Animation>() != null)
+            if (downSkillRoot.GetComponent<Animation>() != null)
             {
-                parent2.GetComponent<Animation>().Play("gameScene_SkillEnter_down");
+                downSkillRoot.GetComponent<Animation>().Play("gameScene_SkillEnter_down");
             }
 
             Util.DelayCall(1f, GameScene.GetTableRoot(), delegate
@@ -2652,10 +2652,10 @@ namespace GameDll
         {
             ShowBigSkillEffectBhvArg args = (ShowBigSkillEffectBhvArg)m_Args;
             Scene scene = Scene.Get();
-            Card cardBySerialId = scene.GetCardBySerialId(args.m_CardSerialId);
-            if (cardBySerialId != null && cardBySerialId.GetCardData() != null)
+            Card skillCard = scene.GetCardBySerialId(args.m_CardSerialId);
+            if (skillCard != null && skillCard.GetCardData() != null)
             {
-                ushort cardId = cardBySerialId.GetCardData().GetId();
+                ushort cardId = skillCard.GetCardData().GetId();
                 if (ParticleSystemMgr.m_BigSkillEffects.ContainsKey(cardId))
                 {
                     ParticleSystemMgr.BigSkillEffect data = ParticleSystemMgr.m_BigSkillEffects[cardId];
@@ -2666,10 +2666,10 @@ namespace GameDll
                         {
                             angle = data.m_needRota ? 180 : 0;
                         }
-                        cardBySerialId.PushAction(CardAction.CreateShowBigEffect(data.m_efffectName, null, angle));
+                        skillCard.PushAction(CardAction.CreateShowBigEffect(data.m_efffectName, null, angle));
                         if (data.m_needShake)
                         {
-                            Util.DelayCall(data.m_ShakeDelayTime, cardBySerialId.GetGameObject(), delegate
+                            Util.DelayCall(data.m_ShakeDelayTime, skillCard.GetGameObject(), delegate
                             {
                                 Camera.main.DOShakePosition(data.m_ShakeTime, new Vector3(1f, 1f, 0f) * data.m_ShakeStrength, data.m_ShakeVibrato);
                             });
