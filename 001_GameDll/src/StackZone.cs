@@ -30,32 +30,32 @@ namespace GameDll
         {
             // Layout: a group count, then for each group a value count and that many ints. Then a
             // target count, and per target a serial id and a count.
-            ushort count = packet.ReadUInt16();
-            if (count > 0)
+            ushort groupCount = packet.ReadUInt16();
+            if (groupCount > 0)
             {
-                this.m_Args = new CardArgs[(int)count];
-                for (int i = 0; i < (int)count; i++)
+                this.m_Args = new CardArgs[(int)groupCount];
+                for (int i = 0; i < (int)groupCount; i++)
                 {
-                    ushort num2 = packet.ReadUInt16();
+                    ushort valueCount = packet.ReadUInt16();
                     // A group with zero values leaves its slot null, so consumers must check each
                     // m_Args entry.
-                    if (num2 > 0)
+                    if (valueCount > 0)
                     {
                         this.m_Args[i] = new CardArgs();
-                        this.m_Args[i].m_Args = new object[(int)num2];
-                        for (int j = 0; j < (int)num2; j++)
+                        this.m_Args[i].m_Args = new object[(int)valueCount];
+                        for (int j = 0; j < (int)valueCount; j++)
                         {
-                            int num3 = packet.ReadInt();
-                            this.m_Args[i].m_Args[j] = num3;
+                            int argValue = packet.ReadInt();
+                            this.m_Args[i].m_Args[j] = argValue;
                         }
                     }
                 }
             }
-            ushort num4 = packet.ReadUInt16();
-            if (num4 > 0)
+            ushort targetCount = packet.ReadUInt16();
+            if (targetCount > 0)
             {
-                this.m_TargetCards = new Card[(int)num4];
-                for (int k = 0; k < (int)num4; k++)
+                this.m_TargetCards = new Card[(int)targetCount];
+                for (int k = 0; k < (int)targetCount; k++)
                 {
                     uint serialId = packet.ReadUint();
                     // This value is read only to keep the stream aligned with the next target.
