@@ -135,12 +135,7 @@ namespace GameDll
                 }
             }
 
-            // While m_ShowLishiBreak is set, counts are capped at 3.
-            if(OpenDeckUI.m_ShowLishiBreak && count>3)
-            {
-                count = 3;
-            }
-            return count;
+            return CappedCount(count);
         }
 
         public int GetTotalCardCount(EOwnCardType ownType)
@@ -169,7 +164,7 @@ namespace GameDll
         }
 
         // While m_ShowLishiBreak is set, each card's count is capped at 3.
-        private static int CappedCount(ushort value)
+        private static int CappedCount(int value)
         {
             return (OpenDeckUI.m_ShowLishiBreak && value > 3) ? 3 : value;
         }

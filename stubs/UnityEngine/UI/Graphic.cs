@@ -69,14 +69,13 @@ namespace UnityEngine.UI
         public VerticalWrapMode verticalOverflow { get; set; }
 
         /// <summary>No glyphs are laid out: half the font size for a narrow (ASCII) character, the full size for others.</summary>
-        public float preferredWidth
+        public float preferredWidth { get { return WidthOf(m_Text); } }
+
+        float WidthOf(string text)
         {
-            get
-            {
-                float width = 0f;
-                foreach (char c in m_Text) width += c < 0x80 ? fontSize * 0.5f : fontSize;
-                return width;
-            }
+            float width = 0f;
+            foreach (char c in text) width += c < 0x80 ? fontSize * 0.5f : fontSize;
+            return width;
         }
 
         /// <summary>One line of the font size per line of text; a wrapping text also breaks where a line outgrows its rect's width.</summary>
@@ -87,9 +86,7 @@ namespace UnityEngine.UI
                 float width = rectTransform.sizeDelta.x, lines = 0f;
                 foreach (string line in m_Text.Split('\n'))
                 {
-                    float lineWidth = 0f;
-                    foreach (char c in line) lineWidth += c < 0x80 ? fontSize * 0.5f : fontSize;
-                    lines += horizontalOverflow == HorizontalWrapMode.Wrap && width > 0f ? Mathf.Max(1f, Mathf.Ceil(lineWidth / width)) : 1f;
+                    lines += horizontalOverflow == HorizontalWrapMode.Wrap && width > 0f ? Mathf.Max(1f, Mathf.Ceil(WidthOf(line) / width)) : 1f;
                 }
                 return lines * fontSize * lineSpacing;
             }
