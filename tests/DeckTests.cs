@@ -295,6 +295,31 @@ namespace Tests
         }
 
         /// <summary>
+        /// The world leaves one 1001 and one flash 1001 (11001, table 2): the recommended deck lacks 8 cards, and its
+        /// 智能补满牌组 fails for too few; the empty slot stays free, and a second try still lacks 8, the owned counts as
+        /// they were.
+        /// </summary>
+        [Fact]
+        public void AutoFillingARecommendedDeckLeavesTheOwnedCardsAlone()
+        {
+            OpenCollection();
+            Assert.True(m_Server.Send(2572, (ushort)2, (ushort)1, (ushort)1001, (ushort)1, (ushort)1, (ushort)11001, (ushort)1, (ushort)0, (ushort)0, (ushort)0, 0, 0, (ushort)0, (ushort)0, (ushort)0));
+            Assert.True(HostPointer.Click(DeckCell(2).Find("Button_Name").gameObject));
+            Assert.True(RunUntilActive("deckrecommendtype(Clone)/Root/Btn_Recommend"));
+            Click("deckrecommendtype(Clone)/Root/Btn_Recommend");
+            Assert.True(RunUntilActive("recommenddecks(Clone)/Root/ScrollDecks/Viewport/Content/TmpCell(Clone)/Btn_View"));
+            Click("recommenddecks(Clone)/Root/ScrollDecks/Viewport/Content/TmpCell(Clone)/Btn_View");
+            Assert.True(EngineHost.RunUntil(() => PageCards(0).Count == 4, 60));
+            const string Lacking = "你可以保存残缺的牌组,缺少的牌手动去补满.也可以由系统智能补满(新手推荐)";
+            Click(Deck + "/Panel_PracticeInfo/Btn_SaveDeck");
+            Assert.Equal("缺少8张卡牌", Box(Lacking).Find("title").GetComponent<Text>().text);
+            Assert.True(HostPointer.Click(Box(Lacking).Find("Button_Cancel").gameObject));
+            Assert.NotNull(Box("保存失败，卡牌不足"));
+            Click(Deck + "/Panel_PracticeInfo/Btn_SaveDeck");
+            Assert.Equal("缺少8张卡牌", Box(Lacking).Find("title").GetComponent<Text>().text);
+        }
+
+        /// <summary>
         /// A card's preview (Panel_Build): the fourth 1004 is disenchanted for 100 lingshi (Break Set1 Tian), which pays for
         /// crafting it again (Build Set1 Tian); then one 3002 of 33 gives 5 (Break Set3 Di). The counts and the lingshi
         /// shown follow the world's answers, each naming the card chosen.

@@ -172,10 +172,9 @@ namespace GameDll
                 }
             }
             int ownCountInColors = 0;
-            // This mutates the player's owned-card table in place: variant counts from table 1 are
-            // added into their base card ids in table 0. Running this again adds the variants a
-            // second time.
-            Hashtable ownCards = Player.GetLocalPlayer().m_OwnCards.m_Cards[0];
+            // A copy of the player's owned-card table: variant counts from table 1 are added into
+            // their base card ids in it, and the player's own table stays as it is.
+            Hashtable ownCards = (Hashtable) Player.GetLocalPlayer().m_OwnCards.m_Cards[0].Clone();
             Hashtable ownVariantCards = Player.GetLocalPlayer().m_OwnCards.m_Cards[1];
             foreach (ushort variantCardId in ownVariantCards.Keys)
             {
@@ -203,6 +202,10 @@ namespace GameDll
             if (ownCountInColors < 40)
             {
                 MessageBox.ShowNormalTip(Util.GetString("Prompt"), "保存失败，卡牌不足", "__MessageBoxNormalTip__");
+                // Nothing is saved, so the slot filled above is given back empty.
+                aEmptyDeck.m_DeckName = string.Empty;
+                aEmptyDeck.m_HeroCardId = 0;
+                aEmptyDeck.m_MainCards.Clear();
             }
             else
             {
