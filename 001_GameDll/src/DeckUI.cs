@@ -550,12 +550,10 @@ namespace GameDll
 
 		public ushort GetCardCountOfCurDeck(ushort cardId)
 		{
-			// The lookup key is the base card id but the read below uses cardId unchanged, so a
-			// variant id whose base is present reads a different key than the one tested; keep the
-			// two keys in mind when changing either.
+			// The deck keeps base card ids, so a variant id is counted under its base card.
 			if (m_Deck.m_MainCards.ContainsKey(CardData.GetBaseCardId(cardId)))
 			{
-				return (ushort)m_Deck.m_MainCards[cardId];
+				return (ushort)m_Deck.m_MainCards[CardData.GetBaseCardId(cardId)];
 			}
 			return 0;
 		}
