@@ -178,8 +178,6 @@ namespace GameDll
                 m_TabButtons[i].isOn = (index == i);
             }
 
-            Transform contentTran = GetCurrScrollViewContent();
-
             string str = m_TabButtons[index].gameObject.name;
 
             // The index-to-enum mapping must agree with how m_TranView is indexed, since views are
@@ -203,6 +201,9 @@ namespace GameDll
                 ShowTemTip(false);
                 m_EFriendUI = EFriendUI.Temporary;
             }
+
+            // Taken once the tab's view is known, so the animation runs on the tab being opened.
+            Transform contentTran = GetCurrScrollViewContent();
 
            
             // Re-selecting the current tab only disables the content animation and stops, so the
