@@ -266,6 +266,16 @@ namespace Tests
             m_Server.Send(2077, (ushort)0, (ushort)1, (ushort)0, (ushort)2, (ushort)0, (ushort)0, (ushort)65535);
             Assert.True(RunUntilActive("upgrade(Clone)/Center/Stars/2/light", 30));
             Assert.Null(GameObject.Find("upgrade(Clone)/Center/Stars/3"));
+
+            // Three stars (a full 2077), then a fourth: the second tier's second star. At the intro's end (its
+            // animation event) that star goes out until its turn lights it again.
+            Click("upgrade(Clone)/bg");
+            m_Server.Send(2077, (ushort)1, (ushort)0, (ushort)0, (ushort)3, (ushort)0, (ushort)0, (ushort)65535);
+            m_Server.Send(2077, (ushort)0, (ushort)1, (ushort)0, (ushort)4, (ushort)0, (ushort)0, (ushort)65535);
+            Assert.True(RunUntilActive("upgrade(Clone)/Center/Stars/2/light", 30));
+            GameObject.Find("upgrade(Clone)/Center").SendMessage("OnActionComplete");
+            Assert.Null(GameObject.Find("upgrade(Clone)/Center/Stars/2/light"));
+            Assert.True(RunUntilActive("upgrade(Clone)/Center/Stars/2/light", 30));
         }
 
         [Fact]

@@ -48,8 +48,8 @@ namespace GameDll
             UiUtil.BtnAddOnClickListener(obj.transform, "bg", OnClose);
             ResultActionEventReceiver action = obj.transform.Find("Center").gameObject.AddComponent<ResultActionEventReceiver>();
             action.m_OnCompleteCallBack += OnCompleteAction;
-            // The first draw uses the current player values. UpdateUIAtcion then re-animates the
-            // difference from the old values on top of that.
+            // The first draw uses the current player values. UpdateUIAtcion then puts the changed
+            // stars back as they were and animates the difference from the old values.
             SetLadderData(Player.GetLocalPlayer().GetLadderLvl(), Player.GetLocalPlayer().GetLadderStar());
         }
 
@@ -119,19 +119,27 @@ namespace GameDll
                 Sequence s = DOTween.Sequence();
                 if(m_CreateArg.m_OldLadderLvl == newLadderLvl)
                 {
+                    // Slots are numbered by the shown star (ConvertLadderStarShow), as SetLadderData
+                    // lights them; a change across level 0's tiers animates nothing.
+                    int maxStar;
+                    int oldShowStar = Util.ConvertLadderStarShow(newLadderLvl, m_CreateArg.m_OldLadderStar, out maxStar);
+                    int newShowStar = Util.ConvertLadderStarShow(newLadderLvl, newLadderStar, out maxStar);
                     if(newLadderStar > m_CreateArg.m_OldLadderStar)
                     {
                         // Gains light each new star then pulse it. For example, going from 2 to 4
                         // stars animates stars 3 and then 4, each taking 0.4s.
-                        for(int i = m_CreateArg.m_OldLadderStar + 1; i <= newLadderStar; ++i)
+                        for(int i = oldShowStar + 1; i <= newShowStar; ++i)
                         {
-                            // Raw star numbers are used as slot names here, with no
-                            // ConvertLadderStarShow mapping and no null check. A missing slot
-                            // throws inside the callback.
                             Transform starNode = GetObject().transform.Find("Center/Stars/" + i + "/light");
-                            s.AppendCallback(delegate() { starNode.gameObject.SetActive(true); });
-                            s.Append(starNode.DOScale(new Vector3(1.3f,1.3f,1.3f),0.2f));
-                            s.Append(starNode.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
+                            if (starNode != null)
+                            {
+                                // Init drew the new count, so a gained star is put out until its
+                                // turn lights it.
+                                starNode.gameObject.SetActive(false);
+                                s.AppendCallback(delegate() { starNode.gameObject.SetActive(true); });
+                                s.Append(starNode.DOScale(new Vector3(1.3f,1.3f,1.3f),0.2f));
+                                s.Append(starNode.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
+                            }
                         }
 
                     }else if(newLadderStar < m_CreateArg.m_OldLadderStar)
@@ -139,11 +147,13 @@ namespace GameDll
                         // Losses run from the highest old star down to newStar+1. Each star
                         // pulses, shrinks, and is then hidden. Scale is not restored, so a later
                         // re-light would show the star tiny.
-                        for (int i = m_CreateArg.m_OldLadderStar; i > newLadderStar; --i)
+                        for (int i = oldShowStar; i > newShowStar; --i)
                         {
                             Transform starNode = GetObject().transform.Find("Center/Stars/" + i + "/light");
                             if (starNode != null)
                             {
+                                // Init drew the new count, so a lost star is lit again until it goes.
+                                starNode.gameObject.SetActive(true);
                                 s.Append(starNode.DOScale(new Vector3(1.3f, 1.3f, 1.3f), 0.2f));
                                 s.Append(starNode.DOScale(new Vector3(0.01f, 0.01f, 0.01f), 0.3f));
                                 s.AppendCallback(delegate() { starNode.gameObject.SetActive(false); });
