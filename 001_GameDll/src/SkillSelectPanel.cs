@@ -171,14 +171,10 @@ namespace GameDll
                     }
 
 
-                    // Only cell 0 gets content, a click handler and state. Any other cells are
-                    // created but keep the template's look.
-                    if (i == 0)
-                    {
-                        var skillData = card.m_GetActiveSkills[i];
+                    // Each cell gets its skill's content, click handler and state.
+                    var skillData = card.m_GetActiveSkills[i];
 
-                        setGridCell(panelObj, card, i, skillData, isUp);
-                    }
+                    setGridCell(panelObj, card, i, skillData, isUp);
                 }
             }
 
