@@ -126,6 +126,9 @@ namespace GameDll
                 return;
             }
 
+            // Set when a shadow is shown again below, so that it is placed even if the card has
+            // not moved.
+            bool shown = false;
             //是否显示，小图还是大图阴影
             if (cd.GetGameObject().activeInHierarchy)
             {
@@ -134,6 +137,7 @@ namespace GameDll
                     if (!cs.m_Obj.gameObject.activeInHierarchy)
                     {
                         cs.m_Obj.gameObject.SetActive(true);
+                        shown = true;
                     }
                     if (cs.m_ObjMini.gameObject.activeInHierarchy)
                     {
@@ -168,6 +172,7 @@ namespace GameDll
                     else if (!cs.m_ObjMini.gameObject.activeInHierarchy)
                     {
                         cs.m_ObjMini.gameObject.SetActive(true);
+                        shown = true;
                     }
                 }
 
@@ -187,9 +192,10 @@ namespace GameDll
             if (cd.GetGameObject().activeInHierarchy)
             {
                 Transform tr = cd.GetGameObject().transform;
-                // Position unchanged since the last placement: skip the rest. Scale, rotation
-                // narrowing and alpha are then also not refreshed until the card moves.
-                if (cs.m_CardOldPosition == tr.position)
+                // Position unchanged since the last placement, and no shadow shown again: skip the
+                // rest. Scale, rotation narrowing and alpha are then also not refreshed until the
+                // card moves.
+                if (!shown && cs.m_CardOldPosition == tr.position)
                 {
                     return;
                 }
