@@ -340,7 +340,7 @@ namespace GameDll
                 }
                 else
                 {
-                    string dataPath = Application.dataPath + nameWithSubPath;
+                    string dataPath = Application.streamingAssetsPath + "/BundleDB/" + nameWithSubPath;
                     return GetLocalFileHost() + dataPath;
                 }
 
