@@ -551,9 +551,10 @@ namespace GameDll
 		public ushort GetCardCountOfCurDeck(ushort cardId)
 		{
 			// The deck keeps base card ids, so a variant id is counted under its base card.
-			if (m_Deck.m_MainCards.ContainsKey(CardData.GetBaseCardId(cardId)))
+			ushort baseCardId = CardData.GetBaseCardId(cardId);
+			if (m_Deck.m_MainCards.ContainsKey(baseCardId))
 			{
-				return (ushort)m_Deck.m_MainCards[CardData.GetBaseCardId(cardId)];
+				return (ushort)m_Deck.m_MainCards[baseCardId];
 			}
 			return 0;
 		}
