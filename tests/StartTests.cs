@@ -20,6 +20,11 @@ namespace Tests
         [Fact]
         public void SkipUpdateLoadsTheTablesAndOpensTheLoginScreen()
         {
+            // A bundle missing from the writable BundleDB folder is read from the shipped copy,
+            // Game_Data/StreamingAssets/BundleDB; here the login screen's own bundle.
+            string shipped = m_Host.Folder + "/Game_Data/StreamingAssets/BundleDB/ui";
+            Directory.CreateDirectory(shipped);
+            File.Move(m_Host.Folder + "/BundleDB/ui/logincanvas", shipped + "/logincanvas");
             Program.BuildLauncherScene();
             // What -skipupdate sets, before the launcher's Start reads the command line.
             GameObject.Find("Main Camera").GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
@@ -33,20 +38,6 @@ namespace Tests
             object cards = cardDataMgr.GetMethod("GetInstance").Invoke(null, null);
             object card = cardDataMgr.GetMethod("GetCardData").Invoke(cards, new object[] { (ushort)1001 });
             Assert.Equal("铁甲卫士", card.GetType().GetField("m_Name").GetValue(card));
-        }
-
-        [Fact]
-        public void ABundleShippedOnlyUnderStreamingAssetsStillOpensTheLoginScreen()
-        {
-            // A bundle missing from the writable BundleDB folder is read from the shipped copy,
-            // Game_Data/StreamingAssets/BundleDB; here the login screen's own bundle.
-            string shipped = m_Host.Folder + "/Game_Data/StreamingAssets/BundleDB/ui";
-            Directory.CreateDirectory(shipped);
-            File.Move(m_Host.Folder + "/BundleDB/ui/logincanvas", shipped + "/logincanvas");
-            Program.BuildLauncherScene();
-            GameObject.Find("Main Camera").GetComponent<Launcher.LauncherMain>().SKIP_UPDATA = true;
-
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("logincanvas(Clone)/LoginUi/Login/loginBtn") != null, 600));
         }
     }
 }
